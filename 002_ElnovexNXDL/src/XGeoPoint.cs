@@ -1,0 +1,366 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+
+namespace Elnovex.NXDL
+{
+	public partial class XGeoPoint : IDisposable
+	{
+
+		/// <summary>
+		/// Angles are held in radians; the degree accessors convert on each read and write.
+		/// </summary>
+		private XAngle m_lat;
+		private XAngle m_lon;
+
+		private double m_hgt;
+		/// <summary>
+		/// Cached Cartesian forms of the same position, refreshed through llh whenever longitude,
+		/// latitude or height change.
+		/// </summary>
+		private XVertex3d m_ecr;
+		private XVertex3d m_eec;
+		private XVertex3d m_wm;
+
+		/// <summary>
+		/// Copy constructor: builds new angle and vertex objects from the source values rather than
+		/// sharing the source's instances.
+		/// </summary>
+		public XGeoPoint(XGeoPoint point)
+		{
+			XVertex3d a;
+			XVertex3d xVertex3dR1;
+			double radian;
+			double radian1 = point.m_lat.rad;
+			this.m_lat = new XAngle(radian1);
+			radian = point.m_lon.rad;
+			this.m_lon = new XAngle(radian);
+			this.m_hgt = point.m_hgt;
+			xVertex3dR1 = point.m_ecr;
+			this.m_ecr = new XVertex3d(xVertex3dR1.x, xVertex3dR1.y, xVertex3dR1.z);
+			a = point.m_eec;
+			this.m_eec = new XVertex3d(a.x, a.y, a.z);
+			a = point.m_wm;
+			this.m_wm = new XVertex3d(a.x, a.y, a.z);
+			GC.KeepAlive(this);
+		}
+
+		public XGeoPoint(ref XGeoPoint point)
+		{
+			XVertex3d a;
+			XVertex3d xVertex3dR1;
+			double radian;
+			double radian1 = point.m_lat.rad;
+			this.m_lat = new XAngle(radian1);
+			radian = point.m_lon.rad;
+			this.m_lon = new XAngle(radian);
+			this.m_hgt = point.m_hgt;
+			xVertex3dR1 = point.m_ecr;
+			this.m_ecr = new XVertex3d(xVertex3dR1.x, xVertex3dR1.y, xVertex3dR1.z);
+			a = point.m_eec;
+			this.m_eec = new XVertex3d(a.x, a.y, a.z);
+			a = point.m_wm;
+			this.m_wm = new XVertex3d(a.x, a.y, a.z);
+			GC.KeepAlive(this);
+		}
+
+		/// <summary>
+		/// The origin at zero height. SetRadians runs last so the cached Cartesian forms match that
+		/// position.
+		/// </summary>
+		public XGeoPoint()
+		{
+			this.m_lat = new XAngle(0);
+			this.m_lon = new XAngle(0);
+			this.m_hgt = 0;
+			this.m_ecr = new XVertex3d(0, 0, 0);
+			this.m_eec = new XVertex3d(0, 0, 0);
+			this.m_wm = new XVertex3d(0, 0, 0);
+			this.SetRadians(0, 0, 0);
+		}
+
+		private void m_vDispose()
+		{
+		}
+
+		private void m_vDisposeUnmanaged()
+		{
+		}
+
+		public static XGeoPoint FromAngle(XAngle lon, XAngle lat, double alt)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			xGeoPoint.llh(lon, lat, alt);
+			return xGeoPoint;
+		}
+
+		public static XGeoPoint FromRadian(double lon, double lat, double alt)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			xGeoPoint.SetRadians(lon, lat, alt);
+			return xGeoPoint;
+		}
+
+		public static XGeoPoint FromDegree(double lon, double lat, double alt)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			xGeoPoint.SetDegrees(lon, lat, alt);
+			return xGeoPoint;
+		}
+
+		/// <summary>
+		/// The ECR, EEC and WM factories start from the origin and assign one Cartesian frame
+		/// through its property.
+		/// </summary>
+		public static XGeoPoint FromEcr(double x, double y, double z)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			XVertex3d xVertex3d = new XVertex3d(x, y, z);
+			xGeoPoint.EcrCoord = xVertex3d;
+			return xGeoPoint;
+		}
+
+		public static XGeoPoint FromEcr(ref XVertex3d pos)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			XVertex3d xVertex3d = pos;
+			xGeoPoint.EcrCoord = xVertex3d;
+			return xGeoPoint;
+		}
+
+		public static XGeoPoint FromEec(double x, double y, double z)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			XVertex3d xVertex3d = new XVertex3d(x, y, z);
+			xGeoPoint.EecCoord = xVertex3d;
+			return xGeoPoint;
+		}
+
+		public static XGeoPoint FromEec(ref XVertex3d pos)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			XVertex3d xVertex3d = pos;
+			xGeoPoint.EecCoord = xVertex3d;
+			return xGeoPoint;
+		}
+
+		public static XGeoPoint FromWM(double x, double y, double z)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			XVertex3d xVertex3d = new XVertex3d(x, y, z);
+			xGeoPoint.WmCoord = xVertex3d;
+			return xGeoPoint;
+		}
+
+		public static XGeoPoint FromWM(ref XVertex3d pos)
+		{
+			XGeoPoint xGeoPoint = new XGeoPoint();
+			XVertex3d xVertex3d = pos;
+			xGeoPoint.WmCoord = xVertex3d;
+			return xGeoPoint;
+		}
+
+		/// <summary>
+		/// 0.017453292519943295 is pi/180. For example, 90 degrees becomes 1.5707963 radians.
+		/// Height is stored unchanged.
+		/// </summary>
+		public void SetDegrees(double lon, double lat, double hgt)
+		{
+			this.m_lon.rad = lon * 0.017453292519943295;
+			this.m_lat.rad = lat * 0.017453292519943295;
+			this.m_hgt = hgt;
+			this.llh(this.m_lon, this.m_lat, hgt);
+		}
+
+		public XVertex3d GetDegrees()
+		{
+			double mHgt = this.m_hgt;
+			XVertex3d xVertex3d = new XVertex3d(this.LongitudeDegrees, this.LatitudeDegrees, mHgt);
+			return xVertex3d;
+		}
+
+		/// <summary>
+		/// All radian setters pass through here, so the cached frames never go stale after a
+		/// change.
+		/// </summary>
+		public void SetRadians(double lon, double lat, double hgt)
+		{
+			this.m_lon.rad = lon;
+			this.m_lat.rad = lat;
+			this.m_hgt = hgt;
+			this.llh(this.m_lon, this.m_lat, hgt);
+		}
+
+		public XVertex3d GetRadians()
+		{
+			double mLon;
+			double mLat;
+			double mHgt = this.m_hgt;
+			mLat = this.m_lat.rad;
+			mLon = this.m_lon.rad;
+			XVertex3d xVertex3d = new XVertex3d(mLon, mLat, mHgt);
+			return xVertex3d;
+		}
+
+		/// <summary>
+		/// The getter returns the stored XAngle itself, not a copy.
+		/// </summary>
+		public XAngle Longitude
+		{
+			get
+			{
+				return this.m_lon;
+			}
+			set
+			{
+				this.llh(value, this.m_lat, this.m_hgt);
+			}
+		}
+
+		public double LongitudeDegrees
+		{
+			get
+			{
+				double rad = this.m_lon.rad * 57.29577951308232;
+				GC.KeepAlive(this);
+				return rad;
+			}
+			set
+			{
+				// Keeps the current latitude by converting it back to degrees, because SetDegrees
+				// sets all three values at once.
+				double rad = this.m_lat.rad * 57.29577951308232;
+				this.SetDegrees(value, rad, this.m_hgt);
+			}
+		}
+
+		public double LongitudeRadians
+		{
+			get
+			{
+				return this.m_lon.rad;
+			}
+			set
+			{
+				this.SetRadians(value, this.m_lat.rad, this.m_hgt);
+			}
+		}
+
+		public XAngle Latitude
+		{
+			get
+			{
+				return this.m_lat;
+			}
+			set
+			{
+				this.llh(this.m_lon, value, this.m_hgt);
+			}
+		}
+
+		public double LatitudeDegrees
+		{
+			get
+			{
+				double rad = this.m_lat.rad * 57.29577951308232;
+				GC.KeepAlive(this);
+				return rad;
+			}
+			set
+			{
+				// Keeps the current longitude in degrees for the same reason.
+				double rad = this.m_lon.rad * 57.29577951308232;
+				this.SetDegrees(rad, value, this.m_hgt);
+			}
+		}
+
+		public double LatitudeRadians
+		{
+			get
+			{
+				return this.m_lat.rad;
+			}
+			set
+			{
+				this.SetRadians(this.m_lon.rad, value, this.m_hgt);
+			}
+		}
+
+		public double Height
+		{
+			get
+			{
+				return this.m_hgt;
+			}
+			set
+			{
+				this.SetRadians(this.m_lon.rad, this.m_lat.rad, value);
+			}
+		}
+
+		public XVertex3d EcrCoord
+		{
+			get
+			{
+				return this.m_ecr;
+			}
+		}
+
+		public XVertex3d EecCoord
+		{
+			get
+			{
+				return this.m_eec;
+			}
+		}
+
+		public XVertex3d WmCoord
+		{
+			get
+			{
+				return this.m_wm;
+			}
+		}
+
+		/// <summary>
+		/// Two null points compare equal. Points are compared only by their ECR coordinates, so the
+		/// angle and height fields are not checked directly.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool IsEqual(XGeoPoint val)
+		{
+			if (null == val)
+			{
+				return null == this;
+			}
+			if (null == this)
+			{
+				return false;
+			}
+			bool flag = this.m_ecr.IsEqual(val.m_ecr);
+			GC.KeepAlive(this);
+			return flag;
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				this.m_vDisposeUnmanaged();
+			}
+			else
+			{
+				this.m_vDispose();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+			GC.KeepAlive(this);
+		}
+	}
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Runtime.InteropServices;
+using Elnovex.XDL;
+using Elnovex.NXDL.NGR;
+
+namespace Elnovex.NXDL.NXMilmap
+{
+    /// <summary>
+    /// Graphics adapter that sends vertices straight to OpenGL. It needs a current GL context on
+    /// the calling thread.
+    /// </summary>
+    public   class XMilmapGraphics : XGraphics
+    {
+        private NXMilmapDrawArgs m_DrawArgs;
+
+        /// <summary>
+        /// Calls the fixed-function GL entry point. This is valid only between glBegin and glEnd.
+        /// </summary>
+        [DllImport("opengl32.dll")]
+        private static extern void glVertex3d(double x, double y, double z);
+
+        public XMilmapGraphics(NXMilmapDrawArgs args)
+        {
+            try
+            {
+                this.m_DrawArgs = args;
+            }
+            catch
+            {
+                base.Dispose(true);
+                throw;
+            }
+        }
+        ~XMilmapGraphics()
+        {
+            this.Dispose(false);
+        }
+        private void OnDispose()
+        {
+            ReleaseDrawArgs();
+        }
+        /// <summary>
+        /// Drops the reference only. The draw args object belongs to whoever passed it in and is
+        /// not disposed here.
+        /// </summary>
+        private void ReleaseDrawArgs()
+        {
+            this.m_DrawArgs = null;
+        }
+        public override void xglVertex3d(double x, double y, double z)
+        {
+            glVertex3d(x, y, z);
+            GC.KeepAlive(this);
+        }
+        public override void xglVertex3d(XVertex3d v)
+        {
+            glVertex3d(v.x, v.y, v.z);
+            GC.KeepAlive(this);
+        }
+        /// <summary>
+        /// Both paths clear the draw args before the base release, which the finally block runs
+        /// even if clearing fails.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    OnDispose();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                try
+                {
+                    ReleaseDrawArgs();
+                }
+                finally
+                {
+                    base.Dispose(false);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace vc.cppcli.attributes.ag { [AttributeUsage(AttributeTargets.Assembly, AllowMultiple=true)]
+internal class CppInlineNamespaceAttribute : Attribute
+{
+/// <summary>
+/// The name is accepted and not stored; the attribute only marks the assembly and may be applied
+/// more than once.
+/// </summary>
+public CppInlineNamespaceAttribute(string namespaceName)
+{
+}
+}
+
+}
