@@ -18,15 +18,13 @@ namespace Elnovex.NXDL
 		private int m_nID;
 
 		/// <summary>
-		/// The coordinate fields are assigned from the source after being set to fresh vertices.
+		/// The coordinate fields are copies of the source's vertices.
 		/// </summary>
 		public GroundControlPoint(GroundControlPoint a)
 		{
 			this.m_nID = a.m_nID;
-			this.m_imgCoord = new XVertex2d();
-			this.m_refCoord = new XVertex3d();
-			this.m_imgCoord = a.m_imgCoord;
-			this.m_refCoord = a.m_refCoord;
+			this.m_imgCoord = new XVertex2d(a.m_imgCoord);
+			this.m_refCoord = new XVertex3d(a.m_refCoord);
 			this.m_bUsed = a.m_bUsed;
 			GC.KeepAlive(this);
 		}
@@ -58,9 +56,6 @@ namespace Elnovex.NXDL
 			this.m_nID = a.m_nID;
 			this.m_imgCoord.x = a.m_imgCoord.x;
 			this.m_imgCoord.y = a.m_imgCoord.y;
-			// The reference vertex field is assigned from the source before its components are
-			// copied.
-			this.m_refCoord = a.m_refCoord;
 			this.m_refCoord.x = a.m_refCoord.x;
 			this.m_refCoord.y = a.m_refCoord.y;
 			this.m_refCoord.z = a.m_refCoord.z;

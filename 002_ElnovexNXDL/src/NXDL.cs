@@ -120,6 +120,21 @@ namespace Elnovex.NXDL
 			ReleaseNative();
 		}
 
+		/// <summary>
+		/// Destructs the grid, which frees its pixels, before freeing its 72-byte block, then
+		/// clears the field so repeated disposal does nothing.
+		/// </summary>
+		private unsafe void ReleaseNative()
+		{
+			Elnovex.XDL.XGrid* pGrid = m_pGrid;
+			if (pGrid != null)
+			{
+				XdlNative.XGridDestruct(pGrid);
+				XdlNative.Free(pGrid, 72uL);
+			}
+			m_pGrid = null;
+		}
+
 		
 		
 		public unsafe bool Reform(int RSize, int CSize)
@@ -217,6 +232,48 @@ namespace Elnovex.NXDL
 	public class XMatREAL64 : IDisposable
 	{
 		private unsafe MatrixHandle* m_pMatrix;
+
+		/// <summary>
+		/// Allocates the 24-byte handle, empty until Alloc gives it a size.
+		/// </summary>
+		public unsafe XMatREAL64()
+		{
+			m_pMatrix = (MatrixHandle*)XdlNative.Allocate(24uL);
+		}
+
+		public unsafe int RowSize
+		{
+			get
+			{
+				int result = (m_pMatrix != null) ? XdlNative.MatrixRowSize(m_pMatrix) : 0;
+				GC.KeepAlive(this);
+				return result;
+			}
+		}
+
+		public unsafe int ColumnSize
+		{
+			get
+			{
+				int result = (m_pMatrix != null) ? XdlNative.MatrixColumnSize(m_pMatrix) : 0;
+				GC.KeepAlive(this);
+				return result;
+			}
+		}
+
+		/// <summary>
+		/// Takes the size and contents of mat1. Returns false when either side has no handle.
+		/// </summary>
+		public unsafe bool Copy(XMatREAL64 mat1)
+		{
+			if (m_pMatrix == null || mat1 == null || mat1.m_pMatrix == null)
+			{
+				return false;
+			}
+			bool result = XdlNative.MatrixCopy(m_pMatrix, mat1.m_pMatrix);
+			GC.KeepAlive(this);
+			return result;
+		}
 
 		private void Destroy()
 		{

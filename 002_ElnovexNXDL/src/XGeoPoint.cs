@@ -299,28 +299,87 @@ namespace Elnovex.NXDL
 			}
 		}
 
+		/// <summary>
+		/// Earth-centred, earth-fixed metres on the WGS84 ellipsoid. Setting it finds the
+		/// longitude, latitude and height by Bowring's formula.
+		/// </summary>
 		public XVertex3d EcrCoord
 		{
 			get
 			{
 				return this.m_ecr;
 			}
+			set
+			{
+				double a = XConstants.EarthR1;
+				double e2 = XConstants.EarthEccen2;
+				double b = a * Math.Sqrt(1.0 - e2);
+				double p = Math.Sqrt(value.x * value.x + value.y * value.y);
+				double theta = Math.Atan2(value.z * a, p * b);
+				double sin = Math.Sin(theta);
+				double cos = Math.Cos(theta);
+				double lat = Math.Atan2(value.z + (a * a - b * b) / b * sin * sin * sin, p - e2 * a * cos * cos * cos);
+				double n = a / Math.Sqrt(1.0 - e2 * Math.Sin(lat) * Math.Sin(lat));
+				double hgt = Math.Abs(lat) < Math.PI / 4.0 ? p / Math.Cos(lat) - n : value.z / Math.Sin(lat) - n * (1.0 - e2);
+				this.SetRadians(Math.Atan2(value.y, value.x), lat, hgt);
+			}
 		}
 
+		/// <summary>
+		/// Equidistant cylindrical metres: longitude and latitude times the equatorial radius, and
+		/// the height.
+		/// </summary>
 		public XVertex3d EecCoord
 		{
 			get
 			{
 				return this.m_eec;
 			}
+			set
+			{
+				this.SetRadians(value.x / XConstants.EarthR1, value.y / XConstants.EarthR1, value.z);
+			}
 		}
 
+		/// <summary>
+		/// Web-Mercator metres on a sphere of the equatorial radius, and the height.
+		/// </summary>
 		public XVertex3d WmCoord
 		{
 			get
 			{
 				return this.m_wm;
 			}
+			set
+			{
+				double lat = 2.0 * Math.Atan(Math.Exp(value.y / XConstants.EarthR1)) - XConstants.HalfPI;
+				this.SetRadians(value.x / XConstants.EarthR1, lat, value.z);
+			}
+		}
+
+		/// <summary>
+		/// Takes the radians of the angles, not the instances, and refreshes the ECR, EEC and WM
+		/// forms from them.
+		/// </summary>
+		public void llh(XAngle lon, XAngle lat, double hgt)
+		{
+			double a = XConstants.EarthR1;
+			double e2 = XConstants.EarthEccen2;
+			this.m_lon.rad = lon.rad;
+			this.m_lat.rad = lat.rad;
+			this.m_hgt = hgt;
+			double sinLat = Math.Sin(lat.rad);
+			double cosLat = Math.Cos(lat.rad);
+			double n = a / Math.Sqrt(1.0 - e2 * sinLat * sinLat);
+			this.m_ecr.x = (n + hgt) * cosLat * Math.Cos(lon.rad);
+			this.m_ecr.y = (n + hgt) * cosLat * Math.Sin(lon.rad);
+			this.m_ecr.z = (n * (1.0 - e2) + hgt) * sinLat;
+			this.m_eec.x = a * lon.rad;
+			this.m_eec.y = a * lat.rad;
+			this.m_eec.z = hgt;
+			this.m_wm.x = a * lon.rad;
+			this.m_wm.y = a * Math.Log(Math.Tan(Math.PI / 4.0 + lat.rad / 2.0));
+			this.m_wm.z = hgt;
 		}
 
 		/// <summary>

@@ -39,9 +39,55 @@ namespace Elnovex.NXDL
 			}
 		}
 
+		/// <summary>
+		/// Allocates the native percent block, 16 bytes, that native processes report into.
+		/// </summary>
+		public unsafe XThread()
+		{
+			this.m_pPercentThread = (Elnovex.XDL.XThread*)Module1.@new(16ul);
+			this.m_bTerminated = true;
+		}
+
 		private void m_vDispose()
 		{
 			this.m_vDisposeUnmanaged();
+		}
+
+		/// <summary>
+		/// Stops the threads, then frees the native block once.
+		/// </summary>
+		private unsafe void m_vDisposeUnmanaged()
+		{
+			Elnovex.XDL.XThread* _pPercentThread = this.m_pPercentThread;
+			if (_pPercentThread != null)
+			{
+				this.Terminate();
+				Module1.delete((void*)_pPercentThread, 16ul);
+			}
+			this.m_pPercentThread = null;
+		}
+
+		/// <summary>
+		/// Runs on the check thread until the job is terminated: raises OnPercent each time the
+		/// native percent changes.
+		/// </summary>
+		protected unsafe void CheckProcess()
+		{
+			while (!this.m_bTerminated)
+			{
+				Elnovex.XDL.XThread* _pPercentThread = this.m_pPercentThread;
+				if (_pPercentThread == null)
+				{
+					break;
+				}
+				int percent = Module1.GetThreadPercent(_pPercentThread);
+				if (percent != this.m_nPercent)
+				{
+					this.m_nPercent = percent;
+					this.raise_OnPercent(this, percent);
+				}
+				Thread.Sleep(10);
+			}
 		}
 
 		/// <summary>

@@ -125,6 +125,16 @@ namespace Elnovex.NXDL
 			this.m_vDisposeUnmanaged();
 		}
 
+		private unsafe void m_vDisposeUnmanaged()
+		{
+			Elnovex.XDL.XWarpCoeff* warpCoeff = this.nativePointer;
+			if (warpCoeff != null)
+			{
+				Module1.delete((void*)warpCoeff, 216ul);
+			}
+			this.nativePointer = null;
+		}
+
 		public unsafe void CreateRotation(double angle, double centerX, double centerY)
 		{
 			Elnovex.XDL.XWarpCoeff* warpCoeff = this.nativePointer;

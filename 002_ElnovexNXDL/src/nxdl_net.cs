@@ -328,12 +328,19 @@ namespace Elnovex.NXDL
 
     /// <summary>
     /// Owns a native hit-flag block through m_pHitFlag and frees it on Dispose. Flag reads and
-    /// writes the first int of that block, so the pointer must be set through NativePtr before Flag
-    /// is used.
+    /// writes the first int of that block, Index the second.
     /// </summary>
     public class XHitFlag : IDisposable
     {
         unsafe internal Elnovex.XDL.tagXHitFlag* m_pHitFlag;
+
+        /// <summary>
+        /// Allocates the 8-byte native block {flag, index}, both zero.
+        /// </summary>
+        unsafe public XHitFlag()
+        {
+            this.m_pHitFlag = (Elnovex.XDL.tagXHitFlag*)Module1.@new(8uL);
+        }
 
         private void Destroy()
         {
@@ -365,6 +372,21 @@ namespace Elnovex.NXDL
             set
             {
                 (*(int*)this.m_pHitFlag) = (int)value;
+            }
+        }
+
+        /// <summary>
+        /// The int at offset 4 of the native block: which vertex or handle the hit found.
+        /// </summary>
+        unsafe public int Index
+        {
+            get
+            {
+                return ((int*)this.m_pHitFlag)[1];
+            }
+            set
+            {
+                ((int*)this.m_pHitFlag)[1] = value;
             }
         }
 
@@ -426,7 +448,7 @@ namespace Elnovex.NXDL
         /// <summary>
         /// The native struct is read as a single double at offset 0, which is taken to be radians.
         /// </summary>
-        unsafe public XAngle(Elnovex.XDL.XAngle* ang)
+        unsafe internal XAngle(Elnovex.XDL.XAngle* ang)
         {
             this.rad = (double)(*(double*)ang);
         }
@@ -475,8 +497,9 @@ namespace Elnovex.NXDL
         }
 
         /// <summary>
-        /// Gives text such as 30°30'45.000" for 30.5125°. The sign is applied to the degree part
-        /// only; minutes and seconds are magnitudes. Seconds are shown with three decimals.
+        /// Gives text such as 30°30'45.000" for 30.5125°. The sign is written before the degree
+        /// part only, also when it is 0; minutes and seconds are magnitudes. Seconds are shown with
+        /// three decimals.
         /// </summary>
         public string GetDmsString()
         {
@@ -486,7 +509,7 @@ namespace Elnovex.NXDL
             num2 = System.Math.Abs(num3);
             num = (num2 - System.Math.Floor(num2)) * 60.0;
             double num4 = (num - System.Math.Floor(num)) * 60.0;
-            int num5 = System.Math.Sign(num3) * (int)num2;
+            string num5 = (num3 < 0.0 ? "-" : "") + (int)num2;
             string result = string.Format("{0}°{1}\'{2:f3}\"", (object)num5, (int)num, num4);
             System.GC.KeepAlive(this);
             return result;

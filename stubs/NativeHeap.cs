@@ -1,0 +1,62 @@
+// Stand-in for the native core's memory: blocks come from the process heap, zero-filled, and the
+// state a native struct can't hold (lists, tables, managed objects) lives in one table keyed by
+// the block's address. Freeing a block drops its state.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace Elnovex.XDL
+{
+    internal static unsafe class NativeHeap
+    {
+        private static readonly Dictionary<IntPtr, object> s_state = new Dictionary<IntPtr, object>();
+
+        internal static void* Allocate(ulong size)
+        {
+            IntPtr p = Marshal.AllocHGlobal((IntPtr)(long)Math.Max(size, 1ul));
+            for (ulong i = 0; i < size; i++)
+            {
+                ((byte*)p)[i] = 0;
+            }
+            return p.ToPointer();
+        }
+
+        internal static void Free(void* p)
+        {
+            if (p == null)
+            {
+                return;
+            }
+            lock (s_state)
+            {
+                s_state.Remove((IntPtr)p);
+            }
+            Marshal.FreeHGlobal((IntPtr)p);
+        }
+
+        /// <summary>
+        /// The managed state kept for the block at p, made on first use.
+        /// </summary>
+        internal static T State<T>(void* p) where T : class, new()
+        {
+            lock (s_state)
+            {
+                object o;
+                if (!s_state.TryGetValue((IntPtr)p, out o) || !(o is T))
+                {
+                    o = new T();
+                    s_state[(IntPtr)p] = o;
+                }
+                return (T)o;
+            }
+        }
+
+        internal static void DropState(void* p)
+        {
+            lock (s_state)
+            {
+                s_state.Remove((IntPtr)p);
+            }
+        }
+    }
+}
