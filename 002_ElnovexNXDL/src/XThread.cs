@@ -157,7 +157,9 @@ namespace Elnovex.NXDL
 				}
 				this.m_CheckThread = null;
 				mProcessThread = this.m_ProcessThread;
-				if (mProcessThread != null && mProcessThread.IsAlive)
+				// Process calls this when it ends; the process thread then ends by itself rather
+				// than aborting itself.
+				if (mProcessThread != null && mProcessThread.IsAlive && mProcessThread != Thread.CurrentThread)
 				{
 					this.m_ProcessThread.Abort();
 				}
