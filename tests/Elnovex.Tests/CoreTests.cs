@@ -284,5 +284,24 @@ namespace Elnovex.Tests
             Assert.Equal(5.0, other.refCoord.z);
             Assert.Equal(5.0, assigned.refCoord.z);
         }
+
+        [Fact]
+        public void LicenceCheckRefuses()
+        {
+            eLicenseType type = eLicenseType.Trial;
+            string app = "", expire = "", company = "";
+            Assert.False(Xfn.IsValidLicense(ref type, ref app, ref expire, ref company));
+            Assert.Equal(eLicenseType.Error, type);
+        }
+
+        [Fact]
+        public void ScaleFactorMapsOneRangeOntoAnother()
+        {
+            double scale = 0, shift = 0;
+            Xfn.GetScaleFactor(0, 1, 10, 30, ref scale, ref shift);
+            Assert.Equal(20.0, 0.5 * scale + shift);
+            Xfn.GetScaleFactor(5, 5, 7, 9, ref scale, ref shift);
+            Assert.Equal(7.0, 5 * scale + shift);
+        }
     }
 }
