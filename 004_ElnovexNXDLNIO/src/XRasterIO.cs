@@ -1,7 +1,4 @@
 using Elnovex.NXDL.NCC;
-using Elnovex.NXDL.NCM;
-using Elnovex.NXDL.NDB;
-using Elnovex.NXDL.NMP;
 using Elnovex.NXDL.NRS;
 using Elnovex.NXDL.NVC;
 using System;
@@ -25,12 +22,36 @@ namespace Elnovex.NXDL.NIO
         }
         public XRSLoadFile LoadFile(string strFileName, out string strError, bool bCalcStatistics, eIOCreateXLDMode CreateXLD)
         {
-            return this.LoadFile(strFileName, out strError, bCalcStatistics, CreateXLD, false);
+            return this.LoadFile(null, strFileName, out strError, bCalcStatistics, CreateXLD);
         }
 
-        public XRSLoadFile LoadFile(string strFileKey, string strFileName, out string strError, bool bCalcStatistics, eIOCreateXLDMode CreateXLD)
+        /// <summary>
+        /// strFileKey names the file's format ("GTiff", "TIFF", "XDM"), or is null to take it
+        /// from the file. Null, with strError set, when the file is missing or unreadable.
+        /// </summary>
+        public unsafe XRSLoadFile LoadFile(string strFileKey, string strFileName, out string strError, bool bCalcStatistics, eIOCreateXLDMode CreateXLD)
         {
-            return this.LoadFile(strFileKey, strFileName, out strError, bCalcStatistics, CreateXLD, false);
+            strError = string.Empty;
+            Elnovex.XDL.RS.XRSFile* pFile = Module1.LoadRsFile(strFileKey, strFileName, ref strError, bCalcStatistics, (int)CreateXLD);
+            return (pFile == null) ? null : new XRSLoadFile(new IntPtr((void*)pFile));
+        }
+
+        /// <summary>
+        /// Writes the bands bound to saveFile, with their rectangle, spatial reference, SAR
+        /// parameters and orbit, to strFileName in the format strFormatKey names ("GTiff",
+        /// "TIFF", "XDM"). thd, when given, gets the percent done. False, with strError set, on
+        /// failure.
+        /// </summary>
+        public unsafe bool Export(ref XRSSaveFile saveFile, string strFileName, string strFormatKey, out string strError, XThread thd)
+        {
+            strError = string.Empty;
+            if (saveFile == null || saveFile.m_pXRSFile == null)
+            {
+                strError = "There is no file to export.";
+                return false;
+            }
+            Elnovex.XDL.XThread* pThread = (thd == null) ? null : (Elnovex.XDL.XThread*)thd.GetPercentThread().ToPointer();
+            return Module1.ExportRsFile(saveFile.m_pXRSFile, strFileName, strFormatKey, ref strError, pThread);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -61,7 +82,7 @@ namespace Elnovex.NXDL.NIO
     {
         public unsafe XVectorIO()
         {
-            Module1.dun();
+            Module1.InitVectorIO();
         }
 
         private void ReleaseManaged()
@@ -74,9 +95,9 @@ namespace Elnovex.NXDL.NIO
 
         public XvcBase LoadFile(string strFileName, out string strError, ref XSpatialReference pInSR)
         {
-            // The extra out value is discarded here; callers that need it use the fuller overload.
-            bool flag;
-            return this.LoadFile(strFileName, out strError, ref pInSR, out flag, true);
+            // No vector format is read in this build yet.
+            strError = "Vector files are not read in this build.";
+            return null;
         }
 
         [HandleProcessCorruptedStateExceptions]

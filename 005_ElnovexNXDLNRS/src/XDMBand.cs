@@ -173,6 +173,10 @@ public partial class XDMBand : IDisposable
 				return 0.0;
 			}
 		}
+		set
+		{
+			if (m_pBand != null) global::Module1.SetBandULX(m_pBand, value);
+		}
 	}
 
 	public unsafe double ULY
@@ -193,6 +197,10 @@ public partial class XDMBand : IDisposable
 				GC.KeepAlive(this);
 				return this.YSize;
 			}
+		}
+		set
+		{
+			if (m_pBand != null) global::Module1.SetBandULY(m_pBand, value);
 		}
 	}
 
@@ -218,6 +226,10 @@ public partial class XDMBand : IDisposable
 				return 1.0;
 			}
 		}
+		set
+		{
+			if (m_pBand != null) global::Module1.SetBandXPixelSize(m_pBand, value);
+		}
 	}
 
 	public unsafe double YPixelSize
@@ -239,19 +251,17 @@ public partial class XDMBand : IDisposable
 				return 1.0;
 			}
 		}
+		set
+		{
+			if (m_pBand != null) global::Module1.SetBandYPixelSize(m_pBand, value);
+		}
 	}
 
 	public unsafe bool ForceFreeTempMemory
 	{
 		set
 		{
-			Elnovex.XDL.RS.XDMBand* pBand;
-			pBand = m_pBand;
-			if (pBand != null)
-			{
-				global::Module1.SetBandVisible(pBand, value);
-				GC.KeepAlive(this);
-			}
+			if (m_pBand != null) global::Module1.SetBandVisible(m_pBand, value);
 		}
 	}
 
