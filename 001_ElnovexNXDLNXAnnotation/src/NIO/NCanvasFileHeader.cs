@@ -51,12 +51,12 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
             get
             {
                 if (null == SR)
-                    return eCoordType.PIXEL.ToString();
+                    return nameof(eCoordType.PIXEL);
 
                 if (SR.CoordType == eCoordType.GEO)
-                    return eCoordType.GEO.ToString();
+                    return nameof(eCoordType.GEO);
                 else if (SR.CoordType == eCoordType.PROJ)
-                    return eCoordType.PROJ.ToString();
+                    return nameof(eCoordType.PROJ);
                 else if (SR.CoordType == eCoordType.OTHERS)
                 {
                     // exportToWkt fills this by ref; it starts empty so a failed export yields an
@@ -66,15 +66,15 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
                     return strWkt;
                 }
                 else
-                    return eCoordType.PIXEL.ToString();
+                    return nameof(eCoordType.PIXEL);
             }
             set
             {
                 // Any string other than the three enum names is taken as WKT, so an empty or
                 // unknown value ends up as OTHERS.
-                if (value == eCoordType.PIXEL.ToString() ||
-                    value == eCoordType.GEO.ToString() ||
-                    value == eCoordType.PROJ.ToString())
+                if (value == nameof(eCoordType.PIXEL) ||
+                    value == nameof(eCoordType.GEO) ||
+                    value == nameof(eCoordType.PROJ))
                 {
                     // The setter writes into SR without creating it, so SR must be non-null when
                     // Projection is set, which the constructor ensures during deserialisation.
