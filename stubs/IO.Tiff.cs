@@ -106,11 +106,13 @@ internal unsafe partial class Module1
             RsFile f = RsFile.Of(file);
             f.OwnsBands = true;
             f.Path = path;
+            RsBand[] bands = new RsBand[spp];
             for (int b = 0; b < spp; b++)
             {
                 XDMBand* band = (XDMBand*)NativeHeap.Allocate((ulong)sizeof(XDMBand));
-                RsBand.Of(band).DataType = type;
-                RsBand.Of(band).Resize(w, h);
+                bands[b] = RsBand.Of(band);
+                bands[b].DataType = type;
+                bands[b].Resize(w, h);
                 f.Bands.Add((IntPtr)band);
             }
             bool contig = tif.GetFieldDefaulted(TiffTag.PLANARCONFIG)[0].ToInt() == (int)PlanarConfig.CONTIG;
@@ -121,7 +123,12 @@ internal unsafe partial class Module1
             {
                 for (int y = 0; y < h; y++)
                 {
-                    tif.ReadScanline(buf, y, (short)p);
+                    if (!tif.ReadScanline(buf, y, (short)p))
+                    {
+                        DeleteRsFile(file);
+                        error = TiffErrors.Last ?? "The pixels of " + path + " cannot be read.";
+                        return null;
+                    }
                     XGrid row = RowOf(buf, w * perRow, type);
                     fixed (byte* data = buf)
                     {
@@ -130,7 +137,7 @@ internal unsafe partial class Module1
                         {
                             for (int s = 0; s < perRow; s++)
                             {
-                                f.Band(p + s)[x, y] = row.GetValue(0, x * perRow + s);
+                                bands[p + s][x, y] = row.GetValue(0, x * perRow + s);
                             }
                         }
                     }
@@ -206,7 +213,11 @@ internal unsafe partial class Module1
                             row.SetValue(0, x, bands[b][x, y]);
                         }
                     }
-                    tif.WriteScanline(buf, y, (short)b);
+                    if (!tif.WriteScanline(buf, y, (short)b))
+                    {
+                        error = TiffErrors.Last ?? "The file " + path + " cannot be written.";
+                        return false;
+                    }
                 }
                 if (thd != null)
                 {
