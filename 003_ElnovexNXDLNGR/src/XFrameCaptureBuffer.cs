@@ -93,7 +93,7 @@ namespace Elnovex.NXDL.NGR
         /// Safe to call more than once: the pointer is cleared after the first call, so a second
         /// call does nothing.
         /// </summary>
-        public virtual void Release()
+        public override void Release()
         {
             if (nativeFBO != null)
             {
@@ -146,27 +146,26 @@ namespace Elnovex.NXDL.NGR
         }
 
         /// <summary>
-        /// Unlike the guarded properties, the line size getters and ID pass the pointer through
-        /// without a null check.
+        /// The line sizes read 0 and ID reads NoRequestID after release.
         /// </summary>
         public int DataLineSize
         {
-            get { var ret = XDL.GR.Native.XFrameCaptureBufferGetDataLineSize(nativeFBO); GC.KeepAlive(this); return ret; }            
+            get { var ret = (nativeFBO != null) ? XDL.GR.Native.XFrameCaptureBufferGetDataLineSize(nativeFBO) : 0; GC.KeepAlive(this); return ret; }            
         }
 
         public int RGBDataLineSize
         {
-            get { var ret = XDL.GR.Native.XFrameCaptureBufferGetRGBDataLineSize(nativeFBO); GC.KeepAlive(this); return ret; }            
+            get { var ret = (nativeFBO != null) ? XDL.GR.Native.XFrameCaptureBufferGetRGBDataLineSize(nativeFBO) : 0; GC.KeepAlive(this); return ret; }            
         }
 
         public int PosDataLineSize
         {
-            get { var ret = XDL.GR.Native.XFrameCaptureBufferGetPosDataLineSize(nativeFBO); GC.KeepAlive(this); return ret; }            
+            get { var ret = (nativeFBO != null) ? XDL.GR.Native.XFrameCaptureBufferGetPosDataLineSize(nativeFBO) : 0; GC.KeepAlive(this); return ret; }            
         }
 
         public ulong ID
         {
-            get { var ret = XDL.GR.Native.XFrameCaptureBufferGetID(nativeFBO, false); GC.KeepAlive(this); return ret; }            
+            get { var ret = (nativeFBO != null) ? XDL.GR.Native.XFrameCaptureBufferGetID(nativeFBO, false) : NoRequestID; GC.KeepAlive(this); return ret; }            
         }
 
         public bool CapturePosition
@@ -229,8 +228,8 @@ namespace Elnovex.NXDL.NGR
         }
 
         /// <summary>
-        /// Returns null after release or when the native copy fails; the texture wrapper is built
-        /// with false, the same flag this class uses for borrowed buffers.
+        /// Returns null after release or when the native copy fails; the copy is a new texture that
+        /// the returned wrapper owns and deletes on Release.
         /// </summary>
         public XTexture CopyColorTexture()
         {
@@ -242,7 +241,7 @@ namespace Elnovex.NXDL.NGR
                 if (pTexture != null)
                 {
                     var ptr = new IntPtr(pTexture);
-                    pRet = new XTexture(ptr, false);
+                    pRet = new XTexture(ptr, true);
                 }
             }
             GC.KeepAlive(this);
@@ -258,7 +257,7 @@ namespace Elnovex.NXDL.NGR
                 if (pTexture != null)
                 {
                     var ptr = new IntPtr(pTexture);
-                    pRet = new XTexture(ptr, false);
+                    pRet = new XTexture(ptr, true);
                 }
             }
             GC.KeepAlive(this);
@@ -266,27 +265,26 @@ namespace Elnovex.NXDL.NGR
         }
 
         /// <summary>
-        /// The effect setters pass the pointer through without a null check, unlike the other
-        /// setters.
+        /// The effect setters are ignored after release, like the other setters.
         /// </summary>
         public void SetEffectBlur(bool bEnable)
         {
-            XDL.GR.Native.XFrameCaptureBufferSetEffectBlur(nativeFBO, bEnable);
+            if (nativeFBO != null) { XDL.GR.Native.XFrameCaptureBufferSetEffectBlur(nativeFBO, bEnable); }
             GC.KeepAlive(this);
         }
         public void SetEffectSnow(bool bEnable, float fSnowflakeFactor)
         {
-            XDL.GR.Native.XFrameCaptureBufferSetEffectSnow(nativeFBO, bEnable, fSnowflakeFactor); 
+            if (nativeFBO != null) { XDL.GR.Native.XFrameCaptureBufferSetEffectSnow(nativeFBO, bEnable, fSnowflakeFactor); }
             GC.KeepAlive(this);
         }
         public void SetEffectRain(bool bEnable, float fRainfallFactor)
         {
-            XDL.GR.Native.XFrameCaptureBufferSetEffectRain(nativeFBO, bEnable, fRainfallFactor);  
+            if (nativeFBO != null) { XDL.GR.Native.XFrameCaptureBufferSetEffectRain(nativeFBO, bEnable, fRainfallFactor); }
             GC.KeepAlive(this);
         }
         public void SetEffectFog(bool bEnable, float fFogFactor)
         {
-            XDL.GR.Native.XFrameCaptureBufferSetEffectFog(nativeFBO, bEnable, fFogFactor);
+            if (nativeFBO != null) { XDL.GR.Native.XFrameCaptureBufferSetEffectFog(nativeFBO, bEnable, fFogFactor); }
             GC.KeepAlive(this);
         }
 
