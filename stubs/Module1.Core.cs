@@ -1,5 +1,5 @@
-// Stand-in for the native core's allocator, progress thread and warp coefficients that 002
-// calls through Module1. The progress thread is a block that native processes report their
+// Stand-in for the native core's allocator (also under 005's name AllocateMemory), progress
+// thread and warp coefficients that 002 calls through Module1. The progress thread is a block that native processes report their
 // percent into; the managed XThread runs the work on real threads. Warp coefficients are two
 // polynomials in image x and y, terms 1, x, y, x^2, xy, y^2, ...
 using System;
@@ -32,6 +32,14 @@ internal unsafe partial class Module1
     internal static void* @new(ulong size)
     {
         return NativeHeap.Allocate(size);
+    }
+
+    /// <summary>
+    /// The same allocation under the name the raster parts use.
+    /// </summary>
+    internal static void* AllocateMemory(ulong size)
+    {
+        return @new(size);
     }
 
     internal static void delete(void* p, ulong size)

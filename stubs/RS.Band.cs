@@ -125,11 +125,6 @@ namespace Elnovex.XDL.RS
 
 internal unsafe partial class Module1
 {
-    internal static void* AllocateMemory(ulong size)
-    {
-        return @new(size);
-    }
-
     internal static XDMBand2DMem* CloneMemBand(XDMBand2DMem* p)
     {
         RsBand.Of((XDMBand*)p);
