@@ -1,7 +1,8 @@
 // Stand-in for the native core's allocator (also under 005's name AllocateMemory), progress
 // thread and warp coefficients that 002 calls through Module1. The progress thread is a block
 // that native processes report their percent into; the managed XThread runs the work on real
-// threads. Warp coefficients are two polynomials in image x and y, terms 1, x, y, x^2, xy, ...
+// threads. Warp coefficients are two polynomials in image x and y, terms 1, x, y, x^2, xy,
+// y^2, ...
 using System;
 using System.Runtime.InteropServices;
 using Elnovex.XDL;
