@@ -1,7 +1,8 @@
-// Stand-in for the native core's allocator, progress thread and warp coefficients that 002
-// calls through Module1. The progress thread is a block that native processes report their
-// percent into; the managed XThread runs the work on real threads. Warp coefficients are two
-// polynomials in image x and y, terms 1, x, y, x^2, xy, y^2, ...
+// Stand-in for the native core's allocator (also under 005's name AllocateMemory), progress
+// thread and warp coefficients that 002 calls through Module1. The progress thread is a block
+// that native processes report their percent into; the managed XThread runs the work on real
+// threads. Warp coefficients are two polynomials in image x and y, terms 1, x, y, x^2, xy,
+// y^2, ...
 using System;
 using System.Runtime.InteropServices;
 using Elnovex.XDL;
@@ -32,6 +33,14 @@ internal unsafe partial class Module1
     internal static void* @new(ulong size)
     {
         return NativeHeap.Allocate(size);
+    }
+
+    /// <summary>
+    /// The same allocation under the name the raster parts use.
+    /// </summary>
+    internal static void* AllocateMemory(ulong size)
+    {
+        return @new(size);
     }
 
     internal static void delete(void* p, ulong size)
