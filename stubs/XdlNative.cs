@@ -371,7 +371,7 @@ namespace Elnovex.XDL
             }
         }
 
-        private static double[,] Transposed(double[,] a)
+        internal static double[,] Transposed(double[,] a)
         {
             double[,] t = new double[a.GetLength(1), a.GetLength(0)];
             for (int r = 0; r < a.GetLength(0); r++)
@@ -384,7 +384,7 @@ namespace Elnovex.XDL
             return t;
         }
 
-        private static double[,] Product(double[,] a, double[,] b)
+        internal static double[,] Product(double[,] a, double[,] b)
         {
             double[,] p = new double[a.GetLength(0), b.GetLength(1)];
             for (int r = 0; r < a.GetLength(0); r++)
@@ -403,7 +403,7 @@ namespace Elnovex.XDL
         /// <summary>
         /// Gauss-Jordan elimination with partial pivoting; null when singular or not square.
         /// </summary>
-        private static double[,] Inverted(double[,] a, out double det)
+        internal static double[,] Inverted(double[,] a, out double det)
         {
             det = 0.0;
             int n = a.GetLength(0);

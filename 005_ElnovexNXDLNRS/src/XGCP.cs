@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using XGCP = Elnovex.NXDL.GroundControlPoint;
 
 namespace Elnovex.NXDL.NRS
 {

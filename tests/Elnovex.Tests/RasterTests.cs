@@ -277,5 +277,76 @@ namespace Elnovex.Tests
             Assert.False(m_io.Export(ref save, Path.Combine(m_dir, "out.tif"), "GTiff", out error, null));
             Assert.NotEqual("", error);
         }
+
+        private static XROI Roi(params double[] xy)
+        {
+            XROI roi = new XROI();
+            for (int i = 0; i < xy.Length; i += 2)
+            {
+                roi.AddVert(new XVertex3d(xy[i], xy[i + 1], 0));
+            }
+            return roi;
+        }
+
+        [Fact]
+        public void SignatureStatisticsOfARegionComeFromItsPixels()
+        {
+            XRSLoadFile file = Load(WriteTiff("roi.tif", 2, 8, SampleFormat.UINT, Pixel));
+            // Unreferenced: the corner is (0, 3) and pixels are 1 x 1, so this square covers
+            // columns 1-2 of rows 0-1: band 0 holds 1, 2, 11, 12 there, band 1 the same plus 100.
+            XROI roi = Roi(1, 1, 3, 1, 3, 3, 1, 3);
+            XSIG sig = new XSIG();
+            sig.AddROI(roi);
+            XSIGSet set = new XSIGSet();
+            set.AddSIG(sig);
+            Assert.True(set.CalcStatistics(new System.Collections.ArrayList { file.GetBandAt(0), file.GetBandAt(1) }, null));
+
+            Assert.Equal(1.0, roi.GetMin(0));
+            Assert.Equal(112.0, roi.GetMax(1));
+            Assert.Equal(6.5, roi.GetMean(0));
+            Assert.Equal(26.0, roi.GetSum(0));
+            Assert.Equal(25.25, roi.GetCovariance(0, 1), 9);
+            Assert.Equal(Math.Sqrt(25.25), roi.GetStd(1), 9);
+            Assert.Equal(1.0, roi.GetCorrelation(0, 1), 9);
+            Assert.Equal(1L, roi.GetHistogram(1, 111));
+
+            XSIG outside = new XSIG();
+            outside.AddROI(Roi(10, 10, 12, 10, 12, 12));
+            Assert.False(outside.CalcStatistics(new System.Collections.ArrayList { file.GetBandAt(0) }, null));
+            Assert.False(sig.CalcStatistics(new System.Collections.ArrayList(), null));
+            roi.Dispose();
+            Assert.Equal(0, roi.GetVertSize());
+        }
+
+        [Fact]
+        public unsafe void WarpCoefficientsFitControlPointsOfAnAffineTransform()
+        {
+            // Reference = (500000 + 10 x + 2 y, 4000000 + x - 10 y).
+            XGCPSets gcps = new XGCPSets();
+            foreach (double[] xy in new[] { new[] { 0.0, 0 }, new[] { 100.0, 0 }, new[] { 0.0, 80 }, new[] { 100.0, 80 } })
+            {
+                GroundControlPoint gcp = new GroundControlPoint();
+                gcp.imgCoord = new XVertex2d(xy[0], xy[1]);
+                gcp.refCoord = new XVertex3d(500000 + 10 * xy[0] + 2 * xy[1], 4000000 + xy[0] - 10 * xy[1], 0);
+                gcps.AddGCP(ref gcp);
+            }
+            Elnovex.XDL.XWarpCoeff c = *(Elnovex.XDL.XWarpCoeff*)gcps.GetWarpCoeffImg2Map(eWarpMethod.Polynomial1).NativePtr;
+            Assert.Equal(new[] { 500000.0, 10, 2 }, new[] { Math.Round(c.X[0], 6), Math.Round(c.X[1], 6), Math.Round(c.X[2], 6) });
+            Assert.Equal(new[] { 4000000.0, 1, -10 }, new[] { Math.Round(c.Y[0], 6), Math.Round(c.Y[1], 6), Math.Round(c.Y[2], 6) });
+
+            double rmsX = -1, rmsY = -1, rms = -1;
+            XWarpCoeff back = gcps.GetWarpCoeffMap2Img(eWarpMethod.Polynomial1, out double[] errX, out double[] errY, ref rmsX, ref rmsY, ref rms);
+            Assert.Equal(4, errX.Length);
+            Assert.True(rms < 1E-6);
+            Elnovex.XDL.XWarpCoeff b = *(Elnovex.XDL.XWarpCoeff*)back.NativePtr;
+            Assert.Equal(100.0, b.X[0] + b.X[1] * 501000 + b.X[2] * 4000100, 6);
+
+            Assert.Null(gcps.GetWarpCoeffImg2Map(eWarpMethod.Polynomial2));
+            gcps.GetGCP(0).Used = false;
+            Assert.NotNull(gcps.GetWarpCoeffImg2Map(eWarpMethod.Polynomial1, out errX, out errY, ref rmsX, ref rmsY, ref rms));
+            Assert.Equal(3, errX.Length);
+            gcps.GetGCP(1).Used = false;
+            Assert.Null(gcps.GetWarpCoeffImg2Map(eWarpMethod.Polynomial1));
+        }
     }
 }
