@@ -95,9 +95,9 @@ namespace Elnovex.NXDL.NIO
 
         public XvcBase LoadFile(string strFileName, out string strError, ref XSpatialReference pInSR)
         {
-            // No vector format is read in this build yet.
-            strError = "Vector files are not read in this build.";
-            return null;
+            // The extra out value is discarded here; callers that need it use the fuller overload.
+            bool flag;
+            return this.LoadFile(strFileName, out strError, ref pInSR, out flag, true);
         }
 
         [HandleProcessCorruptedStateExceptions]
