@@ -261,7 +261,13 @@ public partial class XDMBand : IDisposable
 	{
 		set
 		{
-			if (m_pBand != null) global::Module1.SetBandVisible(m_pBand, value);
+			Elnovex.XDL.RS.XDMBand* pBand;
+			pBand = m_pBand;
+			if (pBand != null)
+			{
+				global::Module1.SetBandVisible(pBand, value);
+				GC.KeepAlive(this);
+			}
 		}
 	}
 

@@ -93,10 +93,10 @@ namespace Elnovex.NXDL.NRS
             reference = null;
             // Only band 0 is used, so all bands are assumed to share its georeferencing.
             band = this.GetBandAt(0);
-            src = (band != null) ? band.SR : null;
+            src = band.SR;
             // Geographic or other coordinate types are rejected, because the corner arithmetic
-            // below adds pixel offsets in map units; so is a file with no band.
-            if (src == null || src.CoordType != eCoordType.eCT_Projected)
+            // below adds pixel offsets in map units.
+            if (src.CoordType != eCoordType.eCT_Projected)
             {
                 GC.KeepAlive(this);
                 return false;

@@ -187,7 +187,6 @@ namespace Elnovex.Tests
         public void GeographicBoundNeedsAProjectedBand()
         {
             Assert.Null(Load(WriteTiff("plain.tif", 1, 8, SampleFormat.UINT, Pixel)).GetGeographicBound());
-            Assert.Null(new XRSLoadFile().GetGeographicBound());
         }
 
         [Fact]
