@@ -146,26 +146,27 @@ namespace Elnovex.NXDL.NGR
         }
 
         /// <summary>
-        /// The line sizes read 0 and ID reads NoRequestID after release.
+        /// Unlike the guarded properties, the line size getters and ID pass the pointer through
+        /// without a null check.
         /// </summary>
         public int DataLineSize
         {
-            get { var ret = (nativeFBO != null) ? XDL.GR.Native.XFrameCaptureBufferGetDataLineSize(nativeFBO) : 0; GC.KeepAlive(this); return ret; }            
+            get { var ret = XDL.GR.Native.XFrameCaptureBufferGetDataLineSize(nativeFBO); GC.KeepAlive(this); return ret; }            
         }
 
         public int RGBDataLineSize
         {
-            get { var ret = (nativeFBO != null) ? XDL.GR.Native.XFrameCaptureBufferGetRGBDataLineSize(nativeFBO) : 0; GC.KeepAlive(this); return ret; }            
+            get { var ret = XDL.GR.Native.XFrameCaptureBufferGetRGBDataLineSize(nativeFBO); GC.KeepAlive(this); return ret; }            
         }
 
         public int PosDataLineSize
         {
-            get { var ret = (nativeFBO != null) ? XDL.GR.Native.XFrameCaptureBufferGetPosDataLineSize(nativeFBO) : 0; GC.KeepAlive(this); return ret; }            
+            get { var ret = XDL.GR.Native.XFrameCaptureBufferGetPosDataLineSize(nativeFBO); GC.KeepAlive(this); return ret; }            
         }
 
         public ulong ID
         {
-            get { var ret = (nativeFBO != null) ? XDL.GR.Native.XFrameCaptureBufferGetID(nativeFBO, false) : NoRequestID; GC.KeepAlive(this); return ret; }            
+            get { var ret = XDL.GR.Native.XFrameCaptureBufferGetID(nativeFBO, false); GC.KeepAlive(this); return ret; }            
         }
 
         public bool CapturePosition
@@ -265,26 +266,27 @@ namespace Elnovex.NXDL.NGR
         }
 
         /// <summary>
-        /// The effect setters are ignored after release, like the other setters.
+        /// The effect setters pass the pointer through without a null check, unlike the other
+        /// setters.
         /// </summary>
         public void SetEffectBlur(bool bEnable)
         {
-            if (nativeFBO != null) { XDL.GR.Native.XFrameCaptureBufferSetEffectBlur(nativeFBO, bEnable); }
+            XDL.GR.Native.XFrameCaptureBufferSetEffectBlur(nativeFBO, bEnable);
             GC.KeepAlive(this);
         }
         public void SetEffectSnow(bool bEnable, float fSnowflakeFactor)
         {
-            if (nativeFBO != null) { XDL.GR.Native.XFrameCaptureBufferSetEffectSnow(nativeFBO, bEnable, fSnowflakeFactor); }
+            XDL.GR.Native.XFrameCaptureBufferSetEffectSnow(nativeFBO, bEnable, fSnowflakeFactor); 
             GC.KeepAlive(this);
         }
         public void SetEffectRain(bool bEnable, float fRainfallFactor)
         {
-            if (nativeFBO != null) { XDL.GR.Native.XFrameCaptureBufferSetEffectRain(nativeFBO, bEnable, fRainfallFactor); }
+            XDL.GR.Native.XFrameCaptureBufferSetEffectRain(nativeFBO, bEnable, fRainfallFactor);  
             GC.KeepAlive(this);
         }
         public void SetEffectFog(bool bEnable, float fFogFactor)
         {
-            if (nativeFBO != null) { XDL.GR.Native.XFrameCaptureBufferSetEffectFog(nativeFBO, bEnable, fFogFactor); }
+            XDL.GR.Native.XFrameCaptureBufferSetEffectFog(nativeFBO, bEnable, fFogFactor);
             GC.KeepAlive(this);
         }
 

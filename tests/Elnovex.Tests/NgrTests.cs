@@ -62,20 +62,12 @@ namespace Elnovex.Tests
             fbo.Release();
 
             fbo.SetSize(8, 8, true);
-            fbo.SetEffectBlur(true);
-            fbo.SetEffectSnow(true, 1);
-            fbo.SetEffectRain(true, 1);
-            fbo.SetEffectFog(true, 1);
             Assert.False(fbo.Capture(true, true, true));
             Assert.False(fbo.Captured);
             Assert.False(fbo.CapturePosition);
             Assert.True(fbo.VerticalFlip);
             Assert.Equal(IntPtr.Zero, fbo.RGBPtr);
             Assert.Equal(0u, fbo.ColorTextureID);
-            Assert.Equal(0, fbo.DataLineSize);
-            Assert.Equal(0, fbo.RGBDataLineSize);
-            Assert.Equal(0, fbo.PosDataLineSize);
-            Assert.Equal(XFrameCaptureBuffer.NoRequestID, fbo.ID);
             Assert.Null(fbo.CopyColorTexture());
             Assert.False(fbo.BeginPixelProcessingMode(false));
         }
