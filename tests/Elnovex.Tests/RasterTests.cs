@@ -35,7 +35,7 @@ namespace Elnovex.Tests
         /// <summary>
         /// A 4 x 3 TIFF as another program writes it: interleaved bands, no georeferencing.
         /// </summary>
-        private string WriteTiff(string name, int bands, int bits, SampleFormat format, Func<int, int, int, double> pixel)
+        internal string WriteTiff(string name, int bands, int bits, SampleFormat format, Func<int, int, int, double> pixel)
         {
             string path = Path.Combine(m_dir, name);
             using (Tiff tif = Tiff.Open(path, "w"))
@@ -70,7 +70,7 @@ namespace Elnovex.Tests
             return path;
         }
 
-        private XRSLoadFile Load(string path)
+        internal XRSLoadFile Load(string path)
         {
             string error;
             XRSLoadFile file = m_io.LoadFile(path, out error, false, eIOCreateXLDMode.None);
