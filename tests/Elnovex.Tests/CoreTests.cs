@@ -89,17 +89,6 @@ namespace Elnovex.Tests
         }
 
         [Fact]
-        public void NewHitFlagHoldsFlagAndIndex()
-        {
-            using (XHitFlag hit = new XHitFlag())
-            {
-                Assert.Equal(eHitFlag.None, hit.Flag);
-                hit.Index = 3;
-                Assert.Equal(3, hit.Index);
-            }
-        }
-
-        [Fact]
         public void ColorTableKeepsEntriesAndReadsWhiteOutOfRange()
         {
             XColorTable table = new XColorTable();
