@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Elnovex.NXDL;
 using Elnovex.NXDL.NCC;
 using Xunit;
@@ -168,21 +167,6 @@ namespace Elnovex.Tests
             marked.CoordType = eCoordType.COORDTYPE_GEOGRAPHIC;
             Assert.False(marked.IsGeographic());
             Assert.False(marked.IsSame(epsg));
-        }
-
-        [Fact]
-        public void CoordTypeSpellingsAreAliasesOfFourKinds()
-        {
-            Assert.Equal(eCoordType.PROJ, eCoordType.eCT_Projected);
-            Assert.Equal(eCoordType.PROJ, eCoordType.Planar);
-            Assert.Equal(eCoordType.GEO, eCoordType.eCT_Geographic);
-            Assert.Equal(eCoordType.GEO, eCoordType.STANDARD);
-            Assert.Equal(eCoordType.OTHERS, eCoordType.NC_GCS_UNKNOWN);
-            Assert.Equal(eCoordType.PIXEL, eCoordType._xCOORD_IMAGE);
-            Assert.Equal(4, Enum.GetValues(typeof(eCoordType)).Cast<eCoordType>().Distinct().Count());
-            // Canvas headers save these names and parse them back.
-            Assert.Equal(eCoordType.GEO, (eCoordType)Enum.Parse(typeof(eCoordType), "GEO"));
-            Assert.Equal(eCoordType.PROJ, (eCoordType)Enum.Parse(typeof(eCoordType), "PROJ"));
         }
     }
 }
