@@ -90,6 +90,19 @@ namespace Elnovex.XDL.RS
             }
         }
 
+        /// <summary>
+        /// The pixel (column, row) whose area holds the world point (x, y); false outside the band.
+        /// </summary>
+        internal bool PixelAt(double x, double y, out int col, out int row)
+        {
+            double c = Math.Floor((x - ULX) / XPixelSize);
+            double r = Math.Floor((ULY - y) / YPixelSize);
+            bool inside = c >= 0 && r >= 0 && c < XSize && r < YSize;
+            col = inside ? (int)c : -1;
+            row = inside ? (int)r : -1;
+            return inside;
+        }
+
         internal void Place(double ulx, double uly, double psx, double psy)
         {
             ULX = ulx;

@@ -63,9 +63,8 @@ namespace Elnovex.XDL.RS
             {
                 foreach (double[] v in Vertices)
                 {
-                    int c = (int)Math.Floor((v[0] - band.ULX) / band.XPixelSize);
-                    int r = (int)Math.Floor((band.ULY - v[1]) / band.YPixelSize);
-                    if (c >= 0 && r >= 0 && c < band.XSize && r < band.YSize)
+                    int c, r;
+                    if (band.PixelAt(v[0], v[1], out c, out r))
                     {
                         pixels.Add(new[] { c, r });
                     }
