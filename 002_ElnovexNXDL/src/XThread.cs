@@ -61,7 +61,18 @@ namespace Elnovex.NXDL
 			Elnovex.XDL.XThread* _pPercentThread = this.m_pPercentThread;
 			if (_pPercentThread != null)
 			{
+				Thread process = this.m_ProcessThread;
+				Thread check = this.m_CheckThread;
 				this.Terminate();
+				// The threads read and write the block until they end: free it only after.
+				if (process != null && process != Thread.CurrentThread)
+				{
+					process.Join();
+				}
+				if (check != null && check != Thread.CurrentThread)
+				{
+					check.Join();
+				}
 				Module1.delete((void*)_pPercentThread, 16ul);
 			}
 			this.m_pPercentThread = null;
@@ -153,7 +164,7 @@ namespace Elnovex.NXDL
 				thread = this.m_CheckThread;
 				if (thread != null && thread.IsAlive)
 				{
-					this.m_CheckThread.Abort();
+					thread.Abort();
 				}
 				this.m_CheckThread = null;
 				mProcessThread = this.m_ProcessThread;
@@ -161,7 +172,7 @@ namespace Elnovex.NXDL
 				// than aborting itself.
 				if (mProcessThread != null && mProcessThread.IsAlive && mProcessThread != Thread.CurrentThread)
 				{
-					this.m_ProcessThread.Abort();
+					mProcessThread.Abort();
 				}
 				this.m_ProcessThread = null;
 				return true;
