@@ -4,6 +4,10 @@ using System.Threading;
 using Elnovex.NXDL;
 using Xunit;
 
+// Mono 6.8 crashed now and then in its class loader when test classes were first compiled on
+// several threads at once: the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Elnovex.Tests
 {
     /// <summary>
