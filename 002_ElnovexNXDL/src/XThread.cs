@@ -121,13 +121,13 @@ namespace Elnovex.NXDL
 			mCheckThread = this.m_CheckThread;
 			if (mCheckThread != null && mCheckThread.IsAlive)
 			{
-				this.m_CheckThread.Abort();
+				mCheckThread.Abort();
 			}
 			this.m_CheckThread = null;
 			thread = this.m_ProcessThread;
 			if (thread != null && thread.IsAlive)
 			{
-				this.m_ProcessThread.Abort();
+				thread.Abort();
 			}
 			this.m_ProcessThread = null;
 			if (this.m_CheckThread == null)
