@@ -499,16 +499,17 @@ namespace Elnovex.NXDL
         /// <summary>
         /// Gives text such as 30°30'45.000" for 30.5125°. The sign is written before the degree
         /// part only, also when it is 0; minutes and seconds are magnitudes. Seconds are shown with
-        /// three decimals.
+        /// three decimals; when they round up to 60 they carry into the minutes.
         /// </summary>
         public string GetDmsString()
         {
             double num;
             double num2;
             double num3 = this.rad * 57.29577951308232;
-            num2 = System.Math.Abs(num3);
-            num = (num2 - System.Math.Floor(num2)) * 60.0;
-            double num4 = (num - System.Math.Floor(num)) * 60.0;
+            num2 = System.Math.Round(System.Math.Abs(num3) * 3600.0, 3);
+            num = System.Math.Floor(num2 % 3600.0 / 60.0);
+            double num4 = num2 % 60.0;
+            num2 = System.Math.Floor(num2 / 3600.0);
             string num5 = (num3 < 0.0 ? "-" : "") + (int)num2;
             string result = string.Format("{0}°{1}\'{2:f3}\"", (object)num5, (int)num, num4);
             System.GC.KeepAlive(this);

@@ -16,11 +16,14 @@ namespace Elnovex.Tests
     public class CoreTests
     {
         [Fact]
-        public void AngleConvertsBetweenUnitsAndKeepsTheSignInDms()
+        public void AngleConvertsBetweenUnitsAndKeepsTheSignAndCarryInDms()
         {
             Assert.Equal(10.5, XAngle.FromDms(10, 30, 0).deg, 9);
             Assert.Equal("30°30'45.000\"", XAngle.FromDegree(30.5125).GetDmsString());
             Assert.Equal("-0°30'0.000\"", XAngle.FromDegree(-0.5).GetDmsString());
+            Assert.Equal("10°12'0.000\"", XAngle.FromDegree(10.2).GetDmsString());
+            Assert.Equal("-33°48'0.000\"", XAngle.FromDegree(-33.8).GetDmsString());
+            Assert.Equal("60°0'0.000\"", XAngle.FromDegree(59.9999999).GetDmsString());
             XAngle sum = XAngle.FromDegree(60) + XAngle.FromRadian(Math.PI / 6);
             Assert.Equal(90.0, sum.deg, 9);
             Assert.True(XAngle.FromDegree(10) < XAngle.FromDegree(20));
