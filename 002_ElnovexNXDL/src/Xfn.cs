@@ -79,6 +79,28 @@ namespace Elnovex.NXDL
         }
 
         /// <summary>
+        /// Records a scene object that its wrapper owns.
+        /// </summary>
+        public static void AddToGCMapSC(IntPtr ptr)
+        {
+            lock (s_gcMapSC)
+            {
+                s_gcMapSC.Add(ptr);
+            }
+        }
+
+        /// <summary>
+        /// Drops ptr from the scene map; true if it was there.
+        /// </summary>
+        public static bool RemoveFromGCMapSC(IntPtr ptr)
+        {
+            lock (s_gcMapSC)
+            {
+                return s_gcMapSC.Remove(ptr);
+            }
+        }
+
+        /// <summary>
         /// True while the scene object at ptr is registered.
         /// </summary>
         public static bool LookupGCMapSC(IntPtr ptr)

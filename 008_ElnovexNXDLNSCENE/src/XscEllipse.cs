@@ -131,7 +131,7 @@ namespace Elnovex.NXDL.NSCENE
             }
             catch
             {
-                System.Console.WriteLine("   [XDL exception] XscEllipse::SetPoint()");
+                System.Console.WriteLine("   [XDL exception] XscEllipse::SetAxis()");
                 return;
             }
             System.GC.KeepAlive((object)this);

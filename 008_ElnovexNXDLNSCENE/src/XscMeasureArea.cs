@@ -11,18 +11,17 @@ namespace Elnovex.NXDL.NSCENE
     {
         #region Constructor and Destructor
 
-        public XscMeasureArea(IntPtr obj) : base()
+        public XscMeasureArea(IntPtr obj) : base(IntPtr.Zero)
         {
             RegisterUnmanedObj(obj);
         }
 
         public XscMeasureArea()
-            : base()
+            : base(IntPtr.Zero)
         {
             unsafe
             {
-                // The base constructor runs first and already allocates and registers a plain
-                // native polygon; this line registers a second, measurement-specific object.
+                // The base constructor registers nothing; the measurement object is the one.
                 IntPtr o = (IntPtr)Elnovex.XDL.SCENE.XscMeasureArea.CreateUnmanageObj();
                 RegisterUnmanedObj(o);
                 GC.KeepAlive(this); // For a safe clean-up by Garbage Collector.

@@ -12,13 +12,13 @@ namespace Elnovex.NXDL.NSCENE
     {
         #region Constructor and Destructor
 
-        public XscMeasureDist(IntPtr obj) : base()
+        public XscMeasureDist(IntPtr obj) : base(IntPtr.Zero)
         {
             RegisterUnmanedObj(obj);
         }
 
         public XscMeasureDist()
-            : base()
+            : base(IntPtr.Zero)
         {
             unsafe
             {

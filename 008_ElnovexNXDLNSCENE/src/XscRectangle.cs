@@ -81,7 +81,7 @@ namespace Elnovex.NXDL.NSCENE
             }
             catch
             {
-                System.Console.WriteLine("   [XDL exception] XscRectangle::SetPoint");
+                System.Console.WriteLine("   [XDL exception] XscRectangle::Set");
             }
             System.GC.KeepAlive((object)this);
         }

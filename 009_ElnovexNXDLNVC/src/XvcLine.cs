@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
-using XDL = Elnovex.XDL.VC;
 using Elnovex.NXDL.NCC;
 
 namespace Elnovex.NXDL.NVC
@@ -92,14 +91,11 @@ namespace Elnovex.NXDL.NVC
         }
 
 
-        /// <summary>
-        /// Only x and y reach native code; the z of both vertices is dropped.
-        /// </summary>
         public unsafe void SetVertices(
             XVertex3d vtStart, XVertex3d vtEnd)
         {
             NativeMethods.XvcLine_SetVertices(((XDL.XvcLine*)m_pObj),
-            vtStart.x, vtStart.y, vtEnd.x, vtEnd.y);
+            vtStart.x, vtStart.y, vtStart.z, vtEnd.x, vtEnd.y, vtEnd.z);
             GC.KeepAlive(this);
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
-using XDL = Elnovex.XDL.VC;
 using Elnovex.NXDL.NCC;
 
 namespace Elnovex.NXDL.NVC

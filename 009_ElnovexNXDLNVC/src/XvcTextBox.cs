@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.ExceptionServices;
-using XDL = Elnovex.XDL.VC;
 using Elnovex.NXDL.NCC;
 
 namespace Elnovex.NXDL.NVC
