@@ -54,6 +54,10 @@ namespace Elnovex.XDL.RS
         internal double XPixelSize = 1.0;
         internal double YPixelSize = 1.0;
         /// <summary>
+        /// What a processing band keeps besides its pixels (RS.Process.cs).
+        /// </summary>
+        internal object Process;
+        /// <summary>
         /// The band's own spatial reference block, made on first use, freed with the band.
         /// </summary>
         private XSpatialReference* m_pSR;

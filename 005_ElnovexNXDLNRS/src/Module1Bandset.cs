@@ -59,6 +59,14 @@ namespace Elnovex.NXDL.NRS
 			}
 		}
 
+		public bool SetInputParam(ref XBandParamData2GIS param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		public XBandParamData2GIS GetInputParam()
 		{
 			return m_InputParam;
@@ -328,8 +336,16 @@ namespace Elnovex.NXDL.NRS
 			}
 		}
 
+		public bool SetInputParam(ref XBandParamEnhance param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		/// <summary>
-		/// Returns m_InputParam, which no member shown assigns, so it reads as null.
+		/// The parameters last given to SetInputParam, null before.
 		/// </summary>
 		public XBandParamEnhance GetInputParam()
 		{
@@ -546,6 +562,14 @@ namespace Elnovex.NXDL.NRS
 					base.Dispose(true);
 				}
 			}
+		}
+
+		public bool SetInputParam(ref XBandParamEpipolar param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
 		}
 
 		public XBandParamEpipolar GetInputParam()
@@ -872,6 +896,14 @@ namespace Elnovex.NXDL.NRS
 			}
 		}
 
+		public bool SetInputParam(ref XBandParamEpipolarDEM param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		public XBandParamEpipolarDEM GetInputParam()
 		{
 			return m_InputParam;
@@ -1083,6 +1115,14 @@ namespace Elnovex.NXDL.NRS
 			}
 		}
 
+		public bool SetInputParam(ref XBandParamHDRC param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		public XBandParamHDRC GetInputParam()
 		{
 			return m_InputParam;
@@ -1113,8 +1153,7 @@ namespace Elnovex.NXDL.NRS
 
 		/// <summary>
 		/// Needs both the native band and the input parameters. If either is missing it returns
-		/// false, and because m_InputParam is never assigned in the code shown, it currently always
-		/// returns false.
+		/// false, so SetInputParam must come first.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool PreProcessPlateaueq(XThread thd)
@@ -1289,6 +1328,14 @@ namespace Elnovex.NXDL.NRS
 					base.Dispose(true);
 				}
 			}
+		}
+
+		public bool SetInputParam(ref XBandParamHM param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
 		}
 
 		public XBandParamHM GetInputParam()

@@ -54,6 +54,14 @@ namespace Elnovex.NXDL.NRS
 			base.RegisterUnmanedObj();
 		}
 
+		public bool SetInputParam(ref XBandParamTileMerge param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		public XBandParamTileMerge GetInputParam()
 		{
 			return this.m_InputParam;
@@ -251,6 +259,14 @@ namespace Elnovex.NXDL.NRS
 			// Registration follows the pointer assignment, as in the other band wrappers.
 			base.RegisterUnmanedObj();
 			this.m_InputParam = null;
+		}
+
+		public bool SetInputParam(ref XBandParamTopoModel param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
 		}
 
 		public XBandParamTopoModel GetInputParam()
@@ -453,7 +469,7 @@ namespace Elnovex.NXDL.NRS
 			}
 		}
 
-		private ArrayList m_BandList;
+		private ArrayList m_BandList = new ArrayList();
 
 		private eUnSuperClassMethod m_Method;
 
@@ -805,6 +821,14 @@ namespace Elnovex.NXDL.NRS
 			}
 			this.m_pBand = (Elnovex.XDL.RS.XDMBand*)m_pBand;
 			base.RegisterUnmanedObj();
+		}
+
+		public bool SetInputParam(ref XBandParamUnSuperClass param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
 		}
 
 		public XBandParamUnSuperClass GetInputParam()

@@ -16,7 +16,7 @@ namespace Elnovex.NXDL.NRS
 		/// Items must be XBandParamChangeDetectSig_ChangeItem. A null entry is skipped, but any
 		/// other type fails the cast in SetInputParam.
 		/// </summary>
-		private ArrayList	m_arrChangeItem;		// 지형변화 아이템 리스트 ( ChangeItem )		
+		private ArrayList	m_arrChangeItem = new ArrayList();		// 지형변화 아이템 리스트 ( ChangeItem )		
 		private XDMBand	m_SrcBand1;
 		private XDMBand	m_SrcBand2;		
 		
@@ -56,7 +56,7 @@ namespace Elnovex.NXDL.NRS
 		}
 		
 		/// <summary>
-		/// Get only. Callers fill the list in place, and it is null unless something assigns it.
+		/// Get only. Callers fill the list in place; it starts empty.
 		/// </summary>
 		public ArrayList ArrChangeItem
 		{

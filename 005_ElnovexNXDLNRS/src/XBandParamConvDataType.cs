@@ -64,11 +64,12 @@ namespace Elnovex.NXDL.NRS
 		}
 
 		/// <summary>
-		/// Get only. Nothing in this class sets it, so it keeps the enum's default of 0.
+		/// The data type to convert to.
 		/// </summary>
 		public eDataType DataType
 		{
 			get { return m_eDataType;}			
+			set { m_eDataType = value;}
 		}
 		#endregion
 

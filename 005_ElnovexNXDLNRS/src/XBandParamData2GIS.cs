@@ -14,7 +14,7 @@ namespace Elnovex.NXDL.NRS
 		/// <summary>
 		/// The list is get only and null unless something assigns it. Callers fill it in place.
 		/// </summary>
-		private ArrayList	m_arrIntervalInfo;	// Type : GISIntervalInfo
+		private ArrayList	m_arrIntervalInfo = new ArrayList();	// Type : GISIntervalInfo
 		private bool		m_bCalcGISInfo;	// 간격 정보 계산 여부
 		private XDMBand	m_SrcBand;
 

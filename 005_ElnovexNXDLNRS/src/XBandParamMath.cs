@@ -14,7 +14,7 @@ namespace Elnovex.NXDL.NRS
     public class XBandParamMath : XBandParamBase
     {
         // Fields
-        protected ArrayList m_BandList;
+        protected ArrayList m_BandList = new ArrayList();
         private string m_ExpressionIF;
         private string m_ExpressionELSE;
         private string m_ExpressionTHEN;

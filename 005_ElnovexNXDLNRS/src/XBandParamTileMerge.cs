@@ -4,12 +4,11 @@ using System.Runtime.InteropServices;
 namespace Elnovex.NXDL.NRS
 {
     /// <summary>
-    /// Tile merge input; the band list is exposed read-only, and nothing in this class creates it,
-    /// so it may be null.
+    /// Tile merge input; the band list is exposed read-only and starts empty.
     /// </summary>
     public class XBandParamTileMerge: XBandParamBase
     {
-        private System.Collections.ArrayList m_BandList;
+        private System.Collections.ArrayList m_BandList = new System.Collections.ArrayList();
         /// <summary>
         /// Pixel value treated as transparent when UseTransparent is set.
         /// </summary>

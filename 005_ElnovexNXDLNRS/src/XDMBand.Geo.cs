@@ -92,6 +92,18 @@ namespace Elnovex.NXDL.NRS
 		}
 
 		/// <summary>
+		/// Hands a processing band its parameters (the SetInputParam of each band class); false
+		/// without parameters, without a native band, or when a source the processing needs is
+		/// missing.
+		/// </summary>
+		protected unsafe bool BindInputParam(XBandParamBase param)
+		{
+			bool bound = param != null && m_pBand != null && global::Module1.SetBandParam(m_pBand, param);
+			GC.KeepAlive(this);
+			return bound;
+		}
+
+		/// <summary>
 		/// Frees the native band when this wrapper registered it; a wrapped pointer stays with its
 		/// owner. Either way this wrapper lets go of it.
 		/// </summary>

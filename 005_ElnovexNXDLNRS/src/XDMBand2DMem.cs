@@ -61,6 +61,14 @@ namespace Elnovex.NXDL.NRS
 		{
 		}
 
+		public bool SetInputParam(ref XBandParam2DMem param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		public XBandParam2DMem GetInputParam()
 		{
 			return m_InputParam;

@@ -59,9 +59,16 @@ namespace Elnovex.NXDL.NRS
 		{
 		}
 		
+		public bool SetInputParam(ref XBandParamAffineTransform param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		/// <summary>
-		/// Nothing in this class assigns m_InputParam, so this returns null unless a base or
-		/// outside path sets it.
+		/// The parameters last given to SetInputParam, null before.
 		/// </summary>
 		public XBandParamAffineTransform GetInputParam()
 		{

@@ -73,6 +73,14 @@ namespace Elnovex.NXDL.NRS
 
 		#region "public method"
 		
+		public bool SetInputParam(ref XBandParamChangeDetect param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		public XBandParamChangeDetect GetInputParam()
 		{
 			return m_InputParam;

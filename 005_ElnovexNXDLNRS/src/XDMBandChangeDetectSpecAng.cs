@@ -70,6 +70,14 @@ namespace Elnovex.NXDL.NRS
 
 		#region "public method"
 		
+		public bool SetInputParam(ref XBandParamChangeDetectSpecAng param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		public XBandParamChangeDetectSpecAng GetInputParam()
 		{
 			return m_InputParam;

@@ -68,8 +68,16 @@ namespace Elnovex.NXDL.NRS
 
 		#region "public method"
 		
+		public bool SetInputParam(ref XBandParamConvDataType param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		/// <summary>
-		/// Nothing in this class assigns m_InputParam, so this is null unless it is set elsewhere.
+		/// The parameters last given to SetInputParam, null before.
 		/// </summary>
 		public XBandParamConvDataType GetInputParam()
 		{

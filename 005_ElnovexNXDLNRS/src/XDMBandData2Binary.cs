@@ -70,6 +70,14 @@ namespace Elnovex.NXDL.NRS
 
 		#region "public method"
 		
+		public bool SetInputParam(ref XBandParamData2Binary param)
+		{
+			if (!BindInputParam(param))
+				return false;
+			m_InputParam = param;
+			return true;
+		}
+
 		public XBandParamData2Binary GetInputParam()
 		{
 			return m_InputParam;

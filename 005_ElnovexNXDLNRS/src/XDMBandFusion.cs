@@ -3,7 +3,7 @@ using System;
 namespace Elnovex.NXDL.NRS
 {
     /// <summary>
-    /// Wraps a native fusion band; m_InputParam stays null in the code shown here.
+    /// Wraps a native fusion band; SetInputParam gives it its parameters.
     /// </summary>
     public class XDMBandFusion : XDMBand
     {
@@ -41,6 +41,14 @@ namespace Elnovex.NXDL.NRS
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
+        }
+
+        public bool SetInputParam(ref XBandParamFusion param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
         }
 
         public XBandParamFusion GetInputParam()

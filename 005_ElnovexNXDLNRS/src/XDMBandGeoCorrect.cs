@@ -53,6 +53,14 @@ namespace Elnovex.NXDL.NRS
             }
         }
 
+        public bool SetInputParam(ref XBandParamGeoCorrect param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
+        }
+
         public unsafe XBandParamGeoCorrect GetInputParam()
         {
             return this.m_InputParam;

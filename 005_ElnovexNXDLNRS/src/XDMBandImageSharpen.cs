@@ -91,6 +91,14 @@ namespace Elnovex.NXDL.NRS
             base.Dispose(disposing);
         }
 
+        public bool SetInputParam(ref XBandParamImageSharpen param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
+        }
+
         public XBandParamImageSharpen GetInputParam()
         {
             return this.m_InputParam;

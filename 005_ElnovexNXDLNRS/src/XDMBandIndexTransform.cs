@@ -74,9 +74,16 @@ namespace Elnovex.NXDL.NRS
         {
         }
 
+        public bool SetInputParam(ref XBandParamIndexTransform param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
+        }
+
         /// <summary>
-        /// No member shown assigns m_InputParam, so this returns whatever was last set, null after
-        /// construction.
+        /// The parameters last given to SetInputParam, null before.
         /// </summary>
         public XBandParamIndexTransform GetInputParam()
         {

@@ -70,9 +70,16 @@ namespace Elnovex.NXDL.NRS
         {
         }
 
+        public bool SetInputParam(ref XBandParamLandCover2GIS param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
+        }
+
         /// <summary>
-        /// m_InputParam is never assigned in the code shown, so this returns null unless it is set
-        /// elsewhere.
+        /// The parameters last given to SetInputParam, null before.
         /// </summary>
         public XBandParamLandCover2GIS GetInputParam()
         {

@@ -1,8 +1,7 @@
 namespace Elnovex.NXDL.NRS
 {
     /// <summary>
-    /// Wraps a native reprojection band; m_InputParam is never assigned here, so GetInputParam
-    /// returns null.
+    /// Wraps a native reprojection band; SetInputParam gives it its parameters.
     /// </summary>
     public class XDMBandMapConv : XDMBand
     {
@@ -39,6 +38,14 @@ namespace Elnovex.NXDL.NRS
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
+        }
+
+        public bool SetInputParam(ref XBandParamMapConv param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
         }
 
         public XBandParamMapConv GetInputParam()

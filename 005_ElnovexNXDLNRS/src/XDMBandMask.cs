@@ -99,6 +99,14 @@ namespace Elnovex.NXDL.NRS
             this.Release();
         }
 
+        public bool SetInputParam(ref XBandParamMask param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
+        }
+
         public XBandParamMask GetInputParam()
         {
             return this.m_InputParam;

@@ -68,8 +68,16 @@ namespace Elnovex.NXDL.NRS
         {
         }
 
+        public bool SetInputParam(ref XBandParamMath param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
+        }
+
         /// <summary>
-        /// No code shown assigns m_InputParam, so this returns null unless it is set elsewhere.
+        /// The parameters last given to SetInputParam, null before.
         /// </summary>
         public XBandParamMath GetInputParam()
         {

@@ -45,6 +45,14 @@ namespace Elnovex.NXDL.NRS
             base.Dispose(disposing);
         }
 
+        public bool SetInputParam(ref XBandParamPointsToGrid param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
+        }
+
         public XBandParamPointsToGrid GetInputParam()
         {
             return this.m_InputParam;

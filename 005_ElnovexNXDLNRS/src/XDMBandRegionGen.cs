@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Elnovex.XDL.RS;
-using Elnovex.NXDL.NDM;
 namespace Elnovex.NXDL.NRS
 {
     /// <summary>
@@ -213,6 +212,14 @@ namespace Elnovex.NXDL.NRS
                 if (!bConstructed)
                     base.Dispose(true);
             }
+        }
+
+        public bool SetInputParam(ref XBandParamRegionGen param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
         }
 
         public unsafe XBandParamRegionGen GetInputParam()

@@ -160,7 +160,7 @@ namespace Elnovex.NXDL.NRS
     {
 
         /// <summary>
-        /// Not assigned anywhere in this class, so GetInputParam returns null.
+        /// Set by SetInputParam.
         /// </summary>
         private XBandParamResize m_InputParam = null;
 
@@ -201,6 +201,14 @@ namespace Elnovex.NXDL.NRS
                 if (!bConstructed)
                     base.Dispose(true);
             }
+        }
+
+        public bool SetInputParam(ref XBandParamResize param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
         }
 
         public unsafe XBandParamResize GetInputParam()

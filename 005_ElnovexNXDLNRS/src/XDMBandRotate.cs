@@ -125,7 +125,7 @@ namespace Elnovex.NXDL.NRS
     {
 
         /// <summary>
-        /// Not assigned in this class, so GetInputParam returns null.
+        /// Set by SetInputParam.
         /// </summary>
         private XBandParamRotate m_InputParam;
 
@@ -162,6 +162,14 @@ namespace Elnovex.NXDL.NRS
                 if (!bConstructed)
                     base.Dispose(true);
             }
+        }
+
+        public bool SetInputParam(ref XBandParamRotate param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
         }
 
         public unsafe XBandParamRotate GetInputParam()

@@ -152,7 +152,7 @@ namespace Elnovex.NXDL.NRS
     {
 
         /// <summary>
-        /// Not assigned in this class, so GetInputParam returns null.
+        /// Set by SetInputParam.
         /// </summary>
         private XBandParamSpatialFilter m_InputParam = null;
 
@@ -190,6 +190,14 @@ namespace Elnovex.NXDL.NRS
                 if (!bConstructed)
                     base.Dispose(true);
             }
+        }
+
+        public bool SetInputParam(ref XBandParamSpatialFilter param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
         }
 
         public unsafe XBandParamSpatialFilter GetInputParam()

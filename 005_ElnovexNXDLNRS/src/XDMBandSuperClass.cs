@@ -15,6 +15,14 @@ namespace Elnovex.NXDL.NRS
         private System.Collections.ArrayList m_BandList;
 
         /// <summary>
+        /// Starts from the defaults: an empty band list and signature set.
+        /// </summary>
+        public XBandParamSuperClass()
+        {
+            CopyParam(null);
+        }
+
+        /// <summary>
         /// A null source resets to defaults; otherwise it copies references, so the signature set
         /// and band list become shared with the source.
         /// </summary>
@@ -456,7 +464,7 @@ namespace Elnovex.NXDL.NRS
     {
 
         /// <summary>
-        /// Not assigned in this class, so GetInputParam returns null.
+        /// Set by SetInputParam.
         /// </summary>
         private XBandParamSuperClass m_InputParam;
 
@@ -490,6 +498,14 @@ namespace Elnovex.NXDL.NRS
                 if (!bConstructed)
                     base.Dispose(true);
             }
+        }
+
+        public bool SetInputParam(ref XBandParamSuperClass param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
         }
 
         public XBandParamSuperClass GetInputParam()

@@ -46,6 +46,14 @@ namespace Elnovex.NXDL.NRSEX
             nativeDestructorManaged();
         }
 
+        public bool SetInputParam(ref XBandParamMosaicLT param)
+        {
+            if (!BindInputParam(param))
+                return false;
+            m_InputParam = param;
+            return true;
+        }
+
         public XBandParamMosaicLT GetInputParam()
         {
             return m_InputParam;
@@ -192,6 +200,13 @@ namespace Elnovex.NXDL.NRSEX
     {
         private XBandParamShadowEnhance m_InputParam;
 
+        public unsafe XDMBandShadowEnhance()
+        {
+            Elnovex.XDL.RSEX.XDMBandShadowEnhance* ptr = (Elnovex.XDL.RSEX.XDMBandShadowEnhance*)Module1.@new(9000uL);
+            m_pBand = (Elnovex.XDL.RS.XDMBand*)((ptr == null) ? null : Module1.CloneShadowEnhance(ptr));
+            RegisterUnmanedObj();
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose([In][MarshalAs(UnmanagedType.U1)] bool A_0)
         {
@@ -286,13 +301,15 @@ namespace Elnovex.NXDL.NRSEX
             nativeDestructorManaged();
         }
 
-        public XDMBand GetImageBand()
+        public unsafe XDMBand GetImageBand()
         {
+            if (m_pBandImg == null && m_pGenPMAG != null) m_pBandImg = new XDMBand(new IntPtr(Module1.GetPmagImageBand(m_pGenPMAG)));
             return m_pBandImg;
         }
 
-        public XDMBand GetReferenceBand()
+        public unsafe XDMBand GetReferenceBand()
         {
+            if (m_pBandRef == null && m_pGenPMAG != null) m_pBandRef = new XDMBand(new IntPtr(Module1.GetPmagReferenceBand(m_pGenPMAG)));
             return m_pBandRef;
         }
 
@@ -430,6 +447,12 @@ namespace Elnovex.NXDL.NRSEX
     public class XMosaicHelper : IDisposable
     {
         private unsafe Elnovex.XDL.RSEX.XMosaicHelper* m_pMosaicHelper;
+
+        public unsafe XMosaicHelper()
+        {
+            Elnovex.XDL.RSEX.XMosaicHelper* ptr = (Elnovex.XDL.RSEX.XMosaicHelper*)Module1.@new(464uL);
+            m_pMosaicHelper = (ptr == null) ? null : Module1.CloneMosaicHelper(ptr);
+        }
 
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([In][MarshalAs(UnmanagedType.U1)] bool A_0)
