@@ -74,6 +74,10 @@ namespace Elnovex.XDL.RS
     internal sealed class RsProcess
     {
         internal object Param;
+        /// <summary>
+        /// The mosaic manager a mosaic band belongs to (RSEX.cs).
+        /// </summary>
+        internal object Mosaic;
         internal readonly List<IntPtr> Bands = new List<IntPtr>();
         internal readonly Dictionary<uint, uint> Colors = new Dictionary<uint, uint>();
         internal readonly Dictionary<uint, long> Counts = new Dictionary<uint, long>();
@@ -1132,8 +1136,7 @@ internal unsafe partial class Module1
         }
         RsBand o = RsBand.Of((XDMBand*)p);
         o.Place(minx, maxy, param.PixelSizeX, param.PixelSizeY);
-        o.Pixels = new double[0];
-        o.XSize = 0;
+        o.XSize = o.YSize = 0;
         o.Resize((int)Math.Floor((maxx - minx) / param.PixelSizeX) + 1, (int)Math.Floor((maxy - miny) / param.PixelSizeY) + 1);
         int[] count = new int[o.Pixels.Length];
         foreach (XVertex3d v in param.ArrPoint)
@@ -1219,9 +1222,10 @@ internal unsafe partial class Module1
             total += hist[i];
         }
         double[] cdf = new double[256];
-        for (int i = 0, run = 0; i < 256; i++)
+        double run = 0;
+        for (int i = 0; i < 256; i++)
         {
-            run += (int)hist[i];
+            run += hist[i];
             cdf[i] = 255.0 * run / total;
         }
         Map(RsBand.Of((XDMBand*)p), s, (x, y) => Math.Round(cdf[(int)Math.Max(0, Math.Min(255, Math.Round(s[x, y])))]));
@@ -1421,9 +1425,8 @@ internal unsafe partial class Module1
             return false;
         }
         RsBand o = RsBand.Of((XDMBand*)p);
-        Output(o, s, 1, 1);
-        o.Pixels = new double[0];
-        o.XSize = 0;
+        CcNative.SRCopy(o.SR, s.SR);
+        o.XSize = o.YSize = 0;
         o.Place(s.ULX + x1 * s.XPixelSize, s.ULY - y1 * s.YPixelSize, psx, psy);
         o.Resize((int)Math.Ceiling((x2 - x1) * s.XPixelSize / psx), (int)Math.Ceiling((y2 - y1) * s.YPixelSize / psy));
         for (int i = 0; i < o.Pixels.Length; i++)

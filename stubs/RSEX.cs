@@ -142,9 +142,8 @@ internal unsafe partial class Module1
                 bands.Add(b);
                 transparent.Add(m.Transparent[band]);
             }
-            RsBand o = RsBand.Of((XDMBand*)m.Mosaics[i]);
-            o.Process = m;
-            Merge(o, bands, transparent, 0);
+            RsProcess.Of((XDMBand*)m.Mosaics[i]).Mosaic = m;
+            Merge(RsBand.Of((XDMBand*)m.Mosaics[i]), bands, transparent, 0);
         }
     }
 
@@ -226,7 +225,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static bool dtc(XDMBandMosaicLT* p, XDMBand* band, double transparent)
     {
-        RsMosaic.Manager m = RsBand.Of((XDMBand*)p).Process as RsMosaic.Manager;
+        RsMosaic.Manager m = RsProcess.Of(p).Mosaic as RsMosaic.Manager;
         if (m == null || !m.Transparent.ContainsKey((IntPtr)band))
         {
             return false;
