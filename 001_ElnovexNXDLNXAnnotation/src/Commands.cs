@@ -4,9 +4,7 @@ using System.Windows;
 using System.Windows.Forms;
 
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
-using Elnovex.NXDL.NXAnnotation.NMath;
 
-using Elnovex.NXDL.NXAnnotation.NCanvas;
 
 namespace Elnovex.NXDL.NXAnnotation
 {       

@@ -9,7 +9,6 @@ using System.Windows.Shapes;
 using System.IO;
 using Elnovex.NXDL.NXAnnotation.NIO;
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
-using static Elnovex.NXDL.NXAnnotation.NCommand;
 
 namespace Elnovex.NXDL.NXAnnotation
 {

@@ -1,7 +1,5 @@
 // Elnovex.NXDL.NXAnnotation.NEditor.cs
 // ver 3.0.0.1
-using NXDL;
-using NXDLrs.Fermi;
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
 using System;
 using System.Diagnostics;

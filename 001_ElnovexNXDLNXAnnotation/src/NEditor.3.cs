@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using NXDLrs;
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
 using System;
 using System.IO.Compression;

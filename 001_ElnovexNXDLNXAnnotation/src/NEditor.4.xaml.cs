@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
-using Elnovex.NXDL.NXAnnotation.Customizing;
 
 namespace Elnovex.NXDL.NXAnnotation
 {

@@ -13,7 +13,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Ink;
 using System.Diagnostics;
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
-using NXDL;
 using Brush = System.Windows.Media.Brush;
 using FontFamily = System.Windows.Media.FontFamily;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;

@@ -561,7 +561,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 {
                     if (CtrlScale[i].IsMouseOver && CtrlScale[i].Tag != null)
                     {
-                        switch (hit.Index)
+                        switch (i)
                         {
                             case 0: // left top
                                 hit.Flag = eHitFlag.TopLeft;

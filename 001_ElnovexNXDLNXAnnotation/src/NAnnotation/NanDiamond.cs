@@ -2,7 +2,6 @@ using System;
 using static System.Math;
 using System.Windows;
 using System.Windows.Controls;
-using Elnovex.NXDL.NXAnnotation.Shape;
 using System.Xml;
 using System.Linq;
 
@@ -426,7 +425,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
 
             //  判断顶点
-            hit = Nan.IsPtOnPoly(vt, Vertices, sz, sz2);
+            hit = Nan.IsPtOnPoly(vt, Vertices, sz, sz2, true);
             if (hit.Flag == eHitFlag.eHitFlag_Vertex)
             { 
                 return this;

@@ -1,5 +1,3 @@
-using Elnovex.NXDL.CodecNXD;
-using Elnovex.NXDL.NXD;
 using System;
 using System.Collections.Generic;
 using System.Linq;

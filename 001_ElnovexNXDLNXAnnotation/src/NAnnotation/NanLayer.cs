@@ -1,4 +1,3 @@
-using NXDLcc;
 using System;
 using System.Collections.Generic;
 using System.Xml;

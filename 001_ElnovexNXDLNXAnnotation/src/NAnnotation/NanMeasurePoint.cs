@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Media;
 using System.Windows;
 using Elnovex.NXDL.NCC;
-using Elnovex.NXDL.NDraw;
 
 namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 {

@@ -222,7 +222,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // Replaces _position with a new vertex, so a reference taken earlier from Position no
             // longer follows this point.
-            _position = Nan.CalcScalingVertex(Position, vBasePoint, scaleX, scaleY);
+            _position = Nan.CalcScalingVertex(Position, vBasePoint, scaleX, scaleY, 0, 0, 0);
             CalcRange();
         }
 

@@ -395,7 +395,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 return null;
             }
 
-            hit = Nan.IsPtOnPoly(vt, Vertices, tolerance, zero_uint);
+            hit = Nan.IsPtOnPoly(vt, Vertices, tolerance, zero_uint, false);
 
             if (hit.Flag == eHitFlag.Boundary || hit.Flag == eHitFlag.Interior)
             {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml;
-using Elnovex.NXDL.NXGeometry;
 
 namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 {
@@ -40,7 +39,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         public NanRectangle() : base()
         {
             //設定 標註類別。
-            _type = Elnovex.NXDL.NXAnnotation.eAnnType.Rectangle;
+            _type = eAnnType.Rectangle;
 
             //設定 標註名稱。
             _name = "Rectangle";
