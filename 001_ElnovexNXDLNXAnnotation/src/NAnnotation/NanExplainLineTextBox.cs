@@ -8,7 +8,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
     /// <summary>
     /// A text box with a leader line: NPolyline runs from the point explained (vertex 0) to the
     /// text box NText (vertex 1), which sizes itself to its text. The editor draws, edits and
-    /// styles the two parts; this object moves and saves them together.
+    /// styles the two parts; this object moves, scales and saves them together. It does not
+    /// rotate.
     /// </summary>
     public class NanExplainLineTextBox : NanObj
     {
@@ -23,7 +24,6 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             NText.ParentObj = this;
             NPolyline = new NanPolyline();
             SetRotatable(false);
-            SetScalable(false);
         }
 
         protected override NanObj CreateClone() { return new NanExplainLineTextBox(); }
@@ -117,8 +117,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         public void SetSelectionFontPatternFillStyle(eFillStyle style) { NText.SetSelectionFontPatternFillStyle(style); }
 
         /// <summary>
-        /// The text box is hit before the line. A hit on a corner of the box counts as a hit inside
-        /// it, since only the line's vertices can be dragged.
+        /// The scale handles are hit first, then the text box, then the line. A hit on a corner of
+        /// the box counts as a hit inside it, since only the line's vertices can be dragged.
         /// </summary>
         internal override NanObj HitTest(XVertex3d vt, double wpp, ref XHitFlag hit)
         {
@@ -127,6 +127,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 hit.Flag = eHitFlag.None;
                 hit.Index = -1;
                 return null;
+            }
+            for (int i = 0; i < CtrlScale.Count; i++)
+            {
+                if (CtrlScale[i] != null && CtrlScale[i].IsMouseOver && CtrlScale[i].Tag != null)
+                {
+                    hit.Flag = (eHitFlag)CtrlScale[i].Tag;
+                    hit.Index = (int)hit.Flag;
+                    return this;
+                }
             }
             if (NText.HitTest(vt, wpp, ref hit) != null)
             {
@@ -163,6 +172,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 NText.MoveObject(dx, dy, dz);
             CalcRange();
             return NPolyline.Vertices[nIndex];
+        }
+
+        internal override void MoveScale(XVertex3d vBasePoint, double scaleX, double scaleY, bool isSameRatio = false, int nFlag = -1, double dx = 0, double dy = 0, bool isInGroup = false)
+        {
+            if (!IsScalable && !isInGroup)
+                return;
+            NPolyline.MoveScale(vBasePoint, scaleX, scaleY, isSameRatio, nFlag, dx, dy, true);
+            NText.MoveScale(vBasePoint, scaleX, scaleY, isSameRatio, nFlag, dx, dy, true);
+            CalcRange();
         }
 
         internal override void MoveScaleInGroup(double sfx0, double sfx1, double sfy0, double sfy1)
