@@ -1,5 +1,8 @@
 using System;
 using System.Windows.Forms;
+using Elnovex.NXDL.NIO;
+using Elnovex.NXDL.NRS;
+using Elnovex.NXDL.NXImage;
 
 namespace Elnovex.Example
 {
@@ -19,7 +22,49 @@ namespace Elnovex.Example
             TabControl tabs = new TabControl();
             tabs.Dock = DockStyle.Fill;
             form.Controls.Add(tabs);
+
+            // The image view, showing the raster file named on the command line.
+            TabPage imageTab = new TabPage("Image");
+            NXImageView imageView = new NXImageView();
+            imageView.Dock = DockStyle.Fill;
+            imageTab.Controls.Add(imageView);
+            tabs.TabPages.Add(imageTab);
+            NXImageLayer layer = (args.Length > 0) ? CompositesOf(args[0]) : null;
+            form.Shown += (sender, e) =>
+            {
+                if (layer != null && imageView.AddImageLayer(ref layer))
+                    imageView.ZoomFit();
+            };
+
             Application.Run(form);
+        }
+
+        /// <summary>
+        /// A composites layer showing the file's first three bands as red, green and blue, or its
+        /// one band in gray, each stretched from its lowest to its highest value.
+        /// </summary>
+        private static NXImageLayerComposites CompositesOf(string path)
+        {
+            string error;
+            XRSLoadFile file = new XRasterIO().LoadFile(path, out error, false, eIOCreateXLDMode.None);
+            if (file == null)
+            {
+                Console.Error.WriteLine(error);
+                return null;
+            }
+            bool rgb = file.NumBand >= 3;
+            XDMComposite comp = new XDMComposite();
+            comp.Mode = rgb ? eCompMode.COMP_RGB : eCompMode.COMP_GRAY;
+            for (int i = 0; i < (rgb ? 3 : 1); i++)
+            {
+                XDMBand band = file.GetBandAt(i);
+                int channel = rgb ? 2 - i : 0;
+                comp.SetBand(ref band, channel);
+                comp.SetCutType(eCompCutType.eMinMax, channel);
+            }
+            NXImageLayerComposites layer = new NXImageLayerComposites();
+            layer.GetXDMCompManager().AddXDMComposite(ref comp);
+            return layer;
         }
     }
 }

@@ -335,7 +335,7 @@ internal partial class Module1
         if (flag)
         {
             IntPtr intPtr = Marshal.AllocHGlobal(256);
-            delegate*<void>* ptr;
+            void* ptr;
             Module1.__onexitbegin_app_domain = ptr = (delegate*<void>*)Module1.EncodePointer(intPtr.ToPointer());
             Module1.__onexitend_app_domain = ptr;
             Module1.__exit_list_size_app_domain = 32UL;

@@ -15,6 +15,43 @@ public class NXImageLayerBoundBox : NXImageLayer
 
     protected NXImageLayerBoundBox_Event_BoundInner OnBoundChangeEventInner;
 
+    public unsafe NXImageLayerBoundBox()
+    {
+        bool flag = false;
+        try
+        {
+            lblName.Text = "BoundBox Layer";
+            this.Name = "NXImageLayerBoundBox";
+            if (!DesignContext.DesignMode)
+            {
+                Elnovex.XDL.IMAGE.XImageLayerBoundBox* ptr = (Elnovex.XDL.IMAGE.XImageLayerBoundBox*)Module1.@new(1064uL);
+                bool flag2 = false;
+                try
+                {
+                    m_pNativeLayer = (ptr != null) ? Module1.NewImageLayerBoundBox(ptr) : null;
+                    flag2 = true;
+                }
+                finally
+                {
+                    if (!flag2)
+                    {
+                        Module1.delete(ptr, 1064uL);
+                    }
+                }
+                m_pLayerBase = (Elnovex.XDL.IMAGE.XImageLayerBase*)m_pNativeLayer;
+            }
+            GC.KeepAlive(this);
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                base.Dispose(true);
+            }
+        }
+    }
+
     public event NXImageLayerBoundBox_Event_Bound OnBoundChangeEvent
     {
         [MethodImplAttribute(MethodImplOptions.Synchronized)]

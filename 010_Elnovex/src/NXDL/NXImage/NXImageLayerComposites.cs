@@ -18,6 +18,52 @@ namespace Elnovex.NXDL.NXImage
         protected NXImageLayer_Event_void OnUpdateBackBufferStart_Inner;
 
         /// <summary>
+        /// The native layer owns the composite manager; its back-buffer updates raise
+        /// OnUpdateBackBufferStart and OnUpdateBackBufferEnd.
+        /// </summary>
+        public unsafe NXImageLayerComposites()
+            : base()
+        {
+            bool b = false;
+            try
+            {
+                lblName.Text = "Composites Layer";
+                this.Name = "NXImageLayerComposites";
+                if (!DesignContext.DesignMode)
+                {
+                    XDL.IMAGE.XImageLayerComposites* disposable = (XDL.IMAGE.XImageLayerComposites*)XDL2.@new(2080uL);
+                    bool flag = false;
+                    try
+                    {
+                        m_pNativeLayer = (disposable != null) ? NET_.NXDL_New_XImageLayerComposites(disposable) : null;
+                        flag = true;
+                    }
+                    finally
+                    {
+                        if (!flag)
+                        {
+                            XDL2.delete((void*)disposable, 2080uL);
+                        }
+                    }
+                    m_pLayerBase = (XDL.IMAGE.XImageLayerBase*)m_pNativeLayer;
+                    m_XDMCompManager = new NRS.XDMCompManager(new IntPtr(NET_.NXDL_XImageLayerComposites_GetXDMCompManager(m_pNativeLayer)));
+                    OnUpdateBackBufferStart_Inner = new NXImageLayer_Event_void(this._UpdateBackBufferStart);
+                    OnUpdateBackBufferEnd_Inner = new NXImageLayer_Event_void(this._UpdateBackBufferEnd);
+                    NET_.NXDL_XImageLayerComposites_SetUpdateBackBufferEvents(m_pNativeLayer, OnUpdateBackBufferStart_Inner, OnUpdateBackBufferEnd_Inner);
+                }
+                GC.KeepAlive(this);
+                b = true;
+            }
+            finally
+            {
+                if (!b)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        /// <summary>
         /// Both the explicit and the finalizer path drop the managed composite manager, and the
         /// finally block makes sure the base class still releases its resources when that release
         /// throws.

@@ -29,6 +29,46 @@ public class NXImageLayerStereoComposites : NXImageLayer
 
     protected NXImageLayerStereoCompoistes_Event_CursorInner OnStereoCursorPosEventInner;
 
+    public unsafe NXImageLayerStereoComposites()
+    {
+        bool flag = false;
+        try
+        {
+            lblName.Text = "StereoComposites Layer";
+            this.Name = "NXImageLayerStereoComposites";
+            if (!DesignContext.DesignMode)
+            {
+                XImageLayerStereoComposites* ptr = (XImageLayerStereoComposites*)Module1.@new(4136uL);
+                bool flag2 = false;
+                try
+                {
+                    m_pNativeLayer = (ptr != null) ? Module1.NewImageLayerStereoComposites(ptr) : null;
+                    flag2 = true;
+                }
+                finally
+                {
+                    if (!flag2)
+                    {
+                        Module1.delete(ptr, 4136uL);
+                    }
+                }
+                m_pLayerBase = (XImageLayerBase*)m_pNativeLayer;
+                // Wrappers of the two managers the native layer owns.
+                m_CompManagerL = new XDMCompManager(new IntPtr(Module1.GetStereoCompManagerL(m_pNativeLayer)));
+                m_CompManagerR = new XDMCompManager(new IntPtr(Module1.GetStereoCompManagerR(m_pNativeLayer)));
+            }
+            GC.KeepAlive(this);
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                base.Dispose(true);
+            }
+        }
+    }
+
     /// <summary>
     /// Dropping the references is all the cleanup these managers get here, on both dispose paths.
     /// </summary>

@@ -966,6 +966,8 @@ namespace Elnovex.NXDL.NXImage
                     (obj.GetType().FullName == "Elnovex::NXDL::NXImage::NXImageLayerAnnotation") ||
                     (obj.GetType().FullName == "Elnovex.NXDL.NXImage.NXImageLayerComposites") ||
                     (obj.GetType().FullName == "Elnovex::NXDL::NXImage::NXImageLayerComposites") ||
+                    (obj.GetType().FullName == "Elnovex.NXDL.NXImage.NXImageLayerGrid") ||
+                    (obj.GetType().FullName == "Elnovex::NXDL::NXImage::NXImageLayerGrid") ||
                      (obj.GetType().FullName == "Elnovex.NXDL.NXImage.NXImageLayerCompLink") ||
                     (obj.GetType().FullName == "Elnovex::NXDL::NXImage::NXImageLayerCompLink") ||
                     (obj.GetType().FullName == "Elnovex.NXDL.NXImage.NXImageLayerUI") ||

@@ -1,0 +1,85 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+using Elnovex.NXDL.NRS;
+
+namespace Elnovex.NXDL.NXImage
+{
+    public partial class NXImageView
+    {
+        private NXImageViewDrawArgs m_DrawArgs;
+
+        /// <summary>
+        /// The first view makes the shared engine; the engine then gives each view its native
+        /// view on the view's window. A designer gets neither.
+        /// </summary>
+        public unsafe NXImageView()
+        {
+            bool bConstructed = false;
+            try
+            {
+                m_pImageView = null;
+                Layers = new ArrayList();
+                OnLayerMoveEvent = new EventHandler(this.OnLayerMove);
+                OnLayerResizeEvent = new EventHandler(this.OnLayerResize);
+                OnRenderInner = new NXImageView_Event_Render(this.OnRenderEvent);
+                OnRenderEndInner = new NXImageView_Event_Render(this.raise_OnRenderEnd);
+
+                InitializeComponent();
+
+                if (!DesignContext.DesignMode)
+                {
+                    if (m_ImageEngine == null)
+                    {
+                        m_ImageEngine = new NXImageEngine();
+                        Xfn.AddToGCArray(m_ImageEngine);
+                    }
+
+                    NXImageView temp = this;
+                    m_ImageEngine.AddImageView(ref temp);
+                }
+                bConstructed = true;
+            }
+            finally
+            {
+                if (!bConstructed)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The draw args of the native view: Vertex3d gives the window pixel a world point shows
+        /// at, and Graphics draws there while OnRender runs. Null without a native view.
+        /// </summary>
+        public unsafe NXImageViewDrawArgs GetDrawArgs()
+        {
+            if (m_pImageView == null)
+                return null;
+
+            if (m_DrawArgs == null)
+            {
+                m_DrawArgs = new NXImageViewDrawArgs();
+                m_DrawArgs.SetPtr(new IntPtr(m_pImageView->GetDrawArgs()));
+            }
+            GC.KeepAlive(this);
+            return m_DrawArgs;
+        }
+
+        /// <summary>
+        /// Every channel of every composite the manager shows gets the cut, stretch and coverage.
+        /// False for no manager or one that shows no composite.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        protected unsafe bool SetCompManagerEnhanceCutStretch(XDMCompManager compM, eCompStretchCoverage coverage, eCompCutType cutType, eCompStretchType stretchType)
+        {
+            if (compM == null || compM.m_pManager == null)
+                return false;
+
+            bool ret = Module1.SetCompManagerCutStretch(compM.m_pManager, (int)coverage, (int)cutType, (int)stretchType);
+            GC.KeepAlive(compM);
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,283 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using BitMiracle.LibTiff.Classic;
+using Elnovex.NXDL;
+using Elnovex.NXDL.NCC;
+using Elnovex.NXDL.NRS;
+using Elnovex.NXDL.NXImage;
+using Xunit;
+
+namespace Elnovex.Tests
+{
+    /// <summary>
+    /// Part 010: the image view on a host form, its layers, camera, events and settings, and the
+    /// library's start-up. The raster is a 4 x 3 file placed with 10 m pixels from (100, 200) to
+    /// (140, 230), its two left columns 100 and the right ones 200; the view is 200 x 100
+    /// pixels, so ZoomFit gives 0.3 m a pixel and puts (120, 215) at (100, 50).
+    /// </summary>
+    public class ImageViewTests : IDisposable
+    {
+        private readonly RasterTests m_files = new RasterTests();
+        private Form m_form;
+        private NXImageView m_view;
+
+        public void Dispose()
+        {
+            if (m_form != null)
+            {
+                m_form.Close();
+                m_form.Dispose();
+                Application.DoEvents();
+            }
+            m_view?.Dispose();
+            m_files.Dispose();
+        }
+
+        /// <summary>
+        /// A host form showing an image view with the layers as its children.
+        /// </summary>
+        private NXImageView Show(params NXImageLayer[] children)
+        {
+            m_form = new Form();
+            m_form.ClientSize = new Size(200, 100);
+            m_form.StartPosition = FormStartPosition.Manual;
+            m_form.Location = new Point(20, 20);
+            m_view = new NXImageView();
+            m_view.Dock = DockStyle.Fill;
+            m_form.Controls.Add(m_view);
+            m_view.Controls.AddRange(children);
+            m_form.Show();
+            Application.DoEvents();
+            return m_view;
+        }
+
+        /// <summary>
+        /// A composites layer showing the raster's band in gray, loaded as a host does.
+        /// </summary>
+        private NXImageLayerComposites RasterLayer()
+        {
+            XRSLoadFile file = m_files.Load(m_files.WriteTiff("image.tif", 1, 8, SampleFormat.UINT, (b, x, y) => x < 2 ? 100 : 200));
+            XDMBand band = file.GetBandAt(0);
+            band.SetBoundRect(100, 140, 200, 230, 4, 3);
+            XDMComposite comp = new XDMComposite();
+            comp.Mode = eCompMode.COMP_GRAY;
+            comp.SetBand(ref band, 0);
+            NXImageLayerComposites layer = new NXImageLayerComposites();
+            Assert.True(layer.GetXDMCompManager().AddXDMComposite(ref comp));
+            return layer;
+        }
+
+        private NXImageView ShowRaster()
+        {
+            NXImageLayer layer = RasterLayer();
+            NXImageView view = Show();
+            Assert.True(view.AddImageLayer(ref layer));
+            Assert.True(view.ZoomFit());
+            return view;
+        }
+
+        private static XVertex3d At(NXImageView view, double x, double y)
+        {
+            return view.GetDrawArgs().Vertex3d(new XVertex3d(x, y, 0));
+        }
+
+        /// <summary>
+        /// What the view's window shows on the screen.
+        /// </summary>
+        private static Bitmap Screen(NXImageView view)
+        {
+            Bitmap shot = new Bitmap(view.Width, view.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(shot))
+            {
+                g.CopyFromScreen(view.PointToScreen(Point.Empty), Point.Empty, shot.Size);
+            }
+            return shot;
+        }
+
+        [Fact]
+        public void HostFormShowsTheRasterOfItsCompositesLayer()
+        {
+            NXImageView view = ShowRaster();
+            NXImageLayerComposites layer = (NXImageLayerComposites)view.Layers[0];
+            int updates = 0;
+            layer.OnUpdateBackBufferEnd += () => updates++;
+
+            Assert.True(view.RefreshScreen());
+            Application.DoEvents();
+
+            Assert.True(updates > 0);
+            using (Bitmap shot = Screen(view))
+            {
+                // Outside the raster, then a left and a right column of it.
+                Assert.Equal(Color.FromArgb(0, 0, 0).ToArgb(), shot.GetPixel(10, 50).ToArgb());
+                Assert.Equal(Color.FromArgb(100, 100, 100).ToArgb(), shot.GetPixel(60, 50).ToArgb());
+                Assert.Equal(Color.FromArgb(200, 200, 200).ToArgb(), shot.GetPixel(150, 50).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void ZoomAndPanMoveTheWorldUnderTheWindow()
+        {
+            NXImageView view = ShowRaster();
+            Assert.Equal(new XVertex3d(100, 50, 0), At(view, 120, 215));
+            Assert.Equal(100 - 20 / 0.3, At(view, 100, 215).x, 9);
+
+            Assert.True(view.Zoom(1));
+            Assert.Equal(100 - 40 / 0.3, At(view, 100, 215).x, 9);
+            Assert.True(view.Zoom(-2));
+            Assert.Equal(100 - 10 / 0.3, At(view, 100, 215).x, 9);
+            Assert.False(view.Zoom(0));
+
+            Assert.True(view.SetWorldToCenter(100, 200));
+            Assert.Equal(new XVertex3d(100, 50, 0), At(view, 100, 200));
+            Assert.True(view.ZoomOneToOne());
+            Assert.Equal(new XVertex3d(101, 49, 0), At(view, 110, 210));
+            Assert.True(view.ZoomFit());
+            Assert.Equal(new XVertex3d(100, 50, 0), At(view, 120, 215));
+        }
+
+        [Fact]
+        public void LayersOfEachKindAreStackedAddedRemovedAndOrderedAndAGridStays()
+        {
+            NXImageLayer grid = new NXImageLayerGrid { Top = 110 };
+            NXImageLayer box = new NXImageLayerBoundBox { Top = 40 };
+            NXImageLayer comp = RasterLayer();
+            comp.Top = 75;
+            NXImageLayer link = new NXImageLayerCompLink { Top = 145 };
+            NXImageLayer stereo = new NXImageLayerStereoComposites { Top = 180 };
+            NXImageLayer ui = new NXImageLayerUI { Top = 215 };
+
+            // Children stack with a larger Top at a lower index, as a designer adds them.
+            NXImageView view = Show(ui, stereo, link, grid, comp, box);
+
+            // The form's window registers the children from the bottom of the stack up.
+            Assert.Equal(new object[] { ui, stereo, link, grid, comp, box }, view.Layers.Cast<object>().ToArray());
+            Assert.Contains(grid, view.Controls.Cast<Control>());
+            Button button = new Button();
+            view.Controls.Add(button);
+            Assert.DoesNotContain(button, view.Controls.Cast<Control>());
+            button.Dispose();
+
+            // Dragging the box below the grid puts it there and closes the stack up.
+            box.Top = 120;
+            Assert.Equal(new[] { 40, 75, 110, 145, 180, 215 }, new[] { comp, grid, box, link, stereo, ui }.Select(l => l.Top).ToArray());
+
+            Assert.True(view.RemoveImageLayer(grid));
+            Assert.False(view.RemoveImageLayer(grid));
+            Assert.DoesNotContain(grid, view.Layers.Cast<object>());
+            Assert.True(view.AddImageLayer(ref grid));
+            Assert.Equal(grid, view.Layers[view.Layers.Count - 1]);
+            Assert.True(((NXImageLayerComposites)comp).ZoomFit());
+            Assert.False(((NXImageLayerStereoComposites)stereo).ZoomFit());
+        }
+
+        [Fact]
+        public void WheelKeyAndRenderEventsReachTheHostAndFalseStopsTheDefault()
+        {
+            NXImageView view = ShowRaster();
+            bool allow = false;
+            int wheels = 0;
+            view.OnMouseWheel += (v, e) => { wheels++; Assert.Same(view, v); Assert.Equal(120, e.Delta); return allow; };
+            Point centre = view.PointToScreen(new Point(100, 50));
+            Message wheel = Message.Create(view.Handle, 0x020A, (IntPtr)(120 << 16), (IntPtr)((centre.Y << 16) | centre.X));
+
+            Assert.True(Application.FilterMessage(ref wheel));
+            Assert.Equal(100 - 20 / 0.3, At(view, 100, 215).x, 9);
+            allow = true;
+            Assert.True(Application.FilterMessage(ref wheel));
+            Assert.Equal(100 - 40 / 0.3, At(view, 100, 215).x, 9);
+            Assert.Equal(2, wheels);
+
+            Keys down = Keys.None, up = Keys.None;
+            view.OnKeyDown += (v, e) => { down = e.KeyCode; return false; };
+            view.OnKeyUp += (v, e) => { up = e.KeyCode; return true; };
+            Message keyDown = Message.Create(view.Handle, 0x0100, (IntPtr)(int)Keys.A, IntPtr.Zero);
+            Message keyUp = Message.Create(view.Handle, 0x0101, (IntPtr)(int)Keys.A, IntPtr.Zero);
+            Assert.True(Application.FilterMessage(ref keyDown));
+            Assert.False(Application.FilterMessage(ref keyUp));
+            Assert.Equal(Keys.A, down);
+            Assert.Equal(Keys.A, up);
+
+            // The host draws a line across the raster's middle row while the view renders.
+            Assert.True(view.ZoomFit());
+            int renders = 0, ends = 0;
+            view.OnRender += () =>
+            {
+                renders++;
+                view.GetDrawArgs().Graphics.xglVertex3d(100, 214.85, 0);
+                view.GetDrawArgs().Graphics.xglVertex3d(new XVertex3d(140, 214.85, 0));
+            };
+            view.OnRenderEnd += () => ends++;
+            Assert.True(view.RefreshScreen());
+            Assert.Equal(1, renders);
+            Assert.Equal(1, ends);
+            using (Bitmap shot = Screen(view))
+            {
+                Color line = shot.GetPixel(100, 50);
+                Assert.True(line.R > line.B + 50 && line.G > line.B + 50, line.ToString());
+                Assert.Equal(Color.FromArgb(100, 100, 100).ToArgb(), shot.GetPixel(60, 40).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void StereoBackgroundMapAndSpatialReferenceSettingsAreKept()
+        {
+            m_view = new NXImageView();
+            NXImageView view = m_view;
+            view.StereoViewType = eStereoType.eAnaglyph;
+            view.StereoPixelOffsetX = 2.5;
+            view.StereoPixelOffsetY = -1;
+            view.StereoColorMaskL = eStereoColorMask.eGreen;
+            view.StereoColorMaskR = eStereoColorMask.eCyan;
+            view.StereoFirstLineAsLeft = true;
+            view.StereoSwap = true;
+            view.BackgroundMapVisible = true;
+            view.BackgroundMapAlpha = 0.5f;
+            view.BackgroundMapContrast = 1.5f;
+            view.BackgroundMapBrightness = 0.8f;
+            view.BackgroundMapSaturation = 0.2f;
+            view.BackgroundMapInterpolPixel = true;
+            view.SetBackgroundMapStretchType(eCompStretchType.eEqualize);
+            view.SetBackgroundMapStretchCoverage(eCompStretchCoverage.eVisible);
+            XSpatialReference utm = new XSpatialReference();
+            Assert.Equal(0, utm.importFromEPSG(32652));
+            view.SpatialReference = utm;
+
+            Assert.Equal(eStereoType.eAnaglyph, view.StereoViewType);
+            Assert.Equal(2.5, view.StereoPixelOffsetX);
+            Assert.Equal(-1, view.StereoPixelOffsetY);
+            Assert.Equal(eStereoColorMask.eGreen, view.StereoColorMaskL);
+            Assert.Equal(eStereoColorMask.eCyan, view.StereoColorMaskR);
+            Assert.True(view.StereoFirstLineAsLeft && view.StereoSwap && view.BackgroundMapVisible && view.BackgroundMapInterpolPixel);
+            Assert.Equal(new[] { 0.5f, 1.5f, 0.8f, 0.2f }, new[] { view.BackgroundMapAlpha, view.BackgroundMapContrast, view.BackgroundMapBrightness, view.BackgroundMapSaturation });
+            Assert.Equal(eCompStretchType.eEqualize, view.GetBackgroundMapStretchType());
+            Assert.Equal(eCompStretchCoverage.eVisible, view.GetBackgroundMapStretchCoverage());
+            string wkt = null, back = null;
+            utm.exportToWkt(ref wkt);
+            view.BackgroundMapOriginSR.exportToWkt(ref back);
+            Assert.Equal(wkt, back);
+
+            // A view whose window is gone has no native view: it keeps nothing and reads defaults.
+            view.Dispose();
+            Assert.Equal(eStereoType.eNone, view.StereoViewType);
+            Assert.Equal(1.0f, view.BackgroundMapAlpha);
+            Assert.Null(view.BackgroundMapOriginSR);
+            Assert.False(view.ZoomFit());
+            NXImageLayer grid = new NXImageLayerGrid();
+            Assert.False(view.AddImageLayer(ref grid));
+            grid.Dispose();
+        }
+
+        [Fact]
+        public unsafe void StartUpCodeRanOnceWhenTheLibraryLoaded()
+        {
+            Assert.Equal(1, Module1.del);
+            Assert.Equal(__scrt_native_startup_state.initialized, Module1.__scrt_current_native_startup_state);
+            Assert.True(Module1.den && Module1.deq && Module1.AtExitRegistered == 1);
+            // OnDomainUnload, and nothing else, waits for the unload.
+            Assert.Equal(1, c.ModuleUninitializer._ModuleUninitializer.Count);
+        }
+    }
+}
