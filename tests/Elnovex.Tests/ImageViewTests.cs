@@ -22,6 +22,7 @@ namespace Elnovex.Tests
         private readonly RasterTests m_files = new RasterTests();
         private Form m_form;
         private NXImageView m_view;
+        private NXImageLayer m_layer;
 
         public void Dispose()
         {
@@ -32,25 +33,26 @@ namespace Elnovex.Tests
                 Application.DoEvents();
             }
             m_view?.Dispose();
+            m_layer?.Dispose();
             m_files.Dispose();
         }
 
         /// <summary>
         /// A host form showing an image view with the layers as its children.
         /// </summary>
-        private NXImageView Show(params NXImageLayer[] children)
+        private T Show<T>(T view, params NXImageLayer[] children) where T : NXImageView
         {
             m_form = new Form();
             m_form.ClientSize = new Size(200, 100);
             m_form.StartPosition = FormStartPosition.Manual;
             m_form.Location = new Point(20, 20);
-            m_view = new NXImageView();
-            m_view.Dock = DockStyle.Fill;
-            m_form.Controls.Add(m_view);
-            m_view.Controls.AddRange(children);
+            m_view = view;
+            view.Dock = DockStyle.Fill;
+            m_form.Controls.Add(view);
+            view.Controls.AddRange(children);
             m_form.Show();
             Application.DoEvents();
-            return m_view;
+            return view;
         }
 
         /// <summary>
@@ -71,9 +73,9 @@ namespace Elnovex.Tests
 
         private NXImageView ShowRaster()
         {
-            NXImageLayer layer = RasterLayer();
-            NXImageView view = Show();
-            Assert.True(view.AddImageLayer(ref layer));
+            m_layer = RasterLayer();
+            NXImageView view = Show(new NXImageView());
+            Assert.True(view.AddImageLayer(ref m_layer));
             Assert.True(view.ZoomFit());
             return view;
         }
@@ -117,6 +119,36 @@ namespace Elnovex.Tests
             }
         }
 
+        /// <summary>
+        /// A host's view that stretches its layers as the chevron menu does.
+        /// </summary>
+        private class EnhancingView : NXImageView
+        {
+            public bool Enhance(eCompCutType cut)
+            {
+                return ApplyEnhance(eCompStretchCoverage.eAll, cut, eCompStretchType.eLinear);
+            }
+        }
+
+        [Fact]
+        public void EnhanceStretchesTheCompositesOfTheViewsLayers()
+        {
+            EnhancingView view = Show(new EnhancingView(), new NXImageLayerGrid());
+            Assert.False(view.Enhance(eCompCutType.eMinMax));
+            NXImageLayer layer = RasterLayer();
+            view.Controls.Add(layer);
+            Assert.True(view.AddImageLayer(ref layer));
+            Assert.True(view.ZoomFit());
+
+            // The cut 100..200 stretched linearly: the left columns black, the right ones white.
+            Assert.True(view.Enhance(eCompCutType.eMinMax));
+            using (Bitmap shot = Screen(view))
+            {
+                Assert.Equal(Color.FromArgb(0, 0, 0).ToArgb(), shot.GetPixel(60, 50).ToArgb());
+                Assert.Equal(Color.FromArgb(255, 255, 255).ToArgb(), shot.GetPixel(150, 50).ToArgb());
+            }
+        }
+
         [Fact]
         public void ZoomAndPanMoveTheWorldUnderTheWindow()
         {
@@ -150,7 +182,7 @@ namespace Elnovex.Tests
             NXImageLayer ui = new NXImageLayerUI { Top = 215 };
 
             // Children stack with a larger Top at a lower index, as a designer adds them.
-            NXImageView view = Show(ui, stereo, link, grid, comp, box);
+            NXImageView view = Show(new NXImageView(), ui, stereo, link, grid, comp, box);
 
             // The form's window registers the children from the bottom of the stack up.
             Assert.Equal(new object[] { ui, stereo, link, grid, comp, box }, view.Layers.Cast<object>().ToArray());
