@@ -711,12 +711,16 @@ internal unsafe partial class Module1
         return true;
     }
 
+    /// <summary>
+    /// A message for a view's window, or a wheel message while the mouse is over a view, goes to
+    /// that view.
+    /// </summary>
     internal static bool ImageEnginePreTranslateMessage(XImageEngine* engine, NativeWindowHandle* hwnd, uint msg, ulong wParam, long lParam)
     {
         foreach (IntPtr v in NativeHeap.State<List<IntPtr>>(engine).ToArray())
         {
             NXImageView view = ((XImageView*)v)->State.View;
-            if (view != null && view.IsHandleCreated && view.Handle == (IntPtr)hwnd)
+            if (view != null && view.IsHandleCreated && (view.Handle == (IntPtr)hwnd || (msg == 0x020A && view.IsUnderMouse())))
             {
                 return ((XImageView*)v)->Message(msg, wParam, lParam);
             }

@@ -220,7 +220,13 @@ namespace Elnovex.Tests
             allow = true;
             Assert.True(Application.FilterMessage(ref wheel));
             Assert.Equal(100 - 40 / 0.3, At(view, 100, 215).x, 9);
-            Assert.Equal(2, wheels);
+            // A wheel message for another window goes to the view the mouse is over.
+            Message elsewhere = Message.Create(IntPtr.Zero, 0x020A, (IntPtr)(120 << 16), wheel.LParam);
+            Assert.False(Application.FilterMessage(ref elsewhere));
+            view.SetUnderMouse(true);
+            Assert.True(Application.FilterMessage(ref elsewhere));
+            Assert.Equal(100 - 80 / 0.3, At(view, 100, 215).x, 9);
+            Assert.Equal(3, wheels);
 
             Keys down = Keys.None, up = Keys.None;
             view.OnKeyDown += (v, e) => { down = e.KeyCode; return false; };
