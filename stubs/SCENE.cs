@@ -4,7 +4,8 @@
 // names. Each object keeps what it is given (points, radius, axes, heights, text placement and
 // frame, coverage sections) as a Shape in NativeHeap's table; Shape also serves the vector
 // objects (stubs/VC.cs). Measurements are computed in the object's own coordinates: length along
-// the points, area of the polygon they enclose (in its own plane), angle at the middle point.
+// the points, area of the polygon they enclose (in its own plane), angle at the middle point
+// (on the ground when the reference is geographic).
 // There is no renderer: drawing and triangulation keep nothing.
 using System;
 using System.Collections.Generic;
@@ -167,7 +168,8 @@ namespace Elnovex.XDL
 
         /// <summary>
         /// The angle in degrees at the second point between the first and the third; NoResult
-        /// until there are three points.
+        /// until there are three points. In a geographic reference (SR) the longitude differences
+        /// are shortened by the cosine of the second point's latitude, as on the ground.
         /// </summary>
         internal double Angle
         {
@@ -179,6 +181,10 @@ namespace Elnovex.XDL
                 }
                 double[] u = Diff(Points[0], Points[1]);
                 double[] v = Diff(Points[2], Points[1]);
+                CC.XSpatialReference* sr = (CC.XSpatialReference*)Get<IntPtr>("SR").ToPointer();
+                double k = sr != null && CC.CcNative.SRIsGeographic(sr) ? Math.Cos(Points[1][1] * Math.PI / 180.0) : 1.0;
+                u[0] *= k;
+                v[0] *= k;
                 double dot = u[0] * v[0] + u[1] * v[1] + u[2] * v[2];
                 return Math.Acos(Math.Max(-1.0, Math.Min(1.0, dot / (Norm(u) * Norm(v))))) * 180.0 / Math.PI;
             }

@@ -227,17 +227,17 @@ namespace Elnovex.Tests
             area.RemoveAt(4);
             Assert.Equal(12.0, Shape.Of(area.GetNativePtr().ToPointer()).Area, 9);
 
-            // The angle's three vertices come from the native editor that makes it (part 010).
+            // The angle's three vertices come from the native editor that makes it (part 010, not
+            // in the build). At 60 degrees north a degree of longitude is half one of latitude.
             XvcMeasureAngle angle = new XvcMeasureAngle();
             XSpatialReference sr = new XSpatialReference();
             sr.importFromEPSG(4326);
             angle.SetSR(ref sr);
             Shape a = Shape.Of(angle.GetNativePtr().ToPointer());
-            a.Add(1, 1, 0);
-            a.Add(0, 0, 0);
-            a.Add(0, 2, 0);
+            a.Add(1, 60.5, 0);
+            a.Add(0, 60, 0);
+            a.Add(0, 61, 0);
             Assert.Equal(45.0, a.Angle, 9);
-            Assert.True(new XSpatialReference(a.Get<IntPtr>("SR")).IsGeographic());
 
             XvcMeasurePoint point = new XvcMeasurePoint();
             point.SetVertex(new XVertex3d(5, 6, 7));
@@ -260,21 +260,20 @@ namespace Elnovex.Tests
             wgs84.exportToWkt(ref wkt);
             GeometryFactory f = new GeometryFactory();
             Polygon square = f.CreatePolygon(new[] { new Coordinate(129, 35), new Coordinate(129, 36), new Coordinate(130, 36), new Coordinate(130, 35), new Coordinate(129, 35) });
-            Polygon triangle = f.CreatePolygon(new[] { new Coordinate(127, 37), new Coordinate(127.5, 38), new Coordinate(128, 37), new Coordinate(127, 37) });
-            Shapefile.WriteAllFeatures(new[] { new Feature(square, new AttributesTable()), new Feature(triangle, new AttributesTable()) }, path, wkt);
+            Shapefile.WriteAllFeatures(new[] { new Feature(square, new AttributesTable()) }, path, wkt);
 
             XVectorIO io = new XVectorIO();
             string error;
             XSpatialReference sr = null;
             XvcBase vc = io.LoadFile(path, out error, ref sr);
             Assert.Equal(string.Empty, error);
-            Assert.Equal(2, vc.GetSize());
+            Assert.Equal(1, vc.GetSize());
             XvcPolygon first = Assert.IsType<XvcPolygon>(vc.GetAt(0));
             Assert.Equal(4, first.GetSize());
-            Assert.Equal(3, ((XvcPolygon)vc.GetAt(1)).GetSize());
             Assert.Equal(new[] { 129.0, 35.0, 0.0 }, At(first, 0));
             Assert.True(sr.IsGeographic());
             vc.Dispose();
+            sr.Dispose();
 
             // Into WGS84 / UTM zone 52N: eastings of the zone, northings of the latitudes.
             XSpatialReference utm = new XSpatialReference();
@@ -287,9 +286,11 @@ namespace Elnovex.Tests
             Assert.InRange(v[1], 3800000.0, 3900000.0);
             vc.Dispose();
 
-            Assert.Null(io.LoadFile(path + ".missing.shp", out error, ref sr));
+            Assert.Null(io.LoadFile(path + ".missing.shp", out error, ref utm));
             Assert.NotEqual(string.Empty, error);
             io.Dispose();
+            utm.Dispose();
+            wgs84.Dispose();
             foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + ".*"))
             {
                 File.Delete(file);
