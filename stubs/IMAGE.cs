@@ -127,7 +127,7 @@ namespace Elnovex.XDL.IMAGE
     /// <summary>
     /// The state a layer keeps, by its address.
     /// </summary>
-    internal sealed class ImageLayerState
+    internal class ImageLayerState
     {
         internal IntPtr View;
         /// <summary>
@@ -752,6 +752,7 @@ internal unsafe partial class Module1
     internal static void DeleteImageLayer(XImageLayerBase* layer)
     {
         ImageLayerState state = ImageLayerState.Of(layer);
+        (state as Elnovex.XDL.VCE.VectorEditorState)?.FreeAll();
         state.Managers.Add(state.Right);
         state.Managers.ForEach(m => NativeHeap.Free((void*)m));
         NativeHeap.Free(layer);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -6,6 +7,7 @@ using BitMiracle.LibTiff.Classic;
 using Elnovex.NXDL;
 using Elnovex.NXDL.NCC;
 using Elnovex.NXDL.NRS;
+using Elnovex.NXDL.NVC;
 using Elnovex.NXDL.NXImage;
 using Xunit;
 
@@ -180,12 +182,13 @@ namespace Elnovex.Tests
             NXImageLayer link = new NXImageLayerCompLink { Top = 145 };
             NXImageLayer stereo = new NXImageLayerStereoComposites { Top = 180 };
             NXImageLayer ui = new NXImageLayerUI { Top = 215 };
+            NXImageLayer editor = new NXImageLayerVectorEditor { Top = 250 };
 
             // Children stack with a larger Top at a lower index, as a designer adds them.
-            NXImageView view = Show(new NXImageView(), ui, stereo, link, grid, comp, box);
+            NXImageView view = Show(new NXImageView(), editor, ui, stereo, link, grid, comp, box);
 
             // The form's window registers the children from the bottom of the stack up.
-            Assert.Equal(new object[] { ui, stereo, link, grid, comp, box }, view.Layers.Cast<object>().ToArray());
+            Assert.Equal(new object[] { editor, ui, stereo, link, grid, comp, box }, view.Layers.Cast<object>().ToArray());
             Assert.Contains(grid, view.Controls.Cast<Control>());
             Button button = new Button();
             view.Controls.Add(button);
@@ -194,15 +197,35 @@ namespace Elnovex.Tests
 
             // Dragging the box below the grid puts it there and closes the stack up.
             box.Top = 120;
-            Assert.Equal(new[] { 40, 75, 110, 145, 180, 215 }, new[] { comp, grid, box, link, stereo, ui }.Select(l => l.Top).ToArray());
+            Assert.Equal(new[] { 40, 75, 110, 145, 180, 215, 250 }, new[] { comp, grid, box, link, stereo, ui, editor }.Select(l => l.Top).ToArray());
 
             Assert.True(view.RemoveImageLayer(grid));
             Assert.False(view.RemoveImageLayer(grid));
             Assert.DoesNotContain(grid, view.Layers.Cast<object>());
             Assert.True(view.AddImageLayer(ref grid));
             Assert.Equal(grid, view.Layers[view.Layers.Count - 1]);
+            Assert.True(view.RemoveImageLayer(editor));
+            Assert.DoesNotContain(editor, view.Layers.Cast<object>());
             Assert.True(((NXImageLayerComposites)comp).ZoomFit());
             Assert.False(((NXImageLayerStereoComposites)stereo).ZoomFit());
+        }
+
+        [Fact]
+        public void AnObjectTheVectorEditorPutsInItsLayerReachesTheHostsCreatedHandler()
+        {
+            NXImageLayer layer = new NXImageLayerVectorEditor();
+            m_layer = layer;
+            NXImageView view = Show(new NXImageView());
+            Assert.True(view.AddImageLayer(ref layer));
+            NXImageLayerVectorEditor editor = (NXImageLayerVectorEditor)layer;
+            XvcObj created = null;
+            editor.OnObjectCreated += obj => { created = obj; return true; };
+
+            XvcObj inserted = editor.InsertNewOBJ(eXvcObjType.Polygon, new ArrayList { new XVertex3d(0, 0, 0), new XVertex3d(4, 0, 0), new XVertex3d(4, 3, 0) }, true);
+
+            XvcPolygon polygon = Assert.IsType<XvcPolygon>(created);
+            Assert.Equal(3, polygon.GetSize());
+            Assert.IsType<XvcPolygon>(inserted);
         }
 
         [Fact]

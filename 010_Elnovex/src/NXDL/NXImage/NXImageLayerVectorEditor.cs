@@ -7,10 +7,9 @@ using System.Runtime.ExceptionServices;
 using System.Security.Permissions ;
 using System.Windows.Forms;
 
-using Elnovex.XDL.BASE;
 using Elnovex.NXDL.NVC;
-using Elnovex.NXDL.Graphics;
 using Elnovex.XDL.VCE;
+using static Module1;
 
 namespace Elnovex.NXDL.NXImage
 {

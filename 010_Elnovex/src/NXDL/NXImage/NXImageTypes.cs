@@ -21,6 +21,45 @@ namespace Elnovex.NXDL.NXImage
 
     public delegate void NXImageLayerStereoCompoistes_Event_CursorInner(ref double img1PosX, ref double img1PosY, ref double img2PosX, ref double img2PosY);
 
+    public delegate bool NXImageLayerVectorEditor_Event_Edit(Elnovex.NXDL.NVC.XvcObj obj);
+
+    public delegate bool NXImageLayerVectorEditor_Event_EditOver(Elnovex.NXDL.NVC.XvcObj obj, bool value);
+
+    public delegate bool NXImageLayerVectorEditor_Event_MSG(NXImageLayerVectorEditor editor, ref Message msg);
+
+    public delegate bool NXImageLayerVectorEditor_Event_CreateBoundEnd(double minx, double miny, double maxx, double maxy);
+
+    /// <summary>
+    /// The vector editor's callbacks: the native object it hands on, or the message it sees.
+    /// </summary>
+    public unsafe delegate bool NXvcObjEditEventInner(Elnovex.XDL.XvcObj* pObj);
+
+    public unsafe delegate bool NXvcObjEditOverEventInner(Elnovex.XDL.XvcObj* pObj, bool value);
+
+    public delegate bool NXvcObjEditEventInner_MSG(ref Message msg);
+
+    public unsafe delegate bool NXvcTextBoxEditEventInner(Elnovex.XDL.XvcTextBox* pTextBox);
+
+    public delegate bool NXvcCreateBoundEndInner(double minx, double miny, double maxx, double maxy);
+
+    /// <summary>
+    /// The kinds of vector object (Elnovex.NXDL.NVC) the vector editor makes.
+    /// </summary>
+    public enum eXvcObjType
+    {
+        Point,
+        Line,
+        Polyline,
+        Polygon,
+        Rectangle,
+        Text,
+        TextBox,
+        MeasureDist,
+        MeasureArea,
+        MeasureAngle,
+        MeasurePoint
+    }
+
     /// <summary>
     /// The same values as the native view's stereo types and colour masks.
     /// </summary>
