@@ -6,8 +6,9 @@
 // binary, 3 x 3 filters, band math (expressions through System.Data), mask, index transform,
 // fusion, sharpening, enhancement, histogram matching, plateau equalization, GIS classes, land
 // cover, regions, rivers, change detection, supervised classification and clustering. The
-// sensor-model work (geocorrection, map conversion, epipolar images and DEMs, topographic model,
-// SAR slant to ground) is a plain stand-in: the output is the source's pixels, placed as the source.
+// sensor-model work (geocorrection, map conversion, epipolar images, topographic model, SAR slant
+// to ground, shadow enhancement) is a plain stand-in: the output is the source's pixels, placed as
+// the source; an epipolar DEM is flat at the predefined height.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,8 +2,8 @@
 // short Module1 names): the mosaic helper (files grouped by band count into mosaic managers; each
 // manager's band i is really merged from band i of its files over the rectangle that holds them
 // all, later files covering earlier ones except where a band's transparent value is; histogram
-// matching gives each later file the first one's mean and spread), the shadow-enhancement band and
-// the mask kept per file. Automatic GCP generation (XGenPMAG) is a plain stand-in: it keeps the
+// matching gives each later file the first one's mean and spread), the shadow-enhancement band's
+// block (its pixels: RS.Process.cs) and the mask's polygon mode (it holds no polygons). Automatic GCP generation (XGenPMAG) is a plain stand-in: it keeps the
 // control points and search range it is given, holds an empty image and reference band, and
 // generates no new points.
 using System;

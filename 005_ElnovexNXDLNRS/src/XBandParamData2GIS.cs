@@ -12,7 +12,7 @@ namespace Elnovex.NXDL.NRS
 	public class XBandParamData2GIS : XBandParamBase
 	{
 		/// <summary>
-		/// The list is get only and null unless something assigns it. Callers fill it in place.
+		/// The list is get only and starts empty. Callers fill it in place.
 		/// </summary>
 		private ArrayList	m_arrIntervalInfo = new ArrayList();	// Type : GISIntervalInfo
 		private bool		m_bCalcGISInfo;	// 간격 정보 계산 여부

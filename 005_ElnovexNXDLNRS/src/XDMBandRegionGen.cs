@@ -173,8 +173,7 @@ namespace Elnovex.NXDL.NRS
     public class XDMBandRegionGen : XDMBand
     {
         /// <summary>
-        /// Stays null after construction because nothing in this class assigns it, so GetInputParam
-        /// returns null.
+        /// Set by SetInputParam.
         /// </summary>
         private XBandParamRegionGen m_InputParam = null;
 
