@@ -5,8 +5,8 @@
 // corner and pixel sizes (ULX, ULY, XPIXELSIZE, YPIXELSIZE), the spatial reference as WKT (SR),
 // the SAR parameters (SAR) and the orbit (ORBIT: degree, count, then time, position and velocity
 // of each state vector). A TIFF without them is in pixel coordinates: the upper-left corner at
-// (0, rows), pixels 1 x 1. Statistics and overview (.xld) files are not made. No vector format
-// is read here.
+// (0, rows), pixels 1 x 1. Statistics and overview (.xld) files are not made. Vector files
+// (shapefiles) are read by XVectorIO itself (004), not here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -51,7 +51,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// XVectorIO's start: the stand-in has no vector format to register.
+    /// XVectorIO's start: XVectorIO reads its shapefiles itself, so there is nothing to register.
     /// </summary>
     internal static void InitVectorIO()
     {
