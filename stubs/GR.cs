@@ -2,10 +2,9 @@
 // Elnovex.XDL.GR.Native. A frame capture buffer holds real RGB, grayscale and position pixel
 // arrays of the size it is given; there is no OpenGL renderer here, so a capture leaves a blank
 // (zero) frame, texture names are only counted out, effects and text printers keep the state
-// they are given, and draw args map vertices through their view's mapping (none: unchanged).
-// LiveObjects counts the capture buffers, textures and text printers made and not yet deleted.
+// they are given, and draw args pass vertices through unchanged. LiveObjects counts the capture
+// buffers, textures and text printers made and not yet deleted.
 using System;
-using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace Elnovex.XDL.GR
@@ -72,17 +71,6 @@ namespace Elnovex.XDL.GR
         public bool Outline;
         public fixed char FaceName[32];
     }
-
-    /// <summary>
-    /// The base of every view's draw args: a GCHandle of the view's vertex mapping, as a virtual
-    /// function would be (Mono 6.8 cannot load fields of function-pointer types).
-    /// </summary>
-    public struct XDrawArgs
-    {
-        public IntPtr Vertex3d;
-    }
-
-    internal unsafe delegate void XDrawArgsVertex3dMap(void* pArgs, double* x, double* y, double* z);
 
     /// <summary>
     /// The base of every native render layer; the layers themselves are the views' types.
@@ -359,16 +347,11 @@ namespace Elnovex.XDL.GR
         }
 
         /// <summary>
-        /// Maps a vertex into the coordinates the view draws in, through the view's own mapping;
-        /// draw args with none keep the vertex as it is.
+        /// Maps a vertex into the coordinates the view draws in. With no renderer the view draws in
+        /// the coordinates it is given, so the vertex stays as it is.
         /// </summary>
         internal static void XDrawArgsVertex3d(void* pArgs, double* x, double* y, double* z)
         {
-            IntPtr map = ((XDrawArgs*)pArgs)->Vertex3d;
-            if (map != IntPtr.Zero)
-            {
-                ((XDrawArgsVertex3dMap)GCHandle.FromIntPtr(map).Target)(pArgs, x, y, z);
-            }
         }
     }
 }

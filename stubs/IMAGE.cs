@@ -6,17 +6,16 @@
 // reference, mouse options) and, each time it is invalidated, paints its window with GDI+: every
 // layer's composites (their display bits at the view's zoom and pan, between the layer's
 // back-buffer events), then the view's render event, in which the vertices the host draws
-// through XImageGraphics (window pixels, from the view's draw args) are joined by lines, and then
-// its render-end event. The engine hands wheel and key messages for its views to the views'
-// bridges and, where the host lets it, zooms one step (twice or half the scale) on the wheel.
-// Layers keep the settings given; grid, bound-box and UI layers draw nothing, and nothing here
-// edits with the mouse. A destroyed view's block stays, since draw args handed out point at it.
+// through XImageGraphics (window pixels) are joined by lines, and then its render-end event.
+// The engine hands wheel and key messages for its views to the views' bridges and, where the
+// host lets it, zooms one step (twice or half the scale) on the wheel. Layers keep the settings
+// given; grid, bound-box and UI layers draw nothing, and nothing here edits with the mouse. A
+// destroyed view's block is not freed.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Elnovex.NXDL.NXImage;
 using Elnovex.XDL;
@@ -116,11 +115,10 @@ namespace Elnovex.XDL.IMAGE
     }
 
     /// <summary>
-    /// A view's draw args: its mapping from world to window pixels.
+    /// A view's draw args.
     /// </summary>
     public unsafe struct XImageViewDrawArgs
     {
-        public XDrawArgs Base;
         public XImageView* View;
     }
 
@@ -192,7 +190,6 @@ namespace Elnovex.XDL.IMAGE
 
     public unsafe struct XImageView
     {
-        public XImageViewDrawArgs DrawArgs;
         public XCameraStateEarth Camera;
         /// <summary>
         /// Another view's camera this view follows, or null.
@@ -232,8 +229,6 @@ namespace Elnovex.XDL.IMAGE
         internal static XImageView* New(NXImageView view)
         {
             XImageView* p = (XImageView*)NativeHeap.Allocate((ulong)sizeof(XImageView));
-            p->DrawArgs.Base.Vertex3d = GCHandle.ToIntPtr(GCHandle.Alloc(new XDrawArgsVertex3dMap(MapVertex)));
-            p->DrawArgs.View = p;
             p->Camera.WorldPerScreenX = p->Camera.WorldPerScreenY = 1.0;
             p->SR = (CC.XSpatialReference*)NativeHeap.Allocate((ulong)sizeof(CC.XSpatialReference));
             p->BackgroundMapAlpha = p->BackgroundMapContrast = p->BackgroundMapBrightness = p->BackgroundMapSaturation = 1f;
@@ -244,22 +239,6 @@ namespace Elnovex.XDL.IMAGE
         private Size WindowSize
         {
             get { return State.View != null ? State.View.ClientSize : Size.Empty; }
-        }
-
-        /// <summary>
-        /// The draw args' mapping: a world point to the window pixel it shows at.
-        /// </summary>
-        private static void MapVertex(void* args, double* x, double* y, double* z)
-        {
-            XImageView* v = ((XImageViewDrawArgs*)args)->View;
-            Size size = v->WindowSize;
-            *x = (*x - v->Cam->CenterX) / v->Cam->WorldPerScreenX + size.Width / 2.0;
-            *y = size.Height / 2.0 - (*y - v->Cam->CenterY) / v->Cam->WorldPerScreenY;
-        }
-
-        public XImageViewDrawArgs* GetDrawArgs()
-        {
-            return &Self->DrawArgs;
         }
 
         public bool AddImageLayer(XImageLayerBase* layer)

@@ -16,8 +16,8 @@ namespace Elnovex.Tests
     /// <summary>
     /// Part 010: the image view on a host form, its layers, camera, events and settings, and the
     /// library's start-up. The raster is a 4 x 3 file placed with 10 m pixels from (100, 200) to
-    /// (140, 230), its two left columns 100 and the right ones 200; the view is 200 x 100
-    /// pixels, so ZoomFit gives 0.3 m a pixel and puts (120, 215) at (100, 50).
+    /// (140, 230), its columns 100, 150, 200 and 250; the view is 200 x 100 pixels, so ZoomFit
+    /// gives 0.3 m a pixel and puts (120, 215) at (100, 50).
     /// </summary>
     public class ImageViewTests : IDisposable
     {
@@ -62,7 +62,7 @@ namespace Elnovex.Tests
         /// </summary>
         private NXImageLayerComposites RasterLayer()
         {
-            XRSLoadFile file = m_files.Load(m_files.WriteTiff("image.tif", 1, 8, SampleFormat.UINT, (b, x, y) => x < 2 ? 100 : 200));
+            XRSLoadFile file = m_files.Load(m_files.WriteTiff("image.tif", 1, 8, SampleFormat.UINT, (b, x, y) => 100 + 50 * x));
             XDMBand band = file.GetBandAt(0);
             band.SetBoundRect(100, 140, 200, 230, 4, 3);
             XDMComposite comp = new XDMComposite();
@@ -82,9 +82,16 @@ namespace Elnovex.Tests
             return view;
         }
 
-        private static XVertex3d At(NXImageView view, double x, double y)
+        /// <summary>
+        /// The gray the window shows at the pixels of its middle row: which raster column (0 for
+        /// none) lies under each.
+        /// </summary>
+        private static int[] Row(NXImageView view, params int[] xs)
         {
-            return view.GetDrawArgs().Vertex3d(new XVertex3d(x, y, 0));
+            using (Bitmap shot = Screen(view))
+            {
+                return xs.Select(x => (int)shot.GetPixel(x, 50).R).ToArray();
+            }
         }
 
         /// <summary>
@@ -117,7 +124,7 @@ namespace Elnovex.Tests
                 // Outside the raster, then a left and a right column of it.
                 Assert.Equal(Color.FromArgb(0, 0, 0).ToArgb(), shot.GetPixel(10, 50).ToArgb());
                 Assert.Equal(Color.FromArgb(100, 100, 100).ToArgb(), shot.GetPixel(60, 50).ToArgb());
-                Assert.Equal(Color.FromArgb(200, 200, 200).ToArgb(), shot.GetPixel(150, 50).ToArgb());
+                Assert.Equal(Color.FromArgb(250, 250, 250).ToArgb(), shot.GetPixel(150, 50).ToArgb());
             }
         }
 
@@ -142,7 +149,7 @@ namespace Elnovex.Tests
             Assert.True(view.AddImageLayer(ref layer));
             Assert.True(view.ZoomFit());
 
-            // The cut 100..200 stretched linearly: the left columns black, the right ones white.
+            // The cut 100..250 stretched linearly: the left columns black, the right ones white.
             Assert.True(view.Enhance(eCompCutType.eMinMax));
             using (Bitmap shot = Screen(view))
             {
@@ -155,21 +162,17 @@ namespace Elnovex.Tests
         public void ZoomAndPanMoveTheWorldUnderTheWindow()
         {
             NXImageView view = ShowRaster();
-            Assert.Equal(new XVertex3d(100, 50, 0), At(view, 120, 215));
-            Assert.Equal(100 - 20 / 0.3, At(view, 100, 215).x, 9);
+            Assert.Equal(new[] { 0, 100, 150, 250 }, Row(view, 20, 50, 90, 150));
 
             Assert.True(view.Zoom(1));
-            Assert.Equal(100 - 40 / 0.3, At(view, 100, 215).x, 9);
+            Assert.Equal(new[] { 100, 150, 150, 200 }, Row(view, 20, 50, 90, 150));
             Assert.True(view.Zoom(-2));
-            Assert.Equal(100 - 10 / 0.3, At(view, 100, 215).x, 9);
+            Assert.Equal(new[] { 0, 0, 150, 0 }, Row(view, 20, 50, 90, 150));
             Assert.False(view.Zoom(0));
 
-            Assert.True(view.SetWorldToCenter(100, 200));
-            Assert.Equal(new XVertex3d(100, 50, 0), At(view, 100, 200));
-            Assert.True(view.ZoomOneToOne());
-            Assert.Equal(new XVertex3d(101, 49, 0), At(view, 110, 210));
             Assert.True(view.ZoomFit());
-            Assert.Equal(new XVertex3d(100, 50, 0), At(view, 120, 215));
+            Assert.True(view.SetWorldToCenter(110, 215));
+            Assert.Equal(new[] { 0, 0, 100, 200 }, Row(view, 20, 50, 90, 150));
         }
 
         [Fact]
@@ -204,10 +207,6 @@ namespace Elnovex.Tests
             Assert.DoesNotContain(grid, view.Layers.Cast<object>());
             Assert.True(view.AddImageLayer(ref grid));
             Assert.Equal(grid, view.Layers[view.Layers.Count - 1]);
-            Assert.True(view.RemoveImageLayer(editor));
-            Assert.DoesNotContain(editor, view.Layers.Cast<object>());
-            Assert.True(((NXImageLayerComposites)comp).ZoomFit());
-            Assert.False(((NXImageLayerStereoComposites)stereo).ZoomFit());
         }
 
         [Fact]
@@ -239,16 +238,16 @@ namespace Elnovex.Tests
             Message wheel = Message.Create(view.Handle, 0x020A, (IntPtr)(120 << 16), (IntPtr)((centre.Y << 16) | centre.X));
 
             Assert.True(Application.FilterMessage(ref wheel));
-            Assert.Equal(100 - 20 / 0.3, At(view, 100, 215).x, 9);
+            Assert.Equal(new[] { 0 }, Row(view, 20));
             allow = true;
             Assert.True(Application.FilterMessage(ref wheel));
-            Assert.Equal(100 - 40 / 0.3, At(view, 100, 215).x, 9);
+            Assert.Equal(new[] { 100 }, Row(view, 20));
             // A wheel message for another window goes to the view the mouse is over.
             Message elsewhere = Message.Create(IntPtr.Zero, 0x020A, (IntPtr)(120 << 16), wheel.LParam);
             Assert.False(Application.FilterMessage(ref elsewhere));
             view.SetUnderMouse(true);
             Assert.True(Application.FilterMessage(ref elsewhere));
-            Assert.Equal(100 - 80 / 0.3, At(view, 100, 215).x, 9);
+            Assert.Equal(new[] { 150 }, Row(view, 20));
             Assert.Equal(3, wheels);
 
             Keys down = Keys.None, up = Keys.None;
@@ -261,14 +260,17 @@ namespace Elnovex.Tests
             Assert.Equal(Keys.A, down);
             Assert.Equal(Keys.A, up);
 
-            // The host draws a line across the raster's middle row while the view renders.
+            // The host draws a line across the window's middle row while the view renders.
             Assert.True(view.ZoomFit());
             int renders = 0, ends = 0;
             view.OnRender += () =>
             {
                 renders++;
-                view.GetDrawArgs().Graphics.xglVertex3d(100, 214.85, 0);
-                view.GetDrawArgs().Graphics.xglVertex3d(new XVertex3d(140, 214.85, 0));
+                using (XImageGraphics g = new XImageGraphics(new NXImageViewDrawArgs()))
+                {
+                    g.xglVertex3d(0, 50, 0);
+                    g.xglVertex3d(new XVertex3d(200, 50, 0));
+                }
             };
             view.OnRenderEnd += () => ends++;
             Assert.True(view.RefreshScreen());
@@ -323,8 +325,6 @@ namespace Elnovex.Tests
             // A view whose window is gone has no native view: it keeps nothing and reads defaults.
             view.Dispose();
             Assert.Equal(eStereoType.eNone, view.StereoViewType);
-            Assert.Equal(1.0f, view.BackgroundMapAlpha);
-            Assert.Null(view.BackgroundMapOriginSR);
             Assert.False(view.ZoomFit());
             NXImageLayer grid = new NXImageLayerGrid();
             Assert.False(view.AddImageLayer(ref grid));

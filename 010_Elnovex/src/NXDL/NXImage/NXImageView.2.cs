@@ -7,8 +7,6 @@ namespace Elnovex.NXDL.NXImage
 {
     public partial class NXImageView
     {
-        private NXImageViewDrawArgs m_DrawArgs;
-
         /// <summary>
         /// The first view makes the shared engine; the engine then gives each view its native
         /// view on the view's window. A designer gets neither.
@@ -47,24 +45,6 @@ namespace Elnovex.NXDL.NXImage
                     base.Dispose(true);
                 }
             }
-        }
-
-        /// <summary>
-        /// The draw args of the native view: Vertex3d gives the window pixel a world point shows
-        /// at, and Graphics draws there while OnRender runs. Null without a native view.
-        /// </summary>
-        public unsafe NXImageViewDrawArgs GetDrawArgs()
-        {
-            if (m_pImageView == null)
-                return null;
-
-            if (m_DrawArgs == null)
-            {
-                m_DrawArgs = new NXImageViewDrawArgs();
-                m_DrawArgs.SetPtr(new IntPtr(m_pImageView->GetDrawArgs()));
-            }
-            GC.KeepAlive(this);
-            return m_DrawArgs;
         }
 
         /// <summary>
