@@ -33,10 +33,6 @@ namespace Elnovex.XDL
         internal double Radius;
         internal double Radius2;
         /// <summary>
-        /// The last measurement asked for; NoResult until then and after each change of points.
-        /// </summary>
-        internal double Result = NoResult;
-        /// <summary>
         /// A scene's nodes, in the order they were handed out, and the next ID.
         /// </summary>
         internal readonly List<int> Nodes = new List<int>();
@@ -73,7 +69,6 @@ namespace Elnovex.XDL
         internal int Add(params double[] v)
         {
             Points.Add(v);
-            Result = NoResult;
             return Points.Count - 1;
         }
 
@@ -82,7 +77,6 @@ namespace Elnovex.XDL
             if (i >= 0 && i <= Points.Count)
             {
                 Points.Insert(i, v);
-                Result = NoResult;
             }
         }
 
@@ -91,7 +85,6 @@ namespace Elnovex.XDL
             if (i >= 0 && i < Points.Count)
             {
                 Points[i] = v;
-                Result = NoResult;
             }
         }
 
@@ -100,14 +93,12 @@ namespace Elnovex.XDL
             if (i >= 0 && i < Points.Count)
             {
                 Points.RemoveAt(i);
-                Result = NoResult;
             }
         }
 
         internal void RemoveAll()
         {
             Points.Clear();
-            Result = NoResult;
         }
 
         /// <summary>
@@ -188,19 +179,6 @@ namespace Elnovex.XDL
                 double dot = u[0] * v[0] + u[1] * v[1] + u[2] * v[2];
                 return Math.Acos(Math.Max(-1.0, Math.Min(1.0, dot / (Norm(u) * Norm(v))))) * 180.0 / Math.PI;
             }
-        }
-
-        /// <summary>
-        /// A measurement: with bCalc false the last one (NoResult if the points changed since),
-        /// with bCalc true computed anew.
-        /// </summary>
-        internal double Measure(bool bCalc, Func<Shape, double> calc)
-        {
-            if (bCalc)
-            {
-                Result = calc(this);
-            }
-            return Result;
         }
     }
 }
@@ -523,11 +501,14 @@ namespace Elnovex.XDL.SCENE
             return Shape.Make((XscMeasureArea*)NativeHeap.Allocate(1024));
         }
 
+        /// <summary>
+        /// Computed from the points on each call, whatever bCalc asks.
+        /// </summary>
         public double GetResultArea(bool bCalc)
         {
             fixed (XscMeasureArea* p = &this)
             {
-                return Shape.Of(p).Measure(bCalc, s => s.Area);
+                return Shape.Of(p).Area;
             }
         }
     }
@@ -545,11 +526,14 @@ namespace Elnovex.XDL.SCENE
             return Shape.Make((XscMeasureDist*)NativeHeap.Allocate(1024));
         }
 
+        /// <summary>
+        /// Computed from the points on each call, whatever bCalc asks.
+        /// </summary>
         public double GetResultDistance(bool bCalc)
         {
             fixed (XscMeasureDist* p = &this)
             {
-                return Shape.Of(p).Measure(bCalc, s => s.Length);
+                return Shape.Of(p).Length;
             }
         }
     }
