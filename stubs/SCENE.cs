@@ -44,6 +44,17 @@ namespace Elnovex.XDL
             return NativeHeap.State<Shape>(p);
         }
 
+        /// <summary>
+        /// The state of the native struct that self is (a struct method's this).
+        /// </summary>
+        internal static Shape Of<T>(ref T self) where T : unmanaged
+        {
+            fixed (T* p = &self)
+            {
+                return Of(p);
+            }
+        }
+
         internal static T* Make<T>(T* p) where T : unmanaged
         {
             Of(p);
@@ -305,16 +316,7 @@ namespace Elnovex.XDL.SCENE
             return Shape.Make((XScene*)NativeHeap.Allocate(1024));
         }
 
-        private Shape State
-        {
-            get
-            {
-                fixed (XScene* p = &this)
-                {
-                    return Shape.Of(p);
-                }
-            }
-        }
+        private Shape State => Shape.Of(ref this);
 
         public int GetNextID()
         {
@@ -362,16 +364,7 @@ namespace Elnovex.XDL.SCENE
             return Shape.Make((XscPolygon*)NativeHeap.Allocate(1024));
         }
 
-        internal Shape State
-        {
-            get
-            {
-                fixed (XscPolygon* p = &this)
-                {
-                    return Shape.Of(p);
-                }
-            }
-        }
+        internal Shape State => Shape.Of(ref this);
 
         public void AddPoint(double x, double y, double z) { State.Add(x, y, z); }
 
@@ -402,16 +395,7 @@ namespace Elnovex.XDL.SCENE
             return Shape.Make((XscPrism*)NativeHeap.Allocate(1024));
         }
 
-        private Shape State
-        {
-            get
-            {
-                fixed (XscPrism* p = &this)
-                {
-                    return Shape.Of(p);
-                }
-            }
-        }
+        private Shape State => Shape.Of(ref this);
 
         public void AddPoint(double x, double y, double minH, double maxH) { State.Add(x, y, minH, maxH); }
 
@@ -481,10 +465,7 @@ namespace Elnovex.XDL.SCENE
 
         public void SetPoint(double x, double y, double z)
         {
-            fixed (XscSymbol* p = &this)
-            {
-                Shape.Of(p).Place(x, y, z);
-            }
+            Shape.Of(ref this).Place(x, y, z);
         }
     }
 
@@ -506,10 +487,7 @@ namespace Elnovex.XDL.SCENE
         /// </summary>
         public double GetResultArea(bool bCalc)
         {
-            fixed (XscMeasureArea* p = &this)
-            {
-                return Shape.Of(p).Area;
-            }
+            return Shape.Of(ref this).Area;
         }
     }
 
@@ -531,10 +509,7 @@ namespace Elnovex.XDL.SCENE
         /// </summary>
         public double GetResultDistance(bool bCalc)
         {
-            fixed (XscMeasureDist* p = &this)
-            {
-                return Shape.Of(p).Length;
-            }
+            return Shape.Of(ref this).Length;
         }
     }
 }
