@@ -121,14 +121,9 @@ namespace Elnovex.XDL
             Add(v);
         }
 
-        private static double[] Diff(double[] a, double[] b)
+        private static NXDL.XVertex3d V(double[] a)
         {
-            return new[] { a[0] - b[0], a[1] - b[1], a[2] - b[2] };
-        }
-
-        private static double Norm(double[] d)
-        {
-            return Math.Sqrt(d[0] * d[0] + d[1] * d[1] + d[2] * d[2]);
+            return new NXDL.XVertex3d(a[0], a[1], a[2]);
         }
 
         /// <summary>
@@ -141,7 +136,7 @@ namespace Elnovex.XDL
                 double sum = 0.0;
                 for (int i = 1; i < Points.Count; i++)
                 {
-                    sum += Norm(Diff(Points[i], Points[i - 1]));
+                    sum += (V(Points[i]) - V(Points[i - 1])).Length;
                 }
                 return sum;
             }
@@ -155,16 +150,16 @@ namespace Elnovex.XDL
         {
             get
             {
-                double[] n = new double[3];
+                NXDL.XVertex3d n = new NXDL.XVertex3d(0.0, 0.0, 0.0);
                 for (int i = 0; i < Points.Count; i++)
                 {
                     double[] a = Points[i];
                     double[] b = Points[(i + 1) % Points.Count];
-                    n[0] += (a[1] - b[1]) * (a[2] + b[2]);
-                    n[1] += (a[2] - b[2]) * (a[0] + b[0]);
-                    n[2] += (a[0] - b[0]) * (a[1] + b[1]);
+                    n.x += (a[1] - b[1]) * (a[2] + b[2]);
+                    n.y += (a[2] - b[2]) * (a[0] + b[0]);
+                    n.z += (a[0] - b[0]) * (a[1] + b[1]);
                 }
-                return Points.Count < 3 ? 0.0 : Norm(n) / 2.0;
+                return Points.Count < 3 ? 0.0 : n.Length / 2.0;
             }
         }
 
@@ -181,14 +176,14 @@ namespace Elnovex.XDL
                 {
                     return NoResult;
                 }
-                double[] u = Diff(Points[0], Points[1]);
-                double[] v = Diff(Points[2], Points[1]);
+                NXDL.XVertex3d u = V(Points[0]) - V(Points[1]);
+                NXDL.XVertex3d v = V(Points[2]) - V(Points[1]);
                 CC.XSpatialReference* sr = (CC.XSpatialReference*)Get<IntPtr>("SR").ToPointer();
                 double k = sr != null && CC.CcNative.SRIsGeographic(sr) ? Math.Cos(Points[1][1] * Math.PI / 180.0) : 1.0;
-                u[0] *= k;
-                v[0] *= k;
-                double dot = u[0] * v[0] + u[1] * v[1] + u[2] * v[2];
-                return Math.Acos(Math.Max(-1.0, Math.Min(1.0, dot / (Norm(u) * Norm(v))))) * 180.0 / Math.PI;
+                u.x *= k;
+                v.x *= k;
+                double dot = NXDL.XVertex3d.dotProduct(u, v);
+                return Math.Acos(Math.Max(-1.0, Math.Min(1.0, dot / (u.Length * v.Length)))) * 180.0 / Math.PI;
             }
         }
     }
