@@ -109,7 +109,12 @@ internal unsafe partial class Module1
     /// <summary>
     /// The sizes of the native objects, by eXvcObjType.
     /// </summary>
-    private static readonly ulong[] s_XvcObjSizes = { 0x548, 0x3a0, 0x360, 0x3b8, 0x3a0, 0x3d8, 0x460, 0x3d8, 0x3e8, 0x410, 0x3b8 };
+    private static readonly ulong[] s_XvcObjSizes =
+    {
+        (ulong)sizeof(XvcPoint), (ulong)sizeof(XvcLine), (ulong)sizeof(XvcPolyline), (ulong)sizeof(XvcPolygon),
+        (ulong)sizeof(XvcRectangle), (ulong)sizeof(XvcText), (ulong)sizeof(XvcTextBox), (ulong)sizeof(XvcMeasureDist),
+        (ulong)sizeof(XvcMeasureArea), (ulong)sizeof(XvcMeasureAngle), (ulong)sizeof(XvcMeasurePoint)
+    };
 
     private static VectorEditorState Editor(void* p) => VectorEditorState.Of(p);
 
