@@ -151,6 +151,16 @@ namespace Elnovex.XDL.IMAGE
             return NativeHeap.State<ImageLayerState>(p);
         }
 
+        /// <summary>
+        /// Frees what the layer owns (its composite managers, the stereo right one), as the layer
+        /// is deleted.
+        /// </summary>
+        internal virtual unsafe void Release()
+        {
+            Managers.ForEach(m => NativeHeap.Free((void*)m));
+            NativeHeap.Free((void*)Right);
+        }
+
         internal bool Lock()
         {
             Locks++;
@@ -730,10 +740,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void DeleteImageLayer(XImageLayerBase* layer)
     {
-        ImageLayerState state = ImageLayerState.Of(layer);
-        (state as Elnovex.XDL.VCE.VectorEditorState)?.FreeAll();
-        state.Managers.Add(state.Right);
-        state.Managers.ForEach(m => NativeHeap.Free((void*)m));
+        ImageLayerState.Of(layer).Release();
         NativeHeap.Free(layer);
     }
 

@@ -83,11 +83,12 @@ namespace Elnovex.XDL.VCE
         }
 
         /// <summary>
-        /// Frees the objects in the layer and those it could redo, as the layer is deleted.
+        /// Frees the objects in the layer and those it could redo, then what every layer owns.
         /// </summary>
-        internal void FreeAll()
+        internal override void Release()
         {
             Free(Objects.Concat(Redo));
+            base.Release();
         }
 
         internal unsafe void Free(IEnumerable<IntPtr> objs)
