@@ -37,7 +37,7 @@ namespace Elnovex.Tests
             return bands;
         }
 
-        private static XDMComposite GrayOf(XDMBand band)
+        internal static XDMComposite GrayOf(XDMBand band)
         {
             XDMComposite comp = new XDMComposite();
             comp.Mode = eCompMode.COMP_GRAY;

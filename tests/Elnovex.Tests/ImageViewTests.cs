@@ -65,9 +65,7 @@ namespace Elnovex.Tests
             XRSLoadFile file = m_files.Load(m_files.WriteTiff("image.tif", 1, 8, SampleFormat.UINT, (b, x, y) => 100 + 50 * x));
             XDMBand band = file.GetBandAt(0);
             band.SetBoundRect(100, 140, 200, 230, 4, 3);
-            XDMComposite comp = new XDMComposite();
-            comp.Mode = eCompMode.COMP_GRAY;
-            comp.SetBand(ref band, 0);
+            XDMComposite comp = CompositeTests.GrayOf(band);
             NXImageLayerComposites layer = new NXImageLayerComposites();
             Assert.True(layer.GetXDMCompManager().AddXDMComposite(ref comp));
             return layer;

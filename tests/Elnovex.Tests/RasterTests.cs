@@ -27,7 +27,7 @@ namespace Elnovex.Tests
             Directory.Delete(m_dir, true);
         }
 
-        private static double Pixel(int band, int x, int y)
+        internal static double Pixel(int band, int x, int y)
         {
             return band * 100 + y * 10 + x;
         }
@@ -37,7 +37,7 @@ namespace Elnovex.Tests
         /// </summary>
         internal string WriteTiff(string name, int bands, int bits, SampleFormat format, Func<int, int, int, double> pixel)
         {
-            string path = Path.Combine(m_dir, name);
+            string path = PathOf(name);
             using (Tiff tif = Tiff.Open(path, "w"))
             {
                 tif.SetField(TiffTag.IMAGEWIDTH, 4);
@@ -70,6 +70,11 @@ namespace Elnovex.Tests
             return path;
         }
 
+        internal string PathOf(string name)
+        {
+            return Path.Combine(m_dir, name);
+        }
+
         internal XRSLoadFile Load(string path)
         {
             string error;
@@ -95,9 +100,9 @@ namespace Elnovex.Tests
             return save;
         }
 
-        private XRSLoadFile ExportAndLoad(XRSSaveFile save, string name)
+        internal XRSLoadFile ExportAndLoad(XRSSaveFile save, string name)
         {
-            string path = Path.Combine(m_dir, name);
+            string path = PathOf(name);
             string error;
             Assert.True(m_io.Export(ref save, path, "GTiff", out error, null), error);
             return Load(path);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Elnovex.NXDL;
 using Elnovex.NXDL.NCC;
 using Elnovex.NXDL.NGR;
@@ -19,8 +18,16 @@ namespace Elnovex.Tests
     /// (004). Where a wrapper has no getter, what the native object keeps is read from it
     /// (Shape); Shape.Live counts the scene and vector objects not yet freed.
     /// </summary>
-    public unsafe class SceneVectorTests
+    public unsafe class SceneVectorTests : IDisposable
     {
+        // The temp folder the vector file is written to.
+        private readonly RasterTests m_files = new RasterTests();
+
+        public void Dispose()
+        {
+            m_files.Dispose();
+        }
+
         private static double[] At(XscObj obj, int i)
         {
             return Shape.Of(obj.m_pObj).Points[i];
@@ -253,7 +260,7 @@ namespace Elnovex.Tests
         [Fact]
         public void VectorFileLoadsIntoObjectsWithItsSpatialReference()
         {
-            string path = Path.Combine(Path.GetTempPath(), "elnovex_vc_" + Guid.NewGuid().ToString("N") + ".shp");
+            string path = m_files.PathOf("square.shp");
             XSpatialReference wgs84 = new XSpatialReference();
             wgs84.importFromEPSG(4326);
             string wkt = string.Empty;
@@ -291,10 +298,6 @@ namespace Elnovex.Tests
             io.Dispose();
             utm.Dispose();
             wgs84.Dispose();
-            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + ".*"))
-            {
-                File.Delete(file);
-            }
         }
     }
 }
