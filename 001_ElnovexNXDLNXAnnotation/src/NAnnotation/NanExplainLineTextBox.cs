@@ -47,10 +47,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         /// </summary>
         public void Set(double x1, double y1, double z1, double x2, double y2, double z2)
         {
-            while (NPolyline.Vertices.Count > 0)
-                NPolyline.RemoveVertexAt(NPolyline.Vertices.Count - 1);
-            NPolyline.AddVertex(new XVertex3d(x1, y1, z1));
-            NPolyline.AddVertex(new XVertex3d(x2, y2, z2));
+            NPolyline.RemoveVertexAll();
+            NPolyline.AddVertex(x1, y1, z1);
+            NPolyline.AddVertex(x2, y2, z2);
             NText.Set(x2, y2, z2, x2, y2, z2);
             CalcRange();
         }
