@@ -61,10 +61,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamData2GIS param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamData2GIS GetInputParam()
@@ -338,10 +335,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamEnhance param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		/// <summary>
@@ -566,10 +560,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamEpipolar param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamEpipolar GetInputParam()
@@ -898,10 +889,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamEpipolarDEM param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamEpipolarDEM GetInputParam()
@@ -1117,10 +1105,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamHDRC param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamHDRC GetInputParam()
@@ -1332,10 +1317,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamHM param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamHM GetInputParam()

@@ -56,10 +56,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamTileMerge param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamTileMerge GetInputParam()
@@ -263,10 +260,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamTopoModel param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamTopoModel GetInputParam()
@@ -825,10 +819,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParamUnSuperClass param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamUnSuperClass GetInputParam()

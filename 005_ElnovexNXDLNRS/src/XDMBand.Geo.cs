@@ -92,14 +92,17 @@ namespace Elnovex.NXDL.NRS
 		}
 
 		/// <summary>
-		/// Hands a processing band its parameters (the SetInputParam of each band class); false
-		/// without parameters, without a native band, or when a source the processing needs is
-		/// missing.
+		/// Hands a processing band its parameters (the SetInputParam of each band class) and,
+		/// once they are bound, keeps them in <paramref name="stored"/>; false (leaving
+		/// <paramref name="stored"/> as it was) without parameters, without a native band, or
+		/// when a source the processing needs is missing.
 		/// </summary>
-		protected unsafe bool BindInputParam(XBandParamBase param)
+		protected unsafe bool BindInputParam<T>(T param, ref T stored) where T : XBandParamBase
 		{
 			bool bound = param != null && m_pBand != null && global::Module1.SetBandParam(m_pBand, param);
 			GC.KeepAlive(this);
+			if (bound)
+				stored = param;
 			return bound;
 		}
 

@@ -63,10 +63,7 @@ namespace Elnovex.NXDL.NRS
 
 		public bool SetInputParam(ref XBandParam2DMem param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParam2DMem GetInputParam()

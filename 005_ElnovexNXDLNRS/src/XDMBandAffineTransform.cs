@@ -61,10 +61,7 @@ namespace Elnovex.NXDL.NRS
 		
 		public bool SetInputParam(ref XBandParamAffineTransform param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		/// <summary>

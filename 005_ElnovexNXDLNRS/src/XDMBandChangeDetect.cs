@@ -75,10 +75,7 @@ namespace Elnovex.NXDL.NRS
 		
 		public bool SetInputParam(ref XBandParamChangeDetect param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamChangeDetect GetInputParam()

@@ -72,10 +72,7 @@ namespace Elnovex.NXDL.NRS
 		
 		public bool SetInputParam(ref XBandParamData2Binary param)
 		{
-			if (!BindInputParam(param))
-				return false;
-			m_InputParam = param;
-			return true;
+			return BindInputParam(param, ref m_InputParam);
 		}
 
 		public XBandParamData2Binary GetInputParam()

@@ -45,10 +45,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamFusion param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public XBandParamFusion GetInputParam()

@@ -55,10 +55,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamGeoCorrect param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public unsafe XBandParamGeoCorrect GetInputParam()

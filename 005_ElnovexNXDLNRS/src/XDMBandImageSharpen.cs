@@ -93,10 +93,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamImageSharpen param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public XBandParamImageSharpen GetInputParam()

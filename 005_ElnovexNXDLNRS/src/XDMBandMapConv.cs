@@ -42,10 +42,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamMapConv param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public XBandParamMapConv GetInputParam()

@@ -101,10 +101,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamMask param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public XBandParamMask GetInputParam()

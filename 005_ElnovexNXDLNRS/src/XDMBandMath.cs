@@ -70,10 +70,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamMath param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         /// <summary>

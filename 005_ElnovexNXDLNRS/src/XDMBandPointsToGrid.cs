@@ -47,10 +47,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamPointsToGrid param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public XBandParamPointsToGrid GetInputParam()

@@ -215,10 +215,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamRegionGen param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public unsafe XBandParamRegionGen GetInputParam()

@@ -205,10 +205,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamResize param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public unsafe XBandParamResize GetInputParam()

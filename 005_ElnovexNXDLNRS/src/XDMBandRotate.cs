@@ -166,10 +166,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamRotate param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public unsafe XBandParamRotate GetInputParam()

@@ -194,10 +194,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamSpatialFilter param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public unsafe XBandParamSpatialFilter GetInputParam()

@@ -502,10 +502,7 @@ namespace Elnovex.NXDL.NRS
 
         public bool SetInputParam(ref XBandParamSuperClass param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public XBandParamSuperClass GetInputParam()

@@ -48,10 +48,7 @@ namespace Elnovex.NXDL.NRSEX
 
         public bool SetInputParam(ref XBandParamMosaicLT param)
         {
-            if (!BindInputParam(param))
-                return false;
-            m_InputParam = param;
-            return true;
+            return BindInputParam(param, ref m_InputParam);
         }
 
         public XBandParamMosaicLT GetInputParam()
