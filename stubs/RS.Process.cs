@@ -315,16 +315,26 @@ internal unsafe partial class Module1
         }
     }
 
-    private static bool InPolygons(IEnumerable polygons, double x, double y)
+    /// <summary>
+    /// Whether (x, y) lies in one of the polygons, by the even-odd rule, trying them in order.
+    /// regions holds the polygons' regions built so far for one mask computation: a polygon's
+    /// region is built the first time a point reaches it and reused for the points after.
+    /// </summary>
+    private static bool InPolygons(IEnumerable polygons, List<RsRoi> regions, double x, double y)
     {
+        int i = 0;
         foreach (object polygon in polygons ?? new ArrayList())
         {
-            RsRoi roi = new RsRoi();
-            foreach (object v in (IEnumerable)polygon)
+            if (i == regions.Count)
             {
-                roi.Vertices.Add(v is XVertex3d ? new[] { ((XVertex3d)v).x, ((XVertex3d)v).y } : new[] { ((XVertex2d)v).x, ((XVertex2d)v).y });
+                RsRoi roi = new RsRoi();
+                foreach (object v in (IEnumerable)polygon)
+                {
+                    roi.Vertices.Add(v is XVertex3d ? new[] { ((XVertex3d)v).x, ((XVertex3d)v).y } : new[] { ((XVertex2d)v).x, ((XVertex2d)v).y });
+                }
+                regions.Add(roi);
             }
-            if (roi.Contains(x, y))
+            if (regions[i++].Contains(x, y))
             {
                 return true;
             }
@@ -439,9 +449,10 @@ internal unsafe partial class Module1
             case N.XBandParamMask p:
             {
                 RsBand s = Source(p.SrcBand);
+                List<RsRoi> regions = new List<RsRoi>();
                 return Map(o, s, (x, y) =>
                 {
-                    bool inside = InPolygons(p.ListMaskPolygon, s.ULX + (x + 0.5) * s.XPixelSize, s.ULY - (y + 0.5) * s.YPixelSize);
+                    bool inside = InPolygons(p.ListMaskPolygon, regions, s.ULX + (x + 0.5) * s.XPixelSize, s.ULY - (y + 0.5) * s.YPixelSize);
                     return inside == (p.MaskPolygonMode == N.eMaskPolygonMode.MaskInside) ? p.BlankValue : s[x, y];
                 });
             }
