@@ -917,21 +917,13 @@ internal unsafe partial class Module1
         {
             return double.MaxValue;
         }
-        double d2 = 0;
-        if (s.Inverse != null)
-        {
-            for (int i = 0; i < v.Length; i++)
-            {
-                for (int j = 0; j < v.Length; j++)
-                {
-                    d2 += (v[i] - s.Mean[i]) * s.Inverse[i, j] * (v[j] - s.Mean[j]);
-                }
-            }
-        }
         switch (p)
         {
             case N.XBandParamSuperClassMinDist m:
-                return Distance(v, s.Mean) > m.MaximumDist ? double.MaxValue : Distance(v, s.Mean);
+            {
+                double distance = Distance(v, s.Mean);
+                return distance > m.MaximumDist ? double.MaxValue : distance;
+            }
             case N.XBandParamSuperClassParallel m:
                 for (int i = 0; i < v.Length; i++)
                 {
@@ -942,16 +934,39 @@ internal unsafe partial class Module1
                 }
                 return m.UseMinDist ? Distance(v, s.Mean) : index;
             case N.XBandParamSuperClassMahalanobis m:
-                return s.Inverse == null || Math.Sqrt(d2) > m.MaximumDist ? double.MaxValue : d2;
+            {
+                if (s.Inverse == null)
+                {
+                    return double.MaxValue;
+                }
+                double d2 = SquaredMahalanobis(s, v);
+                return Math.Sqrt(d2) > m.MaximumDist ? double.MaxValue : d2;
+            }
             case N.XBandParamSuperClassMaxLike m:
                 double prior = index < m.PriorProbability.Count ? Convert.ToDouble(m.PriorProbability[index]) : 1.0;
-                return s.Inverse == null || s.Det <= 0 || prior <= 0 ? double.MaxValue : 0.5 * Math.Log(s.Det) + 0.5 * d2 - Math.Log(prior);
+                return s.Inverse == null || s.Det <= 0 || prior <= 0 ? double.MaxValue : 0.5 * Math.Log(s.Det) + 0.5 * SquaredMahalanobis(s, v) - Math.Log(prior);
             case N.XBandParamSuperClassSpecAngle m:
                 double angle = Angle(v, s.Mean);
                 return m.MaxSpecAngle != null && m.MaxSpecAngle.rad > 0 && angle > m.MaxSpecAngle.rad ? double.MaxValue : angle;
             default:
                 return Distance(v, s.Mean);
         }
+    }
+
+    /// <summary>
+    /// (v - mean) times the inverse covariance times (v - mean); the signature has an inverse.
+    /// </summary>
+    private static double SquaredMahalanobis(Signature s, double[] v)
+    {
+        double d2 = 0;
+        for (int i = 0; i < v.Length; i++)
+        {
+            for (int j = 0; j < v.Length; j++)
+            {
+                d2 += (v[i] - s.Mean[i]) * s.Inverse[i, j] * (v[j] - s.Mean[j]);
+            }
+        }
+        return d2;
     }
 
     // ---- clustering ----
