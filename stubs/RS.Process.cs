@@ -995,15 +995,17 @@ internal unsafe partial class Module1
         bool sequential = param.Method == N.eUnSuperClassMethod.Sequential;
         if (!sequential)
         {
-            RsBand[] b = bands;
+            double[] min = new double[bands.Length], max = new double[bands.Length];
+            for (int i = 0; i < bands.Length; i++)
+            {
+                MinMax(bands[i], out min[i], out max[i]);
+            }
             for (int c = 0; c < k; c++)
             {
-                double[] centre = new double[b.Length];
-                for (int i = 0; i < b.Length; i++)
+                double[] centre = new double[bands.Length];
+                for (int i = 0; i < bands.Length; i++)
                 {
-                    double min, max;
-                    MinMax(b[i], out min, out max);
-                    centre[i] = min + (max - min) * (c + 0.5) / k;
+                    centre[i] = min[i] + (max[i] - min[i]) * (c + 0.5) / k;
                 }
                 centres.Add(centre);
             }
@@ -1025,9 +1027,10 @@ internal unsafe partial class Module1
                     double bestD = double.MaxValue;
                     for (int c = 0; c < centres.Count; c++)
                     {
-                        if (Distance(v, centres[c]) < bestD)
+                        double d = Distance(v, centres[c]);
+                        if (d < bestD)
                         {
-                            bestD = Distance(v, centres[c]);
+                            bestD = d;
                             best = c;
                         }
                     }
