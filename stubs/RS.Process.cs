@@ -505,10 +505,10 @@ internal unsafe partial class Module1
                 {
                     return false;
                 }
-                double ms = Mean(s), mr = Mean(r), ss = Spread(s, ms), sr = Spread(r, mr);
+                Func<double, double> matching = Matching(s, r);
                 return Map(o, s, (x, y) =>
                 {
-                    double v = mr + (s[x, y] - ms) * (ss > 0 ? sr / ss : 1);
+                    double v = matching(s[x, y]);
                     return p.MaxOut > p.MinOut ? Math.Max(p.MinOut, Math.Min(p.MaxOut, v)) : v;
                 });
             }
@@ -638,6 +638,16 @@ internal unsafe partial class Module1
             sum += (v - mean) * (v - mean);
         }
         return s.Pixels.Length == 0 ? 0 : Math.Sqrt(sum / s.Pixels.Length);
+    }
+
+    /// <summary>
+    /// Histogram matching: the map that gives values of s the mean and spread of r (a spread of
+    /// s of 0 keeps the distances from the mean).
+    /// </summary>
+    private static Func<double, double> Matching(RsBand s, RsBand r)
+    {
+        double ms = Mean(s), mr = Mean(r), ss = Spread(s, ms), sr = Spread(r, mr);
+        return v => mr + (v - ms) * (ss > 0 ? sr / ss : 1);
     }
 
     private static double[] Vector(RsBand[] bands, int x, int y)

@@ -152,12 +152,12 @@ internal unsafe partial class Module1
     /// </summary>
     private static RsBand Matched(RsBand b, RsBand reference)
     {
-        double mb = Mean(b), mr = Mean(reference), sb = Spread(b, mb), sr = Spread(reference, mr);
+        Func<double, double> matching = Matching(b, reference);
         RsBand copy = new RsBand { XSize = b.XSize, YSize = b.YSize, DataType = b.DataType, Pixels = new double[b.Pixels.Length] };
         copy.Place(b.ULX, b.ULY, b.XPixelSize, b.YPixelSize);
         for (int i = 0; i < copy.Pixels.Length; i++)
         {
-            copy.Pixels[i] = mr + (b.Pixels[i] - mb) * (sb > 0 ? sr / sb : 1);
+            copy.Pixels[i] = matching(b.Pixels[i]);
         }
         return copy;
     }
