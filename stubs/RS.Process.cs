@@ -523,7 +523,7 @@ internal unsafe partial class Module1
                 RsBand s = Source(p.SrcBand);
                 return Map(o, s, (x, y) =>
                 {
-                    foreach (N.XBandParamData2GIS_IntervalInfo info in p.ArrInvtervalInfo ?? new ArrayList())
+                    foreach (N.XBandParamData2GIS_IntervalInfo info in p.ArrInvtervalInfo)
                     {
                         if (s[x, y] >= info.Min && s[x, y] <= info.Max)
                         {
