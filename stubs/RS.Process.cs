@@ -1280,6 +1280,11 @@ internal unsafe partial class Module1
     internal static bool IsHdrReady(XDMBandHDRC* p, Elnovex.XDL.XThread* thd) => RsProcess.Of(p).Done;
 
     /// <summary>
+    /// The column and row offsets of a pixel's four neighbours: right, left, below, above.
+    /// </summary>
+    private static readonly int[][] FourNeighbours = { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } };
+
+    /// <summary>
     /// GenerateRegions: the 4-connected areas of values in ValidAreaMin..ValidAreaMax, numbered 1,
     /// 2, ... from the top left; areas outside FilterAreaMin..FilterAreaMax pixels (where set) and
     /// other pixels are 0.
@@ -1305,7 +1310,7 @@ internal unsafe partial class Module1
             for (int a = 0; a < area.Count; a++)
             {
                 int x = area[a] % o.XSize, y = area[a] / o.XSize;
-                foreach (int[] d in new[] { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } })
+                foreach (int[] d in FourNeighbours)
                 {
                     int nx = x + d[0], ny = y + d[1], j = ny * o.XSize + nx;
                     if (nx >= 0 && ny >= 0 && nx < o.XSize && ny < o.YSize && o.Pixels[j] == 0 && s.Pixels[j] >= param.ValidAreaMin && s.Pixels[j] <= param.ValidAreaMax)
