@@ -4,6 +4,7 @@
 // one place where other stand-ins read or fill a band. Module1's band functions give the meaning
 // their managed callers give them, whatever their names say.
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Elnovex.XDL;
 using Elnovex.XDL.CC;
@@ -91,6 +92,23 @@ namespace Elnovex.XDL.RS
             set
             {
                 Pixels[y * XSize + x] = value;
+            }
+        }
+
+        /// <summary>
+        /// The world rectangle the bands cover together; with no band, minx and miny stay
+        /// double.MaxValue and maxx and maxy double.MinValue.
+        /// </summary>
+        internal static void Cover(IEnumerable<RsBand> bands, out double minx, out double miny, out double maxx, out double maxy)
+        {
+            minx = miny = double.MaxValue;
+            maxx = maxy = double.MinValue;
+            foreach (RsBand b in bands)
+            {
+                minx = Math.Min(minx, b.ULX);
+                maxx = Math.Max(maxx, b.ULX + b.XSize * b.XPixelSize);
+                miny = Math.Min(miny, b.ULY - b.YSize * b.YPixelSize);
+                maxy = Math.Max(maxy, b.ULY);
             }
         }
 

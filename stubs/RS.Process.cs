@@ -284,14 +284,8 @@ internal unsafe partial class Module1
         {
             return;
         }
-        double minx = double.MaxValue, maxx = double.MinValue, miny = double.MaxValue, maxy = double.MinValue;
-        foreach (RsBand b in bands)
-        {
-            minx = Math.Min(minx, b.ULX);
-            maxx = Math.Max(maxx, b.ULX + b.XSize * b.XPixelSize);
-            maxy = Math.Max(maxy, b.ULY);
-            miny = Math.Min(miny, b.ULY - b.YSize * b.YPixelSize);
-        }
+        double minx, miny, maxx, maxy;
+        RsBand.Cover(bands, out minx, out miny, out maxx, out maxy);
         RsBand first = bands[0];
         Output(o, first, (int)Math.Round((maxx - minx) / first.XPixelSize), (int)Math.Round((maxy - miny) / first.YPixelSize));
         o.Place(minx, maxy, first.XPixelSize, first.YPixelSize);
