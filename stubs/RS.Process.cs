@@ -284,14 +284,8 @@ internal unsafe partial class Module1
         {
             return;
         }
-        double minx = double.MaxValue, maxx = double.MinValue, miny = double.MaxValue, maxy = double.MinValue;
-        foreach (RsBand b in bands)
-        {
-            minx = Math.Min(minx, b.ULX);
-            maxx = Math.Max(maxx, b.ULX + b.XSize * b.XPixelSize);
-            maxy = Math.Max(maxy, b.ULY);
-            miny = Math.Min(miny, b.ULY - b.YSize * b.YPixelSize);
-        }
+        double minx, miny, maxx, maxy;
+        RsBand.Cover(bands, out minx, out miny, out maxx, out maxy);
         RsBand first = bands[0];
         Output(o, first, (int)Math.Round((maxx - minx) / first.XPixelSize), (int)Math.Round((maxy - miny) / first.YPixelSize));
         o.Place(minx, maxy, first.XPixelSize, first.YPixelSize);
@@ -315,16 +309,26 @@ internal unsafe partial class Module1
         }
     }
 
-    private static bool InPolygons(IEnumerable polygons, double x, double y)
+    /// <summary>
+    /// Whether (x, y) lies in one of the polygons, by the even-odd rule, trying them in order.
+    /// regions holds the polygons' regions built so far for one mask computation: a polygon's
+    /// region is built the first time a point reaches it and reused for the points after.
+    /// </summary>
+    private static bool InPolygons(IEnumerable polygons, List<RsRoi> regions, double x, double y)
     {
+        int i = 0;
         foreach (object polygon in polygons ?? new ArrayList())
         {
-            RsRoi roi = new RsRoi();
-            foreach (object v in (IEnumerable)polygon)
+            if (i == regions.Count)
             {
-                roi.Vertices.Add(v is XVertex3d ? new[] { ((XVertex3d)v).x, ((XVertex3d)v).y } : new[] { ((XVertex2d)v).x, ((XVertex2d)v).y });
+                RsRoi roi = new RsRoi();
+                foreach (object v in (IEnumerable)polygon)
+                {
+                    roi.Vertices.Add(v is XVertex3d ? new[] { ((XVertex3d)v).x, ((XVertex3d)v).y } : new[] { ((XVertex2d)v).x, ((XVertex2d)v).y });
+                }
+                regions.Add(roi);
             }
-            if (roi.Contains(x, y))
+            if (regions[i++].Contains(x, y))
             {
                 return true;
             }
@@ -439,9 +443,10 @@ internal unsafe partial class Module1
             case N.XBandParamMask p:
             {
                 RsBand s = Source(p.SrcBand);
+                List<RsRoi> regions = new List<RsRoi>();
                 return Map(o, s, (x, y) =>
                 {
-                    bool inside = InPolygons(p.ListMaskPolygon, s.ULX + (x + 0.5) * s.XPixelSize, s.ULY - (y + 0.5) * s.YPixelSize);
+                    bool inside = InPolygons(p.ListMaskPolygon, regions, s.ULX + (x + 0.5) * s.XPixelSize, s.ULY - (y + 0.5) * s.YPixelSize);
                     return inside == (p.MaskPolygonMode == N.eMaskPolygonMode.MaskInside) ? p.BlankValue : s[x, y];
                 });
             }
@@ -494,10 +499,10 @@ internal unsafe partial class Module1
                 {
                     return false;
                 }
-                double ms = Mean(s), mr = Mean(r), ss = Spread(s, ms), sr = Spread(r, mr);
+                Func<double, double> matching = Matching(s, r);
                 return Map(o, s, (x, y) =>
                 {
-                    double v = mr + (s[x, y] - ms) * (ss > 0 ? sr / ss : 1);
+                    double v = matching(s[x, y]);
                     return p.MaxOut > p.MinOut ? Math.Max(p.MinOut, Math.Min(p.MaxOut, v)) : v;
                 });
             }
@@ -512,7 +517,7 @@ internal unsafe partial class Module1
                 RsBand s = Source(p.SrcBand);
                 return Map(o, s, (x, y) =>
                 {
-                    foreach (N.XBandParamData2GIS_IntervalInfo info in p.ArrInvtervalInfo ?? new ArrayList())
+                    foreach (N.XBandParamData2GIS_IntervalInfo info in p.ArrInvtervalInfo)
                     {
                         if (s[x, y] >= info.Min && s[x, y] <= info.Max)
                         {
@@ -627,6 +632,16 @@ internal unsafe partial class Module1
             sum += (v - mean) * (v - mean);
         }
         return s.Pixels.Length == 0 ? 0 : Math.Sqrt(sum / s.Pixels.Length);
+    }
+
+    /// <summary>
+    /// Histogram matching: the map that gives values of s the mean and spread of r (a spread of
+    /// s of 0 keeps the distances from the mean).
+    /// </summary>
+    private static Func<double, double> Matching(RsBand s, RsBand r)
+    {
+        double ms = Mean(s), mr = Mean(r), ss = Spread(s, ms), sr = Spread(r, mr);
+        return v => mr + (v - ms) * (ss > 0 ? sr / ss : 1);
     }
 
     private static double[] Vector(RsBand[] bands, int x, int y)
@@ -906,21 +921,13 @@ internal unsafe partial class Module1
         {
             return double.MaxValue;
         }
-        double d2 = 0;
-        if (s.Inverse != null)
-        {
-            for (int i = 0; i < v.Length; i++)
-            {
-                for (int j = 0; j < v.Length; j++)
-                {
-                    d2 += (v[i] - s.Mean[i]) * s.Inverse[i, j] * (v[j] - s.Mean[j]);
-                }
-            }
-        }
         switch (p)
         {
             case N.XBandParamSuperClassMinDist m:
-                return Distance(v, s.Mean) > m.MaximumDist ? double.MaxValue : Distance(v, s.Mean);
+            {
+                double distance = Distance(v, s.Mean);
+                return distance > m.MaximumDist ? double.MaxValue : distance;
+            }
             case N.XBandParamSuperClassParallel m:
                 for (int i = 0; i < v.Length; i++)
                 {
@@ -931,16 +938,39 @@ internal unsafe partial class Module1
                 }
                 return m.UseMinDist ? Distance(v, s.Mean) : index;
             case N.XBandParamSuperClassMahalanobis m:
-                return s.Inverse == null || Math.Sqrt(d2) > m.MaximumDist ? double.MaxValue : d2;
+            {
+                if (s.Inverse == null)
+                {
+                    return double.MaxValue;
+                }
+                double d2 = SquaredMahalanobis(s, v);
+                return Math.Sqrt(d2) > m.MaximumDist ? double.MaxValue : d2;
+            }
             case N.XBandParamSuperClassMaxLike m:
                 double prior = index < m.PriorProbability.Count ? Convert.ToDouble(m.PriorProbability[index]) : 1.0;
-                return s.Inverse == null || s.Det <= 0 || prior <= 0 ? double.MaxValue : 0.5 * Math.Log(s.Det) + 0.5 * d2 - Math.Log(prior);
+                return s.Inverse == null || s.Det <= 0 || prior <= 0 ? double.MaxValue : 0.5 * Math.Log(s.Det) + 0.5 * SquaredMahalanobis(s, v) - Math.Log(prior);
             case N.XBandParamSuperClassSpecAngle m:
                 double angle = Angle(v, s.Mean);
                 return m.MaxSpecAngle != null && m.MaxSpecAngle.rad > 0 && angle > m.MaxSpecAngle.rad ? double.MaxValue : angle;
             default:
                 return Distance(v, s.Mean);
         }
+    }
+
+    /// <summary>
+    /// (v - mean) times the inverse covariance times (v - mean); the signature has an inverse.
+    /// </summary>
+    private static double SquaredMahalanobis(Signature s, double[] v)
+    {
+        double d2 = 0;
+        for (int i = 0; i < v.Length; i++)
+        {
+            for (int j = 0; j < v.Length; j++)
+            {
+                d2 += (v[i] - s.Mean[i]) * s.Inverse[i, j] * (v[j] - s.Mean[j]);
+            }
+        }
+        return d2;
     }
 
     // ---- clustering ----
@@ -969,15 +999,17 @@ internal unsafe partial class Module1
         bool sequential = param.Method == N.eUnSuperClassMethod.Sequential;
         if (!sequential)
         {
-            RsBand[] b = bands;
+            double[] min = new double[bands.Length], max = new double[bands.Length];
+            for (int i = 0; i < bands.Length; i++)
+            {
+                MinMax(bands[i], out min[i], out max[i]);
+            }
             for (int c = 0; c < k; c++)
             {
-                double[] centre = new double[b.Length];
-                for (int i = 0; i < b.Length; i++)
+                double[] centre = new double[bands.Length];
+                for (int i = 0; i < bands.Length; i++)
                 {
-                    double min, max;
-                    MinMax(b[i], out min, out max);
-                    centre[i] = min + (max - min) * (c + 0.5) / k;
+                    centre[i] = min[i] + (max[i] - min[i]) * (c + 0.5) / k;
                 }
                 centres.Add(centre);
             }
@@ -999,9 +1031,10 @@ internal unsafe partial class Module1
                     double bestD = double.MaxValue;
                     for (int c = 0; c < centres.Count; c++)
                     {
-                        if (Distance(v, centres[c]) < bestD)
+                        double d = Distance(v, centres[c]);
+                        if (d < bestD)
                         {
-                            bestD = Distance(v, centres[c]);
+                            bestD = d;
                             best = c;
                         }
                     }
@@ -1241,6 +1274,11 @@ internal unsafe partial class Module1
     internal static bool IsHdrReady(XDMBandHDRC* p, Elnovex.XDL.XThread* thd) => RsProcess.Of(p).Done;
 
     /// <summary>
+    /// The column and row offsets of a pixel's four neighbours: right, left, below, above.
+    /// </summary>
+    private static readonly int[][] FourNeighbours = { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } };
+
+    /// <summary>
     /// GenerateRegions: the 4-connected areas of values in ValidAreaMin..ValidAreaMax, numbered 1,
     /// 2, ... from the top left; areas outside FilterAreaMin..FilterAreaMax pixels (where set) and
     /// other pixels are 0.
@@ -1266,7 +1304,7 @@ internal unsafe partial class Module1
             for (int a = 0; a < area.Count; a++)
             {
                 int x = area[a] % o.XSize, y = area[a] / o.XSize;
-                foreach (int[] d in new[] { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } })
+                foreach (int[] d in FourNeighbours)
                 {
                     int nx = x + d[0], ny = y + d[1], j = ny * o.XSize + nx;
                     if (nx >= 0 && ny >= 0 && nx < o.XSize && ny < o.YSize && o.Pixels[j] == 0 && s.Pixels[j] >= param.ValidAreaMin && s.Pixels[j] <= param.ValidAreaMax)
