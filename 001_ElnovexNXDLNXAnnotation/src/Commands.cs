@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Forms;
 
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
+using eCommand = Elnovex.NXDL.NXAnnotation.eCommandType;
 
 
 namespace Elnovex.NXDL.NXAnnotation

@@ -380,7 +380,7 @@ namespace Elnovex.NXDL.NXAnnotation
 
         private void SetScaleCursor(XHitFlag hitFlag, bool isOne)
         {
-            if (this.SelectedObjs.Count < 0 ||
+            if (this.SelectedObjs.Count < 1 ||
                 (hitFlag.Flag != eHitFlag.eFlagCtrlPoint1 &&
                  hitFlag.Flag != eHitFlag.eFlagCtrlPoint2 &&
                  hitFlag.Flag != eHitFlag.eFlagCtrlPoint3 &&

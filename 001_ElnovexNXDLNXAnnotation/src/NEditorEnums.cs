@@ -34,18 +34,17 @@ namespace Elnovex.NXDL.NXAnnotation
     }
 
     /// <summary>
-    /// The commands that NCommandManager records.
-    /// </summary>
-    public enum eCommand
-    {
-        eCmdInsert, eCmdMove, eCmdChangeProperty
-    }
-
-    /// <summary>
-    /// The commands that NObjectManager undoes and redoes.
+    /// The commands that NObjectManager undoes and redoes; NCommandManager writes its own under
+    /// the eCmd* names (Commands.cs calls this enum eCommand). Each eCmd* name takes the value
+    /// whose Undo/Redo branch reads the entries as that command writes them: a StartModify
+    /// session leaves pairs (after, before) at one layer index counted once per object, which
+    /// the MOVE branch puts back in place (SetAt at 2i+1, 2i); a z-order change leaves pairs
+    /// (after, before) at two indices counted once per entry, which the MODIFY branch removes
+    /// and inserts (i += 2).
     /// </summary>
     public enum eCommandType
     {
-        ADD, DELETE, MOVE, MODIFY, GROUP, UNGROUP
+        ADD, DELETE, MOVE, MODIFY, GROUP, UNGROUP,
+        eCmdInsert = ADD, eCmdChangeProperty = MOVE, eCmdMove = MODIFY
     }
 }

@@ -94,9 +94,9 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
             retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4);
             retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6);
-            retObj.Continued = (this.CommentData[start + 6] & 0x80) != 0;
-            retObj.ObjectType = (byte)(this.CommentData[start + 6] & 0x7f);
-            retObj.ObjectID = this.CommentData[start + 7];
+            retObj.Continued = (this.CommentData[start + 7] & 0x80) != 0;
+            retObj.ObjectType = (byte)(this.CommentData[start + 7] & 0x7f);
+            retObj.ObjectID = this.CommentData[start + 6];
             retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8);
             retObj.TotalObjectSize = BitConverter.ToUInt32(this.CommentData, start + 12);
             var dataSizeIndex = retObj.Continued == true ? start + 16 : start + 12;
