@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Elnovex.NXDL.NIO;
 using Elnovex.NXDL.NRS;
 using Elnovex.NXDL.NXImage;
+using Elnovex.NXDL.NXMilmap;
 
 namespace Elnovex.Example
 {
@@ -35,6 +36,13 @@ namespace Elnovex.Example
                 if (layer != null && imageView.AddImageLayer(ref layer))
                     imageView.ZoomFit();
             };
+
+            // The map view.
+            TabPage mapTab = new TabPage("Map");
+            NXMilmapView mapView = new NXMilmapView();
+            mapView.Dock = DockStyle.Fill;
+            mapTab.Controls.Add(mapView);
+            tabs.TabPages.Add(mapTab);
 
             Application.Run(form);
         }

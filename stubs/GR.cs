@@ -3,9 +3,12 @@
 // arrays of the size it is given; there is no OpenGL renderer here, so a capture leaves a blank
 // (zero) frame, texture names are only counted out, effects and text printers keep the state
 // they are given, and draw args pass vertices through unchanged. LiveObjects counts the capture
-// buffers, textures and text printers made and not yet deleted.
+// buffers, textures and text printers made and not yet deleted. ViewMessage hands the wheel and key
+// messages of a view's window to the view's bridges (the image and map views).
 using System;
+using System.Drawing;
 using System.Threading;
+using System.Windows.Forms;
 
 namespace Elnovex.XDL.GR
 {
@@ -352,6 +355,44 @@ namespace Elnovex.XDL.GR
         /// </summary>
         internal static void XDrawArgsVertex3d(void* pArgs, double* x, double* y, double* z)
         {
+        }
+    }
+
+    internal static class ViewMessage
+    {
+        /// <summary>
+        /// Whether the message is the view's: one for its window, or a wheel message while the
+        /// mouse is over it.
+        /// </summary>
+        internal static bool IsFor(Control view, bool underMouse, IntPtr hwnd, uint msg)
+        {
+            return view != null && view.IsHandleCreated && (view.Handle == hwnd || (msg == 0x020A && underMouse));
+        }
+
+        /// <summary>
+        /// A wheel or key message to the view's bridges: on the wheel the bridge decides, and when
+        /// it lets the view, zoom gets the step (1 in, -1 out; the other way round with inverse).
+        /// True when the message is done with: the wheel always, a key when the host's handler
+        /// stopped it.
+        /// </summary>
+        internal static bool Handle(Control view, uint msg, ulong wParam, long lParam, bool inverse, Func<MouseEventArgs, bool> wheel, Func<KeyEventArgs, bool> keyDown, Func<KeyEventArgs, bool> keyUp, Action<int> zoom)
+        {
+            if (msg == 0x020A)
+            {
+                int delta = (short)(wParam >> 16);
+                Point p = view.PointToClient(new Point((short)lParam, (short)(lParam >> 16)));
+                if (wheel(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, delta)))
+                {
+                    zoom((delta > 0) != inverse ? 1 : -1);
+                }
+                return true;
+            }
+            if (msg == 0x0100 || msg == 0x0101)
+            {
+                KeyEventArgs e = new KeyEventArgs((Keys)(int)wParam | Control.ModifierKeys);
+                return !(msg == 0x0100 ? keyDown(e) : keyUp(e));
+            }
+            return false;
         }
     }
 }

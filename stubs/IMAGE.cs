@@ -557,23 +557,12 @@ namespace Elnovex.XDL.IMAGE
             {
                 return false;
             }
-            if (msg == 0x020A)
+            IntPtr self = (IntPtr)Self;
+            return ViewMessage.Handle(view, msg, wParam, lParam, InverseMouseWheel, view.OnMouseWheelBridge, view.OnKeyDownBridge, view.OnKeyUpBridge, step =>
             {
-                int delta = (short)(wParam >> 16);
-                Point p = view.PointToClient(new Point((short)lParam, (short)(lParam >> 16)));
-                if (view.OnMouseWheelBridge(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, delta)))
-                {
-                    Zoom((delta > 0) != InverseMouseWheel ? 1 : -1);
-                    Invalidate();
-                }
-                return true;
-            }
-            if (msg == 0x0100 || msg == 0x0101)
-            {
-                KeyEventArgs e = new KeyEventArgs((Keys)(int)wParam | Control.ModifierKeys);
-                return !(msg == 0x0100 ? view.OnKeyDownBridge(e) : view.OnKeyUpBridge(e));
-            }
-            return false;
+                ((XImageView*)self)->Zoom(step);
+                ((XImageView*)self)->Invalidate();
+            });
         }
     }
 }
@@ -709,7 +698,7 @@ internal unsafe partial class Module1
         foreach (IntPtr v in NativeHeap.State<List<IntPtr>>(engine).ToArray())
         {
             NXImageView view = ((XImageView*)v)->State.View;
-            if (view != null && view.IsHandleCreated && (view.Handle == (IntPtr)hwnd || (msg == 0x020A && view.IsUnderMouse())))
+            if (ViewMessage.IsFor(view, view != null && view.IsUnderMouse(), (IntPtr)hwnd, msg))
             {
                 return ((XImageView*)v)->Message(msg, wParam, lParam);
             }
@@ -728,11 +717,12 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// A vertex in window pixels for the view that is rendering; none is: nothing is drawn.
+    /// A vertex for the image or map view that is rendering; none is: nothing is drawn.
     /// </summary>
     internal static void glVertex3d(double x, double y, double z)
     {
         XImageView.Vertex(x, y);
+        Elnovex.XDL.MILMAP.XMilmapView.Vertex(x, y);
     }
 
     /// <summary>

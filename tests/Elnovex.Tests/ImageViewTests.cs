@@ -28,15 +28,37 @@ namespace Elnovex.Tests
 
         public void Dispose()
         {
-            if (m_form != null)
-            {
-                m_form.Close();
-                m_form.Dispose();
-                Application.DoEvents();
-            }
+            Close(m_form);
             m_view?.Dispose();
             m_layer?.Dispose();
             m_files.Dispose();
+        }
+
+        internal static void Close(Form form)
+        {
+            if (form != null)
+            {
+                form.Close();
+                form.Dispose();
+                Application.DoEvents();
+            }
+        }
+
+        /// <summary>
+        /// A 200 x 100 host form showing the view with the children.
+        /// </summary>
+        internal static Form Host(Control view, params Control[] children)
+        {
+            Form form = new Form();
+            form.ClientSize = new Size(200, 100);
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = new Point(20, 20);
+            view.Dock = DockStyle.Fill;
+            form.Controls.Add(view);
+            view.Controls.AddRange(children);
+            form.Show();
+            Application.DoEvents();
+            return form;
         }
 
         /// <summary>
@@ -44,16 +66,8 @@ namespace Elnovex.Tests
         /// </summary>
         private T Show<T>(T view, params NXImageLayer[] children) where T : NXImageView
         {
-            m_form = new Form();
-            m_form.ClientSize = new Size(200, 100);
-            m_form.StartPosition = FormStartPosition.Manual;
-            m_form.Location = new Point(20, 20);
             m_view = view;
-            view.Dock = DockStyle.Fill;
-            m_form.Controls.Add(view);
-            view.Controls.AddRange(children);
-            m_form.Show();
-            Application.DoEvents();
+            m_form = Host(view, children);
             return view;
         }
 
@@ -95,7 +109,7 @@ namespace Elnovex.Tests
         /// <summary>
         /// What the view's window shows on the screen.
         /// </summary>
-        private static Bitmap Screen(NXImageView view)
+        internal static Bitmap Screen(Control view)
         {
             Bitmap shot = new Bitmap(view.Width, view.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             using (Graphics g = Graphics.FromImage(shot))

@@ -6,18 +6,16 @@ using Elnovex.NXDL.NGR;
 namespace Elnovex.NXDL.NXMilmap
 {
     /// <summary>
-    /// Graphics adapter that sends vertices straight to OpenGL. It needs a current GL context on
-    /// the calling thread.
+    /// Graphics adapter that sends vertices straight to the view that renders (Module1.glVertex3d).
     /// </summary>
     public   class XMilmapGraphics : XGraphics
     {
         private NXMilmapDrawArgs m_DrawArgs;
 
         /// <summary>
-        /// Calls the fixed-function GL entry point. This is valid only between glBegin and glEnd.
+        /// The native vertex entry point the other views' graphics call too.
         /// </summary>
-        [DllImport("opengl32.dll")]
-        private static extern void glVertex3d(double x, double y, double z);
+        private static void glVertex3d(double x, double y, double z) => Module1.glVertex3d(x, y, z);
 
         public XMilmapGraphics(NXMilmapDrawArgs args)
         {

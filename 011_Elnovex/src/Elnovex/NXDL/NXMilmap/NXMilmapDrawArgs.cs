@@ -6,7 +6,7 @@ namespace Elnovex.NXDL.NXMilmap
     /// Managed view of a native milmap draw-args object; every member checks the native pointer
     /// first and does nothing when it is zero.
     /// </summary>
-    public class NXMilmapDrawArgs : Elnovex.NXDL.NGR.NXDrawArgs
+    public partial class NXMilmapDrawArgs : Elnovex.NXDL.NGR.NXDrawArgs
     {
         public unsafe NXMilmapDrawArgs()
         {

@@ -7,7 +7,7 @@ namespace Elnovex.NXDL.NXMilmap
     /// Render layer that forwards native clear, render, ortho-render and window-message callbacks
     /// to managed events.
     /// </summary>
-    public class NXMilmapLayer : Elnovex.NXDL.NGR.NXRenderLayer
+    public partial class NXMilmapLayer : Elnovex.NXDL.NGR.NXRenderLayer
     {
         protected unsafe NXMilmapLayerBridge* m_pLayer2;
 

@@ -21,7 +21,7 @@ namespace Elnovex.NXDL.NXMilmap
     /// pointer first and quietly returns a fallback (false, -1, null, None, Meter, SquareMeter) or
     /// does nothing when no view exists, as in design mode.
     /// </summary>
-    public class NXMilmapView : System.Windows.Forms.Panel
+    public partial class NXMilmapView : System.Windows.Forms.Panel
     {
         #region Member Variables
 
@@ -138,6 +138,7 @@ namespace Elnovex.NXDL.NXMilmap
                 m_pGridLayer = null;
                 m_bUnderMouse = false;
                 m_bLayerAdded = false;
+                m_Layers = new System.Collections.ArrayList();
 
                 if (!Xfn.DesignMode)
                 {
@@ -151,7 +152,7 @@ namespace Elnovex.NXDL.NXMilmap
                     }
 
                     // If the engine does not accept the view, construction ends here and counts as
-                    // finished. The layer list and InitializeComponent below are skipped.
+                    // finished. InitializeComponent below is skipped.
                     NXMilmapView temp = this;
                     if (!m_MapEngine.AddView(ref temp))
                     {
@@ -161,7 +162,6 @@ namespace Elnovex.NXDL.NXMilmap
                     }
                 }
 
-                m_Layers = new System.Collections.ArrayList();
                 m_bParentHandleEventAdded = false;
 
                 InitializeComponent();
@@ -736,6 +736,7 @@ namespace Elnovex.NXDL.NXMilmap
                 // Only these exact full type names count as layers. A subclass with any other name
                 // is rejected, and OnControlAdded removes it from Controls.
                 if (obj.GetType().FullName == "Elnovex.NXDL.NXMilmap.NXMilmapLayer" ||
+                    obj.GetType().FullName == "Elnovex.NXDL.NXMilmap.NXMilmapLayerComposites" ||
                     obj.GetType().FullName == "Elnovex.NXDL.NXMilmap.NXMilmapLayerImageProcess" ||
                     obj.GetType().FullName == "Elnovex.NXDL.NSCENE.NXMilmapLayerSceneEditor" ||
                     obj.GetType().FullName == "Elnovex.NXDL.NSCENE.NXMilmapLayerSceneDisplay" ||

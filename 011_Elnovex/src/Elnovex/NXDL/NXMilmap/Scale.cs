@@ -82,7 +82,7 @@ namespace Elnovex.NXDL.NXMilmap
     /// A scale backed by raster files. The string fields hold display settings and stay null until
     /// set.
     /// </summary>
-    public class MilmapScaleFiles : MilmapScale
+    public partial class MilmapScaleFiles : MilmapScale
     {
         
         private string m_Extension;
@@ -444,10 +444,9 @@ namespace Elnovex.NXDL.NXMilmap
         }
     }
     /// <summary>
-    /// A pin-board overlay scale. NXMilmapConfig sorts it into the PBP list only if Type is set to
-    /// PBP; the constructor leaves the inherited RPF default in place.
+    /// A pin-board overlay scale. Its Type is PBP, so NXMilmapConfig sorts it into the PBP list.
     /// </summary>
-    public class MilmapScalePBP : MilmapScale
+    public partial class MilmapScalePBP : MilmapScale
     {
         
         /// <summary>
@@ -526,7 +525,7 @@ namespace Elnovex.NXDL.NXMilmap
             try
             {
                 this.Name = "Files";
-                
+                this.Type = eMilmapScaleSourceType.PBP;
                 {
                     string text = "";
                     PinToGeoKeyword = text;
