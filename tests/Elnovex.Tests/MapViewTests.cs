@@ -19,11 +19,13 @@ namespace Elnovex.Tests
     {
         private Form m_form;
         private NXMilmapView m_view;
+        private NXMilmapLayer m_layer;
 
         public void Dispose()
         {
             ImageViewTests.Close(m_form);
             m_view?.Dispose();
+            m_layer?.Dispose();
         }
 
         private NXMilmapView Show(NXMilmapView view, params Control[] children)
@@ -86,7 +88,7 @@ namespace Elnovex.Tests
             Assert.True(view.ZoomFitRect(9, 126, 36.5, 128, 37.5, true));
             Assert.Equal(0, view.CalculateScale());
             Assert.Equal(127, view.GetDrawArgs().CenterPos.x);
-            NXMilmapLayer layer = new NXMilmapLayer();
+            NXMilmapLayer layer = m_layer = new NXMilmapLayer();
             layer.OnRender += (s, a) =>
             {
                 a.Graphics.xglVertex3d(127.5, 36.6, 0);
