@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Elnovex.NXDL.NIO;
 using Elnovex.NXDL.NRS;
 using Elnovex.NXDL.NXImage;
+using Elnovex.NXDL.NXPlanet;
 
 namespace Elnovex.Example
 {
@@ -29,6 +30,14 @@ namespace Elnovex.Example
             imageView.Dock = DockStyle.Fill;
             imageTab.Controls.Add(imageView);
             tabs.TabPages.Add(imageTab);
+            // The planet view, showing the globe.
+            TabPage planetTab = new TabPage("Planet");
+            NXPlanetView planetView = new NXPlanetView();
+            planetView.EarthMode = NXPlanetView.eEarthMode.Planet3D;
+            planetView.Dock = DockStyle.Fill;
+            planetTab.Controls.Add(planetView);
+            tabs.TabPages.Add(planetTab);
+
             NXImageLayer layer = (args.Length > 0) ? CompositesOf(args[0]) : null;
             form.Shown += (sender, e) =>
             {

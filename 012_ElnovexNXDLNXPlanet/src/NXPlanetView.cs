@@ -6,6 +6,7 @@ using Elnovex.XDL.PLANET;
 using System.Drawing;
 using XViewArea = Elnovex.XDL.GR.XViewArea;
 using XViewBase = Elnovex.XDL.GR.XViewBase;
+using static Module1;
 
 namespace Elnovex.NXDL.NXPlanet
 {
@@ -366,6 +367,7 @@ namespace Elnovex.NXDL.NXPlanet
             m_bCallbackMode = true;
             m_bWindowMode = false;
             m_nRefreshRate = 0;
+            InitializeComponent();
             
             // The count is raised before AttachViewArea so that it already covers this view. The
             // failure branch below lowers it again.
@@ -609,6 +611,7 @@ namespace Elnovex.NXDL.NXPlanet
       private void DisposeView()
       {
             FinalizeView();
+            Release();
       }
 
       /// <summary>
@@ -777,10 +780,9 @@ namespace Elnovex.NXDL.NXPlanet
       private unsafe void ParentForm_HandleDestroyed(object sender, System.EventArgs e)
       {
          this.Parent = (System.Windows.Forms.Control)null;
-         // The field is cleared directly rather than through FrameCapture. Release therefore later
-         // sees an unchanged value and makes no native call for the buffer.
+         // Cleared through FrameCapture, so the native view drops its pointer to the buffer too.
          if ((object)m_FrameCaptureBuffer != null && m_pViewArea != (XPlanetViewArea *)0)
-         m_FrameCaptureBuffer = (XFrameCaptureBuffer)null;
+         this.FrameCapture = (XFrameCaptureBuffer)null;
 
          if (m_bLoaded && m_PlanetEngine != (NXPlanetEngine)null)
          {
@@ -861,12 +863,6 @@ namespace Elnovex.NXDL.NXPlanet
          {
             return
             (
-               (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayerComposites") ||
-               (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayerVectorEditor")||
-
-               (obj.GetType().FullName == "Elnovex.NXDL.NSCENE.NXPlanetLayerSceneEditor") ||
-               (obj.GetType().FullName == "Elnovex.NXDL.NSCENE.NXPlanetLayerSceneDisplay") ||
-
                (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayer") ||
 
             ((obj.GetType().FullName == "Elnovex.NXDL.NXVideo.NXPlanetLayerOnScreenVideo") ||
