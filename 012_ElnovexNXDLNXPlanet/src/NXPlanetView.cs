@@ -269,8 +269,9 @@ namespace Elnovex.NXDL.NXPlanet
 
       private static int m_nInstanceCount = 0;
       /// <summary>
-      /// One engine is shared by every view. The first view built with the capture-buffer
-      /// constructor creates it, and Release disposes it once m_nInstanceCount drops to zero.
+      /// One engine is shared by every view. The first view loaded (by the capture-buffer
+      /// constructor, or OnLoad) creates it, and Release disposes it once m_nInstanceCount
+      /// drops to zero.
       /// </summary>
       public static NXPlanetEngine m_PlanetEngine = (NXPlanetEngine)null;
 
