@@ -179,18 +179,30 @@ namespace Elnovex.Tests
             Assert.True(view.MaxZoomIn(true, 5e6));
             Assert.Equal(scale, view.CalculateScale());
 
-            // In 3-D, from higher up, the globe of the earth's radius in pixels lies under the camera.
+            // In 3-D, from higher up, the globe of the earth's radius in pixels lies under the
+            // camera, which the wheel left halfway to the meridian; a meridian 20 pixels right of
+            // the globe's centre stays under the mouse as the wheel zooms in.
             view.EarthMode = NXPlanetView.eEarthMode.Planet3D;
-            Assert.True(view.RemoveRenderLayer(ref layer));
-            Assert.False(view.RemoveRenderLayer(ref layer));
-            Assert.True(view.MaxZoomOut(false, 0) && view.MaxZoomIn(true, 2e7));
+            Assert.True(view.MaxZoomOut(false, 0) && view.MaxZoomIn(true, 2e7) && view.MaxZoomIn(false, 0));
+            double metres = view.CalculateScale() * 0.0254 / 96;
+            lon = lon / 2 + Math.Asin(20 * metres / 6378137.0) * 180 / Math.PI;
             Assert.True(view.RefreshScreen());
-            double radius = 6378137.0 / (view.CalculateScale() * 0.0254 / 96);
+            double radius = 6378137.0 / metres;
             using (Bitmap shot = view.CaptureScreen())
             {
+                Assert.True(IsYellowNear(shot, 120, 50));
                 Assert.Equal(Earth.ToArgb(), shot.GetPixel(100 + (int)radius - 2, 50).ToArgb());
                 Assert.Equal(Color.Black.ToArgb(), shot.GetPixel(100 + (int)radius + 2, 50).ToArgb());
             }
+            wheel = Wheel(view, 120, 50, 120);
+            Assert.True(Application.FilterMessage(ref wheel));
+            using (Bitmap shot = view.CaptureScreen())
+            {
+                Assert.True(IsYellowNear(shot, 120, 50));
+                Assert.False(IsYellowNear(shot, 110, 50));
+            }
+            Assert.True(view.RemoveRenderLayer(ref layer));
+            Assert.False(view.RemoveRenderLayer(ref layer));
             layer.Dispose();
         }
 
