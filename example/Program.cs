@@ -30,6 +30,7 @@ namespace Elnovex.Example
             imageView.Dock = DockStyle.Fill;
             imageTab.Controls.Add(imageView);
             tabs.TabPages.Add(imageTab);
+
             // The planet view, showing the globe.
             TabPage planetTab = new TabPage("Planet");
             NXPlanetView planetView = new NXPlanetView();
