@@ -4,6 +4,7 @@ using Elnovex.NXDL.NIO;
 using Elnovex.NXDL.NRS;
 using Elnovex.NXDL.NXImage;
 using Elnovex.NXDL.NXMilmap;
+using Elnovex.NXDL.NXPlanet;
 
 namespace Elnovex.Example
 {
@@ -30,6 +31,7 @@ namespace Elnovex.Example
             imageView.Dock = DockStyle.Fill;
             imageTab.Controls.Add(imageView);
             tabs.TabPages.Add(imageTab);
+
             NXImageLayer layer = (args.Length > 0) ? CompositesOf(args[0]) : null;
             form.Shown += (sender, e) =>
             {
@@ -43,6 +45,14 @@ namespace Elnovex.Example
             mapView.Dock = DockStyle.Fill;
             mapTab.Controls.Add(mapView);
             tabs.TabPages.Add(mapTab);
+
+            // The planet view, showing the globe.
+            TabPage planetTab = new TabPage("Planet");
+            NXPlanetView planetView = new NXPlanetView();
+            planetView.EarthMode = NXPlanetView.eEarthMode.Planet3D;
+            planetView.Dock = DockStyle.Fill;
+            planetTab.Controls.Add(planetView);
+            tabs.TabPages.Add(planetTab);
 
             Application.Run(form);
         }

@@ -6,6 +6,7 @@ using Elnovex.XDL.PLANET;
 using System.Drawing;
 using XViewArea = Elnovex.XDL.GR.XViewArea;
 using XViewBase = Elnovex.XDL.GR.XViewBase;
+using static Module1;
 
 namespace Elnovex.NXDL.NXPlanet
 {
@@ -268,8 +269,9 @@ namespace Elnovex.NXDL.NXPlanet
 
       private static int m_nInstanceCount = 0;
       /// <summary>
-      /// One engine is shared by every view. The first view built with the capture-buffer
-      /// constructor creates it, and Release disposes it once m_nInstanceCount drops to zero.
+      /// One engine is shared by every view. The first view loaded (by the capture-buffer
+      /// constructor, or OnLoad) creates it, and Release disposes it once m_nInstanceCount
+      /// drops to zero.
       /// </summary>
       public static NXPlanetEngine m_PlanetEngine = (NXPlanetEngine)null;
 
@@ -366,6 +368,7 @@ namespace Elnovex.NXDL.NXPlanet
             m_bCallbackMode = true;
             m_bWindowMode = false;
             m_nRefreshRate = 0;
+            InitializeComponent();
             
             // The count is raised before AttachViewArea so that it already covers this view. The
             // failure branch below lowers it again.
@@ -609,6 +612,7 @@ namespace Elnovex.NXDL.NXPlanet
       private void DisposeView()
       {
             FinalizeView();
+            Release();
       }
 
       /// <summary>
@@ -777,10 +781,9 @@ namespace Elnovex.NXDL.NXPlanet
       private unsafe void ParentForm_HandleDestroyed(object sender, System.EventArgs e)
       {
          this.Parent = (System.Windows.Forms.Control)null;
-         // The field is cleared directly rather than through FrameCapture. Release therefore later
-         // sees an unchanged value and makes no native call for the buffer.
+         // Cleared through FrameCapture, so the native view drops its pointer to the buffer too.
          if ((object)m_FrameCaptureBuffer != null && m_pViewArea != (XPlanetViewArea *)0)
-         m_FrameCaptureBuffer = (XFrameCaptureBuffer)null;
+         this.FrameCapture = (XFrameCaptureBuffer)null;
 
          if (m_bLoaded && m_PlanetEngine != (NXPlanetEngine)null)
          {
@@ -861,12 +864,6 @@ namespace Elnovex.NXDL.NXPlanet
          {
             return
             (
-               (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayerComposites") ||
-               (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayerVectorEditor")||
-
-               (obj.GetType().FullName == "Elnovex.NXDL.NSCENE.NXPlanetLayerSceneEditor") ||
-               (obj.GetType().FullName == "Elnovex.NXDL.NSCENE.NXPlanetLayerSceneDisplay") ||
-
                (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayer") ||
 
             ((obj.GetType().FullName == "Elnovex.NXDL.NXVideo.NXPlanetLayerOnScreenVideo") ||
