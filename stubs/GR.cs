@@ -4,7 +4,7 @@
 // (zero) frame, texture names are only counted out, effects and text printers keep the state
 // they are given, and draw args pass vertices through unchanged. LiveObjects counts the capture
 // buffers, textures and text printers made and not yet deleted. ViewMessage hands the wheel and key
-// messages of a view's window to the view's bridges (the image and map views).
+// messages of a view's window to the view's bridges (the image, map and planet views).
 using System;
 using System.Drawing;
 using System.Threading;
@@ -371,11 +371,12 @@ namespace Elnovex.XDL.GR
 
         /// <summary>
         /// A wheel or key message to the view's bridges: on the wheel the bridge decides, and when
-        /// it lets the view, zoom gets the step (1 in, -1 out; the other way round with inverse).
+        /// it lets the view, zoom gets the step (1 in, -1 out; the other way round with inverse) and
+        /// the mouse in client pixels.
         /// True when the message is done with: the wheel always, a key when the host's handler
         /// stopped it.
         /// </summary>
-        internal static bool Handle(Control view, uint msg, ulong wParam, long lParam, bool inverse, Func<MouseEventArgs, bool> wheel, Func<KeyEventArgs, bool> keyDown, Func<KeyEventArgs, bool> keyUp, Action<int> zoom)
+        internal static bool Handle(Control view, uint msg, ulong wParam, long lParam, bool inverse, Func<MouseEventArgs, bool> wheel, Func<KeyEventArgs, bool> keyDown, Func<KeyEventArgs, bool> keyUp, Action<int, Point> zoom)
         {
             if (msg == 0x020A)
             {
@@ -383,7 +384,7 @@ namespace Elnovex.XDL.GR
                 Point p = view.PointToClient(new Point((short)lParam, (short)(lParam >> 16)));
                 if (wheel(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, delta)))
                 {
-                    zoom((delta > 0) != inverse ? 1 : -1);
+                    zoom((delta > 0) != inverse ? 1 : -1, p);
                 }
                 return true;
             }

@@ -558,7 +558,7 @@ namespace Elnovex.XDL.IMAGE
                 return false;
             }
             IntPtr self = (IntPtr)Self;
-            return ViewMessage.Handle(view, msg, wParam, lParam, InverseMouseWheel, view.OnMouseWheelBridge, view.OnKeyDownBridge, view.OnKeyUpBridge, step =>
+            return ViewMessage.Handle(view, msg, wParam, lParam, InverseMouseWheel, view.OnMouseWheelBridge, view.OnKeyDownBridge, view.OnKeyUpBridge, (step, mouse) =>
             {
                 ((XImageView*)self)->Zoom(step);
                 ((XImageView*)self)->Invalidate();

@@ -446,7 +446,7 @@ namespace Elnovex.XDL.MILMAP
         {
             NXMilmapView view = State.View;
             IntPtr self = (IntPtr)Self;
-            return ViewMessage.Handle(view, msg, wParam, lParam, InverseMouseWheel, view.OnMouseWheelBridge, view.OnKeyDownBridge, view.OnKeyUpBridge, step =>
+            return ViewMessage.Handle(view, msg, wParam, lParam, InverseMouseWheel, view.OnMouseWheelBridge, view.OnKeyDownBridge, view.OnKeyUpBridge, (step, mouse) =>
             {
                 XMilmapView* p = (XMilmapView*)self;
                 if (p->WheelZoomAction == MILMAP_WHEELZOOM_ACTION.BY_SCALE_INDEX)

@@ -267,23 +267,12 @@ namespace Elnovex.XDL.PLANET
         internal bool Message(uint msg, ulong wParam, long lParam)
         {
             NXPlanetView view = State.View;
-            if (msg == 0x020A)
+            IntPtr self = (IntPtr)Self;
+            return ViewMessage.Handle(view, msg, wParam, lParam, InverseMouseWheel, view.OnMouseWheelBridge, view.OnKeyDownBridge, view.OnKeyUpBridge, (step, mouse) =>
             {
-                int delta = (short)(wParam >> 16);
-                Point p = view.PointToClient(new Point((short)lParam, (short)(lParam >> 16)));
-                if (view.OnMouseWheelBridge(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, delta)))
-                {
-                    ZoomAt(p.X, p.Y, (delta > 0) != InverseMouseWheel);
-                    Refresh();
-                }
-                return true;
-            }
-            if (msg == 0x0100 || msg == 0x0101)
-            {
-                KeyEventArgs e = new KeyEventArgs((Keys)(int)wParam | Control.ModifierKeys);
-                return !(msg == 0x0100 ? view.OnKeyDownBridge(e) : view.OnKeyUpBridge(e));
-            }
-            return false;
+                ((XPlanetViewArea*)self)->ZoomAt(mouse.X, mouse.Y, step > 0);
+                ((XPlanetViewArea*)self)->Refresh();
+            });
         }
 
         /// <summary>
@@ -435,7 +424,7 @@ internal unsafe partial class Module1
         foreach (IntPtr a in NativeHeap.State<List<IntPtr>>(engine).ToArray())
         {
             NXPlanetView view = ((XPlanetViewArea*)a)->State.View;
-            if (view.IsHandleCreated && (view.Handle == (IntPtr)hwnd || (msg == 0x020A && view.IsUnderMouse())))
+            if (ViewMessage.IsFor(view, view != null && view.IsUnderMouse(), (IntPtr)hwnd, msg))
             {
                 return ((XPlanetViewArea*)a)->Message(msg, wParam, lParam);
             }
