@@ -4,8 +4,10 @@
 // (zero) frame, texture names are only counted out, effects and text printers keep the state
 // they are given, and draw args pass vertices through unchanged. LiveObjects counts the capture
 // buffers, textures and text printers made and not yet deleted. ViewMessage hands the wheel and key
-// messages of a view's window to the view's bridges (the image, map and planet views).
+// messages of a view's window to the view's bridges (the image, map and planet views); ViewLines
+// joins the vertices a render pass of the image or map view sends by lines.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
@@ -394,6 +396,48 @@ namespace Elnovex.XDL.GR
                 return !(msg == 0x0100 ? keyDown(e) : keyUp(e));
             }
             return false;
+        }
+    }
+
+    internal static class ViewLines
+    {
+        [ThreadStatic]
+        private static List<PointF> s_vertices;
+        [ThreadStatic]
+        private static Func<double, double, PointF> s_place;
+
+        /// <summary>
+        /// Runs a render pass, placing each vertex it sends in the window, then joins them by
+        /// lines; an outer pass gets its vertices back after a nested one.
+        /// </summary>
+        internal static void Pass(Graphics g, Func<double, double, PointF> place, Action render)
+        {
+            List<PointF> outer = s_vertices;
+            Func<double, double, PointF> outerPlace = s_place;
+            List<PointF> vertices = new List<PointF>();
+            s_vertices = vertices;
+            s_place = place;
+            try
+            {
+                render();
+            }
+            finally
+            {
+                s_vertices = outer;
+                s_place = outerPlace;
+            }
+            if (vertices.Count > 1)
+            {
+                g.DrawLines(Pens.Yellow, vertices.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// A vertex of the pass that renders on this thread; none does: nothing is drawn.
+        /// </summary>
+        internal static void Vertex(double x, double y)
+        {
+            s_vertices?.Add(s_place(x, y));
         }
     }
 }

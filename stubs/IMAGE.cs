@@ -218,9 +218,6 @@ namespace Elnovex.XDL.IMAGE
         public bool InverseMouseWheel, InverseMouseButton;
         public double ResolutionThresholdMin, ResolutionThresholdMax;
 
-        [ThreadStatic]
-        private static List<PointF> s_vertices;
-
         private XImageView* Self
         {
             get { fixed (XImageView* p = &this) return p; }
@@ -477,19 +474,7 @@ namespace Elnovex.XDL.IMAGE
                             }
                             layer.UpdateEnd?.Invoke();
                         }
-                        s_vertices = new List<PointF>();
-                        try
-                        {
-                            view.OnRenderInner?.Invoke();
-                            if (s_vertices.Count > 1)
-                            {
-                                g.DrawLines(Pens.Yellow, s_vertices.ToArray());
-                            }
-                        }
-                        finally
-                        {
-                            s_vertices = null;
-                        }
+                        ViewLines.Pass(g, (x, y) => new PointF((float)x, (float)y), () => view.OnRenderInner?.Invoke());
                     }
                     using (Graphics window = view.CreateGraphics())
                     {
@@ -535,14 +520,6 @@ namespace Elnovex.XDL.IMAGE
                     }
                 }
             }
-        }
-
-        /// <summary>
-        /// A vertex in window pixels, while the view renders.
-        /// </summary>
-        internal static void Vertex(double x, double y)
-        {
-            s_vertices?.Add(new PointF((float)x, (float)y));
         }
 
         /// <summary>
@@ -721,8 +698,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void glVertex3d(double x, double y, double z)
     {
-        XImageView.Vertex(x, y);
-        Elnovex.XDL.MILMAP.XMilmapView.Vertex(x, y);
+        ViewLines.Vertex(x, y);
     }
 
     /// <summary>

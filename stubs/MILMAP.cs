@@ -171,15 +171,10 @@ namespace Elnovex.XDL.MILMAP
         public XBitmap Capture;
 
         /// <summary>
-        /// The view that renders on this thread, whether its pass is in window pixels, and the
-        /// vertices of the pass.
+        /// The view that renders on this thread.
         /// </summary>
         [ThreadStatic]
         private static XMilmapView* s_rendering;
-        [ThreadStatic]
-        private static bool s_ortho;
-        [ThreadStatic]
-        private static List<PointF> s_vertices;
 
         private XMilmapView* Self
         {
@@ -280,7 +275,20 @@ namespace Elnovex.XDL.MILMAP
             {
                 scaleIndex = Nearest(denominator);
             }
-            return SetGeoToCenter(scaleIndex, (llx + urx) / 2, (lly + ury) / 2) && Zoom(scaleIndex, XMilmapScaleSource.Scales[scaleIndex] / denominator);
+            if (!IsExistScale(scaleIndex))
+            {
+                return false;
+            }
+            ScaleIndex = scaleIndex;
+            CenterX = (llx + urx) / 2;
+            CenterY = (lly + ury) / 2;
+            double factor = XMilmapScaleSource.Scales[scaleIndex] / denominator;
+            if (!(factor > 0))
+            {
+                return false;
+            }
+            Factor = factor;
+            return true;
         }
 
         public bool SetGeoToCenter(int scaleIndex, double x, double y)
@@ -392,41 +400,23 @@ namespace Elnovex.XDL.MILMAP
             finally
             {
                 s_rendering = previous;
-                s_vertices = null;
                 state.Painting = false;
             }
             return back;
         }
 
+        /// <summary>
+        /// A render pass of the layer: its vertices are in map coordinates, placed in the window
+        /// by the view's centre and scale, or in window pixels for the ortho pass.
+        /// </summary>
         private void Pass(Graphics g, NXMilmapLayerRenderEventInner render, bool ortho)
         {
-            s_ortho = ortho;
-            s_vertices = new List<PointF>();
-            render?.Invoke(ID);
-            if (s_vertices.Count > 1)
-            {
-                g.DrawLines(Pens.Yellow, s_vertices.ToArray());
-            }
-        }
-
-        /// <summary>
-        /// A vertex of the pass that renders: in map coordinates, placed in the window by the
-        /// view's centre and scale, or in window pixels for the ortho pass.
-        /// </summary>
-        internal static void Vertex(double x, double y)
-        {
-            if (s_vertices == null)
-            {
-                return;
-            }
-            if (!s_ortho)
-            {
-                Size size = s_rendering->WindowSize;
-                double d = s_rendering->DegreesPerPixel;
-                x = size.Width / 2.0 + (x - s_rendering->CenterX) / d;
-                y = size.Height / 2.0 - (y - s_rendering->CenterY) / d;
-            }
-            s_vertices.Add(new PointF((float)x, (float)y));
+            Size size = WindowSize;
+            double d = DegreesPerPixel, cx = CenterX, cy = CenterY;
+            int id = ID;
+            ViewLines.Pass(g, ortho ? (Func<double, double, PointF>)((x, y) => new PointF((float)x, (float)y))
+                : (x, y) => new PointF((float)(size.Width / 2.0 + (x - cx) / d), (float)(size.Height / 2.0 - (y - cy) / d)),
+                () => render?.Invoke(id));
         }
 
         /// <summary>
@@ -537,8 +527,6 @@ namespace Elnovex.NXDL.NXMilmap
     internal sealed class MilmapLayerState
     {
         internal NXMilmapLayerRenderEventInner Render, OrthoRender;
-        internal NXMilmapLayerWndProcEventInner WndProc;
-        internal NXMilmapLayerClearEventInner Clear;
     }
 
     /// <summary>
@@ -556,10 +544,8 @@ namespace Elnovex.NXDL.NXMilmap
             NXMilmapLayerBridge* p = (NXMilmapLayerBridge*)NativeHeap.Allocate((ulong)sizeof(NXMilmapLayerBridge));
             p->Tag = Mark;
             MilmapLayerState state = NativeHeap.State<MilmapLayerState>(p);
-            state.Clear = clear;
             state.Render = render;
             state.OrthoRender = orthoRender;
-            state.WndProc = wndProc;
             return p;
         }
 
