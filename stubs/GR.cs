@@ -5,7 +5,8 @@
 // they are given, and draw args pass vertices through unchanged. LiveObjects counts the capture
 // buffers, textures and text printers made and not yet deleted. ViewMessage hands the wheel and key
 // messages of a view's window to the view's bridges (the image, map and planet views); ViewLines
-// joins the vertices a render pass of the image or map view sends by lines.
+// joins the vertices a render pass of the image or map view sends by lines; ViewPaint paints the
+// image and planet views' windows through a back buffer.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -438,6 +439,43 @@ namespace Elnovex.XDL.GR
         internal static void Vertex(double x, double y)
         {
             s_vertices?.Add(s_place(x, y));
+        }
+    }
+
+    internal static class ViewPaint
+    {
+        /// <summary>
+        /// Paints the view's window now through a back buffer, if it is shown; a paint asked for
+        /// while painting is dropped. After runs once the window has the frame, still inside the
+        /// paint.
+        /// </summary>
+        internal static void Paint(Control view, Size size, ref bool painting, Action<Graphics> draw, Action after = null)
+        {
+            if (painting || view == null || view.IsDisposed || !view.IsHandleCreated || !view.Visible || size.Width <= 0 || size.Height <= 0)
+            {
+                return;
+            }
+            painting = true;
+            try
+            {
+                using (Bitmap back = new Bitmap(size.Width, size.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(back))
+                    {
+                        g.Clear(Color.Black);
+                        draw(g);
+                    }
+                    using (Graphics window = view.CreateGraphics())
+                    {
+                        window.DrawImageUnscaled(back, 0, 0);
+                    }
+                }
+                after?.Invoke();
+            }
+            finally
+            {
+                painting = false;
+            }
         }
     }
 }

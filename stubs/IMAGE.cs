@@ -452,41 +452,21 @@ namespace Elnovex.XDL.IMAGE
             ImageViewState state = State;
             NXImageView view = state.View;
             Size size = WindowSize;
-            if (state.Painting || view == null || view.IsDisposed || !view.IsHandleCreated || !view.Visible || size.Width <= 0 || size.Height <= 0)
+            IntPtr self = (IntPtr)Self;
+            ViewPaint.Paint(view, size, ref state.Painting, g =>
             {
-                return;
-            }
-            state.Painting = true;
-            try
-            {
-                using (Bitmap back = new Bitmap(size.Width, size.Height, PixelFormat.Format32bppArgb))
+                foreach (IntPtr l in state.Layers.ToArray())
                 {
-                    using (Graphics g = Graphics.FromImage(back))
+                    ImageLayerState layer = ImageLayerState.Of((void*)l);
+                    layer.UpdateStart?.Invoke();
+                    foreach (RsComposite c in layer.Composites)
                     {
-                        g.Clear(Color.Black);
-                        foreach (IntPtr l in state.Layers.ToArray())
-                        {
-                            ImageLayerState layer = ImageLayerState.Of((void*)l);
-                            layer.UpdateStart?.Invoke();
-                            foreach (RsComposite c in layer.Composites)
-                            {
-                                Draw(g, c, size);
-                            }
-                            layer.UpdateEnd?.Invoke();
-                        }
-                        ViewLines.Pass(g, (x, y) => new PointF((float)x, (float)y), () => view.OnRenderInner?.Invoke());
+                        ((XImageView*)self)->Draw(g, c, size);
                     }
-                    using (Graphics window = view.CreateGraphics())
-                    {
-                        window.DrawImageUnscaled(back, 0, 0);
-                    }
+                    layer.UpdateEnd?.Invoke();
                 }
-                view.OnRenderEndInner?.Invoke();
-            }
-            finally
-            {
-                state.Painting = false;
-            }
+                ViewLines.Pass(g, (x, y) => new PointF((float)x, (float)y), () => view.OnRenderInner?.Invoke());
+            }, () => view.OnRenderEndInner?.Invoke());
         }
 
         /// <summary>

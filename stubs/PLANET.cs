@@ -172,7 +172,8 @@ namespace Elnovex.XDL.PLANET
         /// </summary>
         internal bool GeoToScreen(double lon, double lat, out double x, out double y)
         {
-            double dx, dy;
+            Size size = WindowSize;
+            double dx, dy, mpp = MetresPerPixel;
             bool visible = true;
             if (Earth3D)
             {
@@ -186,8 +187,8 @@ namespace Elnovex.XDL.PLANET
                 dx = (lon - Longitude) * MetresPerDegree;
                 dy = (lat - Latitude) * MetresPerDegree;
             }
-            x = WindowSize.Width / 2.0 + dx / MetresPerPixel;
-            y = WindowSize.Height / 2.0 - dy / MetresPerPixel;
+            x = size.Width / 2.0 + dx / mpp;
+            y = size.Height / 2.0 - dy / mpp;
             return visible;
         }
 
@@ -196,7 +197,9 @@ namespace Elnovex.XDL.PLANET
         /// </summary>
         internal bool ScreenToGeo(double x, double y, out double lon, out double lat)
         {
-            double dx = (x - WindowSize.Width / 2.0) * MetresPerPixel, dy = (WindowSize.Height / 2.0 - y) * MetresPerPixel;
+            Size size = WindowSize;
+            double mpp = MetresPerPixel;
+            double dx = (x - size.Width / 2.0) * mpp, dy = (size.Height / 2.0 - y) * mpp;
             lon = Longitude + dx / MetresPerDegree;
             lat = Latitude + dy / MetresPerDegree;
             if (!Earth3D)
@@ -281,45 +284,32 @@ namespace Elnovex.XDL.PLANET
         internal void Refresh()
         {
             PlanetAreaState state = State;
-            NXPlanetView view = state.View;
+            IntPtr self = (IntPtr)Self;
+            ViewPaint.Paint(state.View, WindowSize, ref state.Painting, g => ((XPlanetViewArea*)self)->Draw(g, state));
+        }
+
+        /// <summary>
+        /// The world or globe, then the layers' lines.
+        /// </summary>
+        private void Draw(Graphics g, PlanetAreaState state)
+        {
             Size size = WindowSize;
-            if (state.Painting || view == null || view.IsDisposed || !view.IsHandleCreated || !view.Visible || size.Width <= 0 || size.Height <= 0)
+            using (Brush earth = new SolidBrush(Color.FromArgb(0, 64, 160)))
             {
-                return;
-            }
-            state.Painting = true;
-            try
-            {
-                using (Bitmap back = new Bitmap(size.Width, size.Height))
+                double x0, y0, x1, y1;
+                if (EarthShow && Earth3D)
                 {
-                    using (Graphics g = Graphics.FromImage(back))
-                    using (Brush earth = new SolidBrush(Color.FromArgb(0, 64, 160)))
-                    {
-                        g.Clear(Color.Black);
-                        double x0, y0, x1, y1;
-                        if (EarthShow && Earth3D)
-                        {
-                            double r = EarthRadius / MetresPerPixel;
-                            g.FillEllipse(earth, (float)(size.Width / 2.0 - r), (float)(size.Height / 2.0 - r), (float)(2 * r), (float)(2 * r));
-                        }
-                        else if (EarthShow && GeoToScreen(-180, 90, out x0, out y0) && GeoToScreen(180, -90, out x1, out y1))
-                        {
-                            g.FillRectangle(earth, (float)x0, (float)y0, (float)(x1 - x0), (float)(y1 - y0));
-                        }
-                        foreach (IntPtr layer in state.Layers.ToArray())
-                        {
-                            Render(g, layer);
-                        }
-                    }
-                    using (Graphics window = view.CreateGraphics())
-                    {
-                        window.DrawImageUnscaled(back, 0, 0);
-                    }
+                    double r = EarthRadius / MetresPerPixel;
+                    g.FillEllipse(earth, (float)(size.Width / 2.0 - r), (float)(size.Height / 2.0 - r), (float)(2 * r), (float)(2 * r));
+                }
+                else if (EarthShow && GeoToScreen(-180, 90, out x0, out y0) && GeoToScreen(180, -90, out x1, out y1))
+                {
+                    g.FillRectangle(earth, (float)x0, (float)y0, (float)(x1 - x0), (float)(y1 - y0));
                 }
             }
-            finally
+            foreach (IntPtr layer in state.Layers.ToArray())
             {
-                state.Painting = false;
+                Render(g, layer);
             }
         }
 

@@ -98,15 +98,12 @@ namespace Elnovex.NXDL.NXPlanet
         }
 
         /// <summary>
-        /// Frees the view areas of views still attached (a view released without detaching).
+        /// Forgets the views: their view areas are already gone or are freed with the native
+        /// engine when Dispose deletes it.
         /// </summary>
         public void Release()
         {
-            foreach (NXPlanetView view in m_Views.ToArray())
-            {
-                NXPlanetView v = view;
-                DetachViewArea(ref v);
-            }
+            m_Views.Clear();
         }
 
         public unsafe void Dispose()

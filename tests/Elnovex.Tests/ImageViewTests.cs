@@ -36,7 +36,7 @@ namespace Elnovex.Tests
 
         internal static void Close(Form form)
         {
-            if (form != null)
+            if (form != null && !form.IsDisposed)
             {
                 form.Close();
                 form.Dispose();

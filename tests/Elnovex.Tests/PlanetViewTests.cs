@@ -21,19 +21,9 @@ namespace Elnovex.Tests
 
         public void Dispose()
         {
-            m_forms.ForEach(Close);
+            m_forms.ForEach(ImageViewTests.Close);
             NXUspaceView.m_pEngine?.Dispose();
             NXUspaceView.m_pEngine = null;
-        }
-
-        private static void Close(Form form)
-        {
-            if (!form.IsDisposed)
-            {
-                form.Close();
-                form.Dispose();
-                Application.DoEvents();
-            }
         }
 
         /// <summary>
@@ -88,10 +78,10 @@ namespace Elnovex.Tests
                 new[] { flat.EarthMode, globe.EarthMode, later.EarthMode });
             Assert.True(new[] { flat, globe, later }.All(v => v.RefreshScreen()));
 
-            Close(first);
+            ImageViewTests.Close(first);
             Assert.Same(engine, NXPlanetView.m_PlanetEngine);
             Assert.False(flat.RefreshScreen());
-            Close(second);
+            ImageViewTests.Close(second);
             Assert.Null(NXPlanetView.m_PlanetEngine);
             // The released engine's filter no longer takes the view's wheel messages.
             Message wheel = Message.Create(IntPtr.Zero, 0x020A, (IntPtr)(120 << 16), IntPtr.Zero);
