@@ -864,6 +864,12 @@ namespace Elnovex.NXDL.NXPlanet
          {
             return
             (
+               (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayerComposites") ||
+               (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayerVectorEditor")||
+
+               (obj.GetType().FullName == "Elnovex.NXDL.NSCENE.NXPlanetLayerSceneEditor") ||
+               (obj.GetType().FullName == "Elnovex.NXDL.NSCENE.NXPlanetLayerSceneDisplay") ||
+
                (obj.GetType().FullName == "Elnovex.NXDL.NXPlanet.NXPlanetLayer") ||
 
             ((obj.GetType().FullName == "Elnovex.NXDL.NXVideo.NXPlanetLayerOnScreenVideo") ||
