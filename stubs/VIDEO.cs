@@ -1,14 +1,163 @@
-// Stand-in for the native video engine (Elnovex.XDL.VD.*) that part 014 wraps.
+// Stand-in for the native video engine (Elnovex.XDL.VD.*) that part 014 wraps: the shared base.
+// A frame picture is a real pixel buffer from the native heap (RGB24 packed, GRAY8, or planar
+// YUV 4:2:0 as Y, U and V planes one after the other). A video file is the stand-in's own
+// container: a header, then packets (a video frame with its size, format and pixels, or a data
+// frame with its bytes), each with its program, stream, PTS and timestamp. There is no codec: a
+// frame is stored as its pixels.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using Elnovex.XDL;
 
 namespace Elnovex.XDL.VD
 {
-    public struct XVideoChannel
+    /// <summary>
+    /// The native pixel formats (numbered as eVideoPixFmt).
+    /// </summary>
+    public enum XVideoPixelFormat
     {
-        public long Reserved;
+        PIX_FMT_NONE = -1,
+        PIX_FMT_YUV420P = 0,
+        PIX_FMT_RGB24 = 2,
+        PIX_FMT_GRAY8 = 8,
+        PIX_FMT_YUVJ_420P = 12,
     }
 
-    public struct XFramePicture
+    public unsafe partial struct XFramePicture
+    {
+        public int XSize, YSize;
+        public XVideoPixelFormat Format;
+        public long Pts;
+        public ulong Timestamp;
+        /// <summary>
+        /// The pixels (native heap), Size bytes.
+        /// </summary>
+        public byte* Data;
+        public long Size;
+
+        /// <summary>
+        /// The bytes a frame of this size and format takes.
+        /// </summary>
+        public static long SizeOf(int xSize, int ySize, XVideoPixelFormat format)
+        {
+            long n = (long)xSize * ySize;
+            switch (format)
+            {
+                case XVideoPixelFormat.PIX_FMT_RGB24:
+                    return n * 3;
+                case XVideoPixelFormat.PIX_FMT_GRAY8:
+                    return n;
+                case XVideoPixelFormat.PIX_FMT_YUV420P:
+                case XVideoPixelFormat.PIX_FMT_YUVJ_420P:
+                    return n + 2 * (((long)xSize + 1) / 2 * ((ySize + 1) / 2));
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Gives this frame a zeroed buffer of the size and format, freeing the one it had.
+        /// </summary>
+        public void Allocate(int xSize, int ySize, XVideoPixelFormat format)
+        {
+            NativeHeap.Free(Data);
+            XSize = xSize;
+            YSize = ySize;
+            Format = format;
+            Size = SizeOf(xSize, ySize, format);
+            Data = (byte*)NativeHeap.Allocate((ulong)Size);
+        }
+
+        /// <summary>
+        /// Frees the pixels.
+        /// </summary>
+        public void FreeData()
+        {
+            NativeHeap.Free(Data);
+            Data = null;
+            Size = 0;
+        }
+    }
+
+    /// <summary>
+    /// One packet of a stand-in video file.
+    /// </summary>
+    internal sealed class VideoPacket
+    {
+        internal bool IsVideo;
+        internal int Program, Stream;
+        internal long Pts;
+        internal ulong Timestamp;
+        internal int XSize, YSize;
+        internal XVideoPixelFormat Format;
+        internal byte[] Data;
+    }
+
+    /// <summary>
+    /// The stand-in's container: "XVDF", a version, then packets until the end of the file.
+    /// </summary>
+    internal static class VideoFile
+    {
+        private const uint Magic = 0x46445658;
+
+        internal static BinaryWriter Create(string path)
+        {
+            BinaryWriter w = new BinaryWriter(File.Create(path));
+            w.Write(Magic);
+            w.Write(1);
+            return w;
+        }
+
+        internal static void Write(BinaryWriter w, VideoPacket p)
+        {
+            w.Write(p.IsVideo);
+            w.Write(p.Program);
+            w.Write(p.Stream);
+            w.Write(p.Pts);
+            w.Write(p.Timestamp);
+            w.Write(p.XSize);
+            w.Write(p.YSize);
+            w.Write((int)p.Format);
+            w.Write(p.Data.Length);
+            w.Write(p.Data);
+        }
+
+        /// <summary>
+        /// The packets of the file at path, or null when it is missing or not a stand-in video file.
+        /// </summary>
+        internal static List<VideoPacket> Read(string path)
+        {
+            if (!File.Exists(path))
+            {
+                return null;
+            }
+            using (BinaryReader r = new BinaryReader(File.OpenRead(path)))
+            {
+                if (r.BaseStream.Length < 8 || r.ReadUInt32() != Magic || r.ReadInt32() != 1)
+                {
+                    return null;
+                }
+                List<VideoPacket> packets = new List<VideoPacket>();
+                while (r.BaseStream.Position < r.BaseStream.Length)
+                {
+                    VideoPacket p = new VideoPacket();
+                    p.IsVideo = r.ReadBoolean();
+                    p.Program = r.ReadInt32();
+                    p.Stream = r.ReadInt32();
+                    p.Pts = r.ReadInt64();
+                    p.Timestamp = r.ReadUInt64();
+                    p.XSize = r.ReadInt32();
+                    p.YSize = r.ReadInt32();
+                    p.Format = (XVideoPixelFormat)r.ReadInt32();
+                    p.Data = r.ReadBytes(r.ReadInt32());
+                    packets.Add(p);
+                }
+                return packets;
+            }
+        }
+    }
+
+    public struct XVideoChannel
     {
         public long Reserved;
     }
