@@ -157,8 +157,148 @@ namespace Elnovex.XDL.VD
         }
     }
 
-    public struct XVideoChannel
+    /// <summary>
+    /// A data (metadata) frame: its stream, PTS, timestamp and bytes (native heap).
+    /// </summary>
+    public unsafe partial struct XMetadFrame
+    {
+        public int StreamID;
+        public long Pts;
+        public ulong Timestamp;
+        public byte* Data;
+        public int Size;
+
+        internal static XMetadFrame* New(int streamID, long pts, ulong timestamp, byte[] data)
+        {
+            XMetadFrame* p = (XMetadFrame*)NativeHeap.Allocate((ulong)sizeof(XMetadFrame));
+            p->StreamID = streamID;
+            p->Pts = pts;
+            p->Timestamp = timestamp;
+            p->SetData(data);
+            return p;
+        }
+
+        internal void SetData(byte[] data)
+        {
+            NativeHeap.Free(Data);
+            Size = data != null ? data.Length : 0;
+            Data = (byte*)NativeHeap.Allocate((ulong)Size);
+            for (int i = 0; i < Size; i++)
+            {
+                Data[i] = data[i];
+            }
+        }
+
+        internal byte[] GetData()
+        {
+            byte[] data = new byte[Size];
+            for (int i = 0; i < Size; i++)
+            {
+                data[i] = Data[i];
+            }
+            return data;
+        }
+    }
+
+    /// <summary>
+    /// What a channel hands each frame to (a view, a playback layer, a filter, a group ...): the
+    /// frame and the last data frame at or before it (or null). Both live only for the call.
+    /// </summary>
+    internal unsafe delegate void VideoSink(XVideoChannel* channel, XFramePicture* frame, XMetadFrame* metad);
+
+    /// <summary>
+    /// A channel plays a stand-in video file frame by frame: NextFrame takes the next video packet
+    /// (and the data packets before it) and hands the frame to every sink.
+    /// </summary>
+    public unsafe partial struct XVideoChannel
     {
         public long Reserved;
+
+        internal sealed class State
+        {
+            internal List<VideoPacket> Packets;
+            internal int Position;
+            internal readonly Dictionary<object, VideoSink> Sinks = new Dictionary<object, VideoSink>();
+            internal byte[] LastData;
+            internal int LastStream;
+            internal long LastDataPts;
+            internal ulong LastDataTimestamp;
+        }
+
+        private XVideoChannel* Self
+        {
+            get { fixed (XVideoChannel* p = &this) return p; }
+        }
+
+        internal State Play
+        {
+            get { return NativeHeap.State<State>(Self); }
+        }
+
+        internal bool Open(string url)
+        {
+            List<VideoPacket> packets = VideoFile.Read(url);
+            Play.Packets = packets;
+            Play.Position = 0;
+            Play.LastData = null;
+            return packets != null;
+        }
+
+        internal void Close()
+        {
+            Play.Packets = null;
+        }
+
+        internal void AddSink(object key, VideoSink sink)
+        {
+            Play.Sinks[key] = sink;
+        }
+
+        internal void RemoveSink(object key)
+        {
+            Play.Sinks.Remove(key);
+        }
+
+        /// <summary>
+        /// Hands the next video frame to the sinks; false at the end of the file or when none is open.
+        /// </summary>
+        internal bool NextFrame()
+        {
+            State s = Play;
+            while (s.Packets != null && s.Position < s.Packets.Count)
+            {
+                VideoPacket p = s.Packets[s.Position++];
+                if (!p.IsVideo)
+                {
+                    s.LastData = p.Data;
+                    s.LastStream = p.Stream;
+                    s.LastDataPts = p.Pts;
+                    s.LastDataTimestamp = p.Timestamp;
+                    continue;
+                }
+                XFramePicture* frame = (XFramePicture*)NativeHeap.Allocate((ulong)sizeof(XFramePicture));
+                frame->Allocate(p.XSize, p.YSize, p.Format);
+                frame->Pts = p.Pts;
+                frame->Timestamp = p.Timestamp;
+                for (long i = 0; i < frame->Size && i < p.Data.Length; i++)
+                {
+                    frame->Data[i] = p.Data[i];
+                }
+                XMetadFrame* metad = s.LastData != null ? XMetadFrame.New(s.LastStream, s.LastDataPts, s.LastDataTimestamp, s.LastData) : null;
+                foreach (VideoSink sink in new List<VideoSink>(s.Sinks.Values))
+                {
+                    sink(Self, frame, metad);
+                }
+                frame->FreeData();
+                NativeHeap.Free(frame);
+                if (metad != null)
+                {
+                    NativeHeap.Free(metad->Data);
+                    NativeHeap.Free(metad);
+                }
+                return true;
+            }
+            return false;
+        }
     }
 }
