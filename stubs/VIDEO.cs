@@ -207,6 +207,28 @@ namespace Elnovex.XDL.VD
     internal unsafe delegate void VideoSink(XVideoChannel* channel, XFramePicture* frame, XMetadFrame* metad);
 
     /// <summary>
+    /// The base of every native video-view layer. What a layer does with each frame it is shown
+    /// (a transcode layer writes it, a mosaic layer adds it, an overlay calls its bridge ...) is
+    /// the OnFrame callback its kind sets when it is made; the view calls it for each of its
+    /// layers that is displayed.
+    /// </summary>
+    public unsafe partial struct XVideoLayer
+    {
+        public long Reserved;
+
+        internal sealed class State
+        {
+            internal bool Display = true;
+            internal VideoSink OnFrame;
+        }
+
+        internal static State Of(void* layer)
+        {
+            return NativeHeap.State<State>(layer);
+        }
+    }
+
+    /// <summary>
     /// A channel plays a stand-in video file frame by frame: NextFrame takes the next video packet
     /// (and the data packets before it) and hands the frame to every sink.
     /// </summary>
