@@ -5,7 +5,7 @@
 // ecc (initialise: the exit lists, the native part, and OnDomainUnload registered with
 // c.ModuleUninitializer), ecd/ecf (free the app domain's and then the process's exit lists),
 // the load errors (ebd/ebe), array destruction (__ehvec_dtor) and the exception-pointer
-// destroy. Nothing here registers an exit function, so the lists are only made and freed; there
+// destroy. The process list runs at exit what _atexit_m (stubs/VIDEO.Native.cs) adds to it; there
 // are no native streams for _cexit to flush.
 using System;
 using System.Runtime.InteropServices;
@@ -114,8 +114,15 @@ internal unsafe partial class Module1
         CleanupOnExit(null);
     }
 
+    /// <summary>
+    /// Runs the functions _atexit_m added, the last first, then frees the process's exit list.
+    /// </summary>
     internal static void _exit_callback()
     {
+        for (void** p = (void**)DecodePointer(dgy); dgu != null && p-- > (void**)DecodePointer(dgu);)
+        {
+            ((delegate*<void>)DecodePointer(*p))();
+        }
         FreeExitList(ref dgu, ref dgy);
     }
 

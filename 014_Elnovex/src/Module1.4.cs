@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using Elnovex.XDL;
 using Elnovex.XDL.GR;
 using Elnovex.XDL.IO;
-using Elnovex.XDL.VP;
 using Elnovex.XDL.VD;
 using NativeLayouts;
 
