@@ -339,6 +339,19 @@ internal unsafe partial class Module1
 {
     internal static void* cxi;
     internal static void* cxm;
+    private static ATL.IAtlStringMgr* s_stringManager;
+
+    /// <summary>
+    /// The process's one string manager (a block made on first use).
+    /// </summary>
+    internal static ATL.IAtlStringMgr* AfxGetStringManager()
+    {
+        if (s_stringManager == null)
+        {
+            s_stringManager = (ATL.IAtlStringMgr*)NativeHeap.Allocate(8);
+        }
+        return s_stringManager;
+    }
 
     // ---- allocation ----
 
