@@ -5,6 +5,7 @@ using Elnovex.NXDL.NRS;
 using Elnovex.NXDL.NXImage;
 using Elnovex.NXDL.NXMilmap;
 using Elnovex.NXDL.NXPlanet;
+using Elnovex.NXDL.NXVideo;
 
 namespace Elnovex.Example
 {
@@ -53,6 +54,27 @@ namespace Elnovex.Example
             planetView.Dock = DockStyle.Fill;
             planetTab.Controls.Add(planetView);
             tabs.TabPages.Add(planetTab);
+
+            // The video view, playing the video file named second on the command line.
+            TabPage videoTab = new TabPage("Video");
+            NXVideoView videoView = new NXVideoView();
+            videoView.Dock = DockStyle.Fill;
+            videoTab.Controls.Add(videoView);
+            tabs.TabPages.Add(videoTab);
+
+            XVideoChannel channel = new XVideoChannel();
+            Timer playback = new Timer();
+            playback.Interval = 40;
+            playback.Tick += (sender, e) =>
+            {
+                if (!channel.NextFrame())
+                    playback.Stop();
+            };
+            if (args.Length > 1 && channel.Open(args[1]))
+            {
+                videoView.SetVideoChannelFuse(channel, false);
+                playback.Start();
+            }
 
             Application.Run(form);
         }

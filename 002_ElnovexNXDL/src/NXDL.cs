@@ -275,6 +275,41 @@ namespace Elnovex.NXDL
 			return result;
 		}
 
+		/// <summary>
+		/// Takes its values, row by row, from a native holder of floats, or takes or gives them
+		/// as a native matrix (fb); false without a handle.
+		/// </summary>
+		public unsafe bool CopyFrom(Elnovex.XDL.fa* pMat)
+		{
+			for (int i = 0; m_pMatrix != null && i < m_pMatrix->Rows * m_pMatrix->Cols; i++)
+			{
+				m_pMatrix->Data[i] = pMat->Data[i];
+			}
+			return m_pMatrix != null;
+		}
+
+		public unsafe bool CopyFrom(Elnovex.XDL.fb* pMat)
+		{
+			return m_pMatrix != null && XdlNative.MatrixCopy(m_pMatrix, (MatrixHandle*)pMat);
+		}
+
+		public unsafe bool CopyTo(Elnovex.XDL.fb* pMat)
+		{
+			return m_pMatrix != null && XdlNative.MatrixCopy((MatrixHandle*)pMat, m_pMatrix);
+		}
+
+		/// <summary>
+		/// Ones on the diagonal, zeros elsewhere.
+		/// </summary>
+		public unsafe void Identity()
+		{
+			Zerorize();
+			for (int i = 0; m_pMatrix != null && i < Math.Min(m_pMatrix->Rows, m_pMatrix->Cols); i++)
+			{
+				m_pMatrix->Data[i * m_pMatrix->Cols + i] = 1.0;
+			}
+		}
+
 		private void Destroy()
 		{
 			ReleaseNative();

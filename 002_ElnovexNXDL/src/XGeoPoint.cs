@@ -303,6 +303,11 @@ namespace Elnovex.NXDL
 		/// Earth-centred, earth-fixed metres on the WGS84 ellipsoid. Setting it finds the
 		/// longitude, latitude and height by Bowring's formula.
 		/// </summary>
+		public XVertex3d ecr
+		{
+			get { return this.m_ecr; }
+		}
+
 		public XVertex3d EcrCoord
 		{
 			get

@@ -59,11 +59,16 @@ namespace Elnovex.NXDL
             AddToGCArray(obj);
         }
 
-        public static void RemoveFromGCArray(object obj)
+        /// <summary>
+        /// True when obj was in the array.
+        /// </summary>
+        public static bool RemoveFromGCArray(object obj)
         {
             lock (s_gcArray)
             {
+                bool had = s_gcArray.Contains(obj);
                 s_gcArray.Remove(obj);
+                return had;
             }
         }
 

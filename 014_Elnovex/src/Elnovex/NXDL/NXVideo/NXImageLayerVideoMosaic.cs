@@ -12,7 +12,7 @@ namespace Elnovex.NXDL.NXVideo
 	/// native pointer is null, so members then return defaults (false, null) instead of failing.
 	/// </summary>
 	[ToolboxItem(true)]
-	public class NXImageLayerVideoMosaic : NXImageLayer
+	public partial class NXImageLayerVideoMosaic : NXImageLayer
 	{
 		private unsafe Elnovex.XDL.VD.XImageLayerVideoMosaic* m_pNativeLayer;
 
@@ -140,7 +140,7 @@ namespace Elnovex.NXDL.NXVideo
 				Elnovex.XDL.VD.XImageLayerVideoMosaic* pNativeLayer = this.m_pNativeLayer;
 				if (pNativeLayer != null)
 				{
-					result = Module1.ihx(pNativeLayer);
+					result = Module1.ihy(pNativeLayer);
 				}
 
 				GC.KeepAlive(this);
@@ -183,7 +183,7 @@ namespace Elnovex.NXDL.NXVideo
 				Elnovex.XDL.VD.XImageLayerVideoMosaic* pNativeLayer = this.m_pNativeLayer;
 				if (pNativeLayer != null)
 				{
-					Module1.ihw(pNativeLayer, value);
+					Module1.ihv(pNativeLayer, value);
 				}
 
 				GC.KeepAlive(this);

@@ -15,7 +15,7 @@ namespace Elnovex.NXDL.NXVideo
     /// <summary>
     /// 화면갱신에 필요한 환경 정보 및 각종 시각화를 위한 도구들을 모아놓은 클래스
     /// </summary>
-    public class NXVideoDrawArgs : NXDrawArgs
+    public partial class NXVideoDrawArgs : NXDrawArgs
     {
         /// <summary>
         /// These cached frames belong to the native draw-args pointer currently held; every change
@@ -44,7 +44,7 @@ namespace Elnovex.NXDL.NXVideo
             bool fatalError = true;
             try
             {
-                nint num = m_pNative = 0;
+                nint num = m_pNative = IntPtr.Zero;
                 m_VideoFrame = null;
                 m_MetadFrame = null;
                 m_FrameSensor = null;
@@ -89,7 +89,7 @@ namespace Elnovex.NXDL.NXVideo
         /// </summary>
         public unsafe void InvalidatePtr()
         {
-            nint num = m_pNative = 0;
+            nint num = m_pNative = IntPtr.Zero;
 
             m_VideoFrame = null;
             m_MetadFrame = null;
@@ -131,7 +131,7 @@ namespace Elnovex.NXDL.NXVideo
         {
             get
             {
-                if (m_pNative == 0)
+                if (m_pNative == IntPtr.Zero)
                 {
                     GC.KeepAlive(this);
                     return XVideoChannel.InvalidPts;
@@ -151,7 +151,7 @@ namespace Elnovex.NXDL.NXVideo
             set
             {
                 XVideoDrawArgs* ptr;
-                if (m_pNative != 0 && (ptr = (XVideoDrawArgs*)(void*)m_pNative) != null)
+                if (m_pNative != IntPtr.Zero && (ptr = (XVideoDrawArgs*)(void*)m_pNative) != null)
                 {
                     m_MetadFrame = value;
                     ptsMetad = Module1.ijp(ptr);
@@ -168,7 +168,7 @@ namespace Elnovex.NXDL.NXVideo
             set
             {
                 XVideoDrawArgs* ptr;
-                if (m_pNative != 0 && (ptr = (XVideoDrawArgs*)(void*)m_pNative) != null)
+                if (m_pNative != IntPtr.Zero && (ptr = (XVideoDrawArgs*)(void*)m_pNative) != null)
                 {
                     m_FrameSensor = value;
                     ptsFrameSensor = Module1.ijp(ptr);
@@ -192,7 +192,7 @@ namespace Elnovex.NXDL.NXVideo
         /// </summary>
         private unsafe void ReleaseNative()
         {
-            nint num = m_pNative = 0;
+            nint num = m_pNative = IntPtr.Zero;
 
             GC.KeepAlive(this);
         }

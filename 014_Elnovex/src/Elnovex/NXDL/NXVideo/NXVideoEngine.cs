@@ -52,15 +52,11 @@ namespace Elnovex.NXDL.NXVideo
                 return false;
             }
 
-            // The view stays in VidViews even when the native call below fails, so a later AddView
-            // of the same view returns false until DestoryView is called.
-            VidViews.Add(view);
-
-            int num = VidViews.Count - 1;
-            NXVideoView nXVideoView = (NXVideoView)VidViews[num];
+            // The view enters VidViews only once the native call below succeeds, so a failed
+            // AddView can be retried.
+            NXVideoView nXVideoView = view;
             HWND__* nativeHWND = (HWND__*)(void*)nXVideoView.GetHandle();
-            // The native view is bound to the window handle, so the view's handle is fetched here,
-            // after the managed entry is added.
+            // The native view is bound to the window handle, so the view's handle is fetched here.
             XVideoView* ptr = Module1.iju(m_pVidEngine, nativeHWND);
             nXVideoView.m_pVideoView = ptr;
 
@@ -70,6 +66,7 @@ namespace Elnovex.NXDL.NXVideo
                 return false;
             }
 
+            VidViews.Add(view);
             return true;
         }
 

@@ -19,7 +19,7 @@ namespace Elnovex.NXDL.NXVideo {
     /// falls back to a fixed default when that pointer is null.
     /// </summary>
     [ToolboxItem(true)]
-    public class NXVideoLayerOverlayVMTI : NXVideoLayerOverlay {
+    public partial class NXVideoLayerOverlayVMTI : NXVideoLayerOverlay {
         // Fields
         protected unsafe XVideoLayerOverlayVMTI* m_pNativeContentLayer;
 

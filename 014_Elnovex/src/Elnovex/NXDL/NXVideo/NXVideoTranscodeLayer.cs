@@ -78,7 +78,7 @@ namespace Elnovex.NXDL.NXVideo {
                 // The handle keeps the delegate reachable while native code may call back into it.
                 // Without it the collector could reclaim the delegate while the native side still
                 // uses it.
-                this.gchMetadUpdateInner = GCHandle.Alloc(this.OnUserCodecInner);
+                this.gchUserCodecInner = GCHandle.Alloc(this.OnUserCodecInner);
 
                 this.UserCodec = new Dictionary<Int32, XVideoMetadUserCodec>();
                 initialized = true;

@@ -11,8 +11,6 @@ using Elnovex.XDL;
 using Elnovex.XDL.GR;
 using Elnovex.NXDL.NGR;
 using Elnovex.XDL.VD;
-using Elnovex.XDL.XG;
-using Elnovex.NXDL.NXGR;
 using Elnovex.NXDL;
 
 namespace Elnovex.NXDL.NXVideo
@@ -101,6 +99,7 @@ namespace Elnovex.NXDL.NXVideo
                 if ( DesignHelper.DesignMode == false) {
 					if (NXVideoView.m_VidEngine == null) {
 						NXVideoView.m_VidEngine = new NXVideoEngine();
+						DesignHelper.AddToGCArray(NXVideoView.m_VidEngine);
 					}
 
 					NXVideoView v = this;
@@ -715,8 +714,9 @@ namespace Elnovex.NXDL.NXVideo
 		}
 
         /// <summary>
-        /// This drops the capture buffers and the native view pointer. After that, every member
-        /// that checks m_pVideoView does nothing, and getters return their defaults.
+        /// This drops the capture buffers and destroys the native view through the engine. After
+        /// that, every member that checks m_pVideoView does nothing, and getters return their
+        /// defaults.
         /// </summary>
         unsafe protected void ParentForm_HandleDestroyed(object sender, EventArgs e)
         {
@@ -733,7 +733,9 @@ namespace Elnovex.NXDL.NXVideo
                     m_PostFrameBuffer = null;
                 }
 
-                m_pVideoView = null;
+                NXVideoView v = this;
+                if (NXVideoView.m_VidEngine == null || !NXVideoView.m_VidEngine.DestoryView(ref v))
+                    m_pVideoView = null;
             }
         }
 

@@ -112,7 +112,7 @@ namespace Elnovex.NXDL.NXVideo
 	/// Managed wrapper for a native match context. Disposal releases the native handle and then
 	/// nulls the pointer, so repeated Dispose calls release it only once.
 	/// </summary>
-	public class XVideoFrameMatchContextFH : IXVideoFrameMatchContext, IDisposable
+	public partial class XVideoFrameMatchContextFH : IXVideoFrameMatchContext, IDisposable
 	{
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool A_0)

@@ -6,12 +6,6 @@ using Elnovex.XDL;
 using Elnovex.XDL.VD;
 using Elnovex.XDL.GR;
 using Elnovex.XDL.SM;
-using Elnovex.XDL.LA;
-using Elnovex.XDL.IO;
-using Elnovex.XDL.IM;
-using Elnovex.XDL.MP;
-using Elnovex.XDL.MS;
-using Elnovex.XDL.PS;
 using NativeFramePicture = Elnovex.XDL.VD.XFramePicture;
 
 namespace Elnovex.NXDL.NXVideo
@@ -254,8 +248,8 @@ namespace Elnovex.NXDL.NXVideo
                     extKey = "JPEG";
                 else if (extKey == "TIF" || extKey == "TIFF")
                     extKey = "GTIFF";
-                // The warning text is set here only for non-JPEG formats. The overload's out
-                // parameter is assigned afterward.
+                // The warning text is set here only for non-JPEG formats; an error of the save
+                // replaces it.
                 if(extKey != "JPEG")
                     strError = string.Format("Image file format {0} is not compatible with EXIF metadata. " +
                         "Meta data may not be saved.", strFormatKey);
@@ -297,7 +291,9 @@ namespace Elnovex.NXDL.NXVideo
                     }
                 }
                 GC.KeepAlive(this);
-                return SaveFrame(strFilePath, strFormatKey, timeStamp, fov, geoPos, comment, out strError, thd);
+                bool saved = SaveFrame(strFilePath, extKey, timeStamp, fov, geoPos, comment, out string saveError, thd);
+                strError = saved ? strError : saveError;
+                return saved;
             }
             else
             {

@@ -90,7 +90,7 @@ namespace Elnovex.NXDL.NXVideo
     /// <summary>
     /// Ontology Information
     /// </summary>
-    public class XOntologyPool
+    public partial class XOntologyPool
     {
         string[] m_strIRIs;                                     // Ontologies
         /// <summary>

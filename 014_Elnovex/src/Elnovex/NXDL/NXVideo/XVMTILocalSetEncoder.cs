@@ -108,7 +108,7 @@ namespace Elnovex.NXDL.NXVideo
         public Boolean SetFrameCenter(Double lon, Double lat)
         {
 
-            Boolean result = XDL.VD.XVMTILocalSetEncoder.SetFrameCenter(m_pNativeEncoder, (lon != 0.0), lat, 0.0);
+            Boolean result = XDL.VD.XVMTILocalSetEncoder.SetFrameCenter(m_pNativeEncoder, lon, lat, 0.0);
             GC.KeepAlive(this);
             return (result);
         }

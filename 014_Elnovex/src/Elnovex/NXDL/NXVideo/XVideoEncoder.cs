@@ -3,8 +3,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Elnovex.NXDL.NSM;
 using Elnovex.NXDL.NGR;
-using Elnovex.NXDL.NIF;
-using Elnovex.NXDL.NPL;
 using System.Collections.Generic;
 using Elnovex.XDL;
 using Elnovex.XDL.VD;
@@ -37,7 +35,7 @@ namespace Elnovex.NXDL.NXVideo
             // later passes it to ReleaseVdObjectHandle. The two calls work as a pair on the same
             // native object, so keep them matched if either one changes.
             if (pVideo != null) Module1.ReleaseVdObject((XvdObject*)pVideo);
-            m_LocalSet = new XTagValueSet(0);
+            m_LocalSet = new XTagValueSet(null);
             OnUserCodecInner = MetadUserCodecInner;
             // The GCHandle holds the MetadUserCodecInner delegate so it is not collected while
             // native code may still call it. Dispose2 frees the handle.
@@ -53,7 +51,7 @@ namespace Elnovex.NXDL.NXVideo
             // Code that relies on this constructor must set both before calling members that use
             // them.
             m_pVideoEncoder = (Elnovex.XDL.VD.XVideoEncoder*)0;
-            m_LocalSet = new XTagValueSet(0);
+            m_LocalSet = new XTagValueSet(null);
             OnUserCodecInner = MetadUserCodecInner;
             gchUserCodecInner = System.Runtime.InteropServices.GCHandle.Alloc(OnUserCodecInner);
             UserCodec = null;

@@ -433,9 +433,9 @@ namespace Elnovex.NXDL.NXVideo
         {
             add
             {
-                // Adding a handler changes only the managed list; the native callback is not set
-                // here.
+                // Adding a handler also hands the native group its frame-filter callback.
                 _GroupFrameFilter = (XVideoGroup_Event_FrameFilter)Delegate.Combine(_GroupFrameFilter, value);
+                if (m_pVideoGroup != null) global::Module1.jaq(m_pVideoGroup, (long)m_pFrameFilterFunc);
                 GC.KeepAlive(this);
             }
             remove

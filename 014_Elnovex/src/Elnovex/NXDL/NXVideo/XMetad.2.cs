@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Elnovex.XDL;
+using Elnovex.XDL.VD;
+
+namespace Elnovex.NXDL.NXVideo
+{
+    public partial class XFrameMetad
+    {
+        /// <summary>
+        /// True while m_pFrame belongs to someone else (wrapped, not copied).
+        /// </summary>
+        private bool m_bWrapped;
+
+        /// <summary>
+        /// Wraps the native frame, or a copy of it (bCopy) that this object owns.
+        /// </summary>
+        public unsafe XFrameMetad(XMetadFrame* pFrame, bool bCopy) : this()
+        {
+            if (pFrame != null && bCopy)
+            {
+                m_pFrame->StreamID = pFrame->StreamID;
+                m_pFrame->Pts = pFrame->Pts;
+                m_pFrame->Timestamp = pFrame->Timestamp;
+                m_pFrame->SetData(pFrame->GetData());
+            }
+            else if (pFrame != null)
+            {
+                ReleaseNative();
+                m_pFrame = pFrame;
+                m_bWrapped = true;
+            }
+            if (m_pFrame != null)
+            {
+                m_nPts = m_pFrame->Pts;
+                m_nTimestamp = m_pFrame->Timestamp;
+                m_nStreamID = m_pFrame->StreamID;
+                m_arrMeta = m_pFrame->GetData();
+            }
+        }
+
+        /// <summary>
+        /// Decodes the frame as a UAS local set with a decoder of its own.
+        /// </summary>
+        public bool Decode()
+        {
+            using (XUASLocalSetDecoder decoder = new XUASLocalSetDecoder())
+            {
+                return Decode(decoder);
+            }
+        }
+
+        /// <summary>
+        /// The decoded tags' bytes by tag number (null where a tag is absent), or null before decoding.
+        /// </summary>
+        public unsafe byte[][] Items
+        {
+            get
+            {
+                SortedDictionary<int, byte[]> tags = m_bDecoded && m_pFrame != null ? m_pFrame->DecodedItems() : null;
+                if (tags == null)
+                {
+                    return null;
+                }
+                byte[][] items = new byte[tags.Count > 0 ? tags.Keys.Max() + 1 : 0][];
+                foreach (KeyValuePair<int, byte[]> kv in tags)
+                {
+                    items[kv.Key] = kv.Value;
+                }
+                return items;
+            }
+        }
+
+        /// <summary>
+        /// Takes the values of the decoded tags: platform heading, pitch, roll (5-7), sensor
+        /// latitude, longitude, height (13-15), field of view (16, 17) and sensor azimuth,
+        /// elevation, roll (18-20).
+        /// </summary>
+        private unsafe void Update()
+        {
+            SortedDictionary<int, byte[]> tags = m_pFrame->DecodedItems();
+            m_bDecoded = true;
+            m_type = eMetadataType.KLV;
+            m_attPlatform = Vertex(tags, 5, 6, 7);
+            m_pos = Vertex(tags, 14, 13, 15);
+            m_attSensor = Vertex(tags, 18, 19, 20);
+            m_hFov = Real(tags, 16) ?? 0;
+            m_vFov = Real(tags, 17) ?? 0;
+        }
+
+        /// <summary>
+        /// A number as the stand-in encoder keeps it (8 bytes), or null.
+        /// </summary>
+        private static double? Real(SortedDictionary<int, byte[]> tags, int tag)
+        {
+            byte[] b;
+            if (tags == null || !tags.TryGetValue(tag, out b) || b.Length != 8)
+            {
+                return null;
+            }
+            return BitConverter.Int64BitsToDouble((long)LocalSetPacket.FromBigEndian(b));
+        }
+
+        private static XVertex3d Vertex(SortedDictionary<int, byte[]> tags, int x, int y, int z)
+        {
+            double? vx = Real(tags, x), vy = Real(tags, y), vz = Real(tags, z);
+            return vx.HasValue && vy.HasValue ? new XVertex3d(vx.Value, vy.Value, vz ?? 0) : null;
+        }
+
+        private unsafe void ReleaseNative()
+        {
+            if (m_pFrame != null && !m_bWrapped)
+            {
+                NativeHeap.Free(m_pFrame->Data);
+                NativeHeap.Free(m_pFrame);
+            }
+            m_pFrame = null;
+        }
+    }
+
+    public partial class XUASDatalinkLocalSetInfo
+    {
+        public XUASDatalinkLocalSetInfo() : this(XMISBVersions.DefaultUASDatalinkLSVer)
+        {
+        }
+
+        public unsafe XUASDatalinkLocalSetInfo(int nLSVersion)
+        {
+            m_nLSVersion = nLSVersion;
+            m_dict = new Dictionary<int, string>();
+            m_nativePtr = XUASDatalinkLSInfo.Construct((XUASDatalinkLSInfo*)Module1.@new((ulong)sizeof(XUASDatalinkLSInfo)), nLSVersion);
+            m_hasOwnPtr = true;
+        }
+
+        /// <summary>
+        /// The value type of the tag (Unknown for a tag with no info).
+        /// </summary>
+        public eMetadValType GetValueType(int nTag)
+        {
+            XMetadItemTypeInfo info;
+            return GetItemTypeInfo(nTag, out info) ? info.valType : eMetadValType.Unknown;
+        }
+
+        public bool GetItemTypeInfo(int nTag, out XMetadItemTypeInfo info)
+        {
+            return XUASDatalinkLSInfo.GetItemTypeInfo(nTag, out info);
+        }
+
+        private unsafe void ReleaseNative()
+        {
+            if (m_hasOwnPtr)
+            {
+                NativeHeap.Free(m_nativePtr);
+                m_hasOwnPtr = false;
+            }
+            m_nativePtr = null;
+        }
+    }
+}

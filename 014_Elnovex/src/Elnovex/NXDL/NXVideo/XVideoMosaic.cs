@@ -1,0 +1,20 @@
+namespace Elnovex.NXDL.NXVideo
+{
+    /// <summary>
+    /// The mosaic processor of a mosaic layer; the layer owns the native mosaic.
+    /// </summary>
+    public class XVideoMosaic
+    {
+        private unsafe Elnovex.XDL.VD.XVideoMosaic* m_pMosaic;
+
+        public unsafe XVideoMosaic(Elnovex.XDL.VD.XVideoMosaic* pMosaic)
+        {
+            m_pMosaic = pMosaic;
+        }
+
+        public unsafe Elnovex.XDL.VD.XVideoMosaic* GetNativeMosaic()
+        {
+            return m_pMosaic;
+        }
+    }
+}
