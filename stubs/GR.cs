@@ -465,16 +465,28 @@ namespace Elnovex.XDL.GR
                         g.Clear(Color.Black);
                         draw(g);
                     }
-                    using (Graphics window = view.CreateGraphics())
-                    {
-                        window.DrawImageUnscaled(back, 0, 0);
-                    }
+                    Show(view, back);
                 }
                 after?.Invoke();
             }
             finally
             {
                 painting = false;
+            }
+        }
+
+        /// <summary>
+        /// Puts a finished frame on the view's window, if it is shown.
+        /// </summary>
+        internal static void Show(Control view, Image frame)
+        {
+            if (view.IsDisposed || !view.IsHandleCreated || !view.Visible)
+            {
+                return;
+            }
+            using (Graphics window = view.CreateGraphics())
+            {
+                window.DrawImageUnscaled(frame, 0, 0);
             }
         }
     }

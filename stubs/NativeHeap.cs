@@ -51,6 +51,32 @@ namespace Elnovex.XDL
             }
         }
 
+        /// <summary>
+        /// The size bytes at p.
+        /// </summary>
+        internal static byte[] Bytes(byte* p, int size)
+        {
+            byte[] data = new byte[size];
+            if (size > 0)
+            {
+                Marshal.Copy((IntPtr)p, data, 0, size);
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// A new block holding the bytes (an empty one for none).
+        /// </summary>
+        internal static byte* Copy(byte[] data)
+        {
+            byte* p = (byte*)Allocate(data != null ? (ulong)data.Length : 0);
+            if (data != null && data.Length > 0)
+            {
+                Marshal.Copy(data, 0, (IntPtr)p, data.Length);
+            }
+            return p;
+        }
+
         internal static void DropState(void* p)
         {
             lock (s_state)

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using Elnovex.XDL;
 
 namespace Elnovex.XDL.VD
@@ -76,6 +77,28 @@ namespace Elnovex.XDL.VD
             NativeHeap.Free(Data);
             Data = null;
             Size = 0;
+        }
+
+        /// <summary>
+        /// A new frame (native heap) holding a copy of src.
+        /// </summary>
+        internal static XFramePicture* Clone(XFramePicture* src)
+        {
+            XFramePicture* p = (XFramePicture*)NativeHeap.Allocate((ulong)sizeof(XFramePicture));
+            p->CopyFrom(src);
+            return p;
+        }
+
+        /// <summary>
+        /// Frees a frame made on the native heap, with its pixels.
+        /// </summary>
+        internal static void Delete(XFramePicture* p)
+        {
+            if (p != null)
+            {
+                p->FreeData();
+                NativeHeap.Free(p);
+            }
         }
     }
 
@@ -178,31 +201,40 @@ namespace Elnovex.XDL.VD
             return p;
         }
 
+        internal static XMetadFrame* Clone(XMetadFrame* src)
+        {
+            return New(src->StreamID, src->Pts, src->Timestamp, src->GetData());
+        }
+
+        /// <summary>
+        /// Frees a data frame made by New, with its bytes.
+        /// </summary>
+        internal static void Delete(XMetadFrame* p)
+        {
+            if (p != null)
+            {
+                NativeHeap.Free(p->Data);
+                NativeHeap.Free(p);
+            }
+        }
+
         internal void SetData(byte[] data)
         {
             NativeHeap.Free(Data);
             Size = data != null ? data.Length : 0;
-            Data = (byte*)NativeHeap.Allocate((ulong)Size);
-            for (int i = 0; i < Size; i++)
-            {
-                Data[i] = data[i];
-            }
+            Data = NativeHeap.Copy(data);
         }
 
         internal byte[] GetData()
         {
-            byte[] data = new byte[Size];
-            for (int i = 0; i < Size; i++)
-            {
-                data[i] = Data[i];
-            }
-            return data;
+            return NativeHeap.Bytes(Data, Size);
         }
     }
 
     /// <summary>
     /// What a channel hands each frame to (a view, a playback layer, a filter, a group ...): the
-    /// frame and the last data frame at or before it (or null). Both live only for the call.
+    /// frame and the last data frame whose PTS is at or before the frame's (or null). Both live
+    /// only for the call.
     /// </summary>
     internal unsafe delegate void VideoSink(XVideoChannel* channel, XFramePicture* frame, XMetadFrame* metad);
 
@@ -229,8 +261,9 @@ namespace Elnovex.XDL.VD
     }
 
     /// <summary>
-    /// A channel plays a stand-in video file frame by frame: NextFrame takes the next video packet
-    /// (and the data packets before it) and hands the frame to every sink.
+    /// A channel plays a stand-in video file frame by frame: NextFrame takes the next video packet,
+    /// the data packets before it and those right after it that carry no later PTS (data that
+    /// follows its video), and hands the frame to every sink.
     /// </summary>
     public unsafe partial struct XVideoChannel
     {
@@ -245,6 +278,14 @@ namespace Elnovex.XDL.VD
             internal int LastStream;
             internal long LastDataPts;
             internal ulong LastDataTimestamp;
+
+            internal void Keep(VideoPacket data)
+            {
+                LastData = data.Data;
+                LastStream = data.Stream;
+                LastDataPts = data.Pts;
+                LastDataTimestamp = data.Timestamp;
+            }
         }
 
         private XVideoChannel* Self
@@ -292,32 +333,25 @@ namespace Elnovex.XDL.VD
                 VideoPacket p = s.Packets[s.Position++];
                 if (!p.IsVideo)
                 {
-                    s.LastData = p.Data;
-                    s.LastStream = p.Stream;
-                    s.LastDataPts = p.Pts;
-                    s.LastDataTimestamp = p.Timestamp;
+                    s.Keep(p);
                     continue;
+                }
+                while (s.Position < s.Packets.Count && !s.Packets[s.Position].IsVideo && s.Packets[s.Position].Pts <= p.Pts)
+                {
+                    s.Keep(s.Packets[s.Position++]);
                 }
                 XFramePicture* frame = (XFramePicture*)NativeHeap.Allocate((ulong)sizeof(XFramePicture));
                 frame->Allocate(p.XSize, p.YSize, p.Format);
                 frame->Pts = p.Pts;
                 frame->Timestamp = p.Timestamp;
-                for (long i = 0; i < frame->Size && i < p.Data.Length; i++)
-                {
-                    frame->Data[i] = p.Data[i];
-                }
+                Marshal.Copy(p.Data, 0, (IntPtr)frame->Data, (int)Math.Min(frame->Size, p.Data.Length));
                 XMetadFrame* metad = s.LastData != null ? XMetadFrame.New(s.LastStream, s.LastDataPts, s.LastDataTimestamp, s.LastData) : null;
                 foreach (VideoSink sink in new List<VideoSink>(s.Sinks.Values))
                 {
                     sink(Self, frame, metad);
                 }
-                frame->FreeData();
-                NativeHeap.Free(frame);
-                if (metad != null)
-                {
-                    NativeHeap.Free(metad->Data);
-                    NativeHeap.Free(metad);
-                }
+                XFramePicture.Delete(frame);
+                XMetadFrame.Delete(metad);
                 return true;
             }
             return false;
