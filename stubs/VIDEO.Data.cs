@@ -66,8 +66,7 @@ namespace Elnovex.XDL
         {
             NativeHeap.Free(Data);
             Size = data.Length;
-            Data = (byte*)NativeHeap.Allocate((ulong)Size);
-            Marshal.Copy(data, 0, (IntPtr)Data, Size);
+            Data = NativeHeap.Copy(data);
         }
     }
 }
@@ -80,16 +79,6 @@ namespace Elnovex.XDL.VD
     internal static unsafe class LocalSetPacket
     {
         internal static readonly byte[] UasKey = { 0x06, 0x0E, 0x2B, 0x34, 0x02, 0x0B, 0x01, 0x01, 0x0E, 0x01, 0x03, 0x01, 0x01, 0x00, 0x00, 0x00 };
-
-        internal static byte[] Copy(byte* data, int size)
-        {
-            byte[] b = new byte[Math.Max(size, 0)];
-            if (data != null && size > 0)
-            {
-                Marshal.Copy((IntPtr)data, b, 0, size);
-            }
-            return b;
-        }
 
         internal static byte[] BigEndian(ulong v)
         {
@@ -627,6 +616,14 @@ namespace Elnovex.XDL.VD
             return tagID == 2 || tagID == 72;
         }
 
+        /// <summary>
+        /// The tags the table holds.
+        /// </summary>
+        internal static IEnumerable<int> Tags
+        {
+            get { return s_tags.Keys; }
+        }
+
         internal static bool GetItemTypeInfo(int tagID, out XMetadItemTypeInfo info)
         {
             return s_tags.TryGetValue(tagID, out info);
@@ -675,7 +672,7 @@ namespace Elnovex.XDL.VD
         /// </summary>
         private static List<byte[]> Values(XKLVTokenizer* p)
         {
-            byte[] b = LocalSetPacket.Copy(p->Packet, p->Size);
+            byte[] b = NativeHeap.Bytes(p->Packet, p->Size);
             List<byte[]> values = new List<byte[]>();
             int pos = 0, valuePos, size;
             while (pos < b.Length && (size = LocalSetPacket.KlvSize(b, pos, p->KeySize, out valuePos)) > 0)

@@ -9,8 +9,11 @@
 // every FrameInterval-th frame's pixels to its update bridge (no stitching); the group calls its
 // frame-filter function once every channel has a new frame; a frame filter calls its process
 // function for each frame, in a queue of its own; the stabilizer feeds each frame to its match
-// context's functions. Globe and map video layers, the sensor beam and the matcher keep the
-// settings they are given.
+// context's functions. Globe video layers, the sensor beam and the matcher keep the settings
+// they are given. The stand-in's own choices, where the native core's are not known: a group's
+// reference PTS of a channel PTS (jbj) is that PTS and its reference time (jbi) PTS / 1e6 (the
+// PTS taken as microseconds); a transcode layer's RealTimeMode is false; a globe video layer's
+// MaxRange starts at 100000.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,10 +80,15 @@ namespace Elnovex.XDL.VD
         {
             internal IntPtr Channel;
             internal NX.XVideoPlaybackLayer_Event_OnRenderFrame_Inner Render;
+            /// <summary>
+            /// A mosaic layer's mosaic, freed with the layer.
+            /// </summary>
+            internal IntPtr Mosaic;
 
             internal override void Release()
             {
                 Attach(IntPtr.Zero);
+                NativeHeap.Free((void*)Mosaic);
                 base.Release();
             }
 
@@ -121,6 +129,7 @@ namespace Elnovex.XDL.VD
         internal static XImageLayerVideoMosaic* Create(XImageLayerVideoMosaic* p, NX.XVideoPlaybackLayer_Event_OnRenderFrame_Inner render)
         {
             p->Mosaic = (XVideoMosaic*)NativeHeap.Allocate((ulong)sizeof(XVideoMosaic));
+            NativeHeap.State<XImageLayerVideo.State>(p).Mosaic = (IntPtr)p->Mosaic;
             return XImageLayerVideo.Create(p, render);
         }
     }
@@ -159,11 +168,6 @@ namespace Elnovex.XDL.VD
         public long Reserved;
 
         internal static unsafe XPlanetLayerOnScreenVideo* Create(XPlanetLayerOnScreenVideo* p) => p;
-    }
-
-    public struct XMilmapLayerVideo
-    {
-        public long Reserved;
     }
 
     /// <summary>
@@ -262,21 +266,18 @@ namespace Elnovex.XDL.VD
             private static byte[] Crop(XFramePicture* frame, int x, int y, int w, int h)
             {
                 byte[] data = new byte[XFramePicture.SizeOf(w, h, frame->Format)];
-                bool yuv = frame->Format == XVideoPixelFormat.PIX_FMT_YUV420P || frame->Format == XVideoPixelFormat.PIX_FMT_YUVJ_420P;
                 int bytes = frame->Format == XVideoPixelFormat.PIX_FMT_RGB24 ? 3 : 1;
-                long src = 0;
                 int dst = 0;
-                for (int plane = 0; plane < (yuv ? 3 : 1); plane++)
+                for (int plane = 0; plane < (frame->isYUV() ? 3 : 1); plane++)
                 {
                     int div = plane == 0 ? 1 : 2;
-                    int stride = (frame->XSize + div - 1) / div * bytes, rows = (frame->YSize + div - 1) / div;
+                    int stride = (frame->XSize + div - 1) / div * bytes;
                     int row = (w + div - 1) / div * bytes;
                     for (int r = 0; r < (h + div - 1) / div; r++)
                     {
-                        Marshal.Copy((IntPtr)(frame->Data + src + (long)(y / div + r) * stride + x / div * bytes), data, dst, row);
+                        Marshal.Copy((IntPtr)(frame->getComponentPtr(plane) + (long)(y / div + r) * stride + x / div * bytes), data, dst, row);
                         dst += row;
                     }
-                    src += (long)stride * rows;
                 }
                 return data;
             }
@@ -350,13 +351,11 @@ namespace Elnovex.XDL.VD
         {
             foreach (IntPtr f in Group.Frames.Values)
             {
-                ((XFramePicture*)f)->FreeData();
-                NativeHeap.Free((void*)f);
+                XFramePicture.Delete((XFramePicture*)f);
             }
             foreach (IntPtr m in Group.Data.Values)
             {
-                NativeHeap.Free(((XMetadFrame*)m)->Data);
-                NativeHeap.Free((void*)m);
+                XMetadFrame.Delete((XMetadFrame*)m);
             }
             Group.Frames.Clear();
             Group.Data.Clear();
@@ -372,21 +371,17 @@ namespace Elnovex.XDL.VD
             IntPtr old;
             if (s.Frames.TryGetValue((IntPtr)channel, out old))
             {
-                ((XFramePicture*)old)->FreeData();
-                NativeHeap.Free((void*)old);
+                XFramePicture.Delete((XFramePicture*)old);
             }
             if (s.Data.TryGetValue((IntPtr)channel, out old))
             {
-                NativeHeap.Free(((XMetadFrame*)old)->Data);
-                NativeHeap.Free((void*)old);
+                XMetadFrame.Delete((XMetadFrame*)old);
                 s.Data.Remove((IntPtr)channel);
             }
-            XFramePicture* copy = (XFramePicture*)NativeHeap.Allocate((ulong)sizeof(XFramePicture));
-            copy->CopyFrom(frame);
-            s.Frames[(IntPtr)channel] = (IntPtr)copy;
+            s.Frames[(IntPtr)channel] = (IntPtr)XFramePicture.Clone(frame);
             if (metad != null)
             {
-                s.Data[(IntPtr)channel] = (IntPtr)XMetadFrame.New(metad->StreamID, metad->Pts, metad->Timestamp, metad->GetData());
+                s.Data[(IntPtr)channel] = (IntPtr)XMetadFrame.Clone(metad);
             }
             if (s.Frames.Count < s.Channels.Count)
             {
@@ -478,8 +473,7 @@ namespace Elnovex.XDL.VD
         {
             foreach (IntPtr f in NativeHeap.State<Queue<IntPtr>>(queue))
             {
-                ((XFramePicture*)f)->FreeData();
-                NativeHeap.Free((void*)f);
+                XFramePicture.Delete((XFramePicture*)f);
             }
             NativeHeap.Free(queue);
         }
@@ -532,6 +526,21 @@ namespace Elnovex.XDL.VD
         public int GroupSize, MaxInputSize;
         public float SmoothFactor;
         public MT.XHomography H;
+
+        /// <summary>
+        /// Frees, with the stabilizer, its filter's state and the homography's values.
+        /// </summary>
+        internal sealed class State : IDisposable
+        {
+            internal IntPtr Self;
+
+            public void Dispose()
+            {
+                XVideoStabilizer* p = (XVideoStabilizer*)Self;
+                NativeHeap.DropState(&p->Filter);
+                XdlNative.MatrixFree((MatrixHandle*)&p->H.H);
+            }
+        }
 
         internal void OnFrame(XVideoChannel* channel, XFramePicture* frame, XMetadFrame* metad)
         {
@@ -731,7 +740,6 @@ internal unsafe partial class Module1
         p->Reset = Marshal.GetFunctionPointerForDelegate(reset);
     }
 
-    internal static void FrameMatcherSetContext(XVideoFrameMatcher* p, XVideoFrameMatchContext* context) => p->Context = context;
     internal static void VideoStabilizerSetContext(XVideoStabilizer* p, XVideoFrameMatchContext* context) => p->Matcher.Context = context;
 
     internal static void ilq(XVideoFrameMatcher* p, bool keepLast)
@@ -750,6 +758,7 @@ internal unsafe partial class Module1
         p->GroupSize = groupSize;
         IntPtr self = (IntPtr)p;
         p->Filter.Sink = (c, f, m) => ((XVideoStabilizer*)self)->OnFrame(c, f, m);
+        NativeHeap.State<XVideoStabilizer.State>(p).Self = self;
         return p;
     }
 
@@ -773,10 +782,6 @@ internal unsafe partial class Module1
     // ---- sensor beam ----
     internal static bool jcp(XVideoSensorBeam* p, double f, double xpo, double ypo, int nW, int nH, double psx, double psy, bool topStartY)
     {
-        if (p == null || f <= 0 || nW <= 0 || nH <= 0 || psx <= 0 || psy <= 0)
-        {
-            return false;
-        }
         p->F = f;
         p->Xpo = xpo;
         p->Ypo = ypo;

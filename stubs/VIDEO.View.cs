@@ -3,10 +3,12 @@
 // of VD objects; the holders and thunks of 014's Module1). A plain stand-in with no OpenGL or
 // decoder. Every VD object handed to ReleaseVdObject (add a reference) or ReleaseVdObjectHandle
 // (drop one) begins with an XvdObject, its count; the last drop disposes the object's state and
-// frees it. The engine keeps its views. A view keeps its settings (zoom-fit, blanking, refresh
-// interval, crop, coordinate system, fusion, stabilised metadata, capture buffers) and its layers;
-// given a channel it becomes one of the channel's sinks: for each frame it calls OnFrame of each
-// displayed layer, keeps a copy of the frame (and the bytes of its data frame) and refreshes. A
+// frees it. The engine keeps its views. A view keeps its settings (zoom-fit, blanking, crop,
+// coordinate system, capture buffers) and its layers; the refresh interval, fusion, fusion with the
+// sensor model, trim, fusion reference, ignoreSM and stabilised metadata are only kept, and the
+// post-processing capture buffer is kept but never filled. Given a channel a view becomes one of
+// the channel's sinks: for each frame it calls OnFrame of each displayed layer, keeps a copy of the
+// frame (and the size and timestamp of its data frame) and refreshes. A
 // refresh, and each paint of its window, paints with GDI+: black, the frame (cropped) fitted into
 // the window keeping its aspect (zoom-fit) or at one window pixel a frame pixel, centred, unless
 // blanking; then each displayed overlay: the info overlay prints the frame's size and PTS, the
@@ -204,7 +206,10 @@ namespace Elnovex.XDL.VD
 
         internal void CopyFrom(XFramePicture* src)
         {
-            Allocate(src->XSize, src->YSize, src->Format);
+            if (Data == null || XSize != src->XSize || YSize != src->YSize || Format != src->Format)
+            {
+                Allocate(src->XSize, src->YSize, src->Format);
+            }
             Pts = src->Pts;
             Timestamp = src->Timestamp;
             Buffer.MemoryCopy(src->Data, Data, Size, Math.Min(Size, src->Size));
@@ -245,6 +250,14 @@ namespace Elnovex.XDL.VD
         private static byte Clamp(double v)
         {
             return (byte)(v < 0 ? 0 : v > 255 ? 255 : v + 0.5);
+        }
+
+        /// <summary>
+        /// The gray (Y) value of a colour.
+        /// </summary>
+        internal static byte Luma(byte r, byte g, byte b)
+        {
+            return Clamp(0.299 * r + 0.587 * g + 0.114 * b);
         }
 
         /// <summary>
@@ -291,12 +304,12 @@ namespace Elnovex.XDL.VD
                     Data[3 * i + 2] = b;
                     break;
                 case XVideoPixelFormat.PIX_FMT_GRAY8:
-                    Data[i] = Clamp(0.299 * r + 0.587 * g + 0.114 * b);
+                    Data[i] = Luma(r, g, b);
                     break;
                 case XVideoPixelFormat.PIX_FMT_YUV420P:
                 case XVideoPixelFormat.PIX_FMT_YUVJ_420P:
                     long c = (long)(y / 2) * ChromaX + x / 2;
-                    Data[i] = Clamp(0.299 * r + 0.587 * g + 0.114 * b);
+                    Data[i] = Luma(r, g, b);
                     getComponentPtr(1)[c] = Clamp(128 - 0.168736 * r - 0.331264 * g + 0.5 * b);
                     getComponentPtr(2)[c] = Clamp(128 + 0.5 * r - 0.418688 * g - 0.081312 * b);
                     break;
@@ -337,14 +350,7 @@ namespace Elnovex.XDL.VD
             BitmapData bits = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
             try
             {
-                for (int y = 0; y < YSize; y++)
-                {
-                    byte* row = (byte*)bits.Scan0 + (long)y * bits.Stride;
-                    for (int x = 0; x < XSize; x++)
-                    {
-                        GetRGB(x, y, out row[3 * x + 2], out row[3 * x + 1], out row[3 * x]);
-                    }
-                }
+                DrawInto((byte*)bits.Scan0, bits.Stride, XSize, YSize, true, 0, 0, XSize, YSize, 0, 0, XSize, YSize);
             }
             finally
             {
@@ -381,9 +387,7 @@ namespace Elnovex.XDL.VD
             {
                 return false;
             }
-            XFramePicture* copy = (XFramePicture*)NativeHeap.Allocate((ulong)sizeof(XFramePicture));
-            copy->MakeClone(frame, true);
-            Frames.Enqueue((IntPtr)copy);
+            Frames.Enqueue((IntPtr)XFramePicture.Clone(frame));
             return true;
         }
     }
@@ -462,14 +466,12 @@ namespace Elnovex.XDL.VD
     }
 
     /// <summary>
-    /// What an overlay's render gets: its view, the PTS of the frame shown, and whether it is the
-    /// ortho pass (window pixels).
+    /// What an overlay's render gets: its view and the PTS of the frame shown.
     /// </summary>
     public unsafe struct XVideoDrawArgs
     {
         public XVideoView* View;
         public long Pts;
-        public bool Ortho;
     }
 
     public struct XVideoFrame
@@ -488,7 +490,7 @@ namespace Elnovex.XDL.VD
         internal PaintEventHandler Paint;
         internal readonly List<IntPtr> Layers = new List<IntPtr>();
         internal VideoSink Sink;
-        internal byte[] Metad;
+        internal int? MetadSize;
         internal ulong MetadTimestamp;
         internal bool Painting;
     }
@@ -551,11 +553,7 @@ namespace Elnovex.XDL.VD
             VideoViewState s = State;
             ResetVideoChannel(true);
             s.View.Paint -= s.Paint;
-            if (Frame != null)
-            {
-                Frame->FreeData();
-                NativeHeap.Free(Frame);
-            }
+            XFramePicture.Delete(Frame);
             NativeHeap.Free(Self);
         }
 
@@ -659,7 +657,7 @@ namespace Elnovex.XDL.VD
                 Frame = (XFramePicture*)NativeHeap.Allocate((ulong)sizeof(XFramePicture));
             }
             Frame->CopyFrom(frame);
-            s.Metad = metad != null ? metad->GetData() : null;
+            s.MetadSize = metad != null ? metad->Size : (int?)null;
             s.MetadTimestamp = metad != null ? metad->Timestamp : 0;
             RefreshScreen();
         }
@@ -697,8 +695,7 @@ namespace Elnovex.XDL.VD
                 using (Bitmap image = new Bitmap(size.Width, size.Height, PixelFormat.Format24bppRgb))
                 {
                     Draw(image, size, s);
-                    bool painting = false;
-                    ViewPaint.Paint(view, size, ref painting, g => g.DrawImageUnscaled(image, 0, 0));
+                    ViewPaint.Show(view, image);
                     if (FrameCapture != null)
                     {
                         Capture(image, requestID);
@@ -788,15 +785,13 @@ namespace Elnovex.XDL.VD
                         XVideoLayerOverlayBridge* bridge = (XVideoLayerOverlayBridge*)layer;
                         NXVideoLayerOverlay_Event_Render_Inner render = bridge->Callback<NXVideoLayerOverlay_Event_Render_Inner>(bridge->Render);
                         NXVideoLayerOverlay_Event_OrthoRender_Inner ortho = bridge->Callback<NXVideoLayerOverlay_Event_OrthoRender_Inner>(bridge->OrthoRender);
-                        args->Ortho = false;
                         ViewLines.Pass(g, place, () => render?.Invoke(pArgs));
-                        args->Ortho = true;
                         ViewLines.Pass(g, window, () => ortho?.Invoke(pArgs));
                         continue;
                     }
                     string text = layer->Kind == XVideoLayerKind.Info
                         ? (Frame != null ? string.Format("{0} x {1}  PTS {2}", Frame->XSize, Frame->YSize, Frame->Pts) : "No video")
-                        : (s.Metad != null ? string.Format("Data {0} bytes  {1:u}", s.Metad.Length, Elnovex.NXDL.NXVideo.XVideoChannel.TimeStampToDateTime(s.MetadTimestamp)) : "No data");
+                        : (s.MetadSize != null ? string.Format("Data {0} bytes  {1:u}", s.MetadSize, Elnovex.NXDL.NXVideo.XVideoChannel.TimeStampToDateTime(s.MetadTimestamp)) : "No data");
                     g.DrawString(text, s.View.Font, Brushes.Yellow, 4, layer->Kind == XVideoLayerKind.Info ? 4 : 20);
                 }
             }
@@ -824,18 +819,20 @@ namespace Elnovex.XDL.VD
             using (Bitmap scaled = new Bitmap(image, cap->Width, cap->Height))
             {
                 int line = GR.Native.XFrameCaptureBufferGetRGBDataLineSize(cap), grayLine = GR.Native.XFrameCaptureBufferGetDataLineSize(cap);
+                BitmapData bits = scaled.LockBits(new Rectangle(0, 0, cap->Width, cap->Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 for (int y = 0; y < cap->Height; y++)
                 {
                     for (int x = 0; x < cap->Width; x++)
                     {
-                        Color c = scaled.GetPixel(x, y);
+                        byte* c = (byte*)bits.Scan0 + (long)y * bits.Stride + 3 * x;
                         byte* px = cap->RGB + (long)y * line + 3 * x;
-                        px[0] = cap->CaptureBGR ? c.B : c.R;
-                        px[1] = c.G;
-                        px[2] = cap->CaptureBGR ? c.R : c.B;
-                        cap->Gray[(long)y * grayLine + x] = (byte)(0.299 * c.R + 0.587 * c.G + 0.114 * c.B + 0.5);
+                        px[0] = cap->CaptureBGR ? c[0] : c[2];
+                        px[1] = c[1];
+                        px[2] = cap->CaptureBGR ? c[2] : c[0];
+                        cap->Gray[(long)y * grayLine + x] = XFramePicture.Luma(c[2], c[1], c[0]);
                     }
                 }
+                scaled.UnlockBits(bits);
             }
             GR.Native.XFrameCaptureBufferCapture(cap, true, false, false, requestID);
         }

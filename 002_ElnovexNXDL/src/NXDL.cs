@@ -276,8 +276,7 @@ namespace Elnovex.NXDL
 		}
 
 		/// <summary>
-		/// Takes its values, row by row, from a native holder of floats, or takes or gives them
-		/// as a native matrix (fb); false without a handle.
+		/// Takes its values, row by row, from a native holder of floats; false without a handle.
 		/// </summary>
 		public unsafe bool CopyFrom(Elnovex.XDL.fa* pMat)
 		{
@@ -288,11 +287,17 @@ namespace Elnovex.NXDL
 			return m_pMatrix != null;
 		}
 
+		/// <summary>
+		/// Takes the size and values of a native matrix (fb); false without a handle.
+		/// </summary>
 		public unsafe bool CopyFrom(Elnovex.XDL.fb* pMat)
 		{
 			return m_pMatrix != null && XdlNative.MatrixCopy(m_pMatrix, (MatrixHandle*)pMat);
 		}
 
+		/// <summary>
+		/// Gives its size and values to a native matrix (fb); false without a handle.
+		/// </summary>
 		public unsafe bool CopyTo(Elnovex.XDL.fb* pMat)
 		{
 			return m_pMatrix != null && XdlNative.MatrixCopy((MatrixHandle*)pMat, m_pMatrix);

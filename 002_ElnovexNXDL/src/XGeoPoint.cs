@@ -299,15 +299,15 @@ namespace Elnovex.NXDL
 			}
 		}
 
-		/// <summary>
-		/// Earth-centred, earth-fixed metres on the WGS84 ellipsoid. Setting it finds the
-		/// longitude, latitude and height by Bowring's formula.
-		/// </summary>
 		public XVertex3d ecr
 		{
 			get { return this.m_ecr; }
 		}
 
+		/// <summary>
+		/// Earth-centred, earth-fixed metres on the WGS84 ellipsoid. Setting it finds the
+		/// longitude, latitude and height by Bowring's formula.
+		/// </summary>
 		public XVertex3d EcrCoord
 		{
 			get

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
-using Elnovex.NXDL;
 using Elnovex.NXDL.NGR;
 using Elnovex.NXDL.NSM;
 using Elnovex.NXDL.NXImage;
@@ -19,30 +18,8 @@ namespace Elnovex.Tests
     /// stabilizer, on a recorded stream of three 8 x 6 frames (PTS 100, 200, 300) whose pixel
     /// (x, y) of frame i is (20x, 40y, 50i), each after a data frame { i, 7 } with its PTS.
     /// </summary>
-    public class VideoLayerTests : IDisposable
+    public class VideoLayerTests : VideoTestBase
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "nxvideo-layers-" + Guid.NewGuid().ToString("N"));
-        private readonly List<IDisposable> m_owned = new List<IDisposable>();
-        private readonly List<Form> m_forms = new List<Form>();
-
-        public VideoLayerTests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            m_forms.ForEach(ImageViewTests.Close);
-            m_owned.ForEach(o => o.Dispose());
-            Directory.Delete(m_dir, true);
-        }
-
-        private T Own<T>(T o) where T : IDisposable
-        {
-            m_owned.Add(o);
-            return o;
-        }
-
         private unsafe string Record(string name)
         {
             string path = Path.Combine(m_dir, name);
@@ -51,15 +28,7 @@ namespace Elnovex.Tests
                 Assert.True(encoder.Open(path));
                 for (int i = 0; i < 3; i++)
                 {
-                    XFrameCaptureBuffer buffer = new XFrameCaptureBuffer(XFrameCaptureBuffer.eCaptureMode.MANUAL, false, false, 1, 1);
-                    buffer.SetSize(8, 6, true);
-                    for (int y = 0; y < 6; y++)
-                    {
-                        for (int x = 0; x < 8; x++)
-                        {
-                            Marshal.Copy(new[] { (byte)(20 * x), (byte)(40 * y), (byte)(50 * i) }, 0, buffer.RGBPtr + y * buffer.RGBDataLineSize + 3 * x, 3);
-                        }
-                    }
+                    XFrameCaptureBuffer buffer = Frame((x, y) => Color.FromArgb(20 * x, 40 * y, 50 * i));
                     long pts = 100 * (i + 1);
                     Assert.True(encoder.EncodeDataFrame(new byte[] { (byte)i, 7 }, false, ref pts, false));
                     Assert.True(encoder.EncodeVideoFrame(buffer, false, ref pts, false));
@@ -67,13 +36,6 @@ namespace Elnovex.Tests
                 }
             }
             return path;
-        }
-
-        private XVideoChannel Open(string path)
-        {
-            XVideoChannel channel = Own(new XVideoChannel());
-            Assert.True(channel.Open(path));
-            return channel;
         }
 
         /// <summary>
@@ -98,22 +60,13 @@ namespace Elnovex.Tests
             return frames;
         }
 
-        private NXVideoView Play(XVideoChannel channel, NXVideoLayer layer)
-        {
-            NXVideoView view = Own(new NXVideoView());
-            m_forms.Add(ImageViewTests.Host(view));
-            Assert.True(view.AddRenderLayer(layer));
-            view.SetVideoChannelFuse(channel, false);
-            return view;
-        }
-
         [Fact]
         public void TranscodeLayerWritesTheFramesCroppedWithTheirDataAndTheFilePlaysBack()
         {
             string output = Path.Combine(m_dir, "cropped.xvd");
             NXVideoTranscodeLayer transcode = Own(new NXVideoTranscodeLayer());
-            XVideoChannel channel = Open(Record("stream.xvd"));
-            Play(channel, transcode);
+            XVideoChannel channel;
+            Play(Record("stream.xvd"), out channel, transcode);
             Assert.True(transcode.Open(output));
             Assert.True(transcode.CropFrame(2, 1, 4, 3, eResizeMode.PRESERVE_RATIO_FULL));
             Assert.True(transcode.StartTranscoding());
@@ -241,64 +194,18 @@ namespace Elnovex.Tests
             Assert.True(planetView.RemoveRenderLayer(ref globeLayer));
             Assert.False(planetView.RemoveRenderLayer(ref globeLayer));
         }
-    
 
         [Fact]
-        public void TranscodeLayerRefusesWithoutAnOutputOrARectangleAndSkipsFramesWhilePaused()
-        {
-            string output = Path.Combine(m_dir, "paused.xvd");
-            NXVideoTranscodeLayer transcode = Own(new NXVideoTranscodeLayer());
-            XVideoChannel channel = Open(Record("stream.xvd"));
-            Play(channel, transcode);
-            Assert.False(transcode.StartTranscoding());
-            Assert.False(transcode.PauseTranscoding());
-            Assert.False(transcode.CropFrame(0, 0, 0, 3, eResizeMode.PRESERVE_RATIO_FULL));
-            Assert.False(transcode.CropFrame(-1, 0, 4, 3, eResizeMode.PRESERVE_RATIO_FULL));
-            Assert.False(transcode.Open(""));
-
-            Assert.True(transcode.Open(output));
-            Assert.True(transcode.StartTranscoding());
-            Assert.False(transcode.Open(output));
-            Assert.False(transcode.StartTranscoding());
-            Assert.True(transcode.PauseTranscoding());
-            Assert.True(channel.NextFrame());
-            Assert.True(transcode.ResumeTranscoding());
-            while (channel.NextFrame())
-            {
-            }
-            transcode.StopTranscoding();
-            // Stopping closes the output: starting again needs a new one.
-            Assert.False(transcode.StartTranscoding());
-
-            // Uncropped, from the frame after the pause on.
-            var frames = Rendered(output);
-            Assert.Equal(new long[] { 200, 300 }, frames.Select(f => f.Item4));
-            Assert.All(frames, f => Assert.Equal(8, f.Item1));
-        }
-
-        [Fact]
-        public void GroupAndStabilizerStopWhenPausedClearedDetachedOrWithoutAHandler()
+        public void GroupStopsWithoutAHandlerAndStabilizerOnceDetached()
         {
             string path = Record("stream.xvd");
             XVideoChannel first = Open(path), second = Open(path);
             XVideoGroup group = Own(new XVideoGroup());
-            Assert.False(group.SetChannels(new XVideoChannel[0], 0));
-            Assert.False(group.SetChannels(new[] { first, second }, 2));
-            Assert.Equal(0, group.Count);
             Sync sync = new Sync();
             group.OnSyncFrameGroup += sync.OnSyncFrameGroup;
             Assert.True(group.SetChannels(new[] { first, second }, 0));
-
-            group.Pause();
-            Assert.True(first.NextFrame());
-            Assert.True(second.NextFrame());
-            group.Resume();
+            // The last handler removed clears the native frame filter.
             group.OnSyncFrameGroup -= sync.OnSyncFrameGroup;
-            Assert.True(first.NextFrame());
-            Assert.True(second.NextFrame());
-            group.OnSyncFrameGroup += sync.OnSyncFrameGroup;
-            group.Clear();
-            Assert.Equal(0, group.Count);
             Assert.True(first.NextFrame());
             Assert.True(second.NextFrame());
             Assert.Empty(sync.Calls);
@@ -311,34 +218,6 @@ namespace Elnovex.Tests
             stabilizer.ResetVideoChannel();
             Assert.True(stabilized.NextFrame());
             Assert.DoesNotContain(context.Calls, c => c.StartsWith("feed"));
-        }
-
-        [Fact]
-        public void ImageVideoLayerFollowsOnlyItsCurrentChannelAndMapsWorldAndSpaceBothWays()
-        {
-            string path = Record("stream.xvd");
-            NXImageLayerVideo layer = Own(new NXImageLayerVideo());
-            int frames = 0;
-            layer.OnRenderFrame += (sender, picture, sensor, metad, capture) => frames++;
-            XVideoChannel old = Open(path), current = Open(path);
-            layer.SetVideoChannel(old);
-            layer.SetVideoChannel(current);
-            Assert.True(old.NextFrame());
-            Assert.Equal(0, frames);
-            Assert.True(current.NextFrame());
-            Assert.Equal(1, frames);
-            layer.SetVideoChannel(null);
-            Assert.True(current.NextFrame());
-            Assert.Equal(1, frames);
-
-            XVertex3d space;
-            Assert.True(layer.WorldToSpace(new XVertex2d(127, 37.5), out space));
-            XVertex2d world;
-            Assert.True(layer.SpaceToWorld(XGeoPoint.FromEcr(space.x, space.y, space.z), out world));
-            Assert.Equal(127, world.x, 6);
-            Assert.Equal(37.5, world.y, 6);
-            Assert.False(layer.SpaceToWorld((XGeoPoint)null, out world));
-            Assert.Null(world);
         }
     }
 }

@@ -16,48 +16,16 @@ namespace Elnovex.Tests
     /// frame capture, resize and save. The frames are 8 x 6 pixels; the view is 200 x 100, so a
     /// frame is shown 133 x 100 from x 33 (zoom-fit), its middle at (100, 50).
     /// </summary>
-    public class VideoViewTests : IDisposable
+    public class VideoViewTests : VideoTestBase
     {
         private static readonly Color[] s_colours = { Color.FromArgb(255, 0, 0), Color.FromArgb(0, 255, 0), Color.FromArgb(0, 0, 255) };
-
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "nxvideo-" + Guid.NewGuid().ToString("N"));
-        private readonly List<IDisposable> m_owned = new List<IDisposable>();
-        private readonly List<Form> m_forms = new List<Form>();
-
-        public VideoViewTests()
-        {
-            Directory.CreateDirectory(m_dir);
-        }
-
-        public void Dispose()
-        {
-            m_forms.ForEach(ImageViewTests.Close);
-            m_owned.ForEach(o => o.Dispose());
-            Directory.Delete(m_dir, true);
-        }
-
-        private T Own<T>(T o) where T : IDisposable
-        {
-            m_owned.Add(o);
-            return o;
-        }
 
         /// <summary>
         /// A capture buffer holding an 8 x 6 frame: left colour in columns 0-3, right in 4-7.
         /// </summary>
         private static XFrameCaptureBuffer Frame(Color left, Color right)
         {
-            XFrameCaptureBuffer buffer = new XFrameCaptureBuffer(XFrameCaptureBuffer.eCaptureMode.MANUAL, false, false, 1, 1);
-            buffer.SetSize(8, 6, true);
-            for (int y = 0; y < 6; y++)
-            {
-                for (int x = 0; x < 8; x++)
-                {
-                    Color c = x < 4 ? left : right;
-                    Marshal.Copy(new[] { c.R, c.G, c.B }, 0, buffer.RGBPtr + y * buffer.RGBDataLineSize + 3 * x, 3);
-                }
-            }
-            return buffer;
+            return Frame((x, y) => x < 4 ? left : right);
         }
 
         /// <summary>
@@ -83,23 +51,6 @@ namespace Elnovex.Tests
         private string RecordColours()
         {
             return Record(s_colours.Select(c => Frame(c, c)).ToArray());
-        }
-
-        /// <summary>
-        /// A view on a host form, fused with a channel playing the file.
-        /// </summary>
-        private NXVideoView Play(string path, out XVideoChannel channel, params NXVideoLayer[] layers)
-        {
-            NXVideoView view = Own(new NXVideoView());
-            m_forms.Add(ImageViewTests.Host(view));
-            foreach (NXVideoLayer layer in layers)
-            {
-                Assert.True(view.AddRenderLayer(layer));
-            }
-            channel = Own(new XVideoChannel());
-            Assert.True(channel.Open(path));
-            view.SetVideoChannelFuse(channel, false);
-            return view;
         }
 
         private static Color Shown(Control view, int x, int y)
@@ -219,6 +170,10 @@ namespace Elnovex.Tests
             Assert.False(NXVideoView.m_VidEngine.DestoryView(ref v));
             Assert.True(NXVideoView.m_VidEngine.AddView(ref v));
             Assert.True(view.RefreshScreen());
+
+            // Closing the host form destroys the view through the engine.
+            ImageViewTests.Close(other.FindForm());
+            Assert.DoesNotContain(other, NXVideoView.m_VidEngine.VidViews.Cast<NXVideoView>());
         }
 
         [Fact]

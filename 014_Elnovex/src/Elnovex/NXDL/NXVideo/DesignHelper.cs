@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Elnovex.NXDL.NXVideo
 {
@@ -29,6 +30,17 @@ namespace Elnovex.NXDL.NXVideo
         internal static bool RemoveFromGCArray(object obj)
         {
             return Xfn.RemoveFromGCArray(obj);
+        }
+
+        /// <summary>
+        /// Frees the handle once (the field itself, so a second call finds it free).
+        /// </summary>
+        internal static void Free(ref GCHandle h)
+        {
+            if (h.IsAllocated)
+            {
+                h.Free();
+            }
         }
     }
 }

@@ -24,11 +24,12 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         /// <summary>
-        /// The channel whose frames the layer renders; null detaches it from the one it has.
+        /// The channel whose frames the layer renders; null detaches it from the one it has. A
+        /// disposed layer (its block freed, m_pLayerBase cleared) does nothing.
         /// </summary>
         public unsafe void SetVideoChannel(XVideoChannel channel)
         {
-            if (m_VideoChannel != channel && m_pNativeLayer != null)
+            if (m_VideoChannel != channel && m_pLayerBase != null)
             {
                 Elnovex.XDL.VD.XImageLayerVideo.SetVideoChannel(m_pNativeLayer, channel != null ? channel.GetNativeChannel() : null);
                 m_VideoChannel = channel;
@@ -36,8 +37,8 @@ namespace Elnovex.NXDL.NXVideo
             GC.KeepAlive(this);
         }
 
-        // With no sensor model in this build, the world of the view is taken as longitude and
-        // latitude in degrees, and the space point is that place at the height given (ECR).
+        // The mapping between the view's world and space is the native sensor model's; this build
+        // has none (as for the video view), so the cores map no point: false and a null point.
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool WorldToSpace(XVertex2d ptWorld, double height, out XGeoPoint ptSpace)
@@ -52,10 +53,10 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public unsafe bool WorldToSpace(long nPts, XVertex2d ptWorld, double height, out XGeoPoint ptSpace)
+        public bool WorldToSpace(long nPts, XVertex2d ptWorld, double height, out XGeoPoint ptSpace)
         {
-            ptSpace = m_pNativeLayer != null && ptWorld != null ? XGeoPoint.FromDegree(ptWorld.x, ptWorld.y, height) : null;
-            return ptSpace != null;
+            ptSpace = null;
+            return false;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -74,16 +75,10 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public unsafe bool SpaceToWorld(long nPts, XVertex3d ptSpace, out XVertex2d ptWorld)
+        public bool SpaceToWorld(long nPts, XVertex3d ptSpace, out XVertex2d ptWorld)
         {
             ptWorld = null;
-            if (m_pNativeLayer == null || ptSpace == null)
-            {
-                return false;
-            }
-            XVertex3d deg = XGeoPoint.FromEcr(ptSpace.x, ptSpace.y, ptSpace.z).GetDegrees();
-            ptWorld = new XVertex2d(deg.x, deg.y);
-            return true;
+            return false;
         }
     }
 }

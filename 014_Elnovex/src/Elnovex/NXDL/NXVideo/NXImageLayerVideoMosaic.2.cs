@@ -6,8 +6,7 @@ namespace Elnovex.NXDL.NXVideo
     public partial class NXImageLayerVideoMosaic
     {
         /// <summary>
-        /// Makes the native mosaic layer; it hands each frame of the channel set by
-        /// SetVideoChannel to the OnRenderFrame bridge. A designer gets none.
+        /// Makes the native mosaic layer with its OnRenderFrame bridge. A designer gets none.
         /// </summary>
         public unsafe NXImageLayerVideoMosaic()
         {
@@ -20,19 +19,6 @@ namespace Elnovex.NXDL.NXVideo
                 m_pNativeLayer = Elnovex.XDL.VD.XImageLayerVideoMosaic.Create((Elnovex.XDL.VD.XImageLayerVideoMosaic*)Module1.@new((ulong)sizeof(Elnovex.XDL.VD.XImageLayerVideoMosaic)), OnRenderFrame_Inner);
                 m_pLayerBase = (Elnovex.XDL.IMAGE.XImageLayerBase*)m_pNativeLayer;
             }
-        }
-
-        /// <summary>
-        /// The channel whose frames the layer renders; null detaches it from the one it has.
-        /// </summary>
-        public unsafe void SetVideoChannel(XVideoChannel channel)
-        {
-            if (m_VideoChannel != channel && m_pNativeLayer != null)
-            {
-                Elnovex.XDL.VD.XImageLayerVideo.SetVideoChannel((Elnovex.XDL.VD.XImageLayerVideo*)m_pNativeLayer, channel != null ? channel.GetNativeChannel() : null);
-                m_VideoChannel = channel;
-            }
-            GC.KeepAlive(this);
         }
     }
 }

@@ -1,11 +1,9 @@
-using System;
 using Elnovex.NXDL.NGR;
 
 namespace Elnovex.NXDL.NXVideo
 {
     /// <summary>
-    /// The base of the video layers an NXMilmapView shows: a render layer over a native video
-    /// layer, which a subclass makes and attaches with InitLayer.
+    /// The video layers an NXMilmapView takes by name (011 names only the classes).
     /// </summary>
     public class NXMilmapLayerVideoBase : NXRenderLayer
     {
@@ -13,12 +11,5 @@ namespace Elnovex.NXDL.NXVideo
 
     public class NXMilmapLayerVideo : NXMilmapLayerVideoBase
     {
-        public unsafe NXMilmapLayerVideo()
-        {
-            if (!DesignHelper.DesignMode)
-            {
-                InitLayer(new IntPtr(Module1.@new((ulong)sizeof(Elnovex.XDL.VD.XMilmapLayerVideo))));
-            }
-        }
     }
 }

@@ -67,12 +67,9 @@ namespace Elnovex.NXDL.NXVideo
                 m_pNativeLayer = null;
                 m_pLayerBase = null;
             }
-            if (gchRenderInner.IsAllocated)
-                gchRenderInner.Free();
-            if (gchOrthoRenderInner.IsAllocated)
-                gchOrthoRenderInner.Free();
-            if (gchPreTranslateMessageInner.IsAllocated)
-                gchPreTranslateMessageInner.Free();
+            DesignHelper.Free(ref gchRenderInner);
+            DesignHelper.Free(ref gchOrthoRenderInner);
+            DesignHelper.Free(ref gchPreTranslateMessageInner);
         }
     }
 }

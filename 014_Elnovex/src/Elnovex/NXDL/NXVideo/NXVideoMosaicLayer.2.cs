@@ -43,10 +43,7 @@ namespace Elnovex.NXDL.NXVideo
 
         private unsafe void ReleaseNative()
         {
-            if (gchMosaicUpdateInner.IsAllocated)
-            {
-                gchMosaicUpdateInner.Free();
-            }
+            DesignHelper.Free(ref gchMosaicUpdateInner);
             if (m_pNativeLayer != null)
             {
                 Module1.delete(m_pNativeLayer, (ulong)sizeof(XVideoMosaicLayer));

@@ -24,12 +24,7 @@ namespace Elnovex.NXDL.NXVideo
         [return: MarshalAs(UnmanagedType.U1)]
         private unsafe bool MetadUserCodecInner(int tagID, byte* data, int size, Elnovex.XDL.XTagValueBuffer* result)
         {
-            XVideoMetadUserCodec codec = null;
-            if (UserCodec != null)
-            {
-                UserCodec.TryGetValue(tagID, out codec);
-            }
-            return XTagValueSet.CallUserCodec(codec, tagID, data, size, result);
+            return XTagValueSet.CallUserCodec(UserCodec, tagID, data, size, result);
         }
 
         private unsafe void ReleaseNative()
@@ -41,18 +36,9 @@ namespace Elnovex.NXDL.NXVideo
             }
             m_pNativeLayer = null;
             m_pLayerBase = null;
-            if (gchUserCodecInner.IsAllocated)
-            {
-                gchUserCodecInner.Free();
-            }
-            if (m_gchDataPacket.IsAllocated)
-            {
-                m_gchDataPacket.Free();
-            }
-            if (gchMetadUpdateInner.IsAllocated)
-            {
-                gchMetadUpdateInner.Free();
-            }
+            DesignHelper.Free(ref gchUserCodecInner);
+            DesignHelper.Free(ref m_gchDataPacket);
+            DesignHelper.Free(ref gchMetadUpdateInner);
             ((IDisposable)m_LocalSet)?.Dispose();
             m_LocalSet = null;
         }

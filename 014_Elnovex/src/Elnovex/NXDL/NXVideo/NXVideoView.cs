@@ -99,7 +99,6 @@ namespace Elnovex.NXDL.NXVideo
                 if ( DesignHelper.DesignMode == false) {
 					if (NXVideoView.m_VidEngine == null) {
 						NXVideoView.m_VidEngine = new NXVideoEngine();
-						DesignHelper.AddToGCArray(NXVideoView.m_VidEngine);
 					}
 
 					NXVideoView v = this;

@@ -5,43 +5,12 @@ namespace Elnovex.NXDL.NXVideo
 {
     public partial class XVideoFrameMatcher
     {
-        /// <summary>
-        /// The user's matching: the native matcher calls its Match and Reset through the bridges.
-        /// </summary>
-        public unsafe void SetContext(IXVideoFrameMatchContext context)
-        {
-            m_context = context;
-            if (OnMatch_Inner == null)
-            {
-                gchMatchInner = GCHandle.Alloc(OnMatch_Inner = Bridge_VideoFrameMatcher_Match);
-                gchFeedAndMatchInner = GCHandle.Alloc(OnFeedAndMatch_Inner = Bridge_VideoFrameMatcher_FeedAndMatch);
-                gchResetInner = GCHandle.Alloc(OnReset_Inner = Bridge_VideoFrameMatcher_Reset);
-            }
-            Module1.SetFrameMatchCallbacks(m_pNativeContext, OnMatch_Inner, OnFeedAndMatch_Inner, OnReset_Inner);
-            Module1.FrameMatcherSetContext(m_pNativeMatcher, m_pNativeContext);
-        }
-
-        /// <summary>
-        /// Frees the handles that keep the bridges' delegates for the native side.
-        /// </summary>
-        internal static void Free(params GCHandle[] handles)
-        {
-            foreach (GCHandle h in handles)
-            {
-                if (h.IsAllocated)
-                {
-                    h.Free();
-                }
-            }
-        }
-
         private unsafe void DisposeNative()
         {
             Module1.delete(m_pNativeMatcher, 504UL);
             Module1.delete(m_pNativeContext, 112UL);
             m_pNativeMatcher = null;
             m_pNativeContext = null;
-            Free(gchMatchInner, gchFeedAndMatchInner, gchResetInner);
         }
     }
 
@@ -75,7 +44,9 @@ namespace Elnovex.NXDL.NXVideo
             Module1.delete(m_pNativeContext, 112UL);
             m_pNativeVidStab = null;
             m_pNativeContext = null;
-            XVideoFrameMatcher.Free(gchMatchInner, gchFeedAndMatchInner, gchResetInner);
+            DesignHelper.Free(ref gchMatchInner);
+            DesignHelper.Free(ref gchFeedAndMatchInner);
+            DesignHelper.Free(ref gchResetInner);
         }
     }
 

@@ -12,12 +12,8 @@ namespace Elnovex.NXDL.NXVideo
         /// </summary>
         private unsafe void ReleaseNative()
         {
-            if (m_pFrame != null)
-            {
-                m_pFrame->FreeData();
-                Module1.delete(m_pFrame, 304);
-                m_pFrame = null;
-            }
+            NativeFramePicture.Delete(m_pFrame);
+            m_pFrame = null;
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using Elnovex.XDL;
 using Elnovex.XDL.VD;
 using Elnovex.XDL.GR;
 using Elnovex.XDL.SM;
+using Elnovex.XDL.IO;
 using NativeFramePicture = Elnovex.XDL.VD.XFramePicture;
 
 namespace Elnovex.NXDL.NXVideo

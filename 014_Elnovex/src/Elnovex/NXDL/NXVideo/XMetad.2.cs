@@ -36,7 +36,6 @@ namespace Elnovex.NXDL.NXVideo
                 m_nPts = m_pFrame->Pts;
                 m_nTimestamp = m_pFrame->Timestamp;
                 m_nStreamID = m_pFrame->StreamID;
-                m_arrMeta = m_pFrame->GetData();
             }
         }
 
@@ -52,7 +51,8 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         /// <summary>
-        /// The decoded tags' bytes by tag number (null where a tag is absent), or null before decoding.
+        /// The decoded tags' bytes by tag number, with a slot for every tag of the UAS tag table and
+        /// every decoded tag (null where a tag is absent), or null before decoding.
         /// </summary>
         public unsafe byte[][] Items
         {
@@ -63,7 +63,7 @@ namespace Elnovex.NXDL.NXVideo
                 {
                     return null;
                 }
-                byte[][] items = new byte[tags.Count > 0 ? tags.Keys.Max() + 1 : 0][];
+                byte[][] items = new byte[Math.Max(XUASDatalinkLSInfo.Tags.Max(), tags.Count > 0 ? tags.Keys.Max() : 0) + 1][];
                 foreach (KeyValuePair<int, byte[]> kv in tags)
                 {
                     items[kv.Key] = kv.Value;
@@ -112,8 +112,7 @@ namespace Elnovex.NXDL.NXVideo
         {
             if (m_pFrame != null && !m_bWrapped)
             {
-                NativeHeap.Free(m_pFrame->Data);
-                NativeHeap.Free(m_pFrame);
+                XMetadFrame.Delete(m_pFrame);
             }
             m_pFrame = null;
         }

@@ -36,21 +36,38 @@ namespace Elnovex.NXDL.NXVideo
         {
             if (!m_bAlloc)
             {
-                m_pMap = XDL.XTagValueSet.New();
+                m_pOwn = XDL.XTagValueSet.New();
                 m_bAlloc = true;
             }
-            XDL.XTagValueSet.Copy(m_pMap, pMap);
+            XDL.XTagValueSet.Copy(m_pOwn, pMap);
+            m_pMap = m_pOwn;
             GC.KeepAlive(this);
         }
+
+        /// <summary>
+        /// The set CopyFrom made (m_bAlloc); Wrap may point m_pMap elsewhere, this stays to free.
+        /// </summary>
+        private XDL.XTagValueSet* m_pOwn;
 
         private void DisposeNative()
         {
             if (m_bAlloc)
             {
-                XDL.NativeHeap.Free(m_pMap);
+                XDL.NativeHeap.Free(m_pOwn);
+                m_pOwn = null;
                 m_bAlloc = false;
             }
             m_pMap = null;
+        }
+
+        /// <summary>
+        /// Calls the user codec the dictionary holds for the tag (none: false).
+        /// </summary>
+        internal static unsafe bool CallUserCodec(Dictionary<int, XVideoMetadUserCodec> codecs, int tagID, byte* data, int size, XDL.XTagValueBuffer* result)
+        {
+            XVideoMetadUserCodec codec = null;
+            codecs?.TryGetValue(tagID, out codec);
+            return CallUserCodec(codec, tagID, data, size, result);
         }
 
         /// <summary>
@@ -59,7 +76,7 @@ namespace Elnovex.NXDL.NXVideo
         /// </summary>
         internal static bool CallUserCodec(XVideoMetadUserCodec codec, int tagID, byte* data, int size, XDL.XTagValueBuffer* result)
         {
-            byte[] value = codec != null ? codec(tagID, XDL.VD.LocalSetPacket.Copy(data, size)) : null;
+            byte[] value = codec != null ? codec(tagID, XDL.NativeHeap.Bytes(data, size)) : null;
             if (value == null || result == null)
             {
                 return false;

@@ -1,21 +1,7 @@
-using System;
-
 namespace Elnovex.NXDL.NXVideo
 {
     public unsafe partial class XVMTILocalSetDecoder
     {
-        /// <summary>
-        /// Decodes a VMTI local-set packet; its tags are then in TagList.
-        /// </summary>
-        /// <returns>true on success</returns>
-        public Boolean Decode(Byte[] packet)
-        {
-            Boolean result = XDL.VD.XLocalSetDecoder.Decode((XDL.VD.XLocalSetDecoder*)m_pNativeDecoder, packet);
-            m_LocalSet.Wrap(XDL.VD.XLocalSetDecoder.GetLocalSet((XDL.VD.XLocalSetDecoder*)m_pNativeDecoder));
-            GC.KeepAlive(this);
-            return result;
-        }
-
         private void DisposeNative()
         {
             if (m_pNativeDecoder != null)

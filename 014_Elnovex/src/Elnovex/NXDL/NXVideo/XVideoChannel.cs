@@ -4,7 +4,8 @@ namespace Elnovex.NXDL.NXVideo
 {
     /// <summary>
     /// A video source (a file) played frame by frame: each NextFrame hands the next frame, with the
-    /// last data frame before it, to the views, layers and filters that take the channel.
+    /// last data frame before it, to the views, layers and filters that take the channel. A channel
+    /// must outlive the views and layers that play it: they keep its native pointer.
     /// </summary>
     public unsafe class XVideoChannel : IDisposable
     {

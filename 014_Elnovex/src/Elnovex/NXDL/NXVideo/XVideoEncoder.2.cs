@@ -5,6 +5,8 @@ using NativeEncoder = Elnovex.XDL.VD.XVideoEncoder;
 
 namespace Elnovex.NXDL.NXVideo
 {
+    // The stand-in encoder does not use bWriteMetad or the Encode* methods' streamTimeBase (a pts
+    // given is written as is).
     public unsafe partial class XVideoEncoder
     {
         /// <summary>
@@ -53,13 +55,13 @@ namespace Elnovex.NXDL.NXVideo
 
         public bool EncodeVideoFrame(int streamID, NGR.XFrameCaptureBuffer buffer, bool bWriteMetad, ref long pts, bool streamTimeBase)
         {
-            return EncodeVideoFrame(streamID, buffer, bWriteMetad, InvalidTimeStamp, ref pts, streamTimeBase);
+            return EncodeVideoFrame(streamID, buffer, bWriteMetad, ulong.MaxValue, ref pts, streamTimeBase);
         }
 
         public bool EncodeVideoFrame(int streamID, NGR.XFrameCaptureBuffer buffer, bool bWriteMetad)
         {
             long pts = long.MinValue;
-            return EncodeVideoFrame(streamID, buffer, bWriteMetad, InvalidTimeStamp, ref pts, false);
+            return EncodeVideoFrame(streamID, buffer, bWriteMetad, ulong.MaxValue, ref pts, false);
         }
 
         /// <summary>
@@ -72,9 +74,7 @@ namespace Elnovex.NXDL.NXVideo
             {
                 return false;
             }
-            byte[] pixels = new byte[p->Size];
-            Marshal.Copy((IntPtr)p->Data, pixels, 0, pixels.Length);
-            bool result = NativeEncoder.EncodeVideo(m_pVideoEncoder, streamID, p->XSize, p->YSize, p->Format, pixels, p->Timestamp, ref pts);
+            bool result = NativeEncoder.EncodeVideo(m_pVideoEncoder, streamID, p->XSize, p->YSize, p->Format, XDL.NativeHeap.Bytes(p->Data, (int)p->Size), p->Timestamp, ref pts);
             GC.KeepAlive(this);
             return result;
         }
@@ -102,7 +102,7 @@ namespace Elnovex.NXDL.NXVideo
 
         public bool EncodeDataFrame(int programID, int streamID, byte[] data, bool followVideo, ref long pts, bool streamTimeBase)
         {
-            bool result = NativeEncoder.EncodeData(m_pVideoEncoder, programID, streamID, data, followVideo, InvalidTimeStamp, ref pts);
+            bool result = NativeEncoder.EncodeData(m_pVideoEncoder, programID, streamID, data, followVideo, ulong.MaxValue, ref pts);
             GC.KeepAlive(this);
             return result;
         }
@@ -135,8 +135,9 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         /// <summary>
-        /// Encode the frame sensor and platform attitude as a UAS local set in a data frame; false
-        /// without a sensor.
+        /// Encode the timestamp and platform attitude as a UAS local set in a data frame; false
+        /// without a sensor. The frame sensor is opaque to the stand-in, so none of its values
+        /// (no photogrammetry) are written.
         /// </summary>
         public bool EncodeFrameSensorParameters(int programID, int streamID, XFrameSensor frameSensor, XVertex3d platformYawPitchRollDegree, ulong timestamp, bool bFollowVideo, ref long pts, bool streamTimeBase)
         {
@@ -153,7 +154,7 @@ namespace Elnovex.NXDL.NXVideo
 
         private static void SetSensorTags(XUASLocalSetEncoder ls, ulong timestamp, XVertex3d platformYawPitchRollDegree)
         {
-            if (timestamp != InvalidTimeStamp)
+            if (timestamp != ulong.MaxValue)
             {
                 ls.SetTimeStamp(timestamp);
             }
@@ -193,12 +194,7 @@ namespace Elnovex.NXDL.NXVideo
 
         private bool MetadUserCodecInner(int tagID, byte* data, int size, XDL.XTagValueBuffer* result)
         {
-            XVideoMetadUserCodec codec = null;
-            if (UserCodec != null)
-            {
-                UserCodec.TryGetValue(tagID, out codec);
-            }
-            return XTagValueSet.CallUserCodec(codec, tagID, data, size, result);
+            return XTagValueSet.CallUserCodec(UserCodec, tagID, data, size, result);
         }
     }
 }

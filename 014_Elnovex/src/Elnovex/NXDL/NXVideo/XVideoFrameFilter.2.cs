@@ -42,14 +42,8 @@ namespace Elnovex.NXDL.NXVideo
                 global::Module1.DeleteVideoFrameFilter(m_pNative);
             }
             m_pNative = null;
-            if (gchProcessInner.IsAllocated)
-            {
-                gchProcessInner.Free();
-            }
-            if (gchCleanUpInner.IsAllocated)
-            {
-                gchCleanUpInner.Free();
-            }
+            DesignHelper.Free(ref gchProcessInner);
+            DesignHelper.Free(ref gchCleanUpInner);
         }
     }
 }

@@ -58,10 +58,7 @@ namespace Elnovex.NXDL.NXVideo
                 global::Module1.delete(m_pVideoGroup, 3096uL);
             }
             m_pVideoGroup = null;
-            if (gchFrameFilterInner.IsAllocated)
-            {
-                gchFrameFilterInner.Free();
-            }
+            DesignHelper.Free(ref gchFrameFilterInner);
             m_arrChannels = null;
         }
     }

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Elnovex.NXDL.NGR;
+using Elnovex.NXDL.NXVideo;
+using Xunit;
+
+namespace Elnovex.Tests
+{
+    /// <summary>
+    /// What the part 014 test classes share: a temp folder, the objects and host forms a test
+    /// made (closed and disposed after it), 8 x 6 frames to record, and a view playing a file.
+    /// </summary>
+    public abstract class VideoTestBase : IDisposable
+    {
+        protected readonly string m_dir = Path.Combine(Path.GetTempPath(), "nxvideo-" + Guid.NewGuid().ToString("N"));
+        private readonly List<IDisposable> m_owned = new List<IDisposable>();
+        protected readonly List<Form> m_forms = new List<Form>();
+
+        protected VideoTestBase()
+        {
+            Directory.CreateDirectory(m_dir);
+        }
+
+        public void Dispose()
+        {
+            m_forms.ForEach(ImageViewTests.Close);
+            m_owned.ForEach(o => o.Dispose());
+            Directory.Delete(m_dir, true);
+        }
+
+        protected T Own<T>(T o) where T : IDisposable
+        {
+            m_owned.Add(o);
+            return o;
+        }
+
+        /// <summary>
+        /// A capture buffer holding an 8 x 6 frame whose pixel (x, y) has the colour pixel(x, y).
+        /// </summary>
+        protected static XFrameCaptureBuffer Frame(Func<int, int, Color> pixel)
+        {
+            XFrameCaptureBuffer buffer = new XFrameCaptureBuffer(XFrameCaptureBuffer.eCaptureMode.MANUAL, false, false, 1, 1);
+            buffer.SetSize(8, 6, true);
+            for (int y = 0; y < 6; y++)
+            {
+                for (int x = 0; x < 8; x++)
+                {
+                    Color c = pixel(x, y);
+                    Marshal.Copy(new[] { c.R, c.G, c.B }, 0, buffer.RGBPtr + y * buffer.RGBDataLineSize + 3 * x, 3);
+                }
+            }
+            return buffer;
+        }
+
+        /// <summary>
+        /// A channel playing the file.
+        /// </summary>
+        protected XVideoChannel Open(string path)
+        {
+            XVideoChannel channel = Own(new XVideoChannel());
+            Assert.True(channel.Open(path));
+            return channel;
+        }
+
+        /// <summary>
+        /// A view with the layers on a host form, fused with a channel playing the file.
+        /// </summary>
+        protected NXVideoView Play(string path, out XVideoChannel channel, params NXVideoLayer[] layers)
+        {
+            NXVideoView view = Own(new NXVideoView());
+            m_forms.Add(ImageViewTests.Host(view));
+            foreach (NXVideoLayer layer in layers)
+            {
+                Assert.True(view.AddRenderLayer(layer));
+            }
+            channel = Open(path);
+            view.SetVideoChannelFuse(channel, false);
+            return view;
+        }
+    }
+}
