@@ -206,7 +206,7 @@ namespace Elnovex.Tests
             NXVideoView view = Play(RecordColours(), out channel, overlay);
 
             Message wheel = Message.Create(view.Handle, 0x020A, (IntPtr)(120 << 16), IntPtr.Zero);
-            Assert.True(NXVideoView.m_VidEngine.PreTranslateMessage(ref wheel));
+            Assert.True(Application.FilterMessage(ref wheel));
             Message paint = Message.Create(view.Handle, 0x000F, IntPtr.Zero, IntPtr.Zero);
             Assert.False(NXVideoView.m_VidEngine.PreTranslateMessage(ref paint));
             overlay.LayerVisible = false;

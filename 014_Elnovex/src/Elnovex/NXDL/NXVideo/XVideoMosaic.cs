@@ -11,10 +11,5 @@ namespace Elnovex.NXDL.NXVideo
         {
             m_pMosaic = pMosaic;
         }
-
-        public unsafe Elnovex.XDL.VD.XVideoMosaic* GetNativeMosaic()
-        {
-            return m_pMosaic;
-        }
     }
 }
