@@ -52,6 +52,18 @@ namespace Elnovex.XDL
         }
 
         /// <summary>
+        /// The managed state kept for the block at p if it is a T, else null (none is made).
+        /// </summary>
+        internal static T Find<T>(void* p) where T : class
+        {
+            lock (s_state)
+            {
+                object o;
+                return s_state.TryGetValue((IntPtr)p, out o) ? o as T : null;
+            }
+        }
+
+        /// <summary>
         /// The size bytes at p.
         /// </summary>
         internal static byte[] Bytes(byte* p, int size)

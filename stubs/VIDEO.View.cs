@@ -186,6 +186,8 @@ namespace Elnovex.XDL.VD
             }
             int w = capture->Width, h = capture->Height, line = GR.Native.XFrameCaptureBufferGetRGBDataLineSize(capture);
             Allocate(w, h, bYUV ? XVideoPixelFormat.PIX_FMT_YUV420P : XVideoPixelFormat.PIX_FMT_RGB24);
+            Pts = long.MinValue;
+            Timestamp = ulong.MaxValue;
             for (int y = 0; y < h; y++)
             {
                 for (int x = 0; x < w; x++)

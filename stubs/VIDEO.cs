@@ -146,7 +146,8 @@ namespace Elnovex.XDL.VD
         }
 
         /// <summary>
-        /// The packets of the file at path, or null when it is missing or not a stand-in video file.
+        /// The packets of the file at path, or null when it is missing, not a stand-in video file or
+        /// cut short.
         /// </summary>
         internal static List<VideoPacket> Read(string path)
         {
@@ -156,26 +157,38 @@ namespace Elnovex.XDL.VD
             }
             using (BinaryReader r = new BinaryReader(File.OpenRead(path)))
             {
-                if (r.BaseStream.Length < 8 || r.ReadUInt32() != Magic || r.ReadInt32() != 1)
+                try
+                {
+                    if (r.BaseStream.Length < 8 || r.ReadUInt32() != Magic || r.ReadInt32() != 1)
+                    {
+                        return null;
+                    }
+                    List<VideoPacket> packets = new List<VideoPacket>();
+                    while (r.BaseStream.Position < r.BaseStream.Length)
+                    {
+                        VideoPacket p = new VideoPacket();
+                        p.IsVideo = r.ReadBoolean();
+                        p.Program = r.ReadInt32();
+                        p.Stream = r.ReadInt32();
+                        p.Pts = r.ReadInt64();
+                        p.Timestamp = r.ReadUInt64();
+                        p.XSize = r.ReadInt32();
+                        p.YSize = r.ReadInt32();
+                        p.Format = (XVideoPixelFormat)r.ReadInt32();
+                        int size = r.ReadInt32();
+                        p.Data = r.ReadBytes(size);
+                        if (p.Data.Length < size)
+                        {
+                            return null;
+                        }
+                        packets.Add(p);
+                    }
+                    return packets;
+                }
+                catch (EndOfStreamException)
                 {
                     return null;
                 }
-                List<VideoPacket> packets = new List<VideoPacket>();
-                while (r.BaseStream.Position < r.BaseStream.Length)
-                {
-                    VideoPacket p = new VideoPacket();
-                    p.IsVideo = r.ReadBoolean();
-                    p.Program = r.ReadInt32();
-                    p.Stream = r.ReadInt32();
-                    p.Pts = r.ReadInt64();
-                    p.Timestamp = r.ReadUInt64();
-                    p.XSize = r.ReadInt32();
-                    p.YSize = r.ReadInt32();
-                    p.Format = (XVideoPixelFormat)r.ReadInt32();
-                    p.Data = r.ReadBytes(r.ReadInt32());
-                    packets.Add(p);
-                }
-                return packets;
             }
         }
     }
@@ -317,9 +330,12 @@ namespace Elnovex.XDL.VD
             Play.Sinks[key] = sink;
         }
 
+        /// <summary>
+        /// Takes the key's sink off; a channel freed meanwhile (its state gone) has none to take.
+        /// </summary>
         internal void RemoveSink(object key)
         {
-            Play.Sinks.Remove(key);
+            NativeHeap.Find<State>(Self)?.Sinks.Remove(key);
         }
 
         /// <summary>
@@ -346,12 +362,18 @@ namespace Elnovex.XDL.VD
                 frame->Timestamp = p.Timestamp;
                 Marshal.Copy(p.Data, 0, (IntPtr)frame->Data, (int)Math.Min(frame->Size, p.Data.Length));
                 XMetadFrame* metad = s.LastData != null ? XMetadFrame.New(s.LastStream, s.LastDataPts, s.LastDataTimestamp, s.LastData) : null;
-                foreach (VideoSink sink in new List<VideoSink>(s.Sinks.Values))
+                try
                 {
-                    sink(Self, frame, metad);
+                    foreach (VideoSink sink in new List<VideoSink>(s.Sinks.Values))
+                    {
+                        sink(Self, frame, metad);
+                    }
                 }
-                XFramePicture.Delete(frame);
-                XMetadFrame.Delete(metad);
+                finally
+                {
+                    XFramePicture.Delete(frame);
+                    XMetadFrame.Delete(metad);
+                }
                 return true;
             }
             return false;

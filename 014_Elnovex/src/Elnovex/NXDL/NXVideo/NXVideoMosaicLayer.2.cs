@@ -46,6 +46,7 @@ namespace Elnovex.NXDL.NXVideo
             DesignHelper.Free(ref gchMosaicUpdateInner);
             if (m_pNativeLayer != null)
             {
+                m_VidView?.RemoveRenderLayer(this);
                 Module1.delete(m_pNativeLayer, (ulong)sizeof(XVideoMosaicLayer));
             }
             m_pNativeLayer = null;

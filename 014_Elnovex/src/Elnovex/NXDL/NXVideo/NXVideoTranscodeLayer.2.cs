@@ -32,6 +32,7 @@ namespace Elnovex.NXDL.NXVideo
             if (m_pNativeLayer != null)
             {
                 Module1.imp(m_pNativeLayer);
+                m_VidView?.RemoveRenderLayer(this);
                 Module1.delete(m_pNativeLayer, 560UL);
             }
             m_pNativeLayer = null;

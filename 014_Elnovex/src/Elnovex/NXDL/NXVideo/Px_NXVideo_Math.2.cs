@@ -37,6 +37,10 @@ namespace Elnovex.NXDL.NXVideo
         private unsafe void DisposeNative()
         {
             ResetVideoChannel();
+            if (m_pNativeVidStab != null)
+            {
+                Module1.VideoStabilizerSetContext(m_pNativeVidStab, null);
+            }
             if (DesignHelper.RemoveFromGCArray(this))
             {
                 Module1.ReleaseVdObjectHandle((Elnovex.XDL.VD.XvdObject*)m_pNativeVidStab);

@@ -48,6 +48,12 @@ namespace Elnovex.NXDL.NXVideo
             {
                 Marshal.Copy(rgb + y * line, pixels, y * width, width);
             }
+            for (int i = 0; p->CaptureBGR && i < pixels.Length; i += 3)
+            {
+                byte b = pixels[i];
+                pixels[i] = pixels[i + 2];
+                pixels[i + 2] = b;
+            }
             bool result = NativeEncoder.EncodeVideo(m_pVideoEncoder, streamID, p->Width, p->Height, XDL.VD.XVideoPixelFormat.PIX_FMT_RGB24, pixels, timestamp, ref pts);
             GC.KeepAlive(this);
             return result;
