@@ -407,8 +407,6 @@ namespace Elnovex.XDL.VD
 
     public unsafe partial struct XVideoLayer
     {
-        internal XVideoLayerKind Kind;
-
         public void SetDisplay(bool value)
         {
             fixed (XVideoLayer* p = &this) Of(p).Display = value;

@@ -260,6 +260,7 @@ namespace Elnovex.XDL.VD
     public unsafe partial struct XVideoLayer
     {
         public long Reserved;
+        internal XVideoLayerKind Kind;
 
         internal sealed class State
         {
