@@ -14,7 +14,11 @@ namespace Elnovex.XDL
         internal static void* Allocate(ulong size)
         {
             IntPtr p = Marshal.AllocHGlobal((IntPtr)(long)Math.Max(size, 1ul));
-            for (ulong i = 0; i < size; i++)
+            for (ulong i = 0; i < size / 8; i++)
+            {
+                ((ulong*)p)[i] = 0;
+            }
+            for (ulong i = size & ~7ul; i < size; i++)
             {
                 ((byte*)p)[i] = 0;
             }

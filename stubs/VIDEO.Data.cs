@@ -42,11 +42,19 @@ namespace Elnovex.XDL
         /// </summary>
         internal static void Copy(XTagValueSet* dst, XTagValueSet* src)
         {
+            Fill(dst, src != null ? Items(src) : null);
+        }
+
+        /// <summary>
+        /// Makes dst hold the tags given (none for null).
+        /// </summary>
+        internal static void Fill(XTagValueSet* dst, IDictionary<int, byte[]> src)
+        {
             SortedDictionary<int, byte[]> items = Items(dst);
             items.Clear();
             if (src != null)
             {
-                foreach (KeyValuePair<int, byte[]> kv in Items(src))
+                foreach (KeyValuePair<int, byte[]> kv in src)
                 {
                     items[kv.Key] = kv.Value;
                 }
@@ -317,17 +325,8 @@ namespace Elnovex.XDL.VD
         internal static bool Decode(XLocalSetDecoder* p, byte[] packet)
         {
             SortedDictionary<int, byte[]> items = LocalSetPacket.Parse(packet);
-            SortedDictionary<int, byte[]> set = XTagValueSet.Items(p->LocalSet);
-            set.Clear();
-            if (items == null)
-            {
-                return false;
-            }
-            foreach (KeyValuePair<int, byte[]> kv in items)
-            {
-                set[kv.Key] = kv.Value;
-            }
-            return true;
+            XTagValueSet.Fill(p->LocalSet, items);
+            return items != null;
         }
 
         internal static void Delete(XLocalSetDecoder* p)

@@ -816,8 +816,10 @@ namespace Elnovex.XDL.VD
             {
                 return;
             }
-            using (Bitmap scaled = new Bitmap(image, cap->Width, cap->Height))
+            bool bgr = cap->CaptureBGR;
+            using (Bitmap copy = cap->Width != image.Width || cap->Height != image.Height ? new Bitmap(image, cap->Width, cap->Height) : null)
             {
+                Bitmap scaled = copy ?? image;
                 int line = GR.Native.XFrameCaptureBufferGetRGBDataLineSize(cap), grayLine = GR.Native.XFrameCaptureBufferGetDataLineSize(cap);
                 BitmapData bits = scaled.LockBits(new Rectangle(0, 0, cap->Width, cap->Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 for (int y = 0; y < cap->Height; y++)
@@ -826,9 +828,9 @@ namespace Elnovex.XDL.VD
                     {
                         byte* c = (byte*)bits.Scan0 + (long)y * bits.Stride + 3 * x;
                         byte* px = cap->RGB + (long)y * line + 3 * x;
-                        px[0] = cap->CaptureBGR ? c[0] : c[2];
+                        px[0] = bgr ? c[0] : c[2];
                         px[1] = c[1];
-                        px[2] = cap->CaptureBGR ? c[2] : c[0];
+                        px[2] = bgr ? c[2] : c[0];
                         cap->Gray[(long)y * grayLine + x] = XFramePicture.Luma(c[2], c[1], c[0]);
                     }
                 }

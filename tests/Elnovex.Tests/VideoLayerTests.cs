@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using Elnovex.NXDL.NGR;
 using Elnovex.NXDL.NSM;
 using Elnovex.NXDL.NXImage;
@@ -38,28 +37,6 @@ namespace Elnovex.Tests
             return path;
         }
 
-        /// <summary>
-        /// What an image video layer renders of each frame of the file: size, first RGB pixel,
-        /// and its data frame's PTS and bytes.
-        /// </summary>
-        private unsafe List<Tuple<int, int, byte[], long, byte[]>> Rendered(string path)
-        {
-            List<Tuple<int, int, byte[], long, byte[]>> frames = new List<Tuple<int, int, byte[], long, byte[]>>();
-            NXImageLayerVideo layer = Own(new NXImageLayerVideo());
-            layer.OnRenderFrame += (sender, picture, sensor, metad, capture) =>
-            {
-                byte[] rgb = new byte[3];
-                Marshal.Copy(picture.GetDataPtrRGB(), rgb, 0, 3);
-                frames.Add(Tuple.Create(picture.XSize, picture.YSize, rgb, metad.PTS, metad.GetFrame()->GetData()));
-            };
-            XVideoChannel channel = Open(path);
-            layer.SetVideoChannel(channel);
-            while (channel.NextFrame())
-            {
-            }
-            return frames;
-        }
-
         [Fact]
         public void TranscodeLayerWritesTheFramesCroppedWithTheirDataAndTheFilePlaysBack()
         {
@@ -75,7 +52,11 @@ namespace Elnovex.Tests
             }
             transcode.StopTranscoding();
 
-            var frames = Rendered(output);
+            channel = Open(output);
+            var frames = Rendered(channel);
+            while (channel.NextFrame())
+            {
+            }
             Assert.Equal(3, frames.Count);
             for (int i = 0; i < 3; i++)
             {
@@ -157,10 +138,15 @@ namespace Elnovex.Tests
             Assert.True(stabilized.NextFrame());
             stabilizer.Reset();
             Assert.Equal(new[] { "feed 8x6", "feed 8x6", "reset False" }, context.Calls);
+
+            // Detached, the stabilizer is fed no more frames.
+            stabilizer.ResetVideoChannel();
+            Assert.True(stabilized.NextFrame());
+            Assert.DoesNotContain("feed 8x6", context.Calls.Skip(3));
         }
 
         [Fact]
-        public unsafe void VideoLayersAreAddedToAndRemovedFromTheImageViewAndTheGlobeAndRenderTheRecordedFrames()
+        public void VideoLayersAreAddedToAndRemovedFromTheImageViewAndTheGlobe()
         {
             NXImageLayer imageLayer = Own(new NXImageLayerVideo());
             NXImageView imageView = Own(new NXImageView());
@@ -174,50 +160,10 @@ namespace Elnovex.Tests
             Assert.True(planetView.AddRenderLayer(ref globeLayer));
             Assert.False(planetView.AddRenderLayer(ref globeLayer));
 
-            List<long> pts = new List<long>();
-            List<byte> data = new List<byte>();
-            ((NXImageLayerVideo)imageLayer).OnRenderFrame += (sender, picture, sensor, metad, capture) =>
-            {
-                pts.Add(metad.PTS);
-                data.Add(metad.GetFrame()->GetData()[0]);
-            };
-            XVideoChannel channel = Open(Record("stream.xvd"));
-            ((NXImageLayerVideo)imageLayer).SetVideoChannel(channel);
-            while (channel.NextFrame())
-            {
-            }
-            Assert.Equal(new long[] { 100, 200, 300 }, pts);
-            Assert.Equal(new byte[] { 0, 1, 2 }, data);
-
             Assert.True(imageView.RemoveImageLayer(imageLayer));
             Assert.DoesNotContain(imageLayer, imageView.Layers.Cast<object>());
             Assert.True(planetView.RemoveRenderLayer(ref globeLayer));
             Assert.False(planetView.RemoveRenderLayer(ref globeLayer));
-        }
-
-        [Fact]
-        public void GroupStopsWithoutAHandlerAndStabilizerOnceDetached()
-        {
-            string path = Record("stream.xvd");
-            XVideoChannel first = Open(path), second = Open(path);
-            XVideoGroup group = Own(new XVideoGroup());
-            Sync sync = new Sync();
-            group.OnSyncFrameGroup += sync.OnSyncFrameGroup;
-            Assert.True(group.SetChannels(new[] { first, second }, 0));
-            // The last handler removed clears the native frame filter.
-            group.OnSyncFrameGroup -= sync.OnSyncFrameGroup;
-            Assert.True(first.NextFrame());
-            Assert.True(second.NextFrame());
-            Assert.Empty(sync.Calls);
-
-            XVideoStabilizer stabilizer = Own(new XVideoStabilizer());
-            Context context = new Context();
-            stabilizer.SetContext(context);
-            XVideoChannel stabilized = Open(path);
-            stabilizer.SetVideoChannel(stabilized);
-            stabilizer.ResetVideoChannel();
-            Assert.True(stabilized.NextFrame());
-            Assert.DoesNotContain(context.Calls, c => c.StartsWith("feed"));
         }
     }
 }

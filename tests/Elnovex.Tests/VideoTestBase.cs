@@ -67,6 +67,24 @@ namespace Elnovex.Tests
         }
 
         /// <summary>
+        /// What an image video layer on the channel renders of each frame as the channel plays:
+        /// size, first RGB pixel, and its data frame's PTS and bytes.
+        /// </summary>
+        protected unsafe List<Tuple<int, int, byte[], long, byte[]>> Rendered(XVideoChannel channel)
+        {
+            List<Tuple<int, int, byte[], long, byte[]>> frames = new List<Tuple<int, int, byte[], long, byte[]>>();
+            NXImageLayerVideo layer = Own(new NXImageLayerVideo());
+            layer.OnRenderFrame += (sender, picture, sensor, metad, capture) =>
+            {
+                byte[] rgb = new byte[3];
+                Marshal.Copy(picture.GetDataPtrRGB(), rgb, 0, 3);
+                frames.Add(Tuple.Create(picture.XSize, picture.YSize, rgb, metad.PTS, metad.GetFrame()->GetData()));
+            };
+            layer.SetVideoChannel(channel);
+            return frames;
+        }
+
+        /// <summary>
         /// A view with the layers on a host form, fused with a channel playing the file.
         /// </summary>
         protected NXVideoView Play(string path, out XVideoChannel channel, params NXVideoLayer[] layers)

@@ -18,18 +18,11 @@ namespace Elnovex.NXDL.NXVideo
         /// </summary>
         public unsafe XFrameMetad(XMetadFrame* pFrame, bool bCopy) : this()
         {
-            if (pFrame != null && bCopy)
-            {
-                m_pFrame->StreamID = pFrame->StreamID;
-                m_pFrame->Pts = pFrame->Pts;
-                m_pFrame->Timestamp = pFrame->Timestamp;
-                m_pFrame->SetData(pFrame->GetData());
-            }
-            else if (pFrame != null)
+            if (pFrame != null)
             {
                 ReleaseNative();
-                m_pFrame = pFrame;
-                m_bWrapped = true;
+                m_pFrame = bCopy ? XMetadFrame.Clone(pFrame) : pFrame;
+                m_bWrapped = !bCopy;
             }
             if (m_pFrame != null)
             {

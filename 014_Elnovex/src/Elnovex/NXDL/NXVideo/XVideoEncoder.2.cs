@@ -186,12 +186,14 @@ namespace Elnovex.NXDL.NXVideo
 
         /// <summary>
         /// Ties inputPts to the wallclock time: frames given no timestamp get one from it
-        /// (bSetStartPts: the next frame given no PTS gets inputPts).
+        /// (bSetStartPts: the next frame given no PTS gets inputPts). A time before 1970 sets none,
+        /// as the encode overloads refuse one.
         /// </summary>
         public void SetTimestampReference(int programID, long inputPts, Boolean streamTimeBase, DateTime timestamp, Boolean bSetStartPts)
         {
-            ulong time = (ulong)(timestamp.Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks) / 10;
-            if (m_pVideoEncoder != null)
+            long ticks = timestamp.Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
+            ulong time = (ulong)ticks / 10;
+            if (m_pVideoEncoder != null && ticks >= 0)
             {
                 NativeEncoder.SetTimestampReference(m_pVideoEncoder, inputPts, streamTimeBase, time, bSetStartPts);
             }

@@ -40,9 +40,10 @@ namespace Elnovex.NXDL.NXVideo
             XFramePicture[] arrFrames = new XFramePicture[count];
             XFrameSensor[] arrSensors = new XFrameSensor[count];
             XFrameMetad[] arrData = new XFrameMetad[count];
+            XVideoChannel[] known = m_arrChannels ?? new XVideoChannel[0];
             for (int i = 0; i < count; i++)
             {
-                arrChannels[i] = Array.Find(m_arrChannels ?? new XVideoChannel[0], c => c.GetNativeChannel() == channels[i]);
+                arrChannels[i] = Array.Find(known, c => c.GetNativeChannel() == channels[i]);
                 arrFrames[i] = frames[i] != null ? new XFramePicture(frames[i], false) : null;
                 arrSensors[i] = sensors[i] != null ? new XFrameSensor(new IntPtr(sensors[i])) : null;
                 arrData[i] = data[i] != null ? new XFrameMetad(data[i], false) : null;
