@@ -15,12 +15,12 @@ namespace Elnovex.Tests
     public class VideoDataTests : VideoTestBase
     {
         /// <summary>
-        /// A frame recorded with UAS sensor parameters holding only a time and the platform
-        /// attitude (highest tag 7) plays back with the time in microseconds and saves as JPEG
-        /// with that metadata.
+        /// Sensor parameters recorded with a frame play back with it: a strict UAS decoder reads
+        /// each value back within its tag's resolution and the time in microseconds, and the
+        /// frame saves as JPEG with that metadata.
         /// </summary>
         [Fact]
-        public unsafe void RecordedSensorTimePlaysBackInMicrosecondsAndSavesWithTheFrame()
+        public unsafe void RecordedSensorParametersDecodeBackWithinTheirResolution()
         {
             string path = Path.Combine(m_dir, "uas.ts");
             XFrameCaptureBuffer capture = Frame((x, y) => Color.Red);
@@ -29,7 +29,8 @@ namespace Elnovex.Tests
                 Assert.True(encoder.Open(path));
                 long pts = long.MinValue;
                 Assert.True(encoder.EncodeVideoFrame(capture, false));
-                Assert.True(encoder.EncodeUasSensorParameters(new XVertex3d(1, 2, 3), null, null, false, null, new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), true, ref pts, false));
+                Assert.True(encoder.EncodeUasSensorParameters(new XVertex3d(250.5, -12.25, 33.3), new XVertex3d(127.123456, -37.654321, 1234.5),
+                    new XVertex3d(300.1, -45.6, 2.2), false, new XVertex2d(30.5, 17.25), new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), true, ref pts, false));
             }
             capture.Release();
 
@@ -37,8 +38,18 @@ namespace Elnovex.Tests
             NXImageLayerVideo layer = Own(new NXImageLayerVideo());
             layer.OnRenderFrame += (sender, picture, sensor, metad, buffer) =>
             {
+                using (XUASLocalSetDecoder decoder = new XUASLocalSetDecoder(true))
+                {
+                    Assert.True(decoder.Decode(ref metad));
+                    Assert.Equal(new[] { 1, 2, 5, 6, 7, 13, 14, 15, 16, 17, 18, 19, 20, 65 }, decoder.TagList);
+                }
+                // Resolutions: 2-byte angles about 0.006 degree or finer, 4-byte ones 1e-7, height 0.3 m.
+                Assert.Equal(new[] { 250.5, -12.25, 33.3 }, new[] { metad.PlatformHeading.deg, metad.PlatformPitch.deg, metad.PlatformRoll.deg }, new Near(0.006));
+                Assert.Equal(new[] { 127.123456, -37.654321 }, new[] { metad.SensorPosition.lond, metad.SensorPosition.latd }, new Near(1e-6));
+                Assert.Equal(1234.5, metad.SensorPosition.hgt, 0);
+                Assert.Equal(new[] { 300.1, -45.6, 2.2, 30.5, 17.25 }, new[] { metad.RelativeAzimuth.deg, metad.RelativeElevation.deg, metad.RelativeRoll.deg,
+                    metad.HorizontalFOV.deg, metad.VerticalFOV.deg }, new Near(0.003));
                 string error;
-                Assert.True(metad.Decode());
                 played.Add(metad.Timestamp + " " + picture.SaveFrame(Path.Combine(m_dir, "frame.jpg"), "JPG", metad, out error, null));
             };
             XVideoChannel channel = Open(path);
@@ -47,6 +58,29 @@ namespace Elnovex.Tests
             {
             }
             Assert.Equal(new[] { "1577836800000000 True" }, played);
+        }
+
+        /// <summary>
+        /// Compares numbers to within a tolerance.
+        /// </summary>
+        internal sealed class Near : IEqualityComparer<double>
+        {
+            private readonly double m_tolerance;
+
+            public Near(double tolerance)
+            {
+                m_tolerance = tolerance;
+            }
+
+            public bool Equals(double a, double b)
+            {
+                return Math.Abs(a - b) <= m_tolerance;
+            }
+
+            public int GetHashCode(double d)
+            {
+                return 0;
+            }
         }
 
         [Fact]

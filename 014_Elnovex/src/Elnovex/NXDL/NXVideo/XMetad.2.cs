@@ -66,39 +66,65 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         /// <summary>
-        /// Takes the values of the decoded tags: platform heading, pitch, roll (5-7), sensor
-        /// latitude, longitude, height (13-15), field of view (16, 17) and sensor azimuth,
-        /// elevation, roll (18-20).
+        /// Takes the values of the decoded tags: time stamp (2), platform heading, pitch, roll
+        /// (5-7), sensor latitude, longitude, height (13-15), field of view (16, 17), sensor
+        /// azimuth, elevation, roll (18-20), slant range (21), target width (22), frame centre
+        /// (23-25) and the corners, in full (82-89) or as offsets from the frame centre (26-33).
         /// </summary>
         private unsafe void Update()
         {
             SortedDictionary<int, byte[]> tags = m_pFrame->DecodedItems();
+            byte[] time;
             m_bDecoded = true;
             m_type = eMetadataType.KLV;
-            m_attPlatform = Vertex(tags, 5, 6, 7);
+            if (tags.TryGetValue(2, out time) && time.Length == 8)
+                m_nTimestamp = LocalSetPacket.FromBigEndian(time);
+            m_attPlatform = Attitude(tags, 5, 6, 7);
             m_pos = Vertex(tags, 14, 13, 15);
-            m_attSensor = Vertex(tags, 18, 19, 20);
+            m_attSensor = Attitude(tags, 18, 19, 20);
             m_hFov = Real(tags, 16) ?? 0;
             m_vFov = Real(tags, 17) ?? 0;
+            m_slantRange = Real(tags, 21) ?? -1;
+            m_targetWidth = Real(tags, 22) ?? -1;
+            m_posCenter = Vertex(tags, 24, 23, 25);
+            m_arrCornerPos = null;
+            for (int i = 0; i < 4; i++)
+            {
+                XVertex3d full = Vertex(tags, 83 + 2 * i, 82 + 2 * i, 0);
+                XVertex3d offset = m_posCenter != null ? Vertex(tags, 27 + 2 * i, 26 + 2 * i, 0) : null;
+                XVertex2d corner = full != null ? new XVertex2d(full.x, full.y) : offset != null ? new XVertex2d(m_posCenter.x + offset.x, m_posCenter.y + offset.y) : null;
+                if (corner == null)
+                    break;
+                m_arrCornerPos = m_arrCornerPos ?? new XVertex2d[4];
+                m_arrCornerPos[i] = corner;
+            }
         }
 
         /// <summary>
-        /// A number as the stand-in encoder keeps it (8 bytes), or null.
+        /// The number a decoded tag holds, or null.
         /// </summary>
         private static double? Real(SortedDictionary<int, byte[]> tags, int tag)
         {
             byte[] b;
-            if (tags == null || !tags.TryGetValue(tag, out b) || b.Length != 8)
-            {
-                return null;
-            }
-            return BitConverter.Int64BitsToDouble((long)LocalSetPacket.FromBigEndian(b));
+            return tags != null && tags.TryGetValue(tag, out b) ? XUASDatalinkLSInfo.DecodeNumber(tag, b) : null;
         }
 
+        /// <summary>
+        /// (x, y, z) from the tags (z: 0 when absent), or null without x and y.
+        /// </summary>
         private static XVertex3d Vertex(SortedDictionary<int, byte[]> tags, int x, int y, int z)
         {
             double? vx = Real(tags, x), vy = Real(tags, y), vz = Real(tags, z);
             return vx.HasValue && vy.HasValue ? new XVertex3d(vx.Value, vy.Value, vz ?? 0) : null;
+        }
+
+        /// <summary>
+        /// Three angles from the tags (0 where absent), or null when all are absent.
+        /// </summary>
+        private static XVertex3d Attitude(SortedDictionary<int, byte[]> tags, int x, int y, int z)
+        {
+            double? vx = Real(tags, x), vy = Real(tags, y), vz = Real(tags, z);
+            return vx.HasValue || vy.HasValue || vz.HasValue ? new XVertex3d(vx ?? 0, vy ?? 0, vz ?? 0) : null;
         }
 
         private unsafe void ReleaseNative()

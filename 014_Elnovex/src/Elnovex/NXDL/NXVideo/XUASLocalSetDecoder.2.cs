@@ -6,8 +6,9 @@ namespace Elnovex.NXDL.NXVideo
         {
             if (m_pNativeDecoder != null)
             {
-                XDL.VD.XLocalSetDecoder.Delete((XDL.VD.XLocalSetDecoder*)m_pNativeDecoder);
+                XDL.VD.XUASLocalSetDecoder.Delete(m_pNativeDecoder);
                 m_pNativeDecoder = null;
+                m_pNativeOntology = null;
             }
             m_LocalSet.Wrap(null);
         }

@@ -63,8 +63,8 @@ namespace Elnovex.NXDL.NXVideo
             // Starts empty. Decode points it at the native decoder's own tag set.
             m_LocalSet = new XTagValueSet(null);
             m_Ontology = new XOntologyPool();
-            // Stays null until assigned. Decode skips the ontology update while it is null.
-            m_pNativeOntology = null;
+            // The native decoder's pool; Decode skips the ontology update while it is null.
+            m_pNativeOntology = pDecoder != null ? XDL.VD.XUASLocalSetDecoder.GetOntology(pDecoder) : null;
 
             OnUserCodecInner = null;
             OnUserCodec = null;
@@ -104,7 +104,7 @@ namespace Elnovex.NXDL.NXVideo
             m_pNativeDecoder = pDecoder;
             m_LocalSet = new XTagValueSet(null);
             m_Ontology = new XOntologyPool();
-            m_pNativeOntology = null;
+            m_pNativeOntology = pDecoder != null ? XDL.VD.XUASLocalSetDecoder.GetOntology(pDecoder) : null;
 
             OnUserCodecInner = null;
             OnUserCodec = null;

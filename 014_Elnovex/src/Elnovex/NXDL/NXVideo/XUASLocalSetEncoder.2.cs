@@ -21,9 +21,9 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         /// <summary>
-        /// The local-set packet of the tags set so far.
+        /// The local-set packet of the tags set so far, with the version and checksum.
         /// </summary>
-        internal Byte[] GetPacket()
+        public Byte[] GetPacket()
         {
             Byte[] packet = XDL.VD.XUASLocalSetEncoder.GetPacket(m_pNativeEncoder);
             GC.KeepAlive(this);

@@ -35,7 +35,7 @@ namespace Elnovex.NXDL.NXVideo
             {
                 if (null != pMemory)
                 {
-                    pEncoder = XDL.VD.XUASLocalSetEncoder.Construct(pMemory, 14);
+                    pEncoder = XDL.VD.XUASLocalSetEncoder.Construct(pMemory, XMISBVersions.DefaultUASDatalinkLSVer);
                 }
                 bConstructed = true;
             }

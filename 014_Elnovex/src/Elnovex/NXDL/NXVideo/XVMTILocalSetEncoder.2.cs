@@ -25,6 +25,16 @@ namespace Elnovex.NXDL.NXVideo
             return result;
         }
 
+        /// <summary>
+        /// The VMTI local-set packet of the time stamp, frame size and targets set so far.
+        /// </summary>
+        public Byte[] GetPacket()
+        {
+            Byte[] packet = XDL.VD.XVMTILocalSetEncoder.GetPacket(m_pNativeEncoder);
+            GC.KeepAlive(this);
+            return packet;
+        }
+
         private void DisposeNative()
         {
             if (m_pNativeEncoder != null)
