@@ -187,6 +187,39 @@ namespace Elnovex.Tests
         }
 
         /// <summary>
+        /// A frame's centre, slant range and target width, and its corners as offsets from the
+        /// centre or in full.
+        /// </summary>
+        [Fact]
+        public void FrameCentreAndCornersDecodeFromOffsetsOrInFull()
+        {
+            byte[] offsets, full;
+            using (XUASLocalSetEncoder encoder = new XUASLocalSetEncoder())
+            {
+                foreach (KeyValuePair<int, double> tag in new Dictionary<int, double> { { 21, 1500 }, { 22, 80 }, { 23, 37.5 }, { 24, 127.25 }, { 25, 40 } })
+                    Assert.True(encoder.SetTagItemDefined(tag.Key, tag.Value));
+                for (int tag = 26; tag <= 33; tag++)
+                    Assert.True(encoder.SetTagItemDefined(tag, tag % 2 == 0 ? 0.01 * (tag - 25) : -0.07));
+                offsets = encoder.GetPacket();
+            }
+            using (XUASLocalSetEncoder encoder = new XUASLocalSetEncoder())
+            {
+                for (int tag = 82; tag <= 89; tag++)
+                    Assert.True(encoder.SetTagItemDefined(tag, tag % 2 == 0 ? -tag : tag + 0.5));
+                full = encoder.GetPacket();
+            }
+            List<XFrameMetad> played = PlayedBack(offsets, full);
+            Assert.True(played[0].Decode() && played[1].Decode());
+
+            XFrameMetad a = played[0], b = played[1];
+            Assert.Equal(new[] { 1500, 80, 127.25, 37.5, 40 }, new[] { a.SlantRange, a.TargetWidth, a.FrameCenterPosition.lond, a.FrameCenterPosition.latd, a.FrameCenterPosition.hgt }, new VideoDataTests.Near(0.3));
+            Assert.Equal(new[] { 127.18, 37.51, 127.18, 37.53, 127.18, 37.55, 127.18, 37.57 }, new[] { a.CornerLocation1, a.CornerLocation2, a.CornerLocation3, a.CornerLocation4 }.SelectMany(c => new[] { c.x, c.y }), new VideoDataTests.Near(1e-5));
+            Assert.Equal(new[] { 83.5, -82, 85.5, -84, 87.5, -86, 89.5, -88 }, new[] { b.CornerLocation1, b.CornerLocation2, b.CornerLocation3, b.CornerLocation4 }.SelectMany(c => new[] { c.x, c.y }), new VideoDataTests.Near(1e-6));
+            Assert.Equal(new[] { -1.0, -1.0 }, new[] { b.SlantRange, b.TargetWidth });
+            Assert.Null(b.FrameCenterPosition);
+        }
+
+        /// <summary>
         /// Tag information gives value types, ranges and units; the encoder takes a defined tag's
         /// value only within its range, and cuts a string to the tag's length.
         /// </summary>
