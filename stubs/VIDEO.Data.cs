@@ -328,6 +328,22 @@ namespace Elnovex.XDL.VD
             return packet.ToArray();
         }
 
+        internal static byte[] Part(byte[] b, int start, int n)
+        {
+            byte[] part = new byte[n];
+            Array.Copy(b, start, part, 0, n);
+            return part;
+        }
+
+        /// <summary>
+        /// The UTF-8 text of an item, or null.
+        /// </summary>
+        internal static string Text(SortedDictionary<int, byte[]> items, int tag)
+        {
+            byte[] v;
+            return items.TryGetValue(tag, out v) ? System.Text.Encoding.UTF8.GetString(v) : null;
+        }
+
         /// <summary>
         /// A series: each element with its BER length before it.
         /// </summary>
@@ -352,9 +368,7 @@ namespace Elnovex.XDL.VD
             long len;
             while ((len = ReadLength(b, ref pos, b.Length)) >= 0 && pos + len <= b.Length)
             {
-                byte[] e = new byte[len];
-                Array.Copy(b, pos, e, 0, len);
-                elements.Add(e);
+                elements.Add(Part(b, pos, (int)len));
                 pos += (int)len;
             }
             return elements;
@@ -389,7 +403,7 @@ namespace Elnovex.XDL.VD
             XUASLocalSetDecoder.ReadOntologies(decoder, items);
             fixed (XMetadFrame* p = &this)
             {
-                NativeHeap.State<Decoded>(p).Items = new SortedDictionary<int, byte[]>(XTagValueSet.Items(decoder->Base.LocalSet));
+                NativeHeap.State<Decoded>(p).Items = items;
             }
             return true;
         }
@@ -475,19 +489,13 @@ namespace Elnovex.XDL.VD
                 {
                     continue;
                 }
-                string[] entity = { Text(o, 3), Text(o, 4), null };
+                string[] entity = { LocalSetPacket.Text(o, 3), LocalSetPacket.Text(o, 4), null };
                 pool.Entities[LocalSetPacket.FromBigEndian(v)] = entity;
                 if (entity[0] != null && Array.IndexOf(pool.IRIs, entity[0]) < 0)
                 {
                     pool.IRIs = new List<string>(pool.IRIs) { entity[0] }.ToArray();
                 }
             }
-        }
-
-        private static string Text(SortedDictionary<int, byte[]> items, int tag)
-        {
-            byte[] v;
-            return items.TryGetValue(tag, out v) ? System.Text.Encoding.UTF8.GetString(v) : null;
         }
 
         internal static XOntologyPool* GetOntology(XUASLocalSetDecoder* p)
@@ -512,6 +520,7 @@ namespace Elnovex.XDL.VD
         internal static XVMTILocalSetDecoder* Construct(XVMTILocalSetDecoder* p)
         {
             p->Base.LocalSet = XTagValueSet.New();
+            p->TimeStamp = ulong.MaxValue;
             return p;
         }
 
@@ -532,17 +541,12 @@ namespace Elnovex.XDL.VD
             p->TimeStamp = time;
         }
 
-        internal sealed class State
-        {
-            internal readonly List<IntPtr> Targets = new List<IntPtr>();
-        }
-
         /// <summary>
         /// The targets of the last packet decoded (native blocks the decoder owns).
         /// </summary>
         internal static List<IntPtr> Targets(XVMTILocalSetDecoder* p)
         {
-            return NativeHeap.State<State>(p).Targets;
+            return NativeHeap.State<List<IntPtr>>(p);
         }
 
         /// <summary>
@@ -554,13 +558,17 @@ namespace Elnovex.XDL.VD
         internal static bool Decode(XVMTILocalSetDecoder* p, byte[] packet)
         {
             SortedDictionary<int, byte[]> items = LocalSetPacket.Parse(packet, LocalSetPacket.VmtiKey, true, true);
-            XVMTILocalSetEncoder.Free(Targets(p));
-            byte[] v;
-            uint width = items != null && items.TryGetValue(8, out v) ? (uint)LocalSetPacket.FromBigEndian(v) : p->Width;
-            ulong time = items != null && items.TryGetValue(2, out v) ? LocalSetPacket.FromBigEndian(v) : p->TimeStamp;
-            foreach (byte[] pack in items != null && items.TryGetValue(101, out v) ? LocalSetPacket.ReadSeries(v) : new List<byte[]>())
+            List<IntPtr> targets = Targets(p);
+            XVMTILocalSetEncoder.Free(targets);
+            byte[] series, v;
+            if (items != null && items.TryGetValue(101, out series))
             {
-                Targets(p).Add((IntPtr)XVTarget.Decode(pack, width, p->CenterLon, p->CenterLat, time));
+                uint width = items.TryGetValue(8, out v) ? (uint)LocalSetPacket.FromBigEndian(v) : p->Width;
+                ulong time = items.TryGetValue(2, out v) ? LocalSetPacket.FromBigEndian(v) : p->TimeStamp;
+                foreach (byte[] pack in LocalSetPacket.ReadSeries(series))
+                {
+                    targets.Add((IntPtr)XVTarget.Decode(pack, width, p->CenterLon, p->CenterLat, time));
+                }
             }
             return XLocalSetDecoder.Decode(&p->Base, items);
         }
@@ -605,7 +613,7 @@ namespace Elnovex.XDL.VD
 
         internal static bool SetTagItem(XUASLocalSetEncoder* p, int tagID, byte[] data)
         {
-            XTagValueSet.Items(p->LocalSet)[tagID] = data;
+            XTagValueSet.Items(p->LocalSet)[tagID] = (byte[])data.Clone();
             return true;
         }
 
@@ -870,11 +878,11 @@ namespace Elnovex.XDL.VD
             {
                 Place(LocalSetPacket.FromBigEndian(v), width, out t->CentroidX, out t->CentroidY);
             }
-            t->SetBB = width > 0 && items.TryGetValue(2, out v) && items.TryGetValue(3, out v2);
-            if (t->SetBB)
+            if (width > 0 && items.TryGetValue(2, out v) && items.TryGetValue(3, out v2))
             {
-                Place(LocalSetPacket.FromBigEndian(items[2]), width, out t->TopLeftX, out t->TopLeftY);
-                Place(LocalSetPacket.FromBigEndian(items[3]), width, out t->BottomRightX, out t->BottomRightY);
+                t->SetBB = true;
+                Place(LocalSetPacket.FromBigEndian(v), width, out t->TopLeftX, out t->TopLeftY);
+                Place(LocalSetPacket.FromBigEndian(v2), width, out t->BottomRightX, out t->BottomRightY);
             }
             if (items.TryGetValue(10, out v) && items.TryGetValue(11, out v2))
             {
@@ -886,9 +894,9 @@ namespace Elnovex.XDL.VD
             else if (items.TryGetValue(17, out v) && v.Length == 10)
             {
                 t->SetPos = true;
-                t->Lat = XBERCodec.ImapReverse(-90, 90, Part(v, 0, 4));
-                t->Lon = XBERCodec.ImapReverse(-180, 180, Part(v, 4, 4));
-                t->Height = XBERCodec.ImapReverse(-900, 19000, Part(v, 8, 2));
+                t->Lat = XBERCodec.ImapReverse(-90, 90, LocalSetPacket.Part(v, 0, 4));
+                t->Lon = XBERCodec.ImapReverse(-180, 180, LocalSetPacket.Part(v, 4, 4));
+                t->Height = XBERCodec.ImapReverse(-900, 19000, LocalSetPacket.Part(v, 8, 2));
             }
             SortedDictionary<int, byte[]> mask = width > 0 && items.TryGetValue(101, out v) ? LocalSetPacket.ReadItems(v, 0, v.Length) : null;
             if (mask != null && mask.TryGetValue(1, out v))
@@ -911,7 +919,7 @@ namespace Elnovex.XDL.VD
             for (int i = 0; i < objects.Count; i++)
             {
                 SortedDictionary<int, byte[]> o = LocalSetPacket.ReadItems(objects[i], 0, objects[i].Length) ?? new SortedDictionary<int, byte[]>();
-                shape.Labels[i] = o.TryGetValue(2, out v) ? System.Text.Encoding.UTF8.GetString(v) : null;
+                shape.Labels[i] = LocalSetPacket.Text(o, 2);
                 shape.OntologyIDs[i] = o.TryGetValue(3, out v) ? LocalSetPacket.FromBigEndian(v) : 0;
                 shape.Confidences[i] = o.TryGetValue(4, out v) ? (float)XBERCodec.ImapReverse(0, 100, v) : 0;
             }
@@ -923,13 +931,6 @@ namespace Elnovex.XDL.VD
         {
             x = (int)((pixel - 1) % width);
             y = (int)((pixel - 1) / width);
-        }
-
-        private static byte[] Part(byte[] b, int start, int n)
-        {
-            byte[] part = new byte[n];
-            Array.Copy(b, start, part, 0, n);
-            return part;
         }
     }
 
@@ -1049,7 +1050,13 @@ namespace Elnovex.XDL.VD
         internal static byte[] EncodeNumber(int tagID, double value, ulong integer)
         {
             XMetadItemTypeInfo info;
-            if (!GetItemTypeInfo(tagID, out info) || !XUASDatalinkLocalSetInfo.IsNumeric(info.valType) || !(value >= info.min && value <= info.max))
+            bool known = GetItemTypeInfo(tagID, out info);
+            if (info.min == 0 && info.max == 360)
+            {
+                // A full-circle angle: -30 is 330.
+                value = (value % 360 + 360) % 360;
+            }
+            if (!known || !XUASDatalinkLocalSetInfo.IsNumeric(info.valType) || !(value >= info.min && value <= info.max))
             {
                 return null;
             }

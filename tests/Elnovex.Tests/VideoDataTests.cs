@@ -30,7 +30,7 @@ namespace Elnovex.Tests
                 long pts = long.MinValue;
                 Assert.True(encoder.EncodeVideoFrame(capture, false));
                 Assert.True(encoder.EncodeUasSensorParameters(new XVertex3d(250.5, -12.25, 33.3), new XVertex3d(127.123456, -37.654321, 1234.5),
-                    new XVertex3d(300.1, -45.6, 2.2), false, new XVertex2d(30.5, 17.25), new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), true, ref pts, false));
+                    new XVertex3d(300.1, -45.6, -2.2), false, new XVertex2d(30.5, 17.25), new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), true, ref pts, false));
             }
             capture.Release();
 
@@ -47,7 +47,8 @@ namespace Elnovex.Tests
                 Assert.Equal(new[] { 250.5, -12.25, 33.3 }, new[] { metad.PlatformHeading.deg, metad.PlatformPitch.deg, metad.PlatformRoll.deg }, new Near(0.006));
                 Assert.Equal(new[] { 127.123456, -37.654321 }, new[] { metad.SensorPosition.lond, metad.SensorPosition.latd }, new Near(1e-6));
                 Assert.Equal(1234.5, metad.SensorPosition.hgt, 0);
-                Assert.Equal(new[] { 300.1, -45.6, 2.2, 30.5, 17.25 }, new[] { metad.RelativeAzimuth.deg, metad.RelativeElevation.deg, metad.RelativeRoll.deg,
+                // A full-circle angle of -2.2 degrees comes back as 357.8.
+                Assert.Equal(new[] { 300.1, -45.6, 357.8, 30.5, 17.25 }, new[] { metad.RelativeAzimuth.deg, metad.RelativeElevation.deg, metad.RelativeRoll.deg,
                     metad.HorizontalFOV.deg, metad.VerticalFOV.deg }, new Near(0.003));
                 string error;
                 played.Add(metad.Timestamp + " " + picture.SaveFrame(Path.Combine(m_dir, "frame.jpg"), "JPG", metad, out error, null));

@@ -66,7 +66,7 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         /// <summary>
-        /// Takes the values of the decoded tags: time stamp (2), platform heading, pitch, roll
+        /// Takes the values of the decoded tags: platform heading, pitch, roll
         /// (5-7), sensor latitude, longitude, height (13-15), field of view (16, 17), sensor
         /// azimuth, elevation, roll (18-20), slant range (21), target width (22), frame centre
         /// (23-25) and the corners, in full (82-89) or as offsets from the frame centre (26-33).
@@ -74,11 +74,8 @@ namespace Elnovex.NXDL.NXVideo
         private unsafe void Update()
         {
             SortedDictionary<int, byte[]> tags = m_pFrame->DecodedItems();
-            byte[] time;
             m_bDecoded = true;
             m_type = eMetadataType.KLV;
-            if (tags.TryGetValue(2, out time) && time.Length == 8)
-                m_nTimestamp = LocalSetPacket.FromBigEndian(time);
             m_attPlatform = Attitude(tags, 5, 6, 7);
             m_pos = Vertex(tags, 14, 13, 15);
             m_attSensor = Attitude(tags, 18, 19, 20);
