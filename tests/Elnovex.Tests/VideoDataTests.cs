@@ -43,13 +43,13 @@ namespace Elnovex.Tests
                     Assert.True(decoder.Decode(ref metad));
                     Assert.Equal(new[] { 1, 2, 5, 6, 7, 13, 14, 15, 16, 17, 18, 19, 20, 65 }, decoder.TagList);
                 }
-                // Resolutions: 2-byte angles about 0.006 degree or finer, 4-byte ones 1e-7, height 0.3 m.
-                Assert.Equal(new[] { 250.5, -12.25, 33.3 }, new[] { metad.PlatformHeading.deg, metad.PlatformPitch.deg, metad.PlatformRoll.deg }, new Near(0.006));
+                // Within half a step: 2-byte angles 0.006 degree or finer, 4-byte ones 1e-7, height 0.3 m.
+                Assert.Equal(new[] { 250.5, -12.25, 33.3 }, new[] { metad.PlatformHeading.deg, metad.PlatformPitch.deg, metad.PlatformRoll.deg }, new Near(0.0028));
                 Assert.Equal(new[] { 127.123456, -37.654321 }, new[] { metad.SensorPosition.lond, metad.SensorPosition.latd }, new Near(1e-6));
-                Assert.Equal(1234.5, metad.SensorPosition.hgt, 0);
+                Assert.Equal(new[] { 1234.5 }, new[] { metad.SensorPosition.hgt }, new Near(0.16));
                 // A full-circle angle of -2.2 degrees comes back as 357.8.
-                Assert.Equal(new[] { 300.1, -45.6, 357.8, 30.5, 17.25 }, new[] { metad.RelativeAzimuth.deg, metad.RelativeElevation.deg, metad.RelativeRoll.deg,
-                    metad.HorizontalFOV.deg, metad.VerticalFOV.deg }, new Near(0.003));
+                Assert.Equal(new[] { 300.1, -45.6, 357.8 }, new[] { metad.RelativeAzimuth.deg, metad.RelativeElevation.deg, metad.RelativeRoll.deg }, new Near(1e-6));
+                Assert.Equal(new[] { 30.5, 17.25 }, new[] { metad.HorizontalFOV.deg, metad.VerticalFOV.deg }, new Near(0.0014));
                 string error;
                 played.Add(metad.Timestamp + " " + picture.SaveFrame(Path.Combine(m_dir, "frame.jpg"), "JPG", metad, out error, null));
             };

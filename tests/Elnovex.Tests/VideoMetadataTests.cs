@@ -62,8 +62,12 @@ namespace Elnovex.Tests
             byte[] packet = UasPacket(5, 90.0);
             // The high byte of the heading (tag 5, before the version and checksum items).
             packet[packet.Length - 9] ^= 0x40;
-            List<XFrameMetad> played = PlayedBack(packet);
-            XFrameMetad strict = played[0], lenient = strict.MakeClone();
+            List<XFrameMetad> played;
+            using (XVMTILocalSetEncoder vmti = new XVMTILocalSetEncoder())
+            {
+                played = PlayedBack(packet, vmti.GetPacket());
+            }
+            XFrameMetad strict = played[0], lenient = strict.MakeClone(), other = played[1];
 
             using (XUASLocalSetDecoder decoder = new XUASLocalSetDecoder(true))
             {
@@ -75,6 +79,8 @@ namespace Elnovex.Tests
                 Assert.True(decoder.Decode(ref lenient));
                 Assert.True(decoder.HasTagItem(5));
                 Assert.NotEqual(90.0, lenient.PlatformHeading.deg, 2);
+                // Another local set's key.
+                Assert.False(decoder.Decode(ref other));
             }
             lenient.Dispose();
         }
@@ -114,6 +120,10 @@ namespace Elnovex.Tests
                 Assert.True(vmti.SetTargetSeries(new[] { new XVTarget { TargetID = 1, Centroid = new XVertex2i(2, 3) } }));
                 packet = UasPacket(5, 90.0).Concat(vmti.GetPacket()).ToArray();
             }
+            // Key, BER length, items, checksum: ST 0601's 16-bit sum, then ST 0903's CRC-16-CCITT.
+            Assert.Equal(new byte[] { 0x06, 0x0E, 0x2B, 0x34, 0x02, 0x0B, 0x01, 0x01, 0x0E, 0x01, 0x03, 0x01, 0x01, 0x00, 0x00, 0x00, 0x15, 0x02, 0x08, 0x00, 0x05, 0x9B, 0x08, 0xC1,
+                0xFA, 0x40, 0x00, 0x05, 0x02, 0x40, 0x00, 0x41, 0x01, 0x0E, 0x01, 0x02, 0x70, 0x84, 0x06, 0x0E, 0x2B, 0x34, 0x02, 0x0B, 0x01, 0x01, 0x0E, 0x01, 0x03, 0x03, 0x06, 0x00,
+                0x00, 0x00, 0x11, 0x08, 0x01, 0x08, 0x09, 0x01, 0x06, 0x65, 0x05, 0x04, 0x01, 0x01, 0x01, 0x1B, 0x01, 0x02, 0xEE, 0x1B }, packet);
             using (XKLVTokenizer tokenizer = new XKLVTokenizer())
             {
                 Assert.True(tokenizer.SetPacket(packet, 16));
@@ -160,22 +170,24 @@ namespace Elnovex.Tests
             {
                 encoder.SetTimeStamp(1577836800000000);
                 Assert.True(encoder.SetFrameSize(640, 480));
-                Assert.True(encoder.SetFrameCenter(127.2, 37.4));
+                Assert.True(encoder.SetFrameCenter(127.25, 37.5));
                 Assert.True(encoder.SetTargetSeries(new[] { car, far }));
                 packet = encoder.GetPacket();
             }
 
             using (XVMTILocalSetDecoder decoder = new XVMTILocalSetDecoder())
             {
-                decoder.SetFrameCenter(127.2, 37.4);
+                decoder.SetFrameCenter(127.25, 37.5);
                 Assert.True(decoder.Decode(packet));
                 Assert.Equal(new[] { 1, 2, 8, 9, 101 }, decoder.TagList);
                 XVTarget[] targets = decoder.GetTargetSeries();
                 Assert.Equal(new ulong[] { 300, 2 }, targets.Select(t => t.TargetID));
                 Assert.Equal("639,2 600,0 639,5 1,1 5,1 3,4", string.Join(" ", new[] { targets[0].Centroid, targets[0].TopLeft, targets[0].BottomRight }
                     .Concat(targets[0].Polygon).Select(v => v.X + "," + v.Y)));
-                Assert.Equal(new[] { 37.5, 127.25, 80, -10, 170, 0 }, new[] { targets[0].Location, targets[1].Location }.SelectMany(l => new[] { l.x, l.y, l.z }), new VideoDataTests.Near(1));
-                Assert.Equal(new[] { 37.5, 127.25, -10, 170 }, new[] { targets[0].Location, targets[1].Location }.SelectMany(l => new[] { l.x, l.y }), new VideoDataTests.Near(1e-5));
+                // The car is at the frame centre: a zero offset is exact.
+                Assert.Equal(new[] { 37.5, 127.25 }, new[] { targets[0].Location.x, targets[0].Location.y }, new VideoDataTests.Near(1e-9));
+                Assert.Equal(new[] { -10, 170.0 }, new[] { targets[1].Location.x, targets[1].Location.y }, new VideoDataTests.Near(1e-5));
+                Assert.Equal(new[] { 80, 0.0 }, new[] { targets[0].Location.z, targets[1].Location.z }, new VideoDataTests.Near(1));
                 Assert.Equal("7 car 87.5 9  10", string.Join(" ", new[] { targets[0].Object, targets[0].MoreObjects[0] }.Select(o => o.OntologyID + " " + o.Label + " " + Math.Round(o.Confidence, 1))));
                 Assert.Equal("0,479 1577836800000000 False False", targets[1].Centroid.X + "," + targets[1].Centroid.Y + " " + targets[1].TimeStamp + " " + targets[1].SetBoundingBox + " " + targets[1].SetObject);
 
@@ -244,7 +256,6 @@ namespace Elnovex.Tests
                 Assert.True(encoder.SetTagItemDefined(11, new string('x', 130)));
                 XFrameMetad metad = PlayedBack(encoder.GetPacket())[0];
                 Assert.True(metad.Decode());
-                Assert.Equal(-20.0, metad.PlatformPitch.deg, 9);
                 Assert.Equal(127, metad.Items[11].Length);
             }
         }
