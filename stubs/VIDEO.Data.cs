@@ -666,11 +666,6 @@ namespace Elnovex.XDL.VD
         public uint Width, Height;
         public double CenterLon, CenterLat, CenterHeight;
 
-        internal sealed class State
-        {
-            internal readonly List<IntPtr> Targets = new List<IntPtr>();
-        }
-
         internal static XVMTILocalSetEncoder* Construct(XVMTILocalSetEncoder* p)
         {
             return p;
@@ -701,14 +696,14 @@ namespace Elnovex.XDL.VD
         /// </summary>
         internal static bool SetTargetSeries(XVMTILocalSetEncoder* p, List<IntPtr> targets)
         {
-            ClearTargets(p);
-            NativeHeap.State<State>(p).Targets.AddRange(targets);
+            Free(Targets(p));
+            Targets(p).AddRange(targets);
             return true;
         }
 
         internal static List<IntPtr> Targets(XVMTILocalSetEncoder* p)
         {
-            return NativeHeap.State<State>(p).Targets;
+            return NativeHeap.State<List<IntPtr>>(p);
         }
 
         /// <summary>
@@ -721,11 +716,6 @@ namespace Elnovex.XDL.VD
                 NativeHeap.Free((void*)t);
             }
             targets.Clear();
-        }
-
-        private static void ClearTargets(XVMTILocalSetEncoder* p)
-        {
-            Free(Targets(p));
         }
 
         internal static byte[] GetPacket(XVMTILocalSetEncoder* p)
@@ -754,7 +744,7 @@ namespace Elnovex.XDL.VD
 
         internal static void Delete(XVMTILocalSetEncoder* p)
         {
-            ClearTargets(p);
+            Free(Targets(p));
             NativeHeap.Free(p);
         }
     }
