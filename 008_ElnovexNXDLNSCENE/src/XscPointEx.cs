@@ -13,7 +13,7 @@ namespace Elnovex.NXDL.NSCENE
         /// Registers an existing native pointer; if registration fails, base disposal runs before
         /// the exception propagates.
         /// </summary>
-        public XscPointEx(nint obj)
+        public XscPointEx(nint obj) : base(IntPtr.Zero)
         {
             bool flag = false;
             try
@@ -30,7 +30,7 @@ namespace Elnovex.NXDL.NSCENE
             }
         }
 
-        public unsafe XscPointEx()
+        public unsafe XscPointEx() : base(IntPtr.Zero)
         {
             bool flag = false;
             try
