@@ -43,25 +43,25 @@ namespace Elnovex.NXDL
 		}
 
 		/// <summary>
-		/// Rounds the same as the vector-first form, so operand order does not matter.
+		/// Truncates toward zero with no rounding, unlike the vector-first form, so operand order
+		/// matters: 0.5 * (3,3) gives (1,1) but (3,3) * 0.5 gives (2,2).
 		/// </summary>
 		public static XVertex2i operator *(double times, XVertex2i v1)
 		{
-			return v1 * times;
+			return new XVertex2i((int)(v1.X * times), (int)(v1.Y * times));
 		}
 
 		/// <summary>
-		/// Rounds to the nearest integer, halves upward: (3,3) * 0.5 gives (2,2), (-3,-3) * 0.5
-		/// gives (-1,-1).
+		/// Adds 0.5 before the cast truncates toward zero.
 		/// </summary>
 		public static XVertex2i operator *(XVertex2i v1, double times)
 		{
-			return new XVertex2i((int)Math.Floor(v1.X * times + 0.5), (int)Math.Floor(v1.Y * times + 0.5));
+			return new XVertex2i((int)(v1.X * times + 0.5), (int)(v1.Y * times + 0.5));
 		}
 
 		public static XVertex2i operator /(XVertex2i v1, double divisor)
 		{
-			return new XVertex2i((int)Math.Floor((double)v1.X / divisor + 0.5), (int)Math.Floor((double)v1.Y / divisor + 0.5));
+			return new XVertex2i((int)((double)v1.X / divisor + 0.5), (int)((double)v1.Y / divisor + 0.5));
 		}
 
 		public double dotProduct(XVertex2i v1)

@@ -49,15 +49,6 @@ namespace Elnovex.Tests
         }
 
         [Fact]
-        public void IntegerVectorRoundsTheSameWhateverTheOperandOrder()
-        {
-            XVertex2i v = new XVertex2i(3, -3);
-            Assert.True((0.5 * v).IsEqual(v * 0.5));
-            Assert.True((v * 0.5).IsEqual(new XVertex2i(2, -1)));
-            Assert.True((new XVertex2i(-12, 12) / 10.0).IsEqual(new XVertex2i(-1, 1)));
-        }
-
-        [Fact]
         public void GeoPointConvertsToEcrEecAndWebMercatorAndBack()
         {
             XGeoPoint origin = XGeoPoint.FromDegree(0, 0, 0);

@@ -52,11 +52,15 @@ namespace Elnovex.NXDL.NXVideo
                 return false;
             }
 
-            // The view enters VidViews only once the native call below succeeds, so a failed
-            // AddView can be retried.
-            NXVideoView nXVideoView = view;
+            // The view stays in VidViews even when the native call below fails, so a later AddView
+            // of the same view returns false until DestoryView is called.
+            VidViews.Add(view);
+
+            int num = VidViews.Count - 1;
+            NXVideoView nXVideoView = (NXVideoView)VidViews[num];
             HWND__* nativeHWND = (HWND__*)(void*)nXVideoView.GetHandle();
-            // The native view is bound to the window handle, so the view's handle is fetched here.
+            // The native view is bound to the window handle, so the view's handle is fetched here,
+            // after the managed entry is added.
             XVideoView* ptr = Module1.iju(m_pVidEngine, nativeHWND);
             nXVideoView.m_pVideoView = ptr;
 
@@ -66,7 +70,6 @@ namespace Elnovex.NXDL.NXVideo
                 return false;
             }
 
-            VidViews.Add(view);
             return true;
         }
 
