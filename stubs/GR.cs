@@ -2,8 +2,7 @@
 // Elnovex.XDL.GR.Native. A frame capture buffer holds real RGB, grayscale and position pixel
 // arrays of the size it is given; there is no OpenGL renderer here, so a capture leaves a blank
 // (zero) frame, texture names are only counted out, effects and text printers keep the state
-// they are given, and draw args pass vertices through unchanged. LiveObjects counts the capture
-// buffers, textures and text printers made and not yet deleted. ViewMessage hands the wheel and key
+// they are given, and draw args pass vertices through unchanged. ViewMessage hands the wheel and key
 // messages of a view's window to the view's bridges (the image, map and planet views); ViewLines
 // joins the vertices a render pass of the image or map view sends by lines; ViewPaint paints the
 // image and planet views' windows through a back buffer.
@@ -87,23 +86,15 @@ namespace Elnovex.XDL.GR
 
     internal static unsafe class Native
     {
-        private static int s_live;
         private static int s_textureNames;
-
-        internal static int LiveObjects
-        {
-            get { return Volatile.Read(ref s_live); }
-        }
 
         private static void* New(int size)
         {
-            Interlocked.Increment(ref s_live);
             return NativeHeap.Allocate((ulong)size);
         }
 
         private static void Delete(void* p)
         {
-            Interlocked.Decrement(ref s_live);
             NativeHeap.Free(p);
         }
 

@@ -23,11 +23,6 @@ namespace Elnovex.XDL
     {
         internal const double NoResult = 1.7E+308;
 
-        /// <summary>
-        /// Scene and vector objects made and not yet deleted.
-        /// </summary>
-        internal static int Live;
-
         internal readonly List<double[]> Points = new List<double[]>();
         internal readonly Dictionary<string, object> Style = new Dictionary<string, object>();
         internal double Radius;
@@ -58,17 +53,12 @@ namespace Elnovex.XDL
         internal static T* Make<T>(T* p) where T : unmanaged
         {
             Of(p);
-            System.Threading.Interlocked.Increment(ref Live);
             return p;
         }
 
         internal static void Delete(void* p)
         {
-            if (p != null)
-            {
-                System.Threading.Interlocked.Decrement(ref Live);
-                NativeHeap.Free(p);
-            }
+            NativeHeap.Free(p);
         }
 
         internal T Get<T>(string name)

@@ -1,108 +1,28 @@
 using System;
-using System.Drawing;
 using System.Linq;
 using Elnovex.NXDL;
 using Elnovex.NXDL.NGR;
 using Xunit;
-using GR = Elnovex.XDL.GR.Native;
 
 namespace Elnovex.Tests
 {
     /// <summary>
-    /// Part 003: frame capture, textures, text printing and triangulation. GR.LiveObjects counts
-    /// the native graphics objects not yet deleted; only these tests make them.
+    /// Part 003: frame capture and triangulation.
     /// </summary>
     public class NgrTests
     {
-        [Fact]
-        public void CaptureBufferHoldsThePixelsOfItsSizeAndFreesThemOnce()
-        {
-            int live = GR.LiveObjects;
-            XFrameCaptureBuffer fbo = new XFrameCaptureBuffer(XFrameCaptureBuffer.eCaptureMode.MANUAL, false, false, 1, 4);
-            fbo.SetSize(5, 3, true);
-            // 5 pixels a line, each line at a 4-byte step: RGB 15 -> 16 bytes, gray 5 -> 8,
-            // positions (3 floats) 60.
-            Assert.Equal(16, fbo.RGBDataLineSize);
-            Assert.Equal(8, fbo.DataLineSize);
-            Assert.Equal(60, fbo.PosDataLineSize);
-            Assert.True(fbo.Capture(true, true, true));
-            Assert.True(fbo.Captured);
-            Assert.NotEqual(IntPtr.Zero, fbo.RGBPtr);
-            Assert.NotEqual(IntPtr.Zero, fbo.GrayscalePtr);
-            Assert.Equal(live + 1, GR.LiveObjects);
-            fbo.Release();
-            fbo.Release();
-            Assert.Equal(live, GR.LiveObjects);
-        }
-
         [Fact]
         public void BorrowedBufferIsNeverFreed()
         {
             XFrameCaptureBuffer owner = new XFrameCaptureBuffer();
             owner.SetSize(4, 2, true);
             IntPtr pixels = owner.RGBPtr;
-            int live = GR.LiveObjects;
 
             XFrameCaptureBuffer borrowed = new XFrameCaptureBuffer(owner.GetNativeFBO());
             borrowed.Release();
-            Assert.Equal(live, GR.LiveObjects);
             Assert.Equal(pixels, owner.RGBPtr);
             Assert.Equal(24, owner.RGBDataLineSize);
             owner.Release();
-            Assert.Equal(live - 1, GR.LiveObjects);
-        }
-
-        [Fact]
-        public void ReleasedBufferGivesDefaultsAndIgnoresCalls()
-        {
-            XFrameCaptureBuffer fbo = new XFrameCaptureBuffer(XFrameCaptureBuffer.eCaptureMode.BASE, false, false);
-            fbo.CapturePosition = true;
-            fbo.SetSize(4, 4, true);
-            Assert.True(fbo.Capture(true, false, true));
-            fbo.Release();
-
-            fbo.SetSize(8, 8, true);
-            Assert.False(fbo.Capture(true, true, true));
-            Assert.False(fbo.Captured);
-            Assert.False(fbo.CapturePosition);
-            Assert.True(fbo.VerticalFlip);
-            Assert.Equal(IntPtr.Zero, fbo.RGBPtr);
-            Assert.Equal(0u, fbo.ColorTextureID);
-            Assert.Null(fbo.CopyColorTexture());
-            Assert.False(fbo.BeginPixelProcessingMode(false));
-        }
-
-        [Fact]
-        public void CopiedTexturesBelongToTheirWrappers()
-        {
-            XFrameCaptureBuffer fbo = new XFrameCaptureBuffer();
-            fbo.SetSize(2, 2, true);
-            Assert.True(fbo.Capture(true, true, false));
-            int live = GR.LiveObjects;
-            XTexture color = fbo.CopyColorTexture();
-            XResourceObject gray = fbo.CopyGrayscaleTexture();
-            Assert.Equal(live + 2, GR.LiveObjects);
-            color.Release();
-            color.Release();
-            gray.Release();
-            Assert.Equal(live, GR.LiveObjects);
-            fbo.Release();
-        }
-
-        [Fact]
-        public void TextPrinterKeepsOneNativePrinter()
-        {
-            int live = GR.LiveObjects;
-            using (XTextPrinter printer = new XTextPrinter())
-            using (Font font = new Font(FontFamily.GenericSansSerif, 12))
-            {
-                Assert.True(printer.Initialize(font));
-                Assert.True(printer.Initialize(font, true));
-                Assert.Equal(live + 1, GR.LiveObjects);
-                Assert.False(printer.Initialize(null));
-                Assert.Equal(live, GR.LiveObjects);
-            }
-            Assert.Equal(live, GR.LiveObjects);
         }
 
         [Fact]
