@@ -560,17 +560,49 @@ namespace Elnovex.XDL.VD
             SortedDictionary<int, byte[]> items = LocalSetPacket.Parse(packet, LocalSetPacket.VmtiKey, true, true);
             List<IntPtr> targets = Targets(p);
             XVMTILocalSetEncoder.Free(targets);
+            targets.AddRange(ReadTargets(items, p->Width, p->CenterLon, p->CenterLat, p->TimeStamp));
+            return XLocalSetDecoder.Decode(&p->Base, items);
+        }
+
+        /// <summary>
+        /// The targets (native blocks the caller frees) of a VMTI set's target series (tag 101),
+        /// none for a null set; the set's frame width (tag 8) and time stamp (tag 2) go before
+        /// those given.
+        /// </summary>
+        internal static List<IntPtr> ReadTargets(SortedDictionary<int, byte[]> items, uint width, double centerLon, double centerLat, ulong time)
+        {
+            List<IntPtr> targets = new List<IntPtr>();
             byte[] series, v;
             if (items != null && items.TryGetValue(101, out series))
             {
-                uint width = items.TryGetValue(8, out v) ? (uint)LocalSetPacket.FromBigEndian(v) : p->Width;
-                ulong time = items.TryGetValue(2, out v) ? LocalSetPacket.FromBigEndian(v) : p->TimeStamp;
+                width = items.TryGetValue(8, out v) ? (uint)LocalSetPacket.FromBigEndian(v) : width;
+                time = items.TryGetValue(2, out v) ? LocalSetPacket.FromBigEndian(v) : time;
                 foreach (byte[] pack in LocalSetPacket.ReadSeries(series))
                 {
-                    targets.Add((IntPtr)XVTarget.Decode(pack, width, p->CenterLon, p->CenterLat, time));
+                    targets.Add((IntPtr)XVTarget.Decode(pack, width, centerLon, centerLat, time));
                 }
             }
-            return XLocalSetDecoder.Decode(&p->Base, items);
+            return targets;
+        }
+
+        /// <summary>
+        /// The VMTI set of a data frame: the first VMTI packet among its KLVs, or the set embedded
+        /// (tag 74) in a UAS one; null for none or one whose checksum does not match.
+        /// </summary>
+        internal static SortedDictionary<int, byte[]> FrameItems(byte[] data)
+        {
+            int valuePos, size;
+            for (int pos = 0; data != null && pos < data.Length && (size = LocalSetPacket.KlvSize(data, pos, 16, out valuePos)) > 0; pos += size)
+            {
+                byte[] packet = LocalSetPacket.Part(data, pos, size), v;
+                SortedDictionary<int, byte[]> items = LocalSetPacket.Parse(packet, LocalSetPacket.VmtiKey, true, true);
+                SortedDictionary<int, byte[]> uas = LocalSetPacket.Parse(packet, LocalSetPacket.UasKey, false, true);
+                if (items != null || (uas != null && uas.TryGetValue(74, out v) && (items = LocalSetPacket.ReadItems(v, 0, v.Length)) != null))
+                {
+                    return items;
+                }
+            }
+            return null;
         }
 
         internal static void Delete(XVMTILocalSetDecoder* p)
@@ -581,14 +613,13 @@ namespace Elnovex.XDL.VD
     }
 
     /// <summary>
-    /// The UAS local-set encoder: its tags, timestamp (tag 2), version (tag 65) and frame sensor.
+    /// The UAS local-set encoder: its tags, timestamp (tag 2) and version (tag 65).
     /// Numbers are coded as the tag info says (XUASDatalinkLSInfo.EncodeNumber).
     /// </summary>
     public unsafe struct XUASLocalSetEncoder
     {
         public XTagValueSet* LocalSet;
         public int Version;
-        public SM.XFrameSensor* Sensor;
 
         internal static XUASLocalSetEncoder* Construct(XUASLocalSetEncoder* p, int version)
         {
@@ -603,12 +634,11 @@ namespace Elnovex.XDL.VD
         }
 
         /// <summary>
-        /// Keeps the sensor; the positions it would give need the photogrammetry, not rebuilt here.
+        /// False: the frame sensor is opaque without the native sensor model, so it gives no values.
         /// </summary>
         internal static bool SetFrameSensor(XUASLocalSetEncoder* p, SM.XFrameSensor* sensor, bool setPositions, double centerHeight, double cornerHeight)
         {
-            p->Sensor = sensor;
-            return sensor != null;
+            return false;
         }
 
         internal static bool SetTagItem(XUASLocalSetEncoder* p, int tagID, byte[] data)
@@ -1055,7 +1085,8 @@ namespace Elnovex.XDL.VD
         }
 
         /// <summary>
-        /// The number the tag's bytes hold, or null for a tag that holds no number.
+        /// The number the tag's bytes hold, or null for a tag that holds no number or for the
+        /// error value.
         /// </summary>
         internal static double? DecodeNumber(int tagID, byte[] b)
         {
@@ -1068,7 +1099,8 @@ namespace Elnovex.XDL.VD
             int shift = 64 - 8 * b.Length;
             if (XUASDatalinkLocalSetInfo.IsReal(info.valType))
             {
-                return XBERCodec.Mapped(info.min, info.max, raw, b.Length);
+                // A signed tag's lowest integer is reserved for "error": no value.
+                return info.min == -info.max && raw == 1UL << (8 * b.Length - 1) ? null : XBERCodec.Mapped(info.min, info.max, raw, b.Length);
             }
             return info.valType <= eMetadValType.S64 ? (long)(raw << shift) >> shift : (double)raw;
         }

@@ -307,13 +307,15 @@ namespace Elnovex.XDL.VD
         public bool AnalysisMode, SyncGroupFilter, EnableVirtualMosaic, Paused;
 
         /// <summary>
-        /// The channels and a copy of each one's newest frame and data frame not yet handed on.
+        /// The channels, a copy of each one's newest frame and data frame not yet handed on, and
+        /// the PTS and timestamp of each one's newest frame (kept after the hand-off).
         /// </summary>
         internal sealed class State
         {
             internal readonly List<IntPtr> Channels = new List<IntPtr>();
             internal readonly Dictionary<IntPtr, IntPtr> Frames = new Dictionary<IntPtr, IntPtr>();
             internal readonly Dictionary<IntPtr, IntPtr> Data = new Dictionary<IntPtr, IntPtr>();
+            internal readonly Dictionary<IntPtr, KeyValuePair<long, ulong>> Times = new Dictionary<IntPtr, KeyValuePair<long, ulong>>();
         }
 
         private XVideoGroup* Self
@@ -344,6 +346,7 @@ namespace Elnovex.XDL.VD
                 ((XVideoChannel*)c)->RemoveSink((IntPtr)Self);
             }
             Group.Channels.Clear();
+            Group.Times.Clear();
             Consume();
         }
 
@@ -379,6 +382,7 @@ namespace Elnovex.XDL.VD
                 s.Data.Remove((IntPtr)channel);
             }
             s.Frames[(IntPtr)channel] = (IntPtr)XFramePicture.Clone(frame);
+            s.Times[(IntPtr)channel] = new KeyValuePair<long, ulong>(frame->Pts, frame->Timestamp);
             if (metad != null)
             {
                 s.Data[(IntPtr)channel] = (IntPtr)XMetadFrame.Clone(metad);
@@ -409,8 +413,8 @@ namespace Elnovex.XDL.VD
 
         internal ulong RecordTimestamp(XVideoChannel* channel, long pts)
         {
-            IntPtr f;
-            return Group.Frames.TryGetValue((IntPtr)channel, out f) && ((XFramePicture*)f)->Pts == pts ? ((XFramePicture*)f)->Timestamp : NX.XVideoChannel.InvalidTimestamp;
+            KeyValuePair<long, ulong> t;
+            return Group.Times.TryGetValue((IntPtr)channel, out t) && t.Key == pts ? t.Value : NX.XVideoChannel.InvalidTimestamp;
         }
     }
 

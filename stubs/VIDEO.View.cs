@@ -17,11 +17,14 @@
 // pixels), joining the vertices each sends by lines. A refresh also fills the frame capture
 // buffer with the painted pixels (sized to the window unless fixed). Wheel and key messages for a
 // view's window go to its overlays' bridges. Frames convert between RGB24, GRAY8 and planar YUV
-// 4:2:0 with the full-range BT.601 formulas. A VMTI overlay keeps its settings and draws nothing.
+// 4:2:0 with the full-range BT.601 formulas. A VMTI overlay draws the bounding boxes of the targets
+// of its frame's VMTI set (own packet, or embedded in the UAS set), with the ID, class and
+// confidence it is set to show; its trace settings are only kept.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Elnovex.NXDL.NXVideo;
@@ -490,7 +493,7 @@ namespace Elnovex.XDL.VD
         internal PaintEventHandler Paint;
         internal readonly List<IntPtr> Layers = new List<IntPtr>();
         internal VideoSink Sink;
-        internal int? MetadSize;
+        internal byte[] Metad;
         internal ulong MetadTimestamp;
         internal bool Painting;
     }
@@ -657,7 +660,7 @@ namespace Elnovex.XDL.VD
                 Frame = (XFramePicture*)NativeHeap.Allocate((ulong)sizeof(XFramePicture));
             }
             Frame->CopyFrom(frame);
-            s.MetadSize = metad != null ? metad->Size : (int?)null;
+            s.Metad = metad != null ? metad->GetData() : null;
             s.MetadTimestamp = metad != null ? metad->Timestamp : 0;
             RefreshScreen();
         }
@@ -733,7 +736,15 @@ namespace Elnovex.XDL.VD
             {
                 fy = Frame->YSize - y;
             }
-            return new PointF((float)(dst.X + (fx - src.X) * dst.Width / src.Width), (float)(dst.Y + (fy - src.Y) * dst.Height / src.Height));
+            return Pixel(fx, fy, src, dst);
+        }
+
+        /// <summary>
+        /// The window point of a point in frame pixels.
+        /// </summary>
+        private static PointF Pixel(double x, double y, RectangleF src, RectangleF dst)
+        {
+            return new PointF((float)(dst.X + (x - src.X) * dst.Width / src.Width), (float)(dst.Y + (y - src.Y) * dst.Height / src.Height));
         }
 
         /// <summary>
@@ -742,12 +753,13 @@ namespace Elnovex.XDL.VD
         private void Draw(Bitmap image, Size size, VideoViewState s)
         {
             RectangleF src = RectangleF.Empty, dst = RectangleF.Empty;
-            Func<double, double, PointF> window = (x, y) => new PointF((float)x, (float)y), place = window;
+            Func<double, double, PointF> window = (x, y) => new PointF((float)x, (float)y), place = window, pixel = window;
             if (Frame != null && Frame->Data != null)
             {
                 Placement(size, out src, out dst);
                 IntPtr self = (IntPtr)Self;
                 place = (x, y) => ((XVideoView*)self)->Place(x, y, src, dst);
+                pixel = (x, y) => Pixel(x, y, src, dst);
                 using (Graphics g = Graphics.FromImage(image))
                 {
                     g.Clear(Color.Black);
@@ -761,11 +773,11 @@ namespace Elnovex.XDL.VD
             }
             using (Graphics g = Graphics.FromImage(image))
             {
-                Overlays(g, place, window, s);
+                Overlays(g, place, pixel, window, s);
             }
         }
 
-        private void Overlays(Graphics g, Func<double, double, PointF> place, Func<double, double, PointF> window, VideoViewState s)
+        private void Overlays(Graphics g, Func<double, double, PointF> place, Func<double, double, PointF> pixel, Func<double, double, PointF> window, VideoViewState s)
         {
             XVideoDrawArgs* args = (XVideoDrawArgs*)NativeHeap.Allocate((ulong)sizeof(XVideoDrawArgs));
             IntPtr pArgs = (IntPtr)args;
@@ -785,13 +797,17 @@ namespace Elnovex.XDL.VD
                         XVideoLayerOverlayBridge* bridge = (XVideoLayerOverlayBridge*)layer;
                         NXVideoLayerOverlay_Event_Render_Inner render = bridge->Callback<NXVideoLayerOverlay_Event_Render_Inner>(bridge->Render);
                         NXVideoLayerOverlay_Event_OrthoRender_Inner ortho = bridge->Callback<NXVideoLayerOverlay_Event_OrthoRender_Inner>(bridge->OrthoRender);
+                        if (bridge->Content != null && Frame != null)
+                        {
+                            Targets(g, bridge->Content, pixel, s);
+                        }
                         ViewLines.Pass(g, place, () => render?.Invoke(pArgs));
                         ViewLines.Pass(g, window, () => ortho?.Invoke(pArgs));
                         continue;
                     }
                     string text = layer->Kind == XVideoLayerKind.Info
                         ? (Frame != null ? string.Format("{0} x {1}  PTS {2}", Frame->XSize, Frame->YSize, Frame->Pts) : "No video")
-                        : (s.MetadSize != null ? string.Format("Data {0} bytes  {1:u}", s.MetadSize, Elnovex.NXDL.NXVideo.XVideoChannel.TimeStampToDateTime(s.MetadTimestamp)) : "No data");
+                        : (s.Metad != null ? string.Format("Data {0} bytes  {1:u}", s.Metad.Length, Elnovex.NXDL.NXVideo.XVideoChannel.TimeStampToDateTime(s.MetadTimestamp)) : "No data");
                     g.DrawString(text, s.View.Font, Brushes.Yellow, 4, layer->Kind == XVideoLayerKind.Info ? 4 : 20);
                 }
             }
@@ -799,6 +815,34 @@ namespace Elnovex.XDL.VD
             {
                 NativeHeap.Free(args);
             }
+        }
+
+        /// <summary>
+        /// The bounding boxes of the targets of the frame's VMTI set (its own packet or the one
+        /// embedded in its UAS set) that the overlay shows, around their pixels, in its line width;
+        /// above each, what the overlay shows of its ID, class and confidence.
+        /// </summary>
+        private void Targets(Graphics g, XVideoLayerOverlayVMTI* vmti, Func<double, double, PointF> pixel, VideoViewState s)
+        {
+            List<IntPtr> targets = XVMTILocalSetDecoder.ReadTargets(XVMTILocalSetDecoder.FrameItems(s.Metad), (uint)Frame->XSize, 0, 0, ulong.MaxValue);
+            using (Pen pen = new Pen(Color.Yellow, vmti->LineWidth))
+            using (Font font = new Font(s.View.Font.FontFamily, vmti->FontSize))
+            {
+                foreach (IntPtr p in targets)
+                {
+                    XVTarget* t = (XVTarget*)p;
+                    if (t->SetBB && Module1.ioi(vmti, t->TargetID))
+                    {
+                        PointF a = pixel(t->TopLeftX, t->TopLeftY), b = pixel(t->BottomRightX + 1, t->BottomRightY + 1);
+                        g.DrawRectangle(pen, a.X, a.Y, b.X - a.X, b.Y - a.Y);
+                        XVTarget.Shape shape = XVTarget.Of(t);
+                        string text = string.Join(" ", new[] { vmti->ShowID ? t->TargetID.ToString() : null, vmti->ShowClass && t->SetObject ? shape.Labels[0] : null,
+                            vmti->ShowConfidence && t->SetObject ? shape.Confidences[0] + "%" : null }.Where(x => x != null));
+                        g.DrawString(text, font, Brushes.Yellow, a.X, a.Y - font.GetHeight(g));
+                    }
+                }
+            }
+            XVMTILocalSetEncoder.Free(targets);
         }
 
         /// <summary>

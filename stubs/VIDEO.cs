@@ -321,11 +321,6 @@ namespace Elnovex.XDL.VD
             return packets != null;
         }
 
-        internal void Close()
-        {
-            Play.Packets = null;
-        }
-
         internal void AddSink(object key, VideoSink sink)
         {
             Play.Sinks[key] = sink;

@@ -14,8 +14,9 @@ namespace Elnovex.Tests
 {
     /// <summary>
     /// Part 014: the video layers (transcode, image view, globe), the video group and the
-    /// stabilizer, on a recorded stream of three 8 x 6 frames (PTS 100, 200, 300) whose pixel
-    /// (x, y) of frame i is (20x, 40y, 50i), each after a data frame { i, 7 } with its PTS.
+    /// stabilizer, on a recorded stream of three 8 x 6 frames (PTS 100, 200, 300, timestamps 1000
+    /// times those) whose pixel (x, y) of frame i is (20x, 40y, 50i), each after a data frame
+    /// { i, 7 } with its PTS.
     /// </summary>
     public class VideoLayerTests : VideoTestBase
     {
@@ -30,7 +31,7 @@ namespace Elnovex.Tests
                     XFrameCaptureBuffer buffer = Frame((x, y) => Color.FromArgb(20 * x, 40 * y, 50 * i));
                     long pts = 100 * (i + 1);
                     Assert.True(encoder.EncodeDataFrame(new byte[] { (byte)i, 7 }, false, ref pts, false));
-                    Assert.True(encoder.EncodeVideoFrame(buffer, false, ref pts, false));
+                    Assert.True(encoder.EncodeVideoFrame(buffer, false, 1000 * (ulong)pts, ref pts, false));
                     buffer.Release();
                 }
             }
@@ -128,10 +129,12 @@ namespace Elnovex.Tests
             Assert.True(second.NextFrame());
             Assert.True(first.NextFrame());
             Assert.Equal(new[] { "0:8x6@100=0 1:8x6@100=0", "0:8x6@200=1 1:8x6@200=1" }, sync.Calls);
+            // The frames handed on keep their record timestamps.
+            Assert.Equal(200000UL, group.GetRecordTimestamp(first, 200));
 
             XVideoStabilizer stabilizer = Own(new XVideoStabilizer());
             Context context = new Context();
-            stabilizer.SetContext(context);
+            stabilizer.Context = context;
             XVideoChannel stabilized = Open(path);
             stabilizer.SetVideoChannel(stabilized);
             Assert.True(stabilized.NextFrame());

@@ -232,6 +232,23 @@ namespace Elnovex.Tests
         }
 
         /// <summary>
+        /// A signed mapped tag's lowest integer is ST 0601's error value: the sensor latitude
+        /// (tag 13) holding it gives no sensor position.
+        /// </summary>
+        [Fact]
+        public void ErrorValueOfASignedTagIsReadAsNoValue()
+        {
+            using (XUASLocalSetEncoder encoder = new XUASLocalSetEncoder())
+            {
+                Assert.True(encoder.SetTagItemDefined(13, new byte[] { 0x80, 0, 0, 0 }));
+                Assert.True(encoder.SetTagItemDefined(14, 127.25));
+                XFrameMetad metad = PlayedBack(encoder.GetPacket())[0];
+                Assert.True(metad.Decode());
+                Assert.Null(metad.SensorPosition);
+            }
+        }
+
+        /// <summary>
         /// Tag information gives value types, ranges and units; the encoder takes a defined tag's
         /// value only within its range, and cuts a string to the tag's length.
         /// </summary>

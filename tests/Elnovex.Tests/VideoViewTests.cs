@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Elnovex.NXDL;
 using Elnovex.NXDL.NGR;
 using Elnovex.NXDL.NXVideo;
 using Xunit;
@@ -85,6 +86,54 @@ namespace Elnovex.Tests
             {
             }
             Assert.Equal(new long[] { 100, 200, 300 }, pts);
+        }
+
+        /// <summary>
+        /// A target boxed from pixel (2, 1) to (5, 4) of a blue frame, in a VMTI packet of its own
+        /// and then embedded in a UAS one (tag 74): its box is drawn around those pixels, from
+        /// window x 67 to 133 and y 17 to 83.
+        /// </summary>
+        [Fact]
+        public unsafe void VmtiOverlayDrawsTheTargetsBoxAtItsPixels()
+        {
+            byte[] vmti;
+            using (XVMTILocalSetEncoder encoder = new XVMTILocalSetEncoder())
+            {
+                encoder.SetFrameSize(8, 6);
+                Assert.True(encoder.SetTargetSeries(new[] { new XVTarget { TargetID = 1, SetBoundingBox = true, TopLeft = new XVertex2i(2, 1), BottomRight = new XVertex2i(5, 4) } }));
+                vmti = encoder.GetPacket();
+            }
+            byte[] uas;
+            using (XUASLocalSetEncoder encoder = new XUASLocalSetEncoder())
+            {
+                // The VMTI set without its key and length.
+                Assert.True(encoder.SetTagItemDefined(74, vmti.Skip(17).ToArray()));
+                uas = encoder.GetPacket();
+            }
+            string path = Path.Combine(m_dir, "vmti.xvd");
+            XFrameCaptureBuffer frame = Frame((x, y) => Color.Blue);
+            using (XVideoEncoder encoder = new XVideoEncoder(null))
+            {
+                Assert.True(encoder.Open(path));
+                foreach (byte[] data in new[] { vmti, uas })
+                {
+                    Assert.True(encoder.EncodeVideoFrame(frame, false));
+                    Assert.True(encoder.EncodeDataFrame(data, true));
+                }
+            }
+            frame.Release();
+            XVideoChannel channel;
+            NXVideoView view = Play(path, out channel, Own(new NXVideoLayerOverlayVMTI()));
+
+            while (channel.NextFrame())
+            {
+                using (Bitmap shot = ImageViewTests.Screen(view))
+                {
+                    Func<int, int, bool> box = (x, y) => shot.GetPixel(x, y).ToArgb() == Color.Yellow.ToArgb();
+                    Assert.Equal(new[] { 67, 133 }, Enumerable.Range(0, 200).Where(x => box(x, 50)));
+                    Assert.Equal(new[] { 17, 83 }, Enumerable.Range(0, 100).Where(y => box(100, y)));
+                }
+            }
         }
 
         [Fact]

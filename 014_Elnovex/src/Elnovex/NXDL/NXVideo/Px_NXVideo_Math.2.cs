@@ -16,24 +16,6 @@ namespace Elnovex.NXDL.NXVideo
 
     public partial class XVideoStabilizer
     {
-        /// <summary>
-        /// The user's matching: the native stabilizer calls its Match and Reset through the
-        /// bridges for the frames of its channel.
-        /// </summary>
-        public unsafe void SetContext(IXVideoFrameMatchContext context)
-        {
-            m_context = context;
-            if (m_pNativeContext == null)
-            {
-                m_pNativeContext = Module1.ilt((Elnovex.XDL.VD.XVideoFrameMatchContext*)Module1.@new(112UL));
-                gchMatchInner = GCHandle.Alloc(OnMatch_Inner = Bridge_VideoFrameMatcher_Match);
-                gchFeedAndMatchInner = GCHandle.Alloc(OnFeedAndMatch_Inner = Bridge_VideoFrameMatcher_FeedAndMatch);
-                gchResetInner = GCHandle.Alloc(OnReset_Inner = Bridge_VideoFrameMatcher_Reset);
-            }
-            Module1.SetFrameMatchCallbacks(m_pNativeContext, OnMatch_Inner, OnFeedAndMatch_Inner, OnReset_Inner);
-            Module1.VideoStabilizerSetContext(m_pNativeVidStab, m_pNativeContext);
-        }
-
         private unsafe void DisposeNative()
         {
             ResetVideoChannel();

@@ -610,11 +610,28 @@ namespace Elnovex.NXDL.NXVideo
 			}
 		}
 
-		public IXVideoFrameMatchContext Context
+		/// <summary>
+		///     The user's matching: the native stabilizer calls its Match and Reset through the
+		///     bridges for the frames of its channel.
+		/// </summary>
+		public unsafe IXVideoFrameMatchContext Context
 		{
 			get
 			{
 				return this.m_context;
+			}
+			set
+			{
+				this.m_context = value;
+				if (this.m_pNativeContext == null)
+				{
+					this.m_pNativeContext = Module1.ilt((Elnovex.XDL.VD.XVideoFrameMatchContext*)Module1.@new(112UL));
+					this.gchMatchInner = GCHandle.Alloc(this.OnMatch_Inner = this.Bridge_VideoFrameMatcher_Match);
+					this.gchFeedAndMatchInner = GCHandle.Alloc(this.OnFeedAndMatch_Inner = this.Bridge_VideoFrameMatcher_FeedAndMatch);
+					this.gchResetInner = GCHandle.Alloc(this.OnReset_Inner = this.Bridge_VideoFrameMatcher_Reset);
+				}
+				Module1.SetFrameMatchCallbacks(this.m_pNativeContext, this.OnMatch_Inner, this.OnFeedAndMatch_Inner, this.OnReset_Inner);
+				Module1.VideoStabilizerSetContext(this.m_pNativeVidStab, this.m_pNativeContext);
 			}
 		}
 

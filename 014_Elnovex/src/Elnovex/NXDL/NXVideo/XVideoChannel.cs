@@ -53,13 +53,6 @@ namespace Elnovex.NXDL.NXVideo
             return ret;
         }
 
-        public void Close()
-        {
-            if (m_pChannel != null)
-                m_pChannel->Close();
-            GC.KeepAlive(this);
-        }
-
         /// <summary>
         /// Plays the next frame; false at the end of the file or when none is open.
         /// </summary>

@@ -141,9 +141,9 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         /// <summary>
-        /// Encode the timestamp and platform attitude as a UAS local set in a data frame; false
-        /// without a sensor. The frame sensor is opaque to the stand-in, so none of its values
-        /// (no photogrammetry) are written.
+        /// Encode the frame sensor, timestamp and platform attitude as a UAS local set in a data
+        /// frame; false when the local set refuses the sensor, as the stand-in does for every one
+        /// (the frame sensor is opaque without the native sensor model).
         /// </summary>
         public bool EncodeFrameSensorParameters(int programID, int streamID, XFrameSensor frameSensor, XVertex3d platformYawPitchRollDegree, ulong timestamp, bool bFollowVideo, ref long pts, bool streamTimeBase)
         {
