@@ -2,13 +2,16 @@
 // the mask and raster-to-vector blocks). Each processor is a band (RsBand) whose pixels are
 // computed, in the plainest form of what its name and parameters say, from its source bands when
 // its parameters are set (SetBandParam) or when its compute step runs: flip, rotate, resize and
-// affine transform (nearest pixel), tile merge, points to grid, data-type conversion, complex parts,
-// binary, 3 x 3 filters, band math (expressions through System.Data), mask, index transform,
-// fusion, sharpening, enhancement, histogram matching, plateau equalization, GIS classes, land
-// cover, regions, rivers, change detection, supervised classification and clustering. The
-// sensor-model work (geocorrection, map conversion, epipolar images, topographic model, SAR slant
-// to ground, shadow enhancement) is a plain stand-in: the output is the source's pixels, placed as
-// the source; an epipolar DEM is flat at the predefined height.
+// affine transform (nearest pixel, bilinear or cubic convolution as ResampleMethod says), tile
+// merge, points to grid, data-type conversion, complex parts, binary, 3 x 3 filters, band math
+// (expressions through System.Data), mask, index transform, fusion, sharpening, enhancement,
+// histogram matching, plateau equalization, GIS classes, land cover, regions, rivers, change
+// detection, supervised classification and clustering; geocorrection (the GCP sets' first-order
+// warp: WarpMethod has no setter) and map conversion (into OutSR through the coordinate
+// transforms) sample the source on a new grid; the topographic model shades the DEM by the sun;
+// shadow enhancement gives the source's darker class (Otsu's threshold) the mean and spread of
+// the brighter. Epipolar images, the epipolar DEM and SAR slant to ground need sensor models that
+// are not here: they refuse.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,6 +20,7 @@ using Elnovex.XDL;
 using Elnovex.XDL.CC;
 using Elnovex.XDL.RS;
 using N = Elnovex.NXDL.NRS;
+using NCC = Elnovex.NXDL.NCC;
 using XVertex2d = Elnovex.NXDL.XVertex2d;
 using XVertex3d = Elnovex.NXDL.XVertex3d;
 
@@ -210,9 +214,10 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Each output pixel takes the source pixel nearest to where(column, row), or blank outside.
+    /// Each output pixel takes the source sampled at where(column, row) (source pixel centres at
+    /// whole numbers), or blank outside the source or where where gives null.
     /// </summary>
-    private static bool Warp(RsBand o, RsBand s, int nx, int ny, double blank, Func<int, int, double[]> where)
+    private static bool Warp(RsBand o, RsBand s, int nx, int ny, double blank, N.eResampleMethod method, Func<int, int, double[]> where)
     {
         if (s == null || nx <= 0 || ny <= 0)
         {
@@ -224,10 +229,95 @@ internal unsafe partial class Module1
             for (int x = 0; x < nx; x++)
             {
                 double[] at = where(x, y);
-                double v = s[(int)Math.Floor(at[0] + 0.5), (int)Math.Floor(at[1] + 0.5)];
+                double v = at == null ? 1.7E+308 : Sample(s, at[0], at[1], method);
                 o[x, y] = v == 1.7E+308 ? blank : v;
             }
         }
+        return true;
+    }
+
+    /// <summary>
+    /// The source at (fx, fy), pixel centres at whole numbers: the nearest pixel, or the 2 x 2
+    /// (bilinear) or 4 x 4 (cubic convolution) neighbours weighted by distance, edge pixels
+    /// repeated; 1.7E+308 where the nearest pixel is outside the band.
+    /// </summary>
+    private static double Sample(RsBand s, double fx, double fy, N.eResampleMethod method)
+    {
+        double nearest = s[(int)Math.Floor(fx + 0.5), (int)Math.Floor(fy + 0.5)];
+        if (method == N.eResampleMethod.NearestNeighbor || nearest == 1.7E+308)
+        {
+            return nearest;
+        }
+        bool cubic = method == N.eResampleMethod.CubicConvolution;
+        int x0 = (int)Math.Floor(fx), y0 = (int)Math.Floor(fy), first = cubic ? -1 : 0, last = cubic ? 2 : 1;
+        double v = 0;
+        for (int j = first; j <= last; j++)
+        {
+            for (int i = first; i <= last; i++)
+            {
+                double w = Kernel(cubic, fx - x0 - i) * Kernel(cubic, fy - y0 - j);
+                v += w * s[Math.Max(0, Math.Min(s.XSize - 1, x0 + i)), Math.Max(0, Math.Min(s.YSize - 1, y0 + j))];
+            }
+        }
+        return v;
+    }
+
+    /// <summary>
+    /// The weight of a neighbour at distance d: linear, or Keys' cubic convolution (a = -0.5).
+    /// </summary>
+    private static double Kernel(bool cubic, double d)
+    {
+        d = Math.Abs(d);
+        if (!cubic)
+        {
+            return Math.Max(0, 1 - d);
+        }
+        return d <= 1 ? (1.5 * d - 2.5) * d * d + 1 : d < 2 ? ((-0.5 * d + 2.5) * d - 4) * d + 2 : 0;
+    }
+
+    /// <summary>
+    /// The rectangle (minx, miny, maxx, maxy) that toMap gives the source's border, walked at its
+    /// pixel corners ((column, row), corners at whole numbers); points toMap gives null for are left
+    /// out.
+    /// </summary>
+    private static double[] Bounds(RsBand s, Func<double, double, double[]> toMap)
+    {
+        double[] bound = { double.MaxValue, double.MaxValue, double.MinValue, double.MinValue };
+        for (int r = 0; r <= s.YSize; r++)
+        {
+            for (int c = 0; c <= s.XSize; c += r == 0 || r == s.YSize || c == s.XSize ? 1 : s.XSize)
+            {
+                double[] at = toMap(c, r);
+                if (at != null)
+                {
+                    bound = new[] { Math.Min(bound[0], at[0]), Math.Min(bound[1], at[1]), Math.Max(bound[2], at[0]), Math.Max(bound[3], at[1]) };
+                }
+            }
+        }
+        return bound;
+    }
+
+    /// <summary>
+    /// A north-up grid of psx x psy pixels over the rectangle (minx, miny, maxx, maxy), each pixel
+    /// sampled from the source where toSource puts its centre ((column, row), corners at whole
+    /// numbers); false without a source, pixel sizes or rectangle.
+    /// </summary>
+    private static bool Regrid(RsBand o, RsBand s, double[] bound, double psx, double psy, double blank, N.eResampleMethod method, Func<double, double, double[]> toSource)
+    {
+        if (s == null || !(psx > 0 && psy > 0 && bound[2] > bound[0] && bound[3] > bound[1]))
+        {
+            return false;
+        }
+        int nx = (int)Math.Ceiling((bound[2] - bound[0]) / psx - 1E-9), ny = (int)Math.Ceiling((bound[3] - bound[1]) / psy - 1E-9);
+        if (!Warp(o, s, nx, ny, blank, method, (x, y) =>
+        {
+            double[] at = toSource(bound[0] + (x + 0.5) * psx, bound[3] - (y + 0.5) * psy);
+            return at == null ? null : new[] { at[0] - 0.5, at[1] - 0.5 };
+        }))
+        {
+            return false;
+        }
+        o.Place(bound[0], bound[3], psx, psy);
         return true;
     }
 
@@ -349,7 +439,7 @@ internal unsafe partial class Module1
             case N.XBandParamFlip p:
             {
                 RsBand s = Source(p.SrcBand);
-                return s != null && Warp(o, s, s.XSize, s.YSize, 0, (x, y) => new double[]
+                return s != null && Warp(o, s, s.XSize, s.YSize, 0, N.eResampleMethod.NearestNeighbor, (x, y) => new double[]
                 {
                     p.Direction == N.eFlipDirection.Vertical ? x : s.XSize - 1 - x,
                     p.Direction == N.eFlipDirection.Horizontal ? y : s.YSize - 1 - y
@@ -360,7 +450,7 @@ internal unsafe partial class Module1
                 RsBand s = Source(p.SrcBand);
                 double ox = p.Offset == null ? 0 : p.Offset.x, oy = p.Offset == null ? 0 : p.Offset.y;
                 double angle = p.RotateAngle == null ? 0 : p.RotateAngle.rad;
-                return s != null && Warp(o, s, s.XSize, s.YSize, p.BlankValue, (x, y) => Rotated(x - ox, y - oy, p.CenterPos.X, p.CenterPos.Y, angle));
+                return s != null && Warp(o, s, s.XSize, s.YSize, p.BlankValue, p.Resamplemethod, (x, y) => Rotated(x - ox, y - oy, p.CenterPos.X, p.CenterPos.Y, angle));
             }
             case N.XBandParamResize p:
             {
@@ -371,7 +461,7 @@ internal unsafe partial class Module1
                 }
                 int nx = p.ResizeBySize ? p.XSize : (int)Math.Round(s.XSize * s.XPixelSize / p.PixelSizeX);
                 int ny = p.ResizeBySize ? p.YSize : (int)Math.Round(s.YSize * s.YPixelSize / p.PixelSizeY);
-                return Warp(o, s, nx, ny, p.BlankValue, (x, y) => new[] { (x + 0.5) * s.XSize / nx - 0.5, (y + 0.5) * s.YSize / ny - 0.5 });
+                return Warp(o, s, nx, ny, p.BlankValue, p.ResampleMethod, (x, y) => new[] { (x + 0.5) * s.XSize / nx - 0.5, (y + 0.5) * s.YSize / ny - 0.5 });
             }
             case N.XBandParamAffineTransform p:
             {
@@ -379,7 +469,7 @@ internal unsafe partial class Module1
                 double ox = p.Offset == null ? 0 : p.Offset.x, oy = p.Offset == null ? 0 : p.Offset.y;
                 double sx = p.Scale == null || p.Scale.x == 0 ? 1 : p.Scale.x, sy = p.Scale == null || p.Scale.y == 0 ? 1 : p.Scale.y;
                 double angle = p.RotateAngle == null ? 0 : p.RotateAngle.rad;
-                return s != null && Warp(o, s, s.XSize, s.YSize, p.BlankValue, (x, y) =>
+                return s != null && Warp(o, s, s.XSize, s.YSize, p.BlankValue, p.Resamplemethod, (x, y) =>
                 {
                     if (p.UseWarpCoeff && p.WarpCoeffX != null && p.WarpCoeffY != null)
                     {
@@ -586,28 +676,88 @@ internal unsafe partial class Module1
             }
             case N.XBandParamSuperClass p:
                 return Classify(o, p);
-            case N.XBandParamEpipolar p:
-            {
-                RsBand s = Source(p.LeftImageFlag ? p.SrcBandL : p.SrcBandR);
-                return Map(o, s, (x, y) => s[x, y]);
-            }
+            case N.XBandParamEpipolar _:
+                // Resampling along epipolar lines needs the pair's sensor models: refused.
+                return false;
             case N.XBandParamGeoCorrect p:
             {
-                RsBand s = Source(p.SrcBand);
-                return Map(o, s, (x, y) => s[x, y]);
+                // Image coordinates (column, row) of the GCPs to map and back; WarpMethod has no
+                // setter (0), which is taken as the first order.
+                N.eWarpMethod order = p.WarpMethod == 0 ? N.eWarpMethod.Polynomial1 : p.WarpMethod;
+                using (Elnovex.NXDL.XWarpCoeff toMap = p.GcpSets?.GetWarpCoeffImg2Map(order), toImage = p.GcpSets?.GetWarpCoeffMap2Img(order))
+                {
+                    RsBand s = Source(p.SrcBand);
+                    if (toMap == null || toImage == null || s == null
+                        || !Regrid(o, s, Bounds(s, (c, r) => Warped(toMap, c, r)), p.PixelSizeX, p.PixelSizeY, p.BlankValue, p.ResampleMethod, (x, y) => Warped(toImage, x, y)))
+                    {
+                        return false;
+                    }
+                    CcNative.SRCopy(o.SR, p.GcpSets.SR == null ? s.SR : (XSpatialReference*)p.GcpSets.SR.NativePtr);
+                    return true;
+                }
             }
             case N.XBandParamMapConv p:
             {
+                // Each point through the transform (UseWCFlag and WarpMethod, which has no setter,
+                // are kept unread).
                 RsBand s = Source(p.SrcBand);
-                return Map(o, s, (x, y) => s[x, y]);
+                NCC.XSpatialReference from = s == null ? null : p.SrcBand.SR, to = p.OutSR;
+                using (NCC.XCoordinateTransformation there = new NCC.XCoordinateTransformation(), back = new NCC.XCoordinateTransformation())
+                {
+                    if (s == null || !there.CreateCoordinateTransform(ref from, ref to) || !back.CreateCoordinateTransform(ref to, ref from)
+                        || !Regrid(o, s, Bounds(s, (c, r) => Transformed(there, s.ULX + c * s.XPixelSize, s.ULY - r * s.YPixelSize)), p.PixelSizeX, p.PixelSizeY, p.BlankValue, p.ResampleMethod, (x, y) =>
+                        {
+                            double[] at = Transformed(back, x, y);
+                            return at == null ? null : new[] { (at[0] - s.ULX) / s.XPixelSize, (s.ULY - at[1]) / s.YPixelSize };
+                        }))
+                    {
+                        return false;
+                    }
+                    CcNative.SRCopy(o.SR, (XSpatialReference*)to.NativePtr);
+                    return true;
+                }
             }
             case N.XBandParamTopoModel p:
             {
+                // The surface's slope and aspect from the 3 x 3 neighbours (Horn's gradients, edges
+                // repeated) over the pixel sizes; the shading is Lambert's cosine of the sun on it
+                // (azimuth from north, clockwise), or with Slope the cosine of the slope alone;
+                // times 255, or with bMixOrg times the source's value.
                 RsBand s = Source(p.SrcBand);
-                return Map(o, s, (x, y) => s[x, y]);
+                double az = p.SunAzimuth == null ? 0 : p.SunAzimuth.rad, el = p.SunElevation == null ? 0 : p.SunElevation.rad;
+                if (!Map(o, s, (x, y) =>
+                {
+                    double[] n = Neighbours(s, x, y);
+                    double east = (n[2] + 2 * n[5] + n[8] - n[0] - 2 * n[3] - n[6]) / (8 * s.XPixelSize);
+                    double north = (n[0] + 2 * n[1] + n[2] - n[6] - 2 * n[7] - n[8]) / (8 * s.YPixelSize);
+                    double cosSlope = 1 / Math.Sqrt(1 + east * east + north * north);
+                    double shade = p.TopoModelType == N.eTopoModelType.Slope ? cosSlope
+                        : Math.Max(0, cosSlope * (Math.Sin(el) - Math.Cos(el) * (east * Math.Sin(az) + north * Math.Cos(az))));
+                    return shade * (p.bMixOrg ? s[x, y] : 255);
+                }))
+                {
+                    return false;
+                }
+                o.DataType = 7;
+                return true;
             }
         }
         return true;
+    }
+
+    private static double[] Warped(Elnovex.NXDL.XWarpCoeff coeff, double x, double y)
+    {
+        double tx, ty;
+        ApplyWarpCoeff((XWarpCoeff*)coeff.NativePtr, x, y, out tx, out ty);
+        return new[] { tx, ty };
+    }
+
+    /// <summary>
+    /// (x, y) through the transform; null where it has no image.
+    /// </summary>
+    private static double[] Transformed(NCC.XCoordinateTransformation transform, double x, double y)
+    {
+        return transform.TransformPt(ref x, ref y) ? new[] { x, y } : null;
     }
 
     private static double Polynomial(double[] c, double x, double y)
@@ -713,7 +863,20 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// A 3 x 3 neighbourhood (edges repeat the nearest pixel) through the method.
+    /// The 3 x 3 neighbourhood of (x, y), row by row from the top; edges repeat the nearest pixel.
+    /// </summary>
+    private static double[] Neighbours(RsBand s, int x, int y)
+    {
+        double[] n = new double[9];
+        for (int k = 0; k < 9; k++)
+        {
+            n[k] = s[Math.Max(0, Math.Min(s.XSize - 1, x + k % 3 - 1)), Math.Max(0, Math.Min(s.YSize - 1, y + k / 3 - 1))];
+        }
+        return n;
+    }
+
+    /// <summary>
+    /// A 3 x 3 neighbourhood through the method.
     /// </summary>
     private static bool Filter(RsBand o, RsBand s, N.XBandParamSpatialFilter p)
     {
@@ -730,11 +893,7 @@ internal unsafe partial class Module1
         }
         return Map(o, s, (x, y) =>
         {
-            double[] n = new double[9];
-            for (int k = 0; k < 9; k++)
-            {
-                n[k] = s[Math.Max(0, Math.Min(s.XSize - 1, x + k % 3 - 1)), Math.Max(0, Math.Min(s.YSize - 1, y + k / 3 - 1))];
-            }
+            double[] n = Neighbours(s, x, y);
             double sum = 0;
             foreach (double v in n)
             {
@@ -1422,26 +1581,44 @@ internal unsafe partial class Module1
 
     internal static void SetSpecAngThreshold(XDMBandChangeDetectSpecAng* p, int index, uint color) => RsProcess.Of(p).Colors[(uint)index] = color;
 
-    // ---- sensor-model processors: plain stand-ins ----
+    // ---- sensor-model processors and shadow enhancement ----
 
     /// <summary>
-    /// SetInputParam's source band: the ground-range image is the slant-range one.
+    /// SetInputParam's source band: slant to ground range needs the SAR sensor model, which is not
+    /// here; refused, the band left as it was.
     /// </summary>
-    internal static void RunSarS2G(XDMBandSarS2G* p, XDMBand* src)
-    {
-        RsBand s = RsBand.Of(src);
-        Map(RsBand.Of((XDMBand*)p), s, (x, y) => s[x, y]);
-    }
+    internal static bool RunSarS2G(XDMBandSarS2G* p, XDMBand* src) => false;
 
     internal static void SetSarSensor(XDMBandSarS2G* p, Elnovex.XDL.SM.XSarSensor* sensor) => RsProcess.Of(p).Bands.Add((IntPtr)sensor);
 
     /// <summary>
-    /// The shadow-enhanced band is the source's pixels.
+    /// The shadow-enhanced band: the parameters give the source alone, so the shadow mask is the
+    /// source's darker class by Otsu's threshold; its pixels take the mean and spread of the pixels
+    /// outside it, the others stay. A band of one value has no shadow.
     /// </summary>
     internal static void dtp(Elnovex.XDL.RSEX.XDMBandShadowEnhance* p, XDMBand* src)
     {
         RsBand s = RsBand.Of(src);
-        Map(RsBand.Of((XDMBand*)p), s, (x, y) => s[x, y]);
+        double[] v = (double[])s.Pixels.Clone();
+        Array.Sort(v);
+        double total = 0, run = 0, best = 0, cut = double.MinValue;
+        foreach (double d in v)
+        {
+            total += d;
+        }
+        for (int i = 0; i + 1 < v.Length; i++)
+        {
+            run += v[i];
+            double n1 = i + 1, n2 = v.Length - n1, between = n1 * n2 * Math.Pow(run / n1 - (total - run) / n2, 2);
+            if (v[i] < v[i + 1] && between > best)
+            {
+                best = between;
+                cut = v[i];
+            }
+        }
+        RsBand shadow = new RsBand { Pixels = Array.FindAll(s.Pixels, d => d <= cut) }, lit = new RsBand { Pixels = Array.FindAll(s.Pixels, d => d > cut) };
+        double ms = Mean(shadow), ml = Mean(lit), ss = Spread(shadow, ms), sl = Spread(lit, ml);
+        Map(RsBand.Of((XDMBand*)p), s, (x, y) => s[x, y] > cut ? s[x, y] : ml + (s[x, y] - ms) * (ss > 0 ? sl / ss : 1));
     }
 
     /// <summary>
@@ -1452,27 +1629,7 @@ internal unsafe partial class Module1
     internal static Elnovex.XDL.SM.XRpc* GetEpipolarRpc(XDMBandEpipolar* p) => null;
 
     /// <summary>
-    /// Generate: a flat DEM at the parameters' predefined height (BlankValue) over the window of
-    /// the left band, at the pixel sizes asked.
+    /// Generate: heights from an epipolar pair need its sensor models, which are not here; refused.
     /// </summary>
-    internal static bool ComputeEpipolarDem(XDMBandEpipolarDEM* p, int skip, int x1, int x2, int y1, int y2, double psx, double psy, Elnovex.XDL.XThread* thd)
-    {
-        N.XBandParamEpipolarDEM param = RsProcess.Of(p).Param as N.XBandParamEpipolarDEM;
-        RsBand s = param == null ? null : Source(param.SrcBandL);
-        if (s == null || psx <= 0 || psy <= 0 || x2 <= x1 || y2 <= y1)
-        {
-            return false;
-        }
-        RsBand o = RsBand.Of((XDMBand*)p);
-        CcNative.SRCopy(o.SR, s.SR);
-        o.XSize = o.YSize = 0;
-        o.Place(s.ULX + x1 * s.XPixelSize, s.ULY - y1 * s.YPixelSize, psx, psy);
-        o.Resize((int)Math.Ceiling((x2 - x1) * s.XPixelSize / psx), (int)Math.Ceiling((y2 - y1) * s.YPixelSize / psy));
-        for (int i = 0; i < o.Pixels.Length; i++)
-        {
-            o.Pixels[i] = param.BlankValue;
-        }
-        o.DataType = 8;
-        return true;
-    }
+    internal static bool ComputeEpipolarDem(XDMBandEpipolarDEM* p, int skip, int x1, int x2, int y1, int y2, double psx, double psy, Elnovex.XDL.XThread* thd) => false;
 }

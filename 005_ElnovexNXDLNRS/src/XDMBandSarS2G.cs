@@ -143,7 +143,8 @@ namespace Elnovex.NXDL.NRS
                 pArg1 = param.SrcBand.GetNativePtr();
                 // Passes the source band's native pointer, so that band must stay alive while the
                 // operator uses it.
-                Module1.RunSarS2G(pNative, (XDL.RS.XDMBand*)pArg1.ToPointer());
+                if (!Module1.RunSarS2G(pNative, (XDL.RS.XDMBand*)pArg1.ToPointer()))
+                    return false;
             }
 
             if (param.SensorModel != null)
