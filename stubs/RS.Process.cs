@@ -4,7 +4,8 @@
 // its parameters are set (SetBandParam) or when its compute step runs: flip, rotate, resize and
 // affine transform (nearest pixel), tile merge, points to grid, data-type conversion, complex parts,
 // binary, 3 x 3 filters, band math (expressions through System.Data), mask, index transform,
-// fusion, sharpening, enhancement, histogram matching, plateau equalization, GIS classes, land
+// fusion, sharpening (Brovey, IHS, PCA), enhancement (min/max or Gaussian cut), cumulative
+// histogram matching, plateau equalization, multi-scale tone compression, GIS classes, land
 // cover, regions, rivers, change detection, supervised classification and clustering. The
 // sensor-model work (geocorrection, map conversion, epipolar images, topographic model, SAR slant
 // to ground, shadow enhancement) is a plain stand-in: the output is the source's pixels, placed as
@@ -255,14 +256,21 @@ internal unsafe partial class Module1
         }
     }
 
-    private static double Mean(RsBand s)
+    private static double Mean(double[] values)
     {
         double sum = 0;
-        foreach (double v in s.Pixels)
+        foreach (double v in values)
         {
             sum += v;
         }
-        return s.Pixels.Length == 0 ? 0 : sum / s.Pixels.Length;
+        return values.Length == 0 ? 0 : sum / values.Length;
+    }
+
+    private static double[] Sorted(double[] values)
+    {
+        double[] sorted = (double[])values.Clone();
+        Array.Sort(sorted);
+        return sorted;
     }
 
     /// <summary>
@@ -476,11 +484,9 @@ internal unsafe partial class Module1
                 {
                     return false;
                 }
-                double min = p.CutMin, max = p.CutMax;
-                if (p.CutType != N.eCompCutType.CUT_DEFAULT || max <= min)
-                {
-                    MinMax(s, out min, out max);
-                }
+                // The cut as a composite channel's (the user's min/max unless they are unset).
+                double min, max;
+                RsChannel.Cut(p.CutType == N.eCompCutType.CUT_DEFAULT && p.CutMax <= p.CutMin ? 1 : (int)p.CutType, p.CutMin, p.CutMax, Sorted(s.Pixels), out min, out max);
                 double gamma = p.Gamma > 0 ? p.Gamma : 1.0;
                 Map(o, s, (x, y) =>
                 {
@@ -493,13 +499,13 @@ internal unsafe partial class Module1
             }
             case N.XBandParamHM p:
             {
-                // Mean and spread of the source become the reference's, cut to MinOut..MaxOut.
+                // The source's cumulative histogram becomes the reference's, cut to MinOut..MaxOut.
                 RsBand s = Source(p.SrcBand), r = Source(p.RefBand);
                 if (s == null || r == null)
                 {
                     return false;
                 }
-                Func<double, double> matching = Matching(s, r);
+                Func<double, double> matching = CumulativeMatching(s.Pixels, r.Pixels);
                 return Map(o, s, (x, y) =>
                 {
                     double v = matching(s[x, y]);
@@ -624,24 +630,38 @@ internal unsafe partial class Module1
         return v;
     }
 
-    private static double Spread(RsBand s, double mean)
+    private static double Spread(double[] values, double mean)
     {
         double sum = 0;
-        foreach (double v in s.Pixels)
+        foreach (double v in values)
         {
             sum += (v - mean) * (v - mean);
         }
-        return s.Pixels.Length == 0 ? 0 : Math.Sqrt(sum / s.Pixels.Length);
+        return values.Length == 0 ? 0 : Math.Sqrt(sum / values.Length);
     }
 
     /// <summary>
-    /// Histogram matching: the map that gives values of s the mean and spread of r (a spread of
-    /// s of 0 keeps the distances from the mean).
+    /// The map that gives values of s the mean and spread of r (a spread of s of 0 keeps the
+    /// distances from the mean).
     /// </summary>
-    private static Func<double, double> Matching(RsBand s, RsBand r)
+    private static Func<double, double> Matching(double[] s, double[] r)
     {
         double ms = Mean(s), mr = Mean(r), ss = Spread(s, ms), sr = Spread(r, mr);
         return v => mr + (v - ms) * (ss > 0 ? sr / ss : 1);
+    }
+
+    /// <summary>
+    /// Histogram matching: the map that gives a value of s the lowest value of r whose share of r
+    /// at or below it reaches the share of s at or below the value.
+    /// </summary>
+    private static Func<double, double> CumulativeMatching(double[] s, double[] r)
+    {
+        double[] a = Sorted(s), b = Sorted(r);
+        return v =>
+        {
+            int j = (int)Math.Ceiling((double)RsChannel.AtOrBelow(a, v) * b.Length / a.Length) - 1;
+            return b.Length == 0 ? v : b[Math.Max(0, Math.Min(b.Length - 1, j))];
+        };
     }
 
     private static double[] Vector(RsBand[] bands, int x, int y)
@@ -976,10 +996,16 @@ internal unsafe partial class Module1
     // ---- clustering ----
 
     /// <summary>
-    /// K-means (also for ISODATA and fuzzy) from centres spread evenly between each band's minimum
-    /// and maximum, or sequential clustering (a pixel farther than MaxRadiusCluster from every
-    /// centre starts a new cluster while there is room). Pixels get cluster number + 1, 0 when the
-    /// first band holds NullValue.
+    /// Clustering into at most MaxNumberCluster clusters. Sequential: a pixel farther than
+    /// MaxRadiusCluster from every centre starts a new cluster while there is room. The others
+    /// start from centres spread evenly between each band's minimum and maximum. K-means moves each
+    /// centre to the mean of its pixels and re-seeds an empty one with the pixel farthest from its
+    /// centre; ISODATA moves them too, then drops clusters of fewer than MinNumPixelsInCluster
+    /// pixels (or none), splits those spread more than MaxStdDevCluster in a band while there is
+    /// room, and merges centres closer than MinDistanceCluster; both stop after MaxIteration rounds
+    /// or when at most ExitPercentOfChange per cent of the pixels changed. Fuzzy c-means: see
+    /// FuzzyCentres. Pixels get their cluster's number + 1 (the nearest final centre's, but for
+    /// sequential clustering), 0 when the first band holds NullValue.
     /// </summary>
     internal static bool RunUnSuperClass(XDMBandUnSuperClass* p, Elnovex.XDL.XThread* thd)
     {
@@ -996,8 +1022,13 @@ internal unsafe partial class Module1
         List<double[]> pixels = new List<double[]>(EachPixel(bands));
         List<double[]> centres = new List<double[]>();
         int[] label = new int[pixels.Count];
-        bool sequential = param.Method == N.eUnSuperClassMethod.Sequential;
-        if (!sequential)
+        N.XBandParamUnSuperClassKMeans kmeans = param as N.XBandParamUnSuperClassKMeans;
+        N.XBandParamUnSuperClassIsodata isodata = param as N.XBandParamUnSuperClassIsodata;
+        if (param.Method == N.eUnSuperClassMethod.Sequential)
+        {
+            Sequential(pixels, centres, label, param, k);
+        }
+        else
         {
             double[] min = new double[bands.Length], max = new double[bands.Length];
             for (int i = 0; i < bands.Length; i++)
@@ -1013,64 +1044,29 @@ internal unsafe partial class Module1
                 }
                 centres.Add(centre);
             }
-        }
-        int iterations = sequential ? 1 : Math.Max(1, param is N.XBandParamUnSuperClassKMeans ? ((N.XBandParamUnSuperClassKMeans)param).MaxIteration
-            : param is N.XBandParamUnSuperClassIsodata ? ((N.XBandParamUnSuperClassIsodata)param).MaxIteration : 10);
-        int exitPercent = param is N.XBandParamUnSuperClassKMeans ? ((N.XBandParamUnSuperClassKMeans)param).ExitPercentOfChange : 0;
-        for (int it = 0; it < iterations; it++)
-        {
-            int changed = 0;
-            long[] count = new long[k];
-            double[,] sum = new double[k, bands.Length];
-            for (int i = 0; i < pixels.Count; i++)
+            if (param is N.XBandParamUnSuperClassFuzzy)
             {
-                double[] v = pixels[i];
-                int best = -1;
-                if (v[0] != param.NullValue)
-                {
-                    double bestD = double.MaxValue;
-                    for (int c = 0; c < centres.Count; c++)
-                    {
-                        double d = Distance(v, centres[c]);
-                        if (d < bestD)
-                        {
-                            bestD = d;
-                            best = c;
-                        }
-                    }
-                    if (sequential && (best < 0 || bestD > param.MaxRadiusCluster) && centres.Count < k)
-                    {
-                        centres.Add((double[])v.Clone());
-                        best = centres.Count - 1;
-                    }
-                    count[best]++;
-                    for (int b = 0; b < v.Length; b++)
-                    {
-                        sum[best, b] += v[b];
-                        if (sequential)
-                        {
-                            centres[best][b] = sum[best, b] / count[best];
-                        }
-                    }
-                }
-                changed += label[i] != best + 1 ? 1 : 0;
-                label[i] = best + 1;
+                FuzzyCentres(pixels, centres, param.NullValue, ((N.XBandParamUnSuperClassFuzzy)param).FuzzyPrecision);
             }
-            for (int c = 0; c < centres.Count && !sequential; c++)
+            int iterations = param is N.XBandParamUnSuperClassFuzzy ? 0 : Math.Max(1, kmeans != null ? kmeans.MaxIteration : isodata != null ? isodata.MaxIteration : 10);
+            int exitPercent = kmeans != null ? kmeans.ExitPercentOfChange : isodata != null ? isodata.ExitPercentOfChange : 0;
+            long[] count;
+            double[,] sum, sum2;
+            for (int it = 0; it < iterations; it++)
             {
-                for (int b = 0; b < bands.Length && count[c] > 0; b++)
+                int changed = Assign(pixels, centres, param.NullValue, label, out count, out sum, out sum2);
+                bool moved = Recentre(pixels, centres, label, count, sum, isodata == null);
+                moved = (isodata != null && IsodataStep(centres, count, sum2, isodata, k)) || moved;
+                if (thd != null)
                 {
-                    centres[c][b] = sum[c, b] / count[c];
+                    thd->Percent = 100 * (it + 1) / iterations;
+                }
+                if (it > 0 && !moved && changed * 100 <= exitPercent * pixels.Count)
+                {
+                    break;
                 }
             }
-            if (thd != null)
-            {
-                thd->Percent = 100 * (it + 1) / iterations;
-            }
-            if (it > 0 && changed * 100 <= exitPercent * pixels.Count)
-            {
-                break;
-            }
+            Assign(pixels, centres, param.NullValue, label, out count, out sum, out sum2);
         }
         process.Population = new long[centres.Count];
         process.Sum = new double[centres.Count, bands.Length];
@@ -1089,6 +1085,248 @@ internal unsafe partial class Module1
             }
         }
         return true;
+    }
+
+    /// <summary>
+    /// One pass of sequential clustering: each pixel joins its nearest centre, which moves to the
+    /// mean of its pixels so far, or starts a new one farther than MaxRadiusCluster while there is room.
+    /// </summary>
+    private static void Sequential(List<double[]> pixels, List<double[]> centres, int[] label, N.XBandParamUnSuperClass param, int k)
+    {
+        List<long> count = new List<long>();
+        List<double[]> sum = new List<double[]>();
+        for (int i = 0; i < pixels.Count; i++)
+        {
+            double[] v = pixels[i];
+            if (v[0] == param.NullValue)
+            {
+                continue;
+            }
+            int best = Nearest(v, centres);
+            if ((best < 0 || Distance(v, centres[best]) > param.MaxRadiusCluster) && centres.Count < k)
+            {
+                centres.Add((double[])v.Clone());
+                count.Add(0);
+                sum.Add(new double[v.Length]);
+                best = centres.Count - 1;
+            }
+            count[best]++;
+            for (int b = 0; b < v.Length; b++)
+            {
+                sum[best][b] += v[b];
+                centres[best][b] = sum[best][b] / count[best];
+            }
+            label[i] = best + 1;
+        }
+    }
+
+    /// <summary>
+    /// The index of the centre nearest to v, -1 with none.
+    /// </summary>
+    private static int Nearest(double[] v, List<double[]> centres)
+    {
+        int best = -1;
+        double bestD = double.MaxValue;
+        for (int c = 0; c < centres.Count; c++)
+        {
+            double d = Distance(v, centres[c]);
+            if (d < bestD)
+            {
+                bestD = d;
+                best = c;
+            }
+        }
+        return best;
+    }
+
+    /// <summary>
+    /// Each pixel's label becomes its nearest centre's number + 1 (0 for NullValue); the count,
+    /// sum and sum of squares of each cluster's pixels. The number of labels that changed.
+    /// </summary>
+    private static int Assign(List<double[]> pixels, List<double[]> centres, double nullValue, int[] label, out long[] count, out double[,] sum, out double[,] sum2)
+    {
+        int changed = 0, n = centres.Count == 0 ? 0 : centres[0].Length;
+        count = new long[centres.Count];
+        sum = new double[centres.Count, n];
+        sum2 = new double[centres.Count, n];
+        for (int i = 0; i < pixels.Count; i++)
+        {
+            double[] v = pixels[i];
+            int best = v[0] == nullValue ? -1 : Nearest(v, centres);
+            if (best >= 0)
+            {
+                count[best]++;
+                for (int b = 0; b < n; b++)
+                {
+                    sum[best, b] += v[b];
+                    sum2[best, b] += v[b] * v[b];
+                }
+            }
+            changed += label[i] != best + 1 ? 1 : 0;
+            label[i] = best + 1;
+        }
+        return changed;
+    }
+
+    /// <summary>
+    /// The centres move to the means of their pixels; with reseed, an empty cluster's centre moves
+    /// to the pixel farthest from its own centre. True when one was re-seeded.
+    /// </summary>
+    private static bool Recentre(List<double[]> pixels, List<double[]> centres, int[] label, long[] count, double[,] sum, bool reseed)
+    {
+        bool moved = false;
+        for (int c = 0; c < centres.Count; c++)
+        {
+            for (int b = 0; b < centres[c].Length && count[c] > 0; b++)
+            {
+                centres[c][b] = sum[c, b] / count[c];
+            }
+        }
+        for (int c = 0; c < centres.Count && reseed; c++)
+        {
+            int far = -1;
+            double farD = 0;
+            for (int i = 0; i < pixels.Count && count[c] == 0; i++)
+            {
+                double d = label[i] > 0 ? Distance(pixels[i], centres[label[i] - 1]) : 0;
+                if (d > farD)
+                {
+                    farD = d;
+                    far = i;
+                }
+            }
+            if (far >= 0)
+            {
+                centres[c] = (double[])pixels[far].Clone();
+                label[far] = c + 1;
+                moved = true;
+            }
+        }
+        return moved;
+    }
+
+    /// <summary>
+    /// ISODATA's step after the centres moved: clusters of fewer than MinNumPixelsInCluster pixels
+    /// (or none) are dropped; while there is room, one whose spread in a band exceeds
+    /// MaxStdDevCluster, with pixels enough for two, is split at its mean -/+ that spread; then
+    /// pairs of centres closer than MinDistanceCluster are merged at their mean weighted by their
+    /// pixels. True when the centres changed.
+    /// </summary>
+    private static bool IsodataStep(List<double[]> centres, long[] count, double[,] sum2, N.XBandParamUnSuperClassIsodata p, int k)
+    {
+        long least = Math.Max(1, p.MinNumPixelsInCluster);
+        List<double[]> kept = new List<double[]>();
+        List<long> n = new List<long>();
+        List<int> from = new List<int>();
+        for (int c = 0; c < centres.Count; c++)
+        {
+            if (count[c] >= least)
+            {
+                kept.Add(centres[c]);
+                n.Add(count[c]);
+                from.Add(c);
+            }
+        }
+        bool moved = kept.Count < centres.Count;
+        for (int i = 0, m = kept.Count; i < m && kept.Count < k; i++)
+        {
+            int widest = 0;
+            double sd = 0;
+            for (int b = 0; b < kept[i].Length; b++)
+            {
+                double s = Math.Sqrt(Math.Max(0, sum2[from[i], b] / n[i] - kept[i][b] * kept[i][b]));
+                if (s > sd)
+                {
+                    sd = s;
+                    widest = b;
+                }
+            }
+            if (sd > p.MaxStdDevCluster && n[i] >= 2 * least)
+            {
+                double[] twin = (double[])kept[i].Clone();
+                kept[i][widest] -= sd;
+                twin[widest] += sd;
+                n[i] /= 2;
+                kept.Add(twin);
+                n.Add(n[i]);
+                moved = true;
+            }
+        }
+        centres.Clear();
+        bool[] merged = new bool[kept.Count];
+        for (int i = 0; i < kept.Count; i++)
+        {
+            for (int j = i + 1; j < kept.Count && !merged[i]; j++)
+            {
+                if (!merged[j] && Distance(kept[i], kept[j]) < p.MinDistanceCluster)
+                {
+                    for (int b = 0; b < kept[i].Length; b++)
+                    {
+                        kept[i][b] = (kept[i][b] * n[i] + kept[j][b] * n[j]) / (n[i] + n[j]);
+                    }
+                    n[i] += n[j];
+                    merged[i] = merged[j] = true;
+                    kept[j] = null;
+                    moved = true;
+                }
+            }
+            if (kept[i] != null)
+            {
+                centres.Add(kept[i]);
+            }
+        }
+        return moved;
+    }
+
+    /// <summary>
+    /// Fuzzy c-means (exponent 2) from the centres given: a pixel's membership of a cluster is 1
+    /// over the sum, over all clusters, of its squared distance to that one over its squared
+    /// distance to each; the centres move to the pixels' means weighted by the squared memberships,
+    /// until no membership changes by FuzzyPrecision or more (at most 100 rounds).
+    /// </summary>
+    private static void FuzzyCentres(List<double[]> pixels, List<double[]> centres, double nullValue, double precision)
+    {
+        int n = centres[0].Length;
+        double[,] u = new double[pixels.Count, centres.Count];
+        for (int it = 0; it < 100; it++)
+        {
+            double most = 0;
+            double[] weight = new double[centres.Count];
+            double[,] sum = new double[centres.Count, n];
+            for (int i = 0; i < pixels.Count; i++)
+            {
+                double[] v = pixels[i];
+                double[] d2 = centres.ConvertAll(c => Distance(v, c) * Distance(v, c)).ToArray();
+                int zeros = Array.FindAll(d2, d => d == 0).Length;
+                for (int c = 0; c < centres.Count && v[0] != nullValue; c++)
+                {
+                    double m = 0;
+                    foreach (double d in d2)
+                    {
+                        m += zeros > 0 ? 0 : d2[c] / d;
+                    }
+                    m = zeros > 0 ? (d2[c] == 0 ? 1.0 / zeros : 0) : 1 / m;
+                    most = Math.Max(most, Math.Abs(m - u[i, c]));
+                    u[i, c] = m;
+                    weight[c] += m * m;
+                    for (int b = 0; b < n; b++)
+                    {
+                        sum[c, b] += m * m * v[b];
+                    }
+                }
+            }
+            for (int c = 0; c < centres.Count; c++)
+            {
+                for (int b = 0; b < n && weight[c] > 0; b++)
+                {
+                    centres[c][b] = sum[c, b] / weight[c];
+                }
+            }
+            if (most < precision)
+            {
+                break;
+            }
+        }
     }
 
     private static double ClusterStat(XDMBandUnSuperClass* p, int c, int b, Func<RsProcess, double> stat)
@@ -1200,7 +1438,7 @@ internal unsafe partial class Module1
         {
             return false;
         }
-        double mean = Mean(high);
+        double mean = Mean(high.Pixels);
         RsBand o = RsBand.Of((XDMBand*)p);
         return Map(o, high, (x, y) =>
         {
@@ -1211,24 +1449,91 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// DoPCASharpenPreProcess: the red band sharpened by the high-resolution one (Brovey: red times
-    /// high over the mean of red, green and blue), on the high band's grid.
+    /// DoPCASharpenPreProcess: the red band sharpened by the high-resolution one, on the high
+    /// band's grid, the high band weighted by WeightHigh (0 unless set: the red band as it is)
+    /// against the component it stands in for. Brovey: red times the weighted high band over the
+    /// intensity (the mean of red, green and blue). IHS: red plus the weighted difference of the
+    /// high band, given the intensity's mean and spread, and the intensity. PCA: the same along the
+    /// first principal component of red, green and blue.
     /// </summary>
     internal static bool RunImageSharpen(XDMBandImageSharpen* p, Elnovex.XDL.XThread* thd)
     {
         N.XBandParamImageSharpen param = RsProcess.Of(p).Param as N.XBandParamImageSharpen;
-        RsBand r = param == null ? null : Source(param.SrcBandInputR), g = param == null ? null : Source(param.SrcBandInputG);
-        RsBand b = param == null ? null : Source(param.SrcBandInputB), high = param == null ? null : Source(param.SrcBandHigh);
-        if (r == null || g == null || b == null || high == null)
+        RsBand[] ms = param == null ? null : Sources(new[] { param.SrcBandInputR, param.SrcBandInputG, param.SrcBandInputB });
+        RsBand high = param == null ? null : Source(param.SrcBandHigh);
+        if (ms == null || high == null)
         {
             return false;
         }
         RsBand o = RsBand.Of((XDMBand*)p);
-        return Map(o, high, (x, y) =>
+        Output(o, high, high.XSize, high.YSize);
+        double[][] v = new double[o.Pixels.Length][];
+        for (int i = 0; i < v.Length; i++)
         {
-            double vr = Under(o, r, x, y), sum = vr + Under(o, g, x, y) + Under(o, b, x, y);
-            return sum == 0 || vr == 1.7E+308 ? 0 : vr * high[x, y] * 3 / sum;
-        });
+            v[i] = Array.ConvertAll(ms, s => Under(o, s, i % o.XSize, i / o.XSize));
+            v[i] = Array.ConvertAll(v[i], d => d == 1.7E+308 ? 0 : d);
+        }
+        bool pca = param.ImageSharpenType == N.eImageSharpenType.PCA;
+        double[] e = pca ? FirstComponent(v, ms.Length) : new[] { 1 / 3.0, 1 / 3.0, 1 / 3.0 };
+        double[] c = Array.ConvertAll(v, u => u[0] * e[0] + u[1] * e[1] + u[2] * e[2]);
+        Func<double, double> matching = Matching(high.Pixels, c);
+        double w = param.WeightHigh;
+        for (int i = 0; i < v.Length; i++)
+        {
+            double h = high.Pixels[i];
+            o.Pixels[i] = param.ImageSharpenType == N.eImageSharpenType.Brovey ? (c[i] == 0 ? 0 : v[i][0] * (w * h + (1 - w) * c[i]) / c[i])
+                : v[i][0] + w * (pca ? e[0] : 1) * (matching(h) - c[i]);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The unit axis of the vectors' widest spread (power iteration on their covariance from the
+    /// diagonal, so its components sum to more than 0).
+    /// </summary>
+    private static double[] FirstComponent(double[][] v, int n)
+    {
+        double[] mean = new double[n], e = new double[n];
+        double[,] cov = new double[n, n];
+        foreach (double[] u in v)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                mean[i] += u[i] / v.Length;
+            }
+        }
+        foreach (double[] u in v)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                for (int j = 0; j < n; j++)
+                {
+                    cov[i, j] += (u[i] - mean[i]) * (u[j] - mean[j]);
+                }
+            }
+        }
+        for (int i = 0; i < n; i++)
+        {
+            e[i] = 1 / Math.Sqrt(n);
+        }
+        for (int it = 0; it < 100; it++)
+        {
+            double[] next = new double[n];
+            for (int i = 0; i < n; i++)
+            {
+                for (int j = 0; j < n; j++)
+                {
+                    next[i] += cov[i, j] * e[j];
+                }
+            }
+            double norm = Norm(next);
+            if (norm == 0)
+            {
+                break;
+            }
+            e = Array.ConvertAll(next, d => d / norm);
+        }
+        return e;
     }
 
     /// <summary>
@@ -1269,9 +1574,48 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// DoHDRC: whether the compression has run.
+    /// DoHDRC: multi-scale tone compression runs now; for plateau equalization, whether it has run.
     /// </summary>
-    internal static bool IsHdrReady(XDMBandHDRC* p, Elnovex.XDL.XThread* thd) => RsProcess.Of(p).Done;
+    internal static bool IsHdrReady(XDMBandHDRC* p, Elnovex.XDL.XThread* thd)
+    {
+        N.XBandParamHDRC param = RsProcess.Of(p).Param as N.XBandParamHDRC;
+        return param != null && param.HdrcType == N.eHDRCType.MultiScaleTone ? ToneCompression(RsBand.Of((XDMBand*)p), param) : RsProcess.Of(p).Done;
+    }
+
+    /// <summary>
+    /// Multi-scale tone compression in log(1 + value): the base (the mean of the 3 x 3, 5 x 5 and
+    /// 9 x 9 means around the pixel, edges repeating) times DrcMtConstrast plus the detail (the
+    /// rest) times DrcMtDetail, stretched to 0..255. Both are 0 unless set (all 0).
+    /// </summary>
+    private static bool ToneCompression(RsBand o, N.XBandParamHDRC param)
+    {
+        RsBand s = Source(param.SrcBand);
+        if (s == null || s.Pixels.Length == 0)
+        {
+            return false;
+        }
+        Func<int, int, double> log = (x, y) => Math.Log(1 + Math.Max(0, s[Math.Max(0, Math.Min(s.XSize - 1, x)), Math.Max(0, Math.Min(s.YSize - 1, y))]));
+        Map(o, s, (x, y) =>
+        {
+            double sum = 0;
+            foreach (int r in new[] { 1, 2, 4 })
+            {
+                for (int k = 0; k < (2 * r + 1) * (2 * r + 1); k++)
+                {
+                    sum += log(x + k % (2 * r + 1) - r, y + k / (2 * r + 1) - r) / ((2 * r + 1) * (2 * r + 1) * 3);
+                }
+            }
+            return param.DrcMtConstrast * sum + param.DrcMtDetail * (log(x, y) - sum);
+        });
+        double min, max;
+        MinMax(o, out min, out max);
+        for (int i = 0; i < o.Pixels.Length; i++)
+        {
+            o.Pixels[i] = max > min ? Math.Round(255 * (o.Pixels[i] - min) / (max - min)) : 0;
+        }
+        o.DataType = 1;
+        return true;
+    }
 
     /// <summary>
     /// The column and row offsets of a pixel's four neighbours: right, left, below, above.

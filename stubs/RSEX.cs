@@ -2,7 +2,8 @@
 // short Module1 names): the mosaic helper (files grouped by band count into mosaic managers; each
 // manager's band i is really merged from band i of its files over the rectangle that holds them
 // all, later files covering earlier ones except where a band's transparent value is; histogram
-// matching gives each later file the first one's mean and spread), the shadow-enhancement band's
+// matching gives each later file the first one's mean and spread, transparent pixels left out of
+// both and still let through), the shadow-enhancement band's
 // block (its pixels: RS.Process.cs) and the mask's polygon mode (it holds no polygons). Automatic GCP generation (XGenPMAG) is a plain stand-in: it keeps the
 // control points and search range it is given, holds an empty image and reference band, and
 // generates no new points.
@@ -137,7 +138,7 @@ internal unsafe partial class Module1
                 RsBand b = RsBand.Of((XDMBand*)band);
                 if (m.Matched && bands.Count > 0)
                 {
-                    b = Matched(b, bands[0]);
+                    b = Matched(b, m.Transparent[band], bands[0], transparent[0]);
                 }
                 bands.Add(b);
                 transparent.Add(m.Transparent[band]);
@@ -148,16 +149,17 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// A copy of b with the mean and spread of reference.
+    /// A copy of b with the mean and spread of reference, each without its transparent pixels;
+    /// b's transparent pixels stay as they are.
     /// </summary>
-    private static RsBand Matched(RsBand b, RsBand reference)
+    private static RsBand Matched(RsBand b, double transparent, RsBand reference, double referenceTransparent)
     {
-        Func<double, double> matching = Matching(b, reference);
+        Func<double, double> matching = Matching(Array.FindAll(b.Pixels, v => v != transparent), Array.FindAll(reference.Pixels, v => v != referenceTransparent));
         RsBand copy = new RsBand { XSize = b.XSize, YSize = b.YSize, DataType = b.DataType, Pixels = new double[b.Pixels.Length] };
         copy.Place(b.ULX, b.ULY, b.XPixelSize, b.YPixelSize);
         for (int i = 0; i < copy.Pixels.Length; i++)
         {
-            copy.Pixels[i] = matching(b.Pixels[i]);
+            copy.Pixels[i] = b.Pixels[i] == transparent ? transparent : matching(b.Pixels[i]);
         }
         return copy;
     }
