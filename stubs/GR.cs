@@ -5,8 +5,8 @@
 // they are given, and draw args pass vertices through unchanged. LiveObjects counts the capture
 // buffers, textures and text printers made and not yet deleted. ViewMessage hands the wheel and key
 // messages of a view's window to the view's bridges (the image, map and planet views); ViewLines
-// joins the vertices a render pass of the image or map view sends by lines; ViewPaint paints the
-// image and planet views' windows through a back buffer.
+// joins by lines the vertices a render pass of the image or map view sends, or a vector object's;
+// ViewPaint paints the image and planet views' windows through a back buffer.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -427,7 +427,19 @@ namespace Elnovex.XDL.GR
                 s_vertices = outer;
                 s_place = outerPlace;
             }
-            if (vertices.Count > 1)
+            Join(g, vertices, false);
+        }
+
+        /// <summary>
+        /// Joins the vertices by lines, the last back to the first when closed.
+        /// </summary>
+        internal static void Join(Graphics g, List<PointF> vertices, bool closed)
+        {
+            if (vertices.Count > 1 && closed)
+            {
+                g.DrawPolygon(Pens.Yellow, vertices.ToArray());
+            }
+            else if (vertices.Count > 1)
             {
                 g.DrawLines(Pens.Yellow, vertices.ToArray());
             }

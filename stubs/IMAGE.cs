@@ -3,10 +3,12 @@
 // XDL2, the Module1 image functions) and glVertex3d. There is no OpenGL here. A view keeps its
 // state (its layers, its camera: the world point at the window's centre and the world size of a
 // pixel, or another view's camera it follows; stereo and background-map settings, spatial
-// reference, mouse options) and, each time it is invalidated, paints its window with GDI+: every
-// layer's composites (their display bits at the view's zoom and pan, between the layer's
-// back-buffer events), then the view's render event, in which the vertices the host draws
-// through XImageGraphics (window pixels) are joined by lines, and then its render-end event.
+// reference, mouse options) and, each time it is invalidated or takes or drops a layer, paints
+// its window with GDI+: every layer, those that are its children in their child order (as
+// NXImageView.SortControl leaves them), its composites (their display bits at the view's zoom and
+// pan, between the layer's back-buffer events) and a vector editor's objects (stubs/VCE.cs),
+// then the view's render event, in which the vertices the host draws through XImageGraphics
+// (window pixels) are joined by lines, and then its render-end event.
 // The engine hands wheel and key messages for its views to the views' bridges and, where the
 // host lets it, zooms one step (twice or half the scale) on the wheel. Layers keep the settings
 // given; grid, bound-box and UI layers draw nothing, and nothing here edits with the mouse. A
@@ -161,6 +163,13 @@ namespace Elnovex.XDL.IMAGE
             NativeHeap.Free((void*)Right);
         }
 
+        /// <summary>
+        /// Draws what the layer holds besides its composites, each vertex placed in the window.
+        /// </summary>
+        internal virtual void Draw(Graphics g, Func<double, double, PointF> place)
+        {
+        }
+
         internal bool Lock()
         {
             Locks++;
@@ -256,6 +265,7 @@ namespace Elnovex.XDL.IMAGE
             }
             State.Layers.Add((IntPtr)layer);
             ImageLayerState.Of(layer).View = (IntPtr)Self;
+            Invalidate();
             return true;
         }
 
@@ -266,6 +276,7 @@ namespace Elnovex.XDL.IMAGE
                 return false;
             }
             ImageLayerState.Of(layer).View = IntPtr.Zero;
+            Invalidate();
             return true;
         }
 
@@ -455,7 +466,7 @@ namespace Elnovex.XDL.IMAGE
             IntPtr self = (IntPtr)Self;
             ViewPaint.Paint(view, size, ref state.Painting, g =>
             {
-                foreach (IntPtr l in state.Layers.ToArray())
+                foreach (IntPtr l in ((XImageView*)self)->PaintOrder())
                 {
                     ImageLayerState layer = ImageLayerState.Of((void*)l);
                     layer.UpdateStart?.Invoke();
@@ -464,9 +475,31 @@ namespace Elnovex.XDL.IMAGE
                         ((XImageView*)self)->Draw(g, c, size);
                     }
                     layer.UpdateEnd?.Invoke();
+                    layer.Draw(g, (x, y) => ((XImageView*)self)->Place(x, y, size));
                 }
                 ViewLines.Pass(g, (x, y) => new PointF((float)x, (float)y), () => view.OnRenderInner?.Invoke());
             }, () => view.OnRenderEndInner?.Invoke());
+        }
+
+        /// <summary>
+        /// The layers, bottom first: those that are the view's children in their child order (as
+        /// NXImageView.SortControl leaves them), in the places they hold among the others.
+        /// </summary>
+        private IntPtr[] PaintOrder()
+        {
+            List<IntPtr> layers = State.Layers;
+            List<IntPtr> children = State.View.Controls.OfType<NXImageLayer>().Select(c => c.GetNativePtr()).Where(layers.Contains).ToList();
+            int next = 0;
+            return layers.Select(l => children.Contains(l) ? children[next++] : l).ToArray();
+        }
+
+        /// <summary>
+        /// The window point of a world point.
+        /// </summary>
+        private PointF Place(double x, double y, Size size)
+        {
+            XCameraStateEarth* cam = Cam;
+            return new PointF((float)((x - cam->CenterX) / cam->WorldPerScreenX + size.Width / 2.0), (float)(size.Height / 2.0 - (y - cam->CenterY) / cam->WorldPerScreenY));
         }
 
         /// <summary>

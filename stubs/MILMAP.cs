@@ -11,8 +11,9 @@
 // colour, then each render layer's render pass (vertices in map coordinates) and ortho pass
 // (vertices in window pixels), the vertices of each pass joined by lines. The engine hands wheel
 // and key messages for its views to the views' bridges and, where the host lets it, zooms one
-// step on the wheel (to the next scale, or twice or half the factor). A destroyed view's block is
-// not freed (its wrapper keeps the grid layer's address).
+// step on the wheel (to the next scale, or twice or half the factor) about the mouse or, as the
+// view's zoom type says, the centre (a Coord zoom too: nothing sets a point for it). A destroyed
+// view's block is not freed (its wrapper keeps the grid layer's address).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -247,14 +248,21 @@ namespace Elnovex.XDL.MILMAP
 
         internal int CalculateScale() => Nearest(CADRGScale);
 
-        public bool Zoom(int scaleIndex, double factor)
+        /// <summary>
+        /// Zooms to the scale and factor, keeping the map point (ox, oy) window pixels from the
+        /// centre where it is.
+        /// </summary>
+        public bool Zoom(int scaleIndex, double factor, double ox = 0, double oy = 0)
         {
             if (!IsExistScale(scaleIndex) || !(factor > 0))
             {
                 return false;
             }
+            double d = DegreesPerPixel;
             ScaleIndex = scaleIndex;
             Factor = factor;
+            CenterX += ox * (d - DegreesPerPixel);
+            CenterY -= oy * (d - DegreesPerPixel);
             Invalidate();
             return true;
         }
@@ -429,8 +437,9 @@ namespace Elnovex.XDL.MILMAP
 
         /// <summary>
         /// Wheel and key messages for the view: the bridge decides; on the wheel the view then
-        /// zooms one step. True when the message is done with: the wheel always, a key when the
-        /// host's handler stopped it.
+        /// zooms one step, about the mouse (MOUSE_POSITION) or the centre (VIEW_CENTER, and COORD:
+        /// nothing sets a point for it). True when the message is done with: the wheel always, a
+        /// key when the host's handler stopped it.
         /// </summary>
         internal bool Message(uint msg, ulong wParam, long lParam)
         {
@@ -439,10 +448,12 @@ namespace Elnovex.XDL.MILMAP
             return ViewMessage.Handle(view, msg, wParam, lParam, InverseMouseWheel, view.OnMouseWheelBridge, view.OnKeyDownBridge, view.OnKeyUpBridge, (step, mouse) =>
             {
                 XMilmapView* p = (XMilmapView*)self;
+                bool atMouse = p->ZoomType == MILMAP_ZOOM_TYPE.MOUSE_POSITION;
+                double ox = atMouse ? mouse.X - view.ClientSize.Width / 2.0 : 0, oy = atMouse ? mouse.Y - view.ClientSize.Height / 2.0 : 0;
                 if (p->WheelZoomAction == MILMAP_WHEELZOOM_ACTION.BY_SCALE_INDEX)
-                    p->Zoom(p->ScaleIndex + step, p->Factor);
+                    p->Zoom(p->ScaleIndex + step, p->Factor, ox, oy);
                 else
-                    p->Zoom(p->ScaleIndex, p->Factor * Math.Pow(2, step));
+                    p->Zoom(p->ScaleIndex, p->Factor * Math.Pow(2, step), ox, oy);
             });
         }
     }

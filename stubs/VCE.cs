@@ -1,17 +1,20 @@
 // Stand-in for the native vector-editor layer of the image view (Elnovex.XDL.VCE:
 // XImageLayerVectorEditor and its editor XVectorEditor) and the XImageLayerVectorEditor_*
-// functions on Module1. A plain stand-in, with no renderer and no mouse editing: the layer keeps
-// the vector objects put in it (made as stubs/VC.cs makes them, with their vertices and kind) in
-// drawing order, the last one drawn on top; a selection; the inserts it can undo and redo (no more
-// than the command cap); the attribute-set flag; locks. Each object put in the layer goes to the
-// layer's object-created callback. There is no clipboard and there are no groups; nothing is
-// edited, so the edit, message and bound callbacks are kept and not called. Deleting the layer
-// frees its objects.
+// functions on Module1. A plain stand-in, with no mouse editing: the layer keeps the vector
+// objects put in it (made as stubs/VC.cs makes them, with their vertices and kind) in drawing
+// order and, as its view paints (stubs/IMAGE.cs), draws each at the view's zoom and pan, its
+// vertices joined by lines (closed for a polygon), the last one on top; a selection; the inserts
+// it can undo and redo (no more than the command cap); the attribute-set flag; locks. Each object
+// put in the layer goes to the layer's object-created callback. There is no clipboard and there
+// are no groups; nothing is edited, so the edit, message and bound callbacks are kept and not
+// called. Deleting the layer frees its objects.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using Elnovex.NXDL.NXImage;
 using Elnovex.XDL;
+using Elnovex.XDL.GR;
 using Elnovex.XDL.IMAGE;
 using Elnovex.XDL.VCE;
 
@@ -79,6 +82,18 @@ namespace Elnovex.XDL.VCE
                 {
                     Objects.Add(obj);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Each object, bottom first: its vertices joined by lines, closed for a polygon.
+        /// </summary>
+        internal override unsafe void Draw(Graphics g, Func<double, double, PointF> place)
+        {
+            foreach (IntPtr o in Objects)
+            {
+                Shape s = Shape.Of((void*)o);
+                ViewLines.Join(g, s.Points.Select(v => place(v[0], v[1])).ToList(), s.Get<eXvcObjType>("Type") == eXvcObjType.Polygon);
             }
         }
 

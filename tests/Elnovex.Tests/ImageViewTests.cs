@@ -72,11 +72,13 @@ namespace Elnovex.Tests
         }
 
         /// <summary>
-        /// A composites layer showing the raster's band in gray, loaded as a host does.
+        /// A composites layer showing the raster's band in gray, loaded as a host does; another
+        /// name gives a raster of the same place whose columns are 50 darker.
         /// </summary>
-        private NXImageLayerComposites RasterLayer()
+        private NXImageLayerComposites RasterLayer(string name = "image.tif")
         {
-            XRSLoadFile file = m_files.Load(m_files.WriteTiff("image.tif", 1, 8, SampleFormat.UINT, (b, x, y) => 100 + 50 * x));
+            int first = name == "image.tif" ? 100 : 50;
+            XRSLoadFile file = m_files.Load(m_files.WriteTiff(name, 1, 8, SampleFormat.UINT, (b, x, y) => first + 50 * x));
             XDMBand band = file.GetBandAt(0);
             band.SetBoundRect(100, 140, 200, 230, 4, 3);
             XDMComposite comp = CompositeTests.GrayOf(band);
@@ -219,6 +221,65 @@ namespace Elnovex.Tests
             Assert.DoesNotContain(grid, view.Layers.Cast<object>());
             Assert.True(view.AddImageLayer(ref grid));
             Assert.Equal(grid, view.Layers[view.Layers.Count - 1]);
+        }
+
+        [Fact]
+        public void ADraggedLayerIsPaintedInItsNewPlaceInTheStack()
+        {
+            NXImageLayer bright = RasterLayer();
+            bright.Top = 75;
+            NXImageLayer dark = RasterLayer("dark.tif");
+            dark.Top = 40;
+            NXImageView view = Show(new NXImageView(), bright, dark);
+            Assert.True(view.ZoomFit());
+            // Row 20 lies above the layers' buttons.
+            using (Bitmap shot = Screen(view))
+            {
+                Assert.Equal(50, shot.GetPixel(60, 20).R);
+            }
+
+            // Dragging the top layer's button below the other one puts that one on top.
+            dark.Top = 100;
+            Application.DoEvents();
+            using (Bitmap shot = Screen(view))
+            {
+                Assert.Equal(100, shot.GetPixel(60, 20).R);
+            }
+        }
+
+        [Fact]
+        public void ALayerAddedOrRemovedShowsWithoutAnotherCall()
+        {
+            NXImageView view = Show(new NXImageView());
+            Assert.True(view.SetWorldToCenter(120, 215));
+            Assert.True(view.SetWorldPerScreen(0.3, 0.3));
+            m_layer = RasterLayer();
+            Assert.True(view.AddImageLayer(ref m_layer));
+            Assert.Equal(new[] { 100 }, Row(view, 60));
+            Assert.True(view.RemoveImageLayer(m_layer));
+            Assert.Equal(new[] { 0 }, Row(view, 60));
+        }
+
+        [Fact]
+        public void APolygonInsertedInTheVectorEditorIsDrawnClosedOverTheImage()
+        {
+            NXImageView view = ShowRaster();
+            NXImageLayer layer = new NXImageLayerVectorEditor();
+            Assert.True(view.AddImageLayer(ref layer));
+            NXImageLayerVectorEditor editor = (NXImageLayerVectorEditor)layer;
+
+            // A square from window pixel (70, 30) to (130, 70), its left side closing it.
+            editor.InsertNewOBJ(eXvcObjType.Polygon, new ArrayList { new XVertex3d(111, 221, 0), new XVertex3d(129, 221, 0), new XVertex3d(129, 209, 0), new XVertex3d(111, 209, 0) }, true);
+            Assert.True(view.RefreshScreen());
+            using (Bitmap shot = Screen(view))
+            {
+                foreach (Point p in new[] { new Point(100, 30), new Point(70, 50) })
+                {
+                    Color c = shot.GetPixel(p.X, p.Y);
+                    Assert.True(c.R > c.B + 50 && c.G > c.B + 50, p + " " + c);
+                }
+                Assert.Equal(Color.FromArgb(150, 150, 150).ToArgb(), shot.GetPixel(90, 50).ToArgb());
+            }
         }
 
         [Fact]

@@ -236,6 +236,39 @@ namespace Elnovex.Tests
         }
 
         [Fact]
+        public void AWheelStepAboutTheMouseKeepsTheMapPointUnderIt()
+        {
+            NXMilmapView view = Show(new NXMilmapView());
+            Assert.True(view.SetGeoToCenter(4, new XVertex2d(127, 37)));
+            view.OnMouseWheel += (v, e) => true;
+            // At 1:250K a pixel is 250000 * 0.0254 / 96 m, a degree 111319.49 m: the mouse at
+            // (150, 25) is over (lon, lat); a corner is drawn there, its arms 10 pixels long.
+            double d = 250000 * 0.0254 / 96 / 111319.49, lon = 127 + 50 * d, lat = 37 + 25 * d;
+            NXMilmapLayer layer = m_layer = new NXMilmapLayer();
+            layer.OnRender += (s, a) =>
+            {
+                a.Graphics.xglVertex3d(lon, lat + 10 * d, 0);
+                a.Graphics.xglVertex3d(lon, lat, 0);
+                a.Graphics.xglVertex3d(lon + 10 * d, lat, 0);
+                return true;
+            };
+            Assert.True(view.AddRenderLayer(ref layer));
+            Point mouse = view.PointToScreen(new Point(150, 25));
+            Message wheel = Message.Create(view.Handle, 0x020A, (IntPtr)(120 << 16), (IntPtr)((mouse.Y << 16) | mouse.X));
+
+            // One scale in (1:100K): the corner stays under the mouse, its arms 25 pixels long.
+            Assert.Equal(NXMilmapView.eZoomType.MousePostion, view.ZoomType);
+            Assert.True(Application.FilterMessage(ref wheel));
+            Assert.Equal(100000, view.CalculateCADRGScale());
+            using (Bitmap shot = view.CaptureScreen())
+            {
+                Assert.True(Line(shot, 150, 10));
+                Assert.True(Line(shot, 170, 25));
+                Assert.False(Line(shot, 140, 25));
+            }
+        }
+
+        [Fact]
         public void AViewTheEngineRefusesHasNoNativeViewAndStillDisposes()
         {
             NXMilmapEngine shared = NXMilmapView.m_MapEngine;
