@@ -1,6 +1,8 @@
 // Stand-in for the native core's file input/output behind XRasterIO and XVectorIO. Raster files
 // are TIFF, read and written through LibTiff.NET: one sample per band (8-, 16-, 32-bit integers,
-// 32- and 64-bit floats; bands of mixed types are written as 64-bit floats). What TIFF has no tag
+// 32- and 64-bit floats; bands of mixed types are written as 64-bit floats; a complex band is a
+// sample of two parts, 16- or 32-bit integers or 32- or 64-bit floats, and a file with one is
+// written complex, in 64-bit floats where its type has no complex form). What TIFF has no tag
 // for here, the stand-in keeps as "KEY=value" lines in the ImageDescription tag: the upper-left
 // corner and pixel sizes (ULX, ULY, XPIXELSIZE, YPIXELSIZE), the spatial reference as WKT (SR),
 // the SAR parameters (SAR) and the orbit (ORBIT: degree, count, then time, position and velocity
@@ -23,6 +25,8 @@ internal unsafe partial class Module1
     // Index: eDataType
     private static readonly int[] s_tiffBits = { 0, 8, 8, 16, 16, 32, 32, 32, 64 };
     private static readonly SampleFormat[] s_tiffFormats = { 0, SampleFormat.UINT, SampleFormat.INT, SampleFormat.UINT, SampleFormat.INT, SampleFormat.UINT, SampleFormat.INT, SampleFormat.IEEEFP, SampleFormat.IEEEFP };
+    // Index: eDataType of each part; 0 where there is no complex form
+    private static readonly SampleFormat[] s_tiffComplexFormats = { 0, 0, 0, 0, SampleFormat.COMPLEXINT, 0, SampleFormat.COMPLEXINT, SampleFormat.COMPLEXIEEEFP, SampleFormat.COMPLEXIEEEFP };
 
     private sealed class TiffErrors : TiffErrorHandler
     {
@@ -96,7 +100,8 @@ internal unsafe partial class Module1
             int spp = tif.GetFieldDefaulted(TiffTag.SAMPLESPERPIXEL)[0].ToInt();
             int bits = tif.GetFieldDefaulted(TiffTag.BITSPERSAMPLE)[0].ToInt();
             SampleFormat format = (SampleFormat)tif.GetFieldDefaulted(TiffTag.SAMPLEFORMAT)[0].ToInt();
-            int type = Enumerable.Range(1, 8).FirstOrDefault(t => s_tiffBits[t] == bits && s_tiffFormats[t] == format);
+            int parts = format == SampleFormat.COMPLEXINT || format == SampleFormat.COMPLEXIEEEFP ? 2 : 1;
+            int type = Enumerable.Range(1, 8).FirstOrDefault(t => s_tiffBits[t] * parts == bits && (parts == 1 ? s_tiffFormats : s_tiffComplexFormats)[t] == format);
             if (type == 0 || tif.IsTiled())
             {
                 error = "The pixels of " + path + " are not in a form this reader takes (tiles, or " + bits + "-bit " + format + ").";
@@ -113,6 +118,7 @@ internal unsafe partial class Module1
                 bands[b] = RsBand.Of(band);
                 bands[b].DataType = type;
                 bands[b].Resize(w, h);
+                bands[b].Imag = parts == 1 ? null : new double[w * h];
                 f.Bands.Add((IntPtr)band);
             }
             bool contig = tif.GetFieldDefaulted(TiffTag.PLANARCONFIG)[0].ToInt() == (int)PlanarConfig.CONTIG;
@@ -129,7 +135,7 @@ internal unsafe partial class Module1
                         error = TiffErrors.Last ?? "The pixels of " + path + " cannot be read.";
                         return null;
                     }
-                    XGrid row = RowOf(buf, w * perRow, type);
+                    XGrid row = RowOf(buf, w * perRow * parts, type);
                     fixed (byte* data = buf)
                     {
                         row.Data = data;
@@ -137,7 +143,11 @@ internal unsafe partial class Module1
                         {
                             for (int s = 0; s < perRow; s++)
                             {
-                                bands[p + s][x, y] = row.GetValue(0, x * perRow + s);
+                                bands[p + s][x, y] = row.GetValue(0, (x * perRow + s) * parts);
+                                if (parts == 2)
+                                {
+                                    bands[p + s].Imag[y * w + x] = row.GetValue(0, (x * perRow + s) * parts + 1);
+                                }
                             }
                         }
                     }
@@ -178,6 +188,11 @@ internal unsafe partial class Module1
         int w = bands[0].XSize;
         int h = bands[0].YSize;
         int type = bands.All(b => b.DataType == bands[0].DataType) ? bands[0].DataType : 8;
+        int parts = bands.Any(b => b.Imag != null) ? 2 : 1;
+        if (parts == 2 && s_tiffComplexFormats[type] == 0)
+        {
+            type = 8;
+        }
         TiffErrors.Listen();
         using (Tiff tif = string.IsNullOrEmpty(path) ? null : Tiff.Open(path, "w"))
         {
@@ -189,8 +204,8 @@ internal unsafe partial class Module1
             tif.SetField(TiffTag.IMAGEWIDTH, w);
             tif.SetField(TiffTag.IMAGELENGTH, h);
             tif.SetField(TiffTag.SAMPLESPERPIXEL, bands.Count);
-            tif.SetField(TiffTag.BITSPERSAMPLE, s_tiffBits[type]);
-            tif.SetField(TiffTag.SAMPLEFORMAT, s_tiffFormats[type]);
+            tif.SetField(TiffTag.BITSPERSAMPLE, s_tiffBits[type] * parts);
+            tif.SetField(TiffTag.SAMPLEFORMAT, (parts == 1 ? s_tiffFormats : s_tiffComplexFormats)[type]);
             tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.SEPARATE);
             tif.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
             tif.SetField(TiffTag.ROWSPERSTRIP, h);
@@ -199,18 +214,22 @@ internal unsafe partial class Module1
                 tif.SetField(TiffTag.EXTRASAMPLES, bands.Count - 1, new short[bands.Count - 1]);
             }
             tif.SetField(TiffTag.IMAGEDESCRIPTION, WriteDescription(file));
-            byte[] buf = new byte[w * s_tiffBits[type] / 8];
+            byte[] buf = new byte[w * parts * s_tiffBits[type] / 8];
             for (int b = 0; b < bands.Count; b++)
             {
                 for (int y = 0; y < h; y++)
                 {
-                    XGrid row = RowOf(buf, w, type);
+                    XGrid row = RowOf(buf, w * parts, type);
                     fixed (byte* data = buf)
                     {
                         row.Data = data;
                         for (int x = 0; x < w; x++)
                         {
-                            row.SetValue(0, x, bands[b][x, y]);
+                            row.SetValue(0, x * parts, bands[b][x, y]);
+                            if (parts == 2)
+                            {
+                                row.SetValue(0, x * parts + 1, bands[b].Im(x, y));
+                            }
                         }
                     }
                     if (!tif.WriteScanline(buf, y, (short)b))

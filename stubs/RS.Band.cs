@@ -41,8 +41,9 @@ namespace Elnovex.XDL.RS
 
     /// <summary>
     /// A band's state: XSize x YSize pixels held as doubles, row by row from the top, in one data
-    /// type (eDataType numbering, as XGrid), placed on the map by the upper-left corner and the
-    /// pixel sizes (north up: y falls by YPixelSize a row).
+    /// type (eDataType numbering, as XGrid; in a complex band, the type of each of a pixel's two
+    /// parts), placed on the map by the upper-left corner and the pixel sizes (north up: y falls
+    /// by YPixelSize a row).
     /// </summary>
     internal sealed unsafe class RsBand
     {
@@ -50,6 +51,11 @@ namespace Elnovex.XDL.RS
         internal int YSize;
         internal int DataType = 8;
         internal double[] Pixels = new double[0];
+        /// <summary>
+        /// The imaginary parts of a complex band, laid out as Pixels (which hold the real parts);
+        /// null for a real band.
+        /// </summary>
+        internal double[] Imag;
         internal double ULX;
         internal double ULY;
         internal double XPixelSize = 1.0;
@@ -96,6 +102,14 @@ namespace Elnovex.XDL.RS
         }
 
         /// <summary>
+        /// The imaginary part at column x, row y: 0 in a real band.
+        /// </summary>
+        internal double Im(int x, int y)
+        {
+            return Imag == null ? 0.0 : Imag[y * XSize + x];
+        }
+
+        /// <summary>
         /// The world rectangle the bands cover together; with no band, minx and miny stay
         /// double.MaxValue and maxx and maxy double.MinValue.
         /// </summary>
@@ -134,20 +148,27 @@ namespace Elnovex.XDL.RS
         }
 
         /// <summary>
-        /// A new size; the pixels both sizes share keep their values, the others are zero.
+        /// A new size; the pixels both sizes share keep their values (both parts), the others are
+        /// zero.
         /// </summary>
         internal void Resize(int nx, int ny)
         {
             nx = Math.Max(nx, 0);
             ny = Math.Max(ny, 0);
+            Pixels = Resized(Pixels, nx, ny);
+            Imag = Imag == null ? null : Resized(Imag, nx, ny);
+            XSize = nx;
+            YSize = ny;
+        }
+
+        private double[] Resized(double[] values, int nx, int ny)
+        {
             double[] pixels = new double[nx * ny];
             for (int y = 0; y < Math.Min(ny, YSize); y++)
             {
-                Array.Copy(Pixels, y * XSize, pixels, y * nx, Math.Min(nx, XSize));
+                Array.Copy(values, y * XSize, pixels, y * nx, Math.Min(nx, XSize));
             }
-            Pixels = pixels;
-            XSize = nx;
-            YSize = ny;
+            return pixels;
         }
 
         internal void Free()
@@ -217,11 +238,11 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// XDMBand.IsDataTypeComplex: no stand-in data type is complex.
+    /// XDMBand.IsDataTypeComplex: whether the band keeps imaginary parts.
     /// </summary>
     internal static bool IsBandValid(XDMBand* band)
     {
-        return false;
+        return RsBand.Of(band).Imag != null;
     }
 
     internal static double GetBandValue(XDMBand* band, int x, int y)

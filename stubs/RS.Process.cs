@@ -417,20 +417,25 @@ internal unsafe partial class Module1
             }
             case N.XBandParamComplex p:
             {
-                // A stand-in band holds real values: the imaginary part is zero.
+                // A real band's imaginary parts are zero. Magnitude, phase and power are floats.
                 RsBand s = Source(p.SrcBand);
-                return Map(o, s, (x, y) =>
+                bool done = Map(o, s, (x, y) =>
                 {
-                    double v = s[x, y];
+                    double re = s[x, y], im = s.Im(x, y);
                     switch (p.OutputType)
                     {
-                        case N.eComplexOutType.Imaginary: return 0.0;
-                        case N.eComplexOutType.Magnitude: return Math.Abs(v);
-                        case N.eComplexOutType.Phase: return v < 0 ? Math.PI : 0.0;
-                        case N.eComplexOutType.Power: return v * v;
-                        default: return v;
+                        case N.eComplexOutType.Imaginary: return im;
+                        case N.eComplexOutType.Magnitude: return Math.Sqrt(re * re + im * im);
+                        case N.eComplexOutType.Phase: return Math.Atan2(im, re);
+                        case N.eComplexOutType.Power: return re * re + im * im;
+                        default: return re;
                     }
                 });
+                if (done && p.OutputType > N.eComplexOutType.Imaginary)
+                {
+                    o.DataType = Math.Max(o.DataType, 7);
+                }
+                return done;
             }
             case N.XBandParamData2Binary p:
                 RsProcess.Of(band).Min = p.ValidDataMin;

@@ -33,7 +33,9 @@ namespace Elnovex.Tests
         }
 
         /// <summary>
-        /// A 4 x 3 TIFF as another program writes it: interleaved bands, no georeferencing.
+        /// A 4 x 3 TIFF as another program writes it: interleaved bands, no georeferencing. In a
+        /// COMPLEXINT TIFF, bits and bands count the parts: band 2k is sample k's real part, 2k + 1
+        /// its imaginary part.
         /// </summary>
         internal string WriteTiff(string name, int bands, int bits, SampleFormat format, Func<int, int, int, double> pixel)
         {
@@ -42,8 +44,9 @@ namespace Elnovex.Tests
             {
                 tif.SetField(TiffTag.IMAGEWIDTH, 4);
                 tif.SetField(TiffTag.IMAGELENGTH, 3);
-                tif.SetField(TiffTag.SAMPLESPERPIXEL, bands);
-                tif.SetField(TiffTag.BITSPERSAMPLE, bits);
+                int parts = format == SampleFormat.COMPLEXINT ? 2 : 1;
+                tif.SetField(TiffTag.SAMPLESPERPIXEL, bands / parts);
+                tif.SetField(TiffTag.BITSPERSAMPLE, bits * parts);
                 tif.SetField(TiffTag.SAMPLEFORMAT, format);
                 tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
                 tif.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
@@ -58,7 +61,7 @@ namespace Elnovex.Tests
                         {
                             double v = pixel(b, x, y);
                             if (bits == 8) writer.Write((byte)v);
-                            else if (bits == 16 && format == SampleFormat.INT) writer.Write((short)v);
+                            else if (bits == 16 && format != SampleFormat.UINT) writer.Write((short)v);
                             else if (bits == 16) writer.Write((ushort)v);
                             else writer.Write((float)v);
                         }
