@@ -88,16 +88,6 @@ namespace Elnovex.XDL.GR
     {
         private static int s_textureNames;
 
-        private static void* New(int size)
-        {
-            return NativeHeap.Allocate((ulong)size);
-        }
-
-        private static void Delete(void* p)
-        {
-            NativeHeap.Free(p);
-        }
-
         // ---- frame capture buffer ----
 
         /// <summary>
@@ -105,7 +95,7 @@ namespace Elnovex.XDL.GR
         /// </summary>
         internal static XFrameCaptureBuffer* CreateXFrameCaptureBuffer(XFrameCaptureBuffer.CaptureMode mode, bool verticalFlip, bool earthMode, int pixelAlign, int byteAlign)
         {
-            XFrameCaptureBuffer* p = (XFrameCaptureBuffer*)New(sizeof(XFrameCaptureBuffer));
+            XFrameCaptureBuffer* p = (XFrameCaptureBuffer*)NativeHeap.Allocate((ulong)sizeof(XFrameCaptureBuffer));
             p->Mode = mode;
             p->VFlip = verticalFlip;
             p->EarthMode = earthMode;
@@ -119,7 +109,7 @@ namespace Elnovex.XDL.GR
         internal static void DeleteXFrameCaptureBuffer(XFrameCaptureBuffer* p)
         {
             FreePixels(p);
-            Delete(p);
+            NativeHeap.Free(p);
         }
 
         private static void FreePixels(XFrameCaptureBuffer* p)
@@ -302,7 +292,7 @@ namespace Elnovex.XDL.GR
             }
             if (pTexture == null)
             {
-                pTexture = (tagXTexture*)New(sizeof(tagXTexture));
+                pTexture = (tagXTexture*)NativeHeap.Allocate((ulong)sizeof(tagXTexture));
                 pTexture->ID = (uint)Interlocked.Increment(ref s_textureNames);
             }
             pTexture->Width = p->Width;
@@ -312,14 +302,14 @@ namespace Elnovex.XDL.GR
 
         internal static void DeleteXTexture(tagXTexture* p)
         {
-            Delete(p);
+            NativeHeap.Free(p);
         }
 
         // ---- text printer, render layer, draw args ----
 
         internal static XTextPrinter* CreateXTextPrinter(string faceName, float height, int style, bool bOutline)
         {
-            XTextPrinter* p = (XTextPrinter*)New(sizeof(XTextPrinter));
+            XTextPrinter* p = (XTextPrinter*)NativeHeap.Allocate((ulong)sizeof(XTextPrinter));
             p->Height = height;
             p->Style = style;
             p->Outline = bOutline;
@@ -332,7 +322,7 @@ namespace Elnovex.XDL.GR
 
         internal static void DeleteXTextPrinter(XTextPrinter* p)
         {
-            Delete(p);
+            NativeHeap.Free(p);
         }
 
         /// <summary>

@@ -56,11 +56,6 @@ namespace Elnovex.XDL
             return p;
         }
 
-        internal static void Delete(void* p)
-        {
-            NativeHeap.Free(p);
-        }
-
         internal T Get<T>(string name)
         {
             object v;
@@ -191,7 +186,7 @@ namespace Elnovex.XDL.SCENE
         /// </summary>
         internal static unsafe void DeleteUnmanageObj(XscObj* p)
         {
-            Shape.Delete(p);
+            NativeHeap.Free(p);
         }
     }
 

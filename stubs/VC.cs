@@ -71,7 +71,7 @@ namespace Elnovex.NXDL.NVC
             {
                 NativeHeap.Free(Shape.Of(p).Get<System.IntPtr>("SR").ToPointer());
             }
-            Shape.Delete(p);
+            NativeHeap.Free(p);
         }
 
         // Label font style.
