@@ -1099,8 +1099,7 @@ namespace Elnovex.XDL.VD
             int shift = 64 - 8 * b.Length;
             if (XUASDatalinkLocalSetInfo.IsReal(info.valType))
             {
-                // A signed tag's lowest integer is reserved for "error": no value.
-                return info.min == -info.max && raw == 1UL << (8 * b.Length - 1) ? null : XBERCodec.Mapped(info.min, info.max, raw, b.Length);
+                return XBERCodec.Mapped(info.min, info.max, raw, b.Length);
             }
             return info.valType <= eMetadValType.S64 ? (long)(raw << shift) >> shift : (double)raw;
         }
@@ -1273,11 +1272,16 @@ namespace Elnovex.XDL.VD
         }
 
         /// <summary>
-        /// The value an n-byte integer maps onto [min, max] (null for another size).
+        /// The value an n-byte integer maps onto [min, max] (null for another size, or for a
+        /// signed integer's lowest value, reserved for "error").
         /// </summary>
         internal static double? Mapped(double min, double max, ulong raw, int n)
         {
             bool signed = min == -max;
+            if (signed && raw == 1UL << (8 * n - 1))
+            {
+                return null;
+            }
             switch (n)
             {
                 case 1: return signed ? GetMappedValue(min, max, (sbyte)raw, 0) : GetMappedValue(min, max, (byte)raw, 0);
