@@ -1188,6 +1188,7 @@ internal unsafe partial class Module1
         int[] label = new int[pixels.Count];
         N.XBandParamUnSuperClassKMeans kmeans = param as N.XBandParamUnSuperClassKMeans;
         N.XBandParamUnSuperClassIsodata isodata = param as N.XBandParamUnSuperClassIsodata;
+        N.XBandParamUnSuperClassFuzzy fuzzy = param as N.XBandParamUnSuperClassFuzzy;
         if (param.Method == N.eUnSuperClassMethod.Sequential)
         {
             Sequential(pixels, centres, label, param, k);
@@ -1208,11 +1209,11 @@ internal unsafe partial class Module1
                 }
                 centres.Add(centre);
             }
-            if (param is N.XBandParamUnSuperClassFuzzy)
+            if (fuzzy != null)
             {
-                FuzzyCentres(pixels, centres, param.NullValue, ((N.XBandParamUnSuperClassFuzzy)param).FuzzyPrecision);
+                FuzzyCentres(pixels, centres, param.NullValue, fuzzy.FuzzyPrecision);
             }
-            int iterations = param is N.XBandParamUnSuperClassFuzzy ? 0 : Math.Max(1, kmeans != null ? kmeans.MaxIteration : isodata != null ? isodata.MaxIteration : 10);
+            int iterations = fuzzy != null ? 0 : Math.Max(1, kmeans != null ? kmeans.MaxIteration : isodata != null ? isodata.MaxIteration : 10);
             int exitPercent = kmeans != null ? kmeans.ExitPercentOfChange : isodata != null ? isodata.ExitPercentOfChange : 0;
             long[] count;
             double[,] sum, sum2;
@@ -1460,7 +1461,7 @@ internal unsafe partial class Module1
             for (int i = 0; i < pixels.Count; i++)
             {
                 double[] v = pixels[i];
-                double[] d2 = centres.ConvertAll(c => Distance(v, c) * Distance(v, c)).ToArray();
+                double[] d2 = centres.ConvertAll(c => Math.Pow(Distance(v, c), 2)).ToArray();
                 int zeros = Array.FindAll(d2, d => d == 0).Length;
                 for (int c = 0; c < centres.Count && v[0] != nullValue; c++)
                 {
@@ -1948,8 +1949,7 @@ internal unsafe partial class Module1
     internal static void dtp(Elnovex.XDL.RSEX.XDMBandShadowEnhance* p, XDMBand* src)
     {
         RsBand s = RsBand.Of(src);
-        double[] v = (double[])s.Pixels.Clone();
-        Array.Sort(v);
+        double[] v = Sorted(s.Pixels);
         double total = 0, run = 0, best = 0, cut = double.MinValue;
         foreach (double d in v)
         {
@@ -1965,9 +1965,8 @@ internal unsafe partial class Module1
                 cut = v[i];
             }
         }
-        double[] shadow = Array.FindAll(s.Pixels, d => d <= cut), lit = Array.FindAll(s.Pixels, d => d > cut);
-        double ms = Mean(shadow), ml = Mean(lit), ss = Spread(shadow, ms), sl = Spread(lit, ml);
-        Map(RsBand.Of((XDMBand*)p), s, (x, y) => s[x, y] > cut ? s[x, y] : ml + (s[x, y] - ms) * (ss > 0 ? sl / ss : 1));
+        Func<double, double> matching = Matching(Array.FindAll(s.Pixels, d => d <= cut), Array.FindAll(s.Pixels, d => d > cut));
+        Map(RsBand.Of((XDMBand*)p), s, (x, y) => s[x, y] > cut ? s[x, y] : matching(s[x, y]));
     }
 
     /// <summary>
