@@ -4,9 +4,9 @@
 // state (its layers, its camera: the world point at the window's centre and the world size of a
 // pixel, or another view's camera it follows; stereo and background-map settings, spatial
 // reference, mouse options) and, each time it is invalidated or takes or drops a layer, paints
-// its window with GDI+: every layer, those that are its children in their child order (as
-// NXImageView.SortControl leaves them), its composites (their display bits at the view's zoom and
-// pan, between the layer's back-buffer events) and a vector editor's objects (stubs/VCE.cs),
+// its window with GDI+: every layer (its child layers in their child order, as
+// NXImageView.SortControl leaves them): its composites (their display bits at the view's zoom and
+// pan, between the layer's back-buffer events) and a vector editor's objects (stubs/VCE.cs);
 // then the view's render event, in which the vertices the host draws through XImageGraphics
 // (window pixels) are joined by lines, and then its render-end event.
 // The engine hands wheel and key messages for its views to the views' bridges and, where the
