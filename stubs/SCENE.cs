@@ -4,8 +4,7 @@
 // names. Each object keeps what it is given (points, radius, axes, heights, text placement and
 // frame, coverage sections) as a Shape in NativeHeap's table; Shape also serves the vector
 // objects (stubs/VC.cs). Measurements are computed in the object's own coordinates: length along
-// the points, area of the polygon they enclose (in its own plane), angle at the middle point
-// (on the ground when the reference is geographic).
+// the points, area of the polygon they enclose (in its own plane).
 // There is no renderer: drawing and triangulation keep nothing.
 using System;
 using System.Collections.Generic;
@@ -21,8 +20,6 @@ namespace Elnovex.XDL
     /// </summary>
     internal sealed unsafe class Shape
     {
-        internal const double NoResult = 1.7E+308;
-
         internal readonly List<double[]> Points = new List<double[]>();
         internal readonly Dictionary<string, object> Style = new Dictionary<string, object>();
         internal double Radius;
@@ -145,30 +142,6 @@ namespace Elnovex.XDL
                     n.z += (a[0] - b[0]) * (a[1] + b[1]);
                 }
                 return Points.Count < 3 ? 0.0 : n.Length / 2.0;
-            }
-        }
-
-        /// <summary>
-        /// The angle in degrees at the second point between the first and the third; NoResult
-        /// until there are three points. In a geographic reference (SR) the longitude differences
-        /// are shortened by the cosine of the second point's latitude, as on the ground.
-        /// </summary>
-        internal double Angle
-        {
-            get
-            {
-                if (Points.Count < 3)
-                {
-                    return NoResult;
-                }
-                NXDL.XVertex3d u = V(Points[0]) - V(Points[1]);
-                NXDL.XVertex3d v = V(Points[2]) - V(Points[1]);
-                CC.XSpatialReference* sr = (CC.XSpatialReference*)Get<IntPtr>("SR").ToPointer();
-                double k = sr != null && CC.CcNative.SRIsGeographic(sr) ? Math.Cos(Points[1][1] * Math.PI / 180.0) : 1.0;
-                u.x *= k;
-                v.x *= k;
-                double dot = NXDL.XVertex3d.dotProduct(u, v);
-                return Math.Acos(Math.Max(-1.0, Math.Min(1.0, dot / (u.Length * v.Length)))) * 180.0 / Math.PI;
             }
         }
     }

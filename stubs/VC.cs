@@ -3,8 +3,7 @@
 // their call surface NativeMethods, declared inside Elnovex.NXDL.NVC because a framework type of
 // that name is in scope there. Each object keeps its vertices, corners, rotation, label font
 // style and spatial reference as a Shape (stubs/SCENE.cs) in NativeHeap's table; a measurement's
-// result is its Shape's Length, Area, Angle or point, in the object's own coordinates (the
-// angle on the ground when its spatial reference is geographic).
+// result is its Shape's Length, Area or point, in the object's own coordinates.
 using System.Runtime.InteropServices;
 using Elnovex.XDL;
 using Elnovex.XDL.CC;

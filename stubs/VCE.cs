@@ -3,11 +3,12 @@
 // functions on Module1. A plain stand-in, with no mouse editing: the layer keeps the vector
 // objects put in it (made as stubs/VC.cs makes them, with their vertices and kind) in drawing
 // order and, as its view paints (stubs/IMAGE.cs), draws each at the view's zoom and pan, its
-// vertices joined by lines (closed for a polygon), the last one on top; a selection; the inserts
-// it can undo and redo (no more than the command cap); the attribute-set flag; locks. Each object
-// put in the layer goes to the layer's object-created callback. There is no clipboard and there
-// are no groups; nothing is edited, so the edit, message and bound callbacks are kept and not
-// called. Deleting the layer frees its objects.
+// vertices joined by lines (closed for a polygon or a rectangle, two corners spanning a box),
+// the last one on top; a selection; the inserts it can undo and redo (no more than the command
+// cap); the attribute-set flag; locks. Each object put in the layer goes to the layer's
+// object-created callback. There is no clipboard and there are no groups; nothing is edited, so
+// the edit, message and bound callbacks are kept and not called. Deleting the layer frees its
+// objects.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -86,14 +87,21 @@ namespace Elnovex.XDL.VCE
         }
 
         /// <summary>
-        /// Each object, bottom first: its vertices joined by lines, closed for a polygon.
+        /// Each object, bottom first: its vertices joined by lines, closed for a polygon or a
+        /// rectangle; a rectangle set by two corners is the box they span.
         /// </summary>
         internal override unsafe void Draw(Graphics g, Func<double, double, PointF> place)
         {
             foreach (IntPtr o in Objects)
             {
                 Shape s = Shape.Of((void*)o);
-                ViewLines.Join(g, s.Points.Select(v => place(v[0], v[1])).ToList(), s.Get<eXvcObjType>("Type") == eXvcObjType.Polygon);
+                eXvcObjType type = s.Get<eXvcObjType>("Type");
+                List<double[]> points = s.Points;
+                if (type == eXvcObjType.Rectangle && points.Count == 2)
+                {
+                    points = new List<double[]> { points[0], new[] { points[1][0], points[0][1] }, points[1], new[] { points[0][0], points[1][1] } };
+                }
+                ViewLines.Join(g, points.Select(v => place(v[0], v[1])).ToList(), type == eXvcObjType.Polygon || type == eXvcObjType.Rectangle);
             }
         }
 

@@ -260,25 +260,34 @@ namespace Elnovex.Tests
             Assert.Equal(new[] { 0 }, Row(view, 60));
         }
 
-        [Fact]
-        public void APolygonInsertedInTheVectorEditorIsDrawnClosedOverTheImage()
+        /// <summary>
+        /// A square from window pixel (70, 30) to (130, 70), as a polygon's four vertices (its left
+        /// side closing it) or a rectangle's two corners, is drawn as its four sides over the image,
+        /// with no diagonal through (100, 50).
+        /// </summary>
+        [Theory]
+        [InlineData(eXvcObjType.Polygon)]
+        [InlineData(eXvcObjType.Rectangle)]
+        public void APolygonOrRectangleInTheVectorEditorIsDrawnAsItsClosedOutlineOverTheImage(eXvcObjType type)
         {
             NXImageView view = ShowRaster();
             NXImageLayer layer = new NXImageLayerVectorEditor();
             Assert.True(view.AddImageLayer(ref layer));
             NXImageLayerVectorEditor editor = (NXImageLayerVectorEditor)layer;
 
-            // A square from window pixel (70, 30) to (130, 70), its left side closing it.
-            editor.InsertNewOBJ(eXvcObjType.Polygon, new ArrayList { new XVertex3d(111, 221, 0), new XVertex3d(129, 221, 0), new XVertex3d(129, 209, 0), new XVertex3d(111, 209, 0) }, true);
+            ArrayList vertices = type == eXvcObjType.Polygon
+                ? new ArrayList { new XVertex3d(111, 221, 0), new XVertex3d(129, 221, 0), new XVertex3d(129, 209, 0), new XVertex3d(111, 209, 0) }
+                : new ArrayList { new XVertex3d(111, 221, 0), new XVertex3d(129, 209, 0) };
+            editor.InsertNewOBJ(type, vertices, true);
             Assert.True(view.RefreshScreen());
             using (Bitmap shot = Screen(view))
             {
-                foreach (Point p in new[] { new Point(100, 30), new Point(70, 50) })
+                foreach (Point p in new[] { new Point(100, 30), new Point(130, 50), new Point(100, 70), new Point(70, 50) })
                 {
                     Color c = shot.GetPixel(p.X, p.Y);
                     Assert.True(c.R > c.B + 50 && c.G > c.B + 50, p + " " + c);
                 }
-                Assert.Equal(Color.FromArgb(150, 150, 150).ToArgb(), shot.GetPixel(90, 50).ToArgb());
+                Assert.Equal(Color.FromArgb(200, 200, 200).ToArgb(), shot.GetPixel(100, 50).ToArgb());
             }
         }
 

@@ -233,7 +233,8 @@ namespace Elnovex.Tests
 
         /// <summary>
         /// A signed mapped tag's lowest integer is ST 0601's error value: the sensor latitude
-        /// (tag 13) holding it gives no sensor position.
+        /// (tag 13) holding it gives no sensor position, and in full corner 3's latitude (tag 86)
+        /// no corner 3, while corner 4 still reads.
         /// </summary>
         [Fact]
         public void ErrorValueOfASignedTagIsReadAsNoValue()
@@ -242,9 +243,15 @@ namespace Elnovex.Tests
             {
                 Assert.True(encoder.SetTagItemDefined(13, new byte[] { 0x80, 0, 0, 0 }));
                 Assert.True(encoder.SetTagItemDefined(14, 127.25));
+                Assert.True(encoder.SetTagItemDefined(86, new byte[] { 0x80, 0, 0, 0 }));
+                Assert.True(encoder.SetTagItemDefined(87, 127.5));
+                Assert.True(encoder.SetTagItemDefined(88, 37.25));
+                Assert.True(encoder.SetTagItemDefined(89, 127.75));
                 XFrameMetad metad = PlayedBack(encoder.GetPacket())[0];
                 Assert.True(metad.Decode());
                 Assert.Null(metad.SensorPosition);
+                Assert.Null(metad.CornerLocation3);
+                Assert.Equal(new[] { 127.75, 37.25 }, new[] { metad.CornerLocation4.x, metad.CornerLocation4.y }, new VideoDataTests.Near(1e-6));
             }
         }
 

@@ -91,7 +91,7 @@ namespace Elnovex.NXDL.NXVideo
                 XVertex3d offset = m_posCenter != null ? Vertex(tags, 27 + 2 * i, 26 + 2 * i, 0) : null;
                 XVertex2d corner = full != null ? new XVertex2d(full.x, full.y) : offset != null ? new XVertex2d(m_posCenter.x + offset.x, m_posCenter.y + offset.y) : null;
                 if (corner == null)
-                    break;
+                    continue;
                 m_arrCornerPos = m_arrCornerPos ?? new XVertex2d[4];
                 m_arrCornerPos[i] = corner;
             }
