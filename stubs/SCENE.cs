@@ -6,7 +6,6 @@
 // objects (stubs/VC.cs). Measurements are computed in the object's own coordinates: length along
 // the points, area of the polygon they enclose (in its own plane).
 // There is no renderer: drawing and triangulation keep nothing.
-using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Elnovex.XDL;
