@@ -506,6 +506,11 @@ namespace Elnovex.NXDL.NXAnnotation
                 //맨 상위 입니다.
                 if (idx == (curLayer.Count - 1))
                 {
+                    if (tmpSpace.NumOfObject > 0)
+                    {
+                        CanvasDrawing.Update();
+                        PushUndoStack(tmpSpace);
+                    }
                     tmpSpace = null;
                     return;
                 }
@@ -612,6 +617,11 @@ namespace Elnovex.NXDL.NXAnnotation
                 //맨 하위 입니다.
                 if (idx == 0)
                 {
+                    if (tmpSpace.NumOfObject > 0)
+                    {
+                        CanvasDrawing.Update();
+                        PushUndoStack(tmpSpace);
+                    }
                     tmpSpace = null;
                     return;
                 }
