@@ -207,7 +207,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                             switch (logPen.StyleEntriesN)
                             {
                                 case 2:
-                                    if (logPen.StyleEntries[0] == logPen.StyleEntries[1])
+                                    if (logPen.StyleEntries != null && logPen.StyleEntries.Length >= 2 &&
+                                        logPen.StyleEntries[0] == logPen.StyleEntries[1])
                                         pLineStyle = Elnovex.NXDL.NXAnnotation.NAnnotation.eLineStyle.Dot;
                                     else
                                         pLineStyle = Elnovex.NXDL.NXAnnotation.NAnnotation.eLineStyle.Dash;
@@ -245,7 +246,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
         {
             if ((align & (0x00000002 | 0x00000004)) == (0x00000002 | 0x00000004))
                 hAlign = TextAlignment.TA_CENTER;
-            else if ((align & (0x00000000)) == (0x00000000))
+            else if ((align & (0x00000002 | 0x00000004)) == (0x00000000))
                 hAlign = TextAlignment.TA_NOUPDATECP;
             else if ((align & (0x00000002)) == (0x00000002))
                 hAlign = TextAlignment.TA_RIGHT;
@@ -297,7 +298,15 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
             /////////////////////////////////////////////////
             // NULDOC: 셀 높이를 em 크기로 환산한다.
-            System.Drawing.FontFamily sysFontFam = new System.Drawing.FontFamily(upperFaceName);
+            System.Drawing.FontFamily sysFontFam;
+            try
+            {
+                sysFontFam = new System.Drawing.FontFamily(upperFaceName);
+            }
+            catch (ArgumentException)
+            {
+                return;
+            }
 
             System.Drawing.FontStyle fontStyle = System.Drawing.FontStyle.Regular;
             if (isBold == true) fontStyle |= System.Drawing.FontStyle.Bold;
@@ -918,6 +927,11 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                     extPen.LogPen.ColorRef = BitConverterWithLimitCheck.MsbByteArrayToCOLOR(data, 0x0020);
                     extPen.LogPen.Hatch = BitConverterWithLimitCheck.ToUInt32(data, 0x0024);
                     extPen.LogPen.StyleEntriesN = BitConverterWithLimitCheck.ToUInt32(data, 0x0028);
+                    extPen.LogPen.StyleEntries = new uint[Math.Min(extPen.LogPen.StyleEntriesN, (uint)Math.Max(0, (data.Length - 0x002C) / 4))];
+                    for (int i = 0; i < extPen.LogPen.StyleEntries.Length; i++)
+                    {
+                        extPen.LogPen.StyleEntries[i] = BitConverterWithLimitCheck.ToUInt32(data, 0x002C + i * 4);
+                    }
 
                     if (isSaveCmdToText)
                     {
@@ -1134,12 +1148,10 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                     uint iLay = BitConverterWithLimitCheck.ToUInt32(data, 0x0000);
                     if (iLay == 1)
                     {
-                        isDrawFill = false;
                         isBgTransparentTextOut = true;
                     }
                     else
                     {
-                        isDrawFill = true;
                         isBgTransparentTextOut = false;
                     }
                     if (isSaveCmdToText)
@@ -1298,7 +1310,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                                 pLogPen.ColorRef = ConvBrush2tagColor(((SolidColorBrush)pBrush));
                                 pLogPen.Width = 1;
 
-                                SetLineStyleEMF(ref lineStyle, ref startCap, ref endCap, ref join, ref pLineBrush, ref isDrawLine, pLogPen, EmfPlusRecordType.EmfCreatePen);
+                                SetLineStyleEMF(ref lineStyle, ref startCap, ref endCap, ref join, ref pLineBrush, ref isDrawLine, pLogPen, EmfPlusRecordType.EmfExtCreatePen);
                                 if (isBgTransparentTextOut)
                                     isDrawLine = false;
                                 break;
@@ -2077,8 +2089,9 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                     textOut.Text.ClipBounds = BitConverterWithLimitCheck.MsbByteArrayToRECTL(data, 0x0030);
                     textOut.Text.DxOff = BitConverterWithLimitCheck.ToUInt32(data, 0x0040);
 
+                    int charBytes = (fnrecType == EmfPlusRecordType.EmfExtTextOutA) ? 1 : 2;
                     if (textOut.Text.StringOff < 0x0044 + 0x0008 ||
-                        (long)textOut.Text.StringOff - 8 + (long)textOut.Text.CharsN * 2 > data.Length)
+                        (long)textOut.Text.StringOff - 8 + (long)textOut.Text.CharsN * charBytes > data.Length)
                     {
                         strError = "not supported."; return false;
                     }
@@ -2095,10 +2108,12 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     textOut.Text.Chars = new char[textOut.Text.CharsN];
 
-                    for (int i = 0; i < textOut.Text.CharsN; i++)
+                    for (int i = 0; charBytes == 2 && i < textOut.Text.CharsN; i++)
                     {
                         textOut.Text.Chars[i] = BitConverter.ToChar(data, (int)textOut.Text.StringOff - 8 + (i * 2));
                     }
+                    if (charBytes == 1)
+                        textOut.Text.Chars = Encoding.Default.GetString(data, (int)textOut.Text.StringOff - 8, (int)textOut.Text.CharsN).ToCharArray();
 
                     NAnnotation.NanFigureText pText = null;
 
@@ -2204,8 +2219,6 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     anGroup.AddObj(pCurGraph);
 
-                    euiCurrentMapModeEx = euiMapModeEx;
-
                     if (isSaveCmdToText)
                     {
                         sb.Append("■ " + rec_idx.ToString("D3") +
@@ -2239,7 +2252,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                         {
                             if (strFile.Length <= curRecord.filePos + 0xBC)
                             {
-                                break;
+                                continue;
                             }
 
                             strFile.Position = curRecord.filePos + 0xBC;
@@ -2249,31 +2262,31 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                             if (tagBitmap.Size != tagBitmapSize)
                             {
-                                break;
+                                continue;
                             }
 
                             if (tagBitmap.Width <= 0 || tagBitmap.Height <= 0 || tagBitmap.BitCount > 32 ||
                                 (long)tagBitmap.Width * 3 > 0x0160 ||
-                                strFile.Length - strFile.Position < (long)0x0160 * tagBitmap.Height)
+                                strFile.Length - strFile.Position < (long)CalcDIBWidthBytes(tagBitmap.Width, tagBitmap.BitCount) * tagBitmap.Height)
                             {
-                                break;
+                                continue;
                             }
 
-                            double startX = 0.0;
-                            double endX = tagBitmap.Width;
-                            double startY = 0.0;
-                            double endY = tagBitmap.Height;
+                            double startX = BitConverterWithLimitCheck.ToInt32(data, 0x0010);
+                            double endX = startX + BitConverterWithLimitCheck.ToInt32(data, 0x0018);
+                            double startY = BitConverterWithLimitCheck.ToInt32(data, 0x0014);
+                            double endY = startY + BitConverterWithLimitCheck.ToInt32(data, 0x001C);
 
                             int biWadthBytes = CalcDIBWidthBytes(tagBitmap.Width, tagBitmap.BitCount);
                             if (tagBitmap.Width * 3 > biWadthBytes)
                             {
-                                break;
+                                continue;
                             }
                             byte[] byteBmp = new byte[biWadthBytes * tagBitmap.Height];
 
                             for (int i = 0; i < tagBitmap.Height; i++)
                             {
-                                Buffer.BlockCopy(binary.ReadBytes(0x0160), 0, byteBmp, (i * biWadthBytes), (tagBitmap.Width * 3));
+                                Buffer.BlockCopy(binary.ReadBytes(biWadthBytes), 0, byteBmp, ((tagBitmap.Height - 1 - i) * biWadthBytes), (tagBitmap.Width * 3));
                             }
 
                             string strTempFolder = Path.Combine(Xfn.GetTempPathA(), "EMF");
@@ -2302,7 +2315,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                             }
                             catch (Exception)
                             {
-                                break;
+                                continue;
                             }
 
                             pCurGraph = new NAnnotation.NanBitmap();
