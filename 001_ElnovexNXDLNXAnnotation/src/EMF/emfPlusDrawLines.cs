@@ -26,24 +26,24 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                 // low bit 0, take 7 bit
                 if ((this.PointData[j] & 0x80) == 0)
                 {
-                    retObj.X = (short)(this.PointData[j] & 0x7f);
+                    retObj.X = (short)(retObj.X + (((this.PointData[j] & 0x7f) ^ 0x40) - 0x40));
                     j += 1;
                 }
                 else
                 {
-                    retObj.X = (short)((this.PointData[j] & 0x7f) + this.PointData[j + 1] * 256);
+                    retObj.X = (short)(retObj.X + ((((this.PointData[j] & 0x7f) * 256 + this.PointData[j + 1]) ^ 0x4000) - 0x4000));
                     j += 2;
                 }
 
                 // low bit 0, take 7 bit
                 if ((this.PointData[j] & 0x80) == 0)
                 {
-                    retObj.Y = (short)(this.PointData[j] & 0x7f);
+                    retObj.Y = (short)(retObj.Y + (((this.PointData[j] & 0x7f) ^ 0x40) - 0x40));
                     j += 1;
                 }
                 else
                 {
-                    retObj.Y = (short)((this.PointData[j] & 0x7f) + this.PointData[j + 1] * 256);
+                    retObj.Y = (short)(retObj.Y + ((((this.PointData[j] & 0x7f) * 256 + this.PointData[j + 1]) ^ 0x4000) - 0x4000));
                     j += 2;
                 }
 
