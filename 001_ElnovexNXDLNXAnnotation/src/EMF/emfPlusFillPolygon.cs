@@ -22,31 +22,40 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             }
 
             int j = 0;
+            int x = 0, y = 0, d;
             for (int i = 0; i < this.Count; i++)
             {
                 // low bit 0, take 7 bit
                 if ((this.PointData[j] & 0x80) == 0)
                 {
-                    retObj.X = (short)(this.PointData[j] & 0x7f);
+                    d = this.PointData[j] & 0x7f;
+                    if ((d & 0x40) != 0) { d -= 0x80; }
                     j += 1;
                 }
                 else
                 {
-                    retObj.X = (short)((this.PointData[j] & 0x7f) + this.PointData[j + 1] * 256);
+                    d = (this.PointData[j] & 0x7f) * 256 + this.PointData[j + 1];
+                    if ((d & 0x4000) != 0) { d -= 0x8000; }
                     j += 2;
                 }
+                x += d;
+                retObj.X = (short)x;
 
                 // low bit 0, take 7 bit
                 if ((this.PointData[j] & 0x80) == 0)
                 {
-                    retObj.Y = (short)(this.PointData[j] & 0x7f);
+                    d = this.PointData[j] & 0x7f;
+                    if ((d & 0x40) != 0) { d -= 0x80; }
                     j += 1;
                 }
                 else
                 {
-                    retObj.Y = (short)((this.PointData[j] & 0x7f) + this.PointData[j + 1] * 256);
+                    d = (this.PointData[j] & 0x7f) * 256 + this.PointData[j + 1];
+                    if ((d & 0x4000) != 0) { d -= 0x8000; }
                     j += 2;
                 }
+                y += d;
+                retObj.Y = (short)y;
 
                 if (i == index) { return retObj; }
             }
