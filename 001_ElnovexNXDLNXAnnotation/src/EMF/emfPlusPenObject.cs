@@ -16,9 +16,9 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             get { return BitConverterWithLimitCheck.ToUInt32(this.PenAndBrushData, 4); }
         }
 
-        public uint PenWidth
+        public float PenWidth
         {
-            get { return BitConverterWithLimitCheck.ToUInt32(this.PenAndBrushData, 8); }
+            get { return BitConverterWithLimitCheck.ToSingle(this.PenAndBrushData, 8); }
         }
     }
 }
