@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Windows;
@@ -82,7 +83,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     {
                         // Uses the same twelve-decimal format as the curve, so both can be read
                         // back with the same parser.
-                        string value = string.Format("{0:f12},{1:f12},{2:f12}", v.x, v.y, v.z);
+                        string value = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", v.x, v.y, v.z);
                         elem.InnerText = value;
                         vertices.AppendChild(elem);
                     }
@@ -214,7 +215,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     var elem = doc.CreateElement("Vertex");
                     if (elem != null)
                     {
-                        string value = string.Format("{0:f12},{1:f12},{2:f12}", v.x, v.y, v.z);
+                        string value = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", v.x, v.y, v.z);
                         elem.InnerText = value;
                         vertices.AppendChild(elem);
                     }
@@ -314,12 +315,12 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 foreach (var p in this.Polygons)
                 {
                     if (!p.IsSecondColorPart)
-                        g1.Figures.Add(p.GetPathFigure(transform));
+                        AddFigure(g1, p.GetPathFigure(transform));
                 }
             if ((partSelection & ePart.Polyline) > 0)
                 foreach (var p in this.Polylines)
                 {
-                    g2.Figures.Add(p.GetPathFigure(transform));
+                    AddFigure(g2, p.GetPathFigure(transform));
                 }
             // Secondary polygons are added to the same geometry after the main ones, so within g1
             // they come later in the drawing order.
@@ -327,11 +328,17 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 foreach (var p in this.Polygons)
                 {
                     if (p.IsSecondColorPart)
-                        g1.Figures.Add(p.GetPathFigure(transform));
+                        AddFigure(g1, p.GetPathFigure(transform));
 
                 }
 
             return c;
+        }
+
+        private static void AddFigure(PathGeometry g, PathFigure f)
+        {
+            if (f != null)
+                g.Figures.Add(f);
         }
 
         /// <summary>
