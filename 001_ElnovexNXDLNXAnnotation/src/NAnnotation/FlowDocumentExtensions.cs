@@ -47,8 +47,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 throw new ArgumentNullException("doc");
 
             // The full text is built first with the document's defaults; the loop below then
-            // overrides each run's own range. The last argument is pixels per DIP, given as 96,
-            // not a DPI of 1.
+            // overrides each run's own range. The last argument is pixels per DIP, given as 1,
+            // which matches 96 DPI.
             FormattedText text = new FormattedText(
                 doc.GetText(),
                 CultureInfo.CurrentCulture,
@@ -56,7 +56,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 new Typeface(doc.FontFamily, doc.FontStyle, doc.FontWeight, doc.FontStretch),
                 doc.FontSize,
                 doc.Foreground,
-                96d);
+                1d);
 
             // i must advance exactly as GetText builds its string: by each run's length and by one
             // newline per paragraph. Otherwise the formatting is applied to the wrong characters.

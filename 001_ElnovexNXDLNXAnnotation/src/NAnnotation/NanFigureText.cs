@@ -996,7 +996,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     typeface,
                     fs,
                     foreground,
-                    96);
+                    1);
 
             return formattedText;
         }
