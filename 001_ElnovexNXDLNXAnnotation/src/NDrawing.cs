@@ -2129,9 +2129,8 @@ namespace Elnovex.NXDL.NXAnnotation
                         }
                     }
 
-                    // Every block is treated as a Paragraph. A block of any other type would fail
-                    // this cast.
-                    for (int j = 0; j < ((Paragraph)block).Inlines.Count; j++)
+                    // Only a Paragraph's inlines are resized; a block of any other type is skipped.
+                    for (int j = 0; block is Paragraph && j < ((Paragraph)block).Inlines.Count; j++)
                     {
                         //取得欲設定字體大小的物件
                         Inline block1 = ((Paragraph)block).Inlines.ElementAt(j);

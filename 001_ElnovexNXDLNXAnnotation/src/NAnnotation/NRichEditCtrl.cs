@@ -164,11 +164,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             Run run = null;
             // When the caret sits directly in the FlowDocument, the first inline of the first
-            // block is used, which assumes that block is a Paragraph whose first inline is a Run.
+            // block is used when that block is a Paragraph whose first inline is a Run.
             if (this.CaretPosition.Parent.GetType().Name == "Run")
                 run = (Run)this.CaretPosition.Parent;
             else if (this.CaretPosition.Parent.GetType().Name == "FlowDocument")
-                run = ((this.CaretPosition.Parent as FlowDocument).Blocks.ElementAt(0) as Paragraph).Inlines.ElementAt(0) as Run;
+            {
+                Paragraph firstParagraph = (this.CaretPosition.Parent as FlowDocument).Blocks.FirstBlock as Paragraph;
+                if (firstParagraph != null)
+                    run = firstParagraph.Inlines.FirstInline as Run;
+            }
             if (run != null)
             {
                 fontFamily = run.FontFamily;
@@ -422,6 +426,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 for (int i = 0; i < this.Document.Blocks.Count; i++)
                 {
                     var block = this.Document.Blocks.ElementAt(i);
+                    if (!(block is Paragraph))
+                        continue;
                     for (int j = 0; j < (block as Paragraph).Inlines.Count; j++)
                     {
                         var inline = (block as Paragraph).Inlines.ElementAt(j);
@@ -453,6 +459,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             for (int i = 0; i < this.Document.Blocks.Count; i++)
             {
                 var block = this.Document.Blocks.ElementAt(i);
+                if (!(block is Paragraph))
+                    continue;
                 for (int j = 0; j < (block as Paragraph).Inlines.Count; j++)
                 {
                     var inline = (block as Paragraph).Inlines.ElementAt(j);
@@ -480,6 +488,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             for (int i = 0; i < this.Document.Blocks.Count; i++)
             {
                 var block = this.Document.Blocks.ElementAt(i);
+                if (!(block is Paragraph))
+                    continue;
                 for (int j = 0; j < (block as Paragraph).Inlines.Count; j++)
                 {
                     var inline = (block as Paragraph).Inlines.ElementAt(j);

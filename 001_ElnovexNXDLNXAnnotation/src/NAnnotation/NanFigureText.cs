@@ -498,10 +498,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         Block block1 = RtbTextBox.Document.Blocks.ElementAt(i);
                         Block block2 = ret.RtbTextBox.Document.Blocks.ElementAt(i);
 
-                        if (block1 != null && block2 != null)
+                        // Only paragraph pairs carry run tags; other block types are skipped.
+                        if (block1 is Paragraph && block2 is Paragraph)
                         {
-                            // Each block is assumed to be a Paragraph; any other block type would
-                            // cause a null dereference here.
                             if ((block1 as Paragraph).Inlines.Count == (block2 as Paragraph).Inlines.Count)
                             {
                                 for (int j = 0; j < (block1 as Paragraph).Inlines.Count; j++)
@@ -2575,6 +2574,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 for (int i = 0; i < RtbTextBox.Document.Blocks.Count; i++)
                 {
                     Block block = RtbTextBox.Document.Blocks.ElementAt(i);
+                    if (!(block is Paragraph))
+                        continue;
                     for (int j = 0; j < (block as Paragraph).Inlines.Count; j++)
                     {
                         Inline inline = (block as Paragraph).Inlines.ElementAt(j);
@@ -2784,6 +2785,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     for (int i = 0; i < RtbTextBox.Document.Blocks.Count; i++)
                     {
                         Block block = RtbTextBox.Document.Blocks.ElementAt(i);
+                        if (!(block is Paragraph))
+                            continue;
                         for (int j = 0; j < (block as Paragraph).Inlines.Count; j++)
                         {
                             if (nIndex < countStringArr.Length)
