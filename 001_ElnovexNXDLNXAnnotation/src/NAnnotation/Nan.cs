@@ -4,6 +4,7 @@ using System.Windows.Media;
 using System.Windows;
 using System.IO;
 using System.Security.Principal;
+using System.Globalization;
 namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 {
     public class Nan
@@ -617,9 +618,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             try
             {
-                x = Convert.ToDouble(strToken[0]);
-                y = Convert.ToDouble(strToken[1]);
-                z = Convert.ToDouble(strToken[2]);
+                x = Convert.ToDouble(strToken[0], CultureInfo.InvariantCulture);
+                y = Convert.ToDouble(strToken[1], CultureInfo.InvariantCulture);
+                z = Convert.ToDouble(strToken[2], CultureInfo.InvariantCulture);
                 return true;
             }
             catch (Exception)
@@ -644,10 +645,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             try
             {
-                x = Convert.ToDouble(strToken[0]);
-                y = Convert.ToDouble(strToken[1]);
-                z = Convert.ToDouble(strToken[2]);
-                z2 = Convert.ToDouble(strToken[3]);
+                x = Convert.ToDouble(strToken[0], CultureInfo.InvariantCulture);
+                y = Convert.ToDouble(strToken[1], CultureInfo.InvariantCulture);
+                z = Convert.ToDouble(strToken[2], CultureInfo.InvariantCulture);
+                z2 = Convert.ToDouble(strToken[3], CultureInfo.InvariantCulture);
                 return true;
             }
             catch (Exception)
@@ -665,11 +666,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             double y = vt.y;
             double z = vt.z;
             // Twelve fixed decimals keep enough precision for coordinates. The text uses the
-            // current culture's decimal separator, so in a comma-decimal culture it would not
-            // split back cleanly at ',' in GetPosFromString.
-            return x.ToString("F12") + ","
-                    + y.ToString("F12") + ","
-                    + z.ToString("F12");
+            // invariant culture's decimal separator, so it splits back cleanly at ',' in
+            // GetPosFromString.
+            return x.ToString("F12", CultureInfo.InvariantCulture) + ","
+                    + y.ToString("F12", CultureInfo.InvariantCulture) + ","
+                    + z.ToString("F12", CultureInfo.InvariantCulture);
         }
         /** ****************************************
         내용 : 파일 복사

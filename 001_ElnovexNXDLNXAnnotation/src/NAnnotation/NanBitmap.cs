@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
@@ -1163,7 +1164,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement xeLT = doc.CreateElement("LeftTop");
                 if (xeLT != null)
                 {
-                    strBounds = string.Format("{0:f12},{1:f12},{2:f12}", _bound[0].x, _bound[0].y, _bound[0].z);
+                    strBounds = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[0].x, _bound[0].y, _bound[0].z);
 
                     xeLT.InnerText = strBounds;
 
@@ -1173,7 +1174,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement xeRT = doc.CreateElement("RightTop");
                 if (xeRT != null)
                 {
-                    strBounds = string.Format("{0:f12},{1:f12},{2:f12}", _bound[1].x, _bound[1].y, _bound[1].z);
+                    strBounds = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[1].x, _bound[1].y, _bound[1].z);
 
                     xeRT.InnerText = strBounds;
 
@@ -1183,7 +1184,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement xeRB = doc.CreateElement("RightBottom");
                 if (xeRB != null)
                 {
-                    strBounds = string.Format("{0:f12},{1:f12},{2:f12}", _bound[2].x, _bound[2].y, _bound[2].z);
+                    strBounds = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[2].x, _bound[2].y, _bound[2].z);
 
                     xeRB.InnerText = strBounds;
 
@@ -1193,7 +1194,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement xeLB = doc.CreateElement("LeftBottom");
                 if (xeLB != null)
                 {
-                    strBounds = string.Format("{0:f12},{1:f12},{2:f12}", _bound[3].x, _bound[3].y, _bound[3].z);
+                    strBounds = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[3].x, _bound[3].y, _bound[3].z);
 
                     xeLB.InnerText = strBounds;
 
@@ -1242,7 +1243,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             {
                 // The order is minx, maxx, miny, maxy. LoadObjFromXMLElem reads in the same order,
                 // so both places must change together.
-                strBounds = string.Format("{0:f12},{1:f12},{2:f12},{3:f12}", _indexMapMinx, _indexMapMaxx, _indexMapMiny, _indexMapMaxy);
+                strBounds = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12},{3:f12}", _indexMapMinx, _indexMapMaxx, _indexMapMiny, _indexMapMaxy);
 
                 xeIndexMapBound.InnerText = strBounds;
 
@@ -1261,7 +1262,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             XmlElement xeCenterIndexMap = doc.CreateElement("IndexMapCenter");
             if (xeCenterIndexMap != null)
             {
-                strBounds = string.Format("{0:f12},{1:f12},{2:f12}", _indexMapCenter.x, _indexMapCenter.y, _indexMapCenter.z);
+                strBounds = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _indexMapCenter.x, _indexMapCenter.y, _indexMapCenter.z);
 
                 xeCenterIndexMap.InnerText = strBounds;
 
@@ -1272,7 +1273,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             XmlElement xePointIndexMap = doc.CreateElement("IndexMapPosition");
             if (xePointIndexMap != null)
             {
-                strBounds = string.Format("{0:f12},{1:f12},{2:f12}", IndexMapPos.x, IndexMapPos.y, IndexMapPos.z);
+                strBounds = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", IndexMapPos.x, IndexMapPos.y, IndexMapPos.z);
 
                 xePointIndexMap.InnerText = strBounds;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -2569,7 +2570,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             {
                 // The stored text is the base font count followed by each tagged run's count,
                 // separated by commas, in document order.
-                tempString = string.Format("{0}", RtbTextBox._fontCount);
+                tempString = string.Format(CultureInfo.InvariantCulture, "{0}", RtbTextBox._fontCount);
 
                 for (int i = 0; i < RtbTextBox.Document.Blocks.Count; i++)
                 {
@@ -2581,7 +2582,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         Inline inline = (block as Paragraph).Inlines.ElementAt(j);
                         if (inline.Tag != null)
                         {
-                            tempString = string.Format("{0}, {1}", tempString, (double)inline.Tag);
+                            tempString = string.Format(CultureInfo.InvariantCulture, "{0}, {1}", tempString, (double)inline.Tag);
                         }
                     }
                 }
@@ -2779,7 +2780,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 {
                     // The first value is the base count. Later values are assigned to runs in
                     // order, so this depends on the loaded document having the same run layout.
-                    RtbTextBox._fontCount = Convert.ToDouble(countStringArr[0]);
+                    RtbTextBox._fontCount = Convert.ToDouble(countStringArr[0], CultureInfo.InvariantCulture);
 
                     int nIndex = 1;
                     for (int i = 0; i < RtbTextBox.Document.Blocks.Count; i++)
@@ -2792,7 +2793,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                             if (nIndex < countStringArr.Length)
                             {
                                 Inline inline = (block as Paragraph).Inlines.ElementAt(j);
-                                inline.Tag = Convert.ToDouble(countStringArr[nIndex]);
+                                inline.Tag = Convert.ToDouble(countStringArr[nIndex], CultureInfo.InvariantCulture);
                                 nIndex++;
                             }
                         }

@@ -692,9 +692,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement _leftTop = doc.CreateElement("LeftTop");
                 if (_leftTop != null)
                 {
-                    // Corners are written with twelve decimals in the current culture in the same
-                    // order as _bound, and read back by GetPosFromString.
-                    strData = $"{this._bound[0].x:f12},{this._bound[0].y:f12},{this._bound[0].z:f12}";
+                    // Corners are written with twelve decimals in the invariant culture in the
+                    // same order as _bound, and read back by GetPosFromString.
+                    strData = FormattableString.Invariant($"{this._bound[0].x:f12},{this._bound[0].y:f12},{this._bound[0].z:f12}");
                     _leftTop.InnerText = strData;
                     _bound.AppendChild(_leftTop);
                 }
@@ -702,7 +702,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement _rightTop = doc.CreateElement("RightTop");
                 if (_rightTop != null)
                 {
-                    strData = $"{this._bound[1].x:f12},{this._bound[1].y:f12},{this._bound[1].z:f12}";
+                    strData = FormattableString.Invariant($"{this._bound[1].x:f12},{this._bound[1].y:f12},{this._bound[1].z:f12}");
                     _rightTop.InnerText = strData;
                     _bound.AppendChild(_rightTop);
                 }
@@ -710,7 +710,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement _rightBottom = doc.CreateElement("RightBottom");
                 if (_rightBottom != null)
                 {
-                    strData = $"{this._bound[2].x:f12},{this._bound[2].y:f12},{this._bound[2].z:f12}";
+                    strData = FormattableString.Invariant($"{this._bound[2].x:f12},{this._bound[2].y:f12},{this._bound[2].z:f12}");
                     _rightBottom.InnerText = strData;
                     _bound.AppendChild(_rightBottom);
                 }
@@ -718,7 +718,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement _leftBottom = doc.CreateElement("LeftBottom");
                 if (_leftBottom != null)
                 {
-                    strData = $"{this._bound[3].x:f12},{this._bound[3].y:f12},{this._bound[3].z:f12}";
+                    strData = FormattableString.Invariant($"{this._bound[3].x:f12},{this._bound[3].y:f12},{this._bound[3].z:f12}");
                     _leftBottom.InnerText = strData;
                     _bound.AppendChild(_leftBottom);
                 }

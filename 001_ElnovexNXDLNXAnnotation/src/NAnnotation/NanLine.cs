@@ -1,6 +1,7 @@
 using Elnovex.NXDL;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -633,7 +634,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             {
                 // Twelve fixed decimals are written per coordinate, separated by commas, and z is
                 // included.
-                val = string.Format("{0:f12}, {1:f12}, {2:f12}", _startVt.x, _startVt.y, _startVt.z);
+                val = string.Format(CultureInfo.InvariantCulture, "{0:f12}, {1:f12}, {2:f12}", _startVt.x, _startVt.y, _startVt.z);
                 node.InnerText = val;
                 elem.AppendChild(node);
             }
@@ -641,7 +642,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             node = doc.CreateElement("EndVertex");
             if (node != null)
             {
-                val = string.Format("{0:f12}, {1:f12}, {2:f12}", _endVt.x, _endVt.y, _endVt.z);
+                val = string.Format(CultureInfo.InvariantCulture, "{0:f12}, {1:f12}, {2:f12}", _endVt.x, _endVt.y, _endVt.z);
                 node.InnerText = val;
                 elem.AppendChild(node);
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Collections.Generic;
 using System.Windows.Media;
@@ -602,7 +603,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             if (position != null)
             {
                 // Twelve decimals keep geographic positions precise through a save and load.
-                strObjectProjection = string.Format("{0:f12},{1:f12},{2:f12}", NPoint.Position.x, NPoint.Position.y, NPoint.Position.z);
+                strObjectProjection = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", NPoint.Position.x, NPoint.Position.y, NPoint.Position.z);
                 position.InnerText = strObjectProjection;
                 anObj.AppendChild(position);
             }

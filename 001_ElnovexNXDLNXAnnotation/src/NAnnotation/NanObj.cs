@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -923,7 +924,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 {
                     // Each corner is saved as "x,y,z" with twelve decimals, under the element name
                     // for its index.
-                    str = string.Format("{0:f12},{1:f12},{2:f12}", _bound[0].x, _bound[0].y, _bound[0].z);
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[0].x, _bound[0].y, _bound[0].z);
                     elemLeftTop.InnerText = str;
                     elemBounds.AppendChild(elemLeftTop);
                 }
@@ -931,7 +932,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement elemRightTop = doc.CreateElement("RightTop");
                 if (elemRightTop != null)
                 {
-                    str = string.Format("{0:f12},{1:f12},{2:f12}", _bound[1].x, _bound[1].y, _bound[1].z);
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[1].x, _bound[1].y, _bound[1].z);
                     elemRightTop.InnerText = str;
                     elemBounds.AppendChild(elemRightTop);
                 }
@@ -939,7 +940,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement elemRightBottom = doc.CreateElement("RightBottom");
                 if (elemRightBottom != null)
                 {
-                    str = string.Format("{0:f12},{1:f12},{2:f12}", _bound[2].x, _bound[2].y, _bound[2].z);
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[2].x, _bound[2].y, _bound[2].z);
                     elemRightBottom.InnerText = str;
                     elemBounds.AppendChild(elemRightBottom);
                 }
@@ -947,7 +948,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement elemLeftBottom = doc.CreateElement("LeftBottom");
                 if (elemLeftBottom != null)
                 {
-                    str = string.Format("{0:f12},{1:f12},{2:f12}", _bound[3].x, _bound[3].y, _bound[3].z);
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[3].x, _bound[3].y, _bound[3].z);
                     elemLeftBottom.InnerText = str;
                     elemBounds.AppendChild(elemLeftBottom);
                 }
@@ -1134,11 +1135,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 {
                     if (i == 0)
                     {
-                        str = string.Format("{0:f2}", UserDashStyle[i]);
+                        str = string.Format(CultureInfo.InvariantCulture, "{0:f2}", UserDashStyle[i]);
                     }
                     else
                     {
-                        str += string.Format(",{0:f2}", UserDashStyle[i]);
+                        str += string.Format(CultureInfo.InvariantCulture, ",{0:f2}", UserDashStyle[i]);
                     }
                 }
             }
@@ -1311,7 +1312,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         System.Windows.Media.DoubleCollection doubleCollection = new System.Windows.Media.DoubleCollection();
                         for (int i = 0; i < dashes.Length; i++)
                         {
-                            doubleCollection.Add(System.Convert.ToDouble(dashes[i]));
+                            doubleCollection.Add(System.Convert.ToDouble(dashes[i], CultureInfo.InvariantCulture));
                         }
                         // Loaded whatever styleLine says, unlike SetLineStyle, which keeps a
                         // pattern only for the User style.

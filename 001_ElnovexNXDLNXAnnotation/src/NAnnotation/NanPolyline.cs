@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml;
@@ -592,7 +593,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         // Twelve decimal places keep coordinates close to full precision through a
                         // save and reload.
                         string strVertex
-                        = string.Format("{0:f12},{1:f12},{2:f12}", vt.x, vt.y, vt.z);
+                        = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", vt.x, vt.y, vt.z);
 
                         itemVertex.InnerText = strVertex;
 

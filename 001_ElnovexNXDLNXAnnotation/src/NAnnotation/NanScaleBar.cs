@@ -1,6 +1,7 @@
 namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 {
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Windows;
@@ -1129,7 +1130,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 if (itemElem != null)
                 {
                     // Twelve decimals keep coordinates nearly lossless on reload.
-                    strVal = string.Format("{0:f12},{1:f12},{2:f12}", this._bound[0].x, this._bound[0].y, this._bound[0].z);
+                    strVal = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", this._bound[0].x, this._bound[0].y, this._bound[0].z);
                     itemElem.InnerText = strVal;
                     pointsElem.AppendChild(itemElem);
                 }
@@ -1137,7 +1138,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement itemElem2 = doc.CreateElement("RightTop");
                 if (itemElem2 != null)
                 {
-                    strVal = string.Format("{0:f12},{1:f12},{2:f12}", this._bound[1].x, this._bound[1].y, this._bound[1].z);
+                    strVal = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", this._bound[1].x, this._bound[1].y, this._bound[1].z);
                     itemElem2.InnerText = strVal;
                     pointsElem.AppendChild(itemElem2);
                 }
@@ -1145,7 +1146,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement itemElem3 = doc.CreateElement("RightBottom");
                 if (itemElem3 != null)
                 {
-                    strVal = string.Format("{0:f12},{1:f12},{2:f12}", this._bound[2].x, this._bound[2].y, this._bound[2].z);
+                    strVal = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", this._bound[2].x, this._bound[2].y, this._bound[2].z);
                     itemElem3.InnerText = strVal;
                     pointsElem.AppendChild(itemElem3);
                 }
@@ -1153,7 +1154,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement itemElem4 = doc.CreateElement("LeftBottom");
                 if (itemElem4 != null)
                 {
-                    strVal = string.Format("{0:f12},{1:f12},{2:f12}", this._bound[3].x, this._bound[3].y, this._bound[3].z);
+                    strVal = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", this._bound[3].x, this._bound[3].y, this._bound[3].z);
                     itemElem4.InnerText = strVal;
                     pointsElem.AppendChild(itemElem4);
                 }

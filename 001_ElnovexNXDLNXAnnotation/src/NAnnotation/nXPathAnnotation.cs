@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -740,10 +741,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                                 if (startelement != null)
                                 {
                                     // Twelve decimal places keep coordinates close to full double
-                                    // precision. The format uses the current culture, so the
-                                    // decimal and list separators must agree with what
+                                    // precision. The format uses the invariant culture, so the
+                                    // decimal and list separators agree with what
                                     // GetPosFromString parses.
-                                    string value = string.Format("{0:f12},{1:f12},{2:f12}", StartV.x, StartV.y, StartV.z);
+                                    string value = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", StartV.x, StartV.y, StartV.z);
                                     startelement.InnerText = value;
                                     figureElement.AppendChild(startelement);
                                 }
@@ -768,7 +769,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                                             startelement = doc.CreateElement("Vertex");
                                             if (startelement != null)
                                             {
-                                                string value = string.Format("{0:f12},{1:f12},{2:f12}", StartV.x, StartV.y, StartV.z);
+                                                string value = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", StartV.x, StartV.y, StartV.z);
                                                 startelement.InnerText = value;
                                                 jsegmentElement.AppendChild(startelement);
                                             }
