@@ -428,8 +428,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 }
             }
 
-            // ZipFile.CreateFromDirectory fails when strFilePath already exists, and the exception
-            // message is returned in strError.
+            // An existing file at strFilePath is replaced, and any exception message is returned
+            // in strError.
             bool bRet = this.CompressToNVMZ(strResDataFolderPath, strFilePath, ref strError);
             if (bRet)
             {
@@ -441,8 +441,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         public bool Load(string strFilePath, ref string strError)
         {
+            string strPathOfXMLFile = strFilePath;
+            string strPathOfEnhanceXMLFile = strFilePath;
+            if (!DecompressNVMZ(strFilePath, ref strPathOfXMLFile, ref strPathOfEnhanceXMLFile, ref strError))
+            {
+                return false;
+            }
+
             // Each Load extracts into a new folder, so the folder from the previous load is
-            // removed first.
+            // removed once the new package has been extracted.
             if (!string.IsNullOrEmpty(_xmlFilePath))
             {
                 string strPathFolder = Path.GetDirectoryName(_xmlFilePath);
@@ -451,13 +458,6 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 {
                     Nan.RemoveTemporaryFolder(strPathFolder);
                 }
-            }
-
-            string strPathOfXMLFile = strFilePath;
-            string strPathOfEnhanceXMLFile = strFilePath;
-            if (!DecompressNVMZ(strFilePath, ref strPathOfXMLFile, ref strPathOfEnhanceXMLFile, ref strError))
-            {
-                return false;
             }
 
             if (!string.IsNullOrEmpty(strPathOfEnhanceXMLFile))
@@ -586,6 +586,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         {
             try
             {
+                if (File.Exists(strZipFile))
+                {
+                    File.Delete(strZipFile);
+                }
                 ZipFile.CreateFromDirectory(strDataFolder, strZipFile);
             }
             catch (Exception ex)
