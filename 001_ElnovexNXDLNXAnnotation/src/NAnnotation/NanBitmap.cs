@@ -1337,8 +1337,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     Nan.GetPosFromString(strElemInfo, ref _bound[3].x, ref _bound[3].y, ref _bound[3].z);
                 }
             }
-            // The size is computed from the loaded corners. The range is not recomputed here, so
-            // MinX..MaxY keep their earlier values until something calls CalcRange.
+            // The range and size are computed from the loaded corners.
+            CalcRange();
             CalcSize();
 
             // Bitmap Image Path
