@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using System.Windows;
 using System.Windows.Media;
@@ -786,8 +787,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     if (child != null)
                     {
                         // Twelve decimal places keep coordinates nearly lossless through save and
-                        // load; the current culture's decimal separator is used.
-                        string vt = string.Format("{0:f12},{1:f12},{2:f12}", tp.x, tp.y, tp.z);
+                        // load; the invariant culture's decimal separator is used.
+                        string vt = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", tp.x, tp.y, tp.z);
                         child.InnerText = vt;
                         elem.AppendChild(child);
                     }
