@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 using System.Linq;
+using System.Globalization;
 
 namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 {
@@ -125,7 +126,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     {
                         // Twelve decimals are written per coordinate so that reloaded vertices
                         // stay close to the saved ones.
-                        string szText = string.Format("{0:f12},{1:f12},{2:f12}", point.x, point.y, point.z);
+                        string szText = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", point.x, point.y, point.z);
                         vertexElem.InnerText = szText;
                         verticesElem.AppendChild(vertexElem);
                     }
@@ -440,6 +441,12 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     hit.Index = (int)hit.Flag;
                     return this;
                 }
+            }
+
+            //  判断边
+            if (hit.Flag != eHitFlag.eHitFlag_None)
+            {
+                return this;
             }
 
             //  判断区域  在多边形内部
