@@ -5,6 +5,7 @@ using System.Xml;
 using System.Windows.Shapes;
 using System.Windows.Media;
 using System.Windows;
+using System.Globalization;
 
 namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 {
@@ -602,9 +603,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement bound = doc.CreateElement("LeftTop");
                 if (bound != null)
                 {
-                    // The "f12" format keeps twelve decimals. It follows the current culture, so
-                    // the decimal separator can vary, and the reading code has to match it.
-                    str = string.Format("{0:f12},{1:f12},{2:f12}", _bound[0].x, _bound[0].y, _bound[0].z);
+                    // The "f12" format keeps twelve decimals. It uses the invariant culture, so
+                    // the decimal separator is always a dot, and the reading code has to match it.
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[0].x, _bound[0].y, _bound[0].z);
                     bound.InnerText = str;
                     boundList.AppendChild(bound);
                 }
@@ -613,7 +614,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
                 if (bound != null)
                 {
-                    str = string.Format("{0:f12},{1:f12},{2:f12}", _bound[1].x, _bound[1].y, _bound[1].z);
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[1].x, _bound[1].y, _bound[1].z);
                     bound.InnerText = str;
                     boundList.AppendChild(bound);
                 }
@@ -621,7 +622,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 bound = doc.CreateElement("RightBottom");
                 if (bound != null)
                 {
-                    str = string.Format("{0:f12},{1:f12},{2:f12}", _bound[2].x, _bound[2].y, _bound[2].z);
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[2].x, _bound[2].y, _bound[2].z);
                     bound.InnerText = str;
                     boundList.AppendChild(bound);
                 }
@@ -629,7 +630,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 bound = doc.CreateElement("LeftBottom");
                 if (bound != null)
                 {
-                    str = string.Format("{0:f12},{1:f12},{2:f12}", _bound[3].x, _bound[3].y, _bound[3].z);
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[3].x, _bound[3].y, _bound[3].z);
                     bound.InnerText = str;
                     boundList.AppendChild(bound);
                 }
