@@ -488,6 +488,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // load tag
             Stream stream = Save();
+            if (stream != null)
+                stream.Position = 0;
             if (ret.Load(stream))
             {
                 // Tags are copied only when the paragraph counts, and then the run counts, match
