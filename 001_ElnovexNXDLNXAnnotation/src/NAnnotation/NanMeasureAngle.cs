@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -932,7 +933,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     {
                         // Each vertex is written as "x,y,z" with 12 decimals, in start, vertex,
                         // end order; the load routine reads them back in that order.
-                        str = string.Format("{0:f12},{1:f12},{2:f12}", vertices[i].x, vertices[i].y, vertices[i].z);
+                        str = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", vertices[i].x, vertices[i].y, vertices[i].z);
                         item.InnerText = str;
                         itemArray.AppendChild(item);
                     }
