@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Xml;
 using System.Windows.Media;
 using System.Windows;
@@ -923,7 +924,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     {
                         // Vertices are saved with twelve decimals, enough to keep geographic
                         // degrees near full precision.
-                        val = string.Format("{0:f12},{1:f12},{2:f12}", v.x, v.y, v.z);
+                        val = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", v.x, v.y, v.z);
                         vertex_elem.InnerText = val;
                         vertices_elem.AppendChild(vertex_elem);
                     }
