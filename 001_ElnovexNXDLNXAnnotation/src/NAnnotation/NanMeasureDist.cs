@@ -1,6 +1,7 @@
 using Elnovex.NXDL.NCC;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -517,7 +518,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     {
                         // Each coordinate is written with twelve decimals as "x,y,z". This is the
                         // same form that Nan.GetPosFromString reads back on load.
-                        strLog = string.Format("{0:f12},{1:f12},{2:f12}", vt.x, vt.y, vt.z);
+                        strLog = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", vt.x, vt.y, vt.z);
                         elemVt.InnerText = strLog;
                         elemVertices.AppendChild(elemVt);
                     }
