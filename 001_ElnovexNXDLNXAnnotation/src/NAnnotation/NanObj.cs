@@ -1370,7 +1370,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             string szType = elem.GetAttribute("Hide");
             _hide = System.Convert.ToBoolean(szType);
             szType = elem.GetAttribute("ID");
-            _id = System.Convert.ToInt32(szType);
+            _id = System.Convert.ToInt64(szType);
         }
         #endregion
 
