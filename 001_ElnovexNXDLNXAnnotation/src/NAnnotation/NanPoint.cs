@@ -386,7 +386,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             {
                 // Twelve decimal places keep geographic coordinates in degrees precise to well
                 // below a millimetre.
-                string str = $"{Position.x:f12},{Position.y:f12},{Position.z:f12}";
+                string str = FormattableString.Invariant($"{Position.x:f12},{Position.y:f12},{Position.z:f12}");
                 sub.InnerText = str;
                 r.AppendChild(sub);
             }
