@@ -570,7 +570,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     XmlElement? vertex = doc.CreateElement("Vertex");
                     if (vertex != null)
                     {
-                        string str = $"{item.x:f12},{item.y:f12},{item.z:f12}";
+                        string str = FormattableString.Invariant($"{item.x:f12},{item.y:f12},{item.z:f12}");
                         vertex.InnerText = str;
                         sub.AppendChild(vertex);
                     }
