@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -634,8 +635,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 if (leftTopElem != null)
                 {
                     // Twelve fixed decimals, comma-separated; the reader must expect this layout,
-                    // and the number format follows the current culture.
-                    strTmp = String.Format("{0:f12},{1:f12},{2:f12}", _bound[0].x, _bound[0].y, _bound[0].z);
+                    // and the number format is culture-invariant.
+                    strTmp = String.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[0].x, _bound[0].y, _bound[0].z);
                     leftTopElem.InnerText = strTmp;
                     boundsElem.AppendChild(leftTopElem);
                 }
@@ -643,7 +644,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement rightTopElem = doc.CreateElement("RightTop");
                 if (rightTopElem != null)
                 {
-                    strTmp = String.Format("{0:f12},{1:f12},{2:f12}", _bound[1].x, _bound[1].y, _bound[1].z);
+                    strTmp = String.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[1].x, _bound[1].y, _bound[1].z);
                     rightTopElem.InnerText = strTmp;
                     boundsElem.AppendChild(rightTopElem);
                 }
@@ -651,7 +652,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement rightBottomElem = doc.CreateElement("RightBottom");
                 if (rightBottomElem != null)
                 {
-                    strTmp = String.Format("{0:f12},{1:f12},{2:f12}", _bound[2].x, _bound[2].y, _bound[2].z);
+                    strTmp = String.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[2].x, _bound[2].y, _bound[2].z);
                     rightBottomElem.InnerText = strTmp;
                     boundsElem.AppendChild(rightBottomElem);
                 }
@@ -659,7 +660,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XmlElement leftBottomElem = doc.CreateElement("LeftBottom");
                 if (leftBottomElem != null)
                 {
-                    strTmp = String.Format("{0:f12},{1:f12},{2:f12}", _bound[3].x, _bound[3].y, _bound[3].z);
+                    strTmp = String.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", _bound[3].x, _bound[3].y, _bound[3].z);
                     leftBottomElem.InnerText = strTmp;
                     boundsElem.AppendChild(leftBottomElem);
                 }
