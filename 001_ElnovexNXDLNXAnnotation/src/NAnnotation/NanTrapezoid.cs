@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Xml;
@@ -99,9 +100,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     XmlElement childElem = doc.CreateElement("Vertex");
                     if (childElem != null)
                     {
-                        // Twelve fixed decimals per coordinate, in the current culture's number
+                        // Twelve fixed decimals per coordinate, in the invariant culture's number
                         // format.
-                        strVertex = string.Format("{0:f12},{1:f12},{2:f12}", vt.x, vt.y, vt.z);
+                        strVertex = string.Format(CultureInfo.InvariantCulture, "{0:f12},{1:f12},{2:f12}", vt.x, vt.y, vt.z);
                         childElem.InnerText = strVertex;
                         verticesElem.AppendChild(childElem);
                     }
