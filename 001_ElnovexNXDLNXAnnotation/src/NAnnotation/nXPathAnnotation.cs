@@ -232,9 +232,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         {
             NanPath nanpath = (NanPath)base.Clone();
 
-            // Clone throws if GeometryInfo is null, because Clone is called on it without a null
-            // check.
-            nanpath.GeometryInfo = (BaseGeometryInfo)this.GeometryInfo.Clone();
+            // A null GeometryInfo is copied as null.
+            nanpath.GeometryInfo = this.GeometryInfo == null ? null : (BaseGeometryInfo)this.GeometryInfo.Clone();
 
             return nanpath;
         }
