@@ -184,7 +184,7 @@ namespace Elnovex.NXDL.NXAnnotation
             {                
                 var vecObj = (NanCompass)obj;
                 // A compass needs its parts, and all three paths are added before drawing.
-                // DrawChild still runs when Parts is null.
+                // DrawChild still runs when Parts is null, and then draws nothing.
                 if (vecObj.Parts != null)
                 {
                     nRetNull = CanvasBack.Children.Add(vecObj.PolylineShapeObj);
@@ -1136,7 +1136,7 @@ namespace Elnovex.NXDL.NXAnnotation
         }
         private void DrawCompass(NanCompass vecObj)
         {
-            if (vecObj == null)
+            if (vecObj == null || vecObj.Parts == null)
             {
                 return;
             }
