@@ -305,7 +305,7 @@ namespace Elnovex.NXDL.NXAnnotation
                         _endGp.y = _currentGp.y;
 
                         // Moving 중인지 확인하여 Moving 및 점 조정 중인 경우 연산 처리
-                        if (_startGp.x != _endGp.x && _startGp.y != _endGp.y && _startGp.x != 0 && _startGp.x != 0)
+                        if ((_startGp.x != _endGp.x || _startGp.y != _endGp.y) && (_startGp.x != 0 || _startGp.y != 0))
                         {
                             if (SelectedObjs.Count == 1)
                             {
@@ -612,6 +612,8 @@ namespace Elnovex.NXDL.NXAnnotation
                         if (((NanPolyline)CreateNewItem).Vertices.Count < 2)
                         {
                             CanvasDrawing.DeleteChild(CreateNewItem);
+                            _canvasMode = eCanvasMode.Select;
+                            SendEventCreatedEndNewObj(null);
                             CreateNewItem = null;
                             SendEventViewModeChanged(eCanvasMode.Polyline, eCanvasMode.Select);
                             return;
@@ -656,10 +658,13 @@ namespace Elnovex.NXDL.NXAnnotation
                     // Only the last vertex tracks the pointer. The on-screen point is updated with
                     // it.
                     int idx = ((Polyline)((NanPolyline)CreateNewItem).ShapeObj).Points.Count;
-                    ((NanPolyline)CreateNewItem).SetVertex(idx - 1, _currentGp);
+                    if (idx > 0)
+                    {
+                        ((NanPolyline)CreateNewItem).SetVertex(idx - 1, _currentGp);
 
-                    Point p = CanvasArgs.WorldToScreen(_currentGp);
-                    CanvasDrawing.SetChildPoint(CreateNewItem, idx - 1, p);
+                        Point p = CanvasArgs.WorldToScreen(_currentGp);
+                        CanvasDrawing.SetChildPoint(CreateNewItem, idx - 1, p);
+                    }
                 }
             }
 
@@ -738,6 +743,8 @@ namespace Elnovex.NXDL.NXAnnotation
                         if (((NanPolygon)CreateNewItem).Vertices.Count < 3)
                         {
                             CanvasDrawing.DeleteChild(CreateNewItem);
+                            _canvasMode = eCanvasMode.Select;
+                            SendEventCreatedEndNewObj(null);
                             CreateNewItem = null;
                             SendEventViewModeChanged(eCanvasMode.Polygon, eCanvasMode.Select);
                             return;
@@ -854,6 +861,8 @@ namespace Elnovex.NXDL.NXAnnotation
                         if (((NanMeasureDist)CreateNewItem).NPolyline.Vertices.Count < 2)
                         {
                             CanvasDrawing.DeleteChild(CreateNewItem);
+                            _canvasMode = eCanvasMode.Select;
+                            SendEventCreatedEndNewObj(null);
                             CreateNewItem = null;
                             SendEventViewModeChanged(eCanvasMode.MeasureDist, eCanvasMode.Select);
                             return;
@@ -894,14 +903,17 @@ namespace Elnovex.NXDL.NXAnnotation
                     }
 
                     int count = ((Polyline)((NanMeasureDist)CreateNewItem).NPolyline.ShapeObj).Points.Count;
-                    ((NanMeasureDist)CreateNewItem).SetVertex(count - 1, _currentGp);
+                    if (count > 0)
+                    {
+                        ((NanMeasureDist)CreateNewItem).SetVertex(count - 1, _currentGp);
 
-                    Point p = CanvasArgs.WorldToScreen(_currentGp);
-                    CanvasDrawing.SetChildPoint(CreateNewItem, count - 1, p);
+                        Point p = CanvasArgs.WorldToScreen(_currentGp);
+                        CanvasDrawing.SetChildPoint(CreateNewItem, count - 1, p);
 
-                    // The text label is redrawn after each move so the displayed measurement
-                    // follows the pointer.
-                    CanvasDrawing.DrawChild((NanObj)((NanMeasureDist)CreateNewItem).NText);
+                        // The text label is redrawn after each move so the displayed measurement
+                        // follows the pointer.
+                        CanvasDrawing.DrawChild((NanObj)((NanMeasureDist)CreateNewItem).NText);
+                    }
                 }
             }
             
