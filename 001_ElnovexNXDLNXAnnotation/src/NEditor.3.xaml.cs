@@ -482,6 +482,8 @@ namespace Elnovex.NXDL.NXAnnotation
                             if (((NanBspline) CreateNewItem).GetPoleSize() < 2)
                             {
                                 CanvasDrawing.DeleteChild(CreateNewItem);
+                                _canvasMode = eCanvasMode.Select;
+                                SendEventCreatedEndNewObj(null);
                                 CreateNewItem = null;
 
                                 SendEventViewModeChanged(eCanvasMode.Bspline, eCanvasMode.Select);
@@ -607,6 +609,8 @@ namespace Elnovex.NXDL.NXAnnotation
                             if (((NanMeasureArea) CreateNewItem).NPolygon.Vertices.Count < 3)
                             {
                                 CanvasDrawing.DeleteChild(CreateNewItem);
+                                _canvasMode = eCanvasMode.Select;
+                                SendEventCreatedEndNewObj(null);
                                 CreateNewItem = null;
 
                                 SendEventViewModeChanged(eCanvasMode.MeasureArea, eCanvasMode.Select);
