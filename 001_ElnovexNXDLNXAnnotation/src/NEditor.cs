@@ -733,6 +733,17 @@ namespace Elnovex.NXDL.NXAnnotation
                     double maxX = startVex.x > endVex.x ? startVex.x : endVex.x;
                     double maxY = startVex.y > endVex.y ? startVex.y : endVex.y;
 
+                    if (Math.Abs(maxX - minX) < line.ShapeObj.StrokeThickness)
+                    {
+                        minX -= line.ShapeObj.StrokeThickness;
+                        maxX += line.ShapeObj.StrokeThickness;
+                    }
+                    if (Math.Abs(maxY - minY) < line.ShapeObj.StrokeThickness)
+                    {
+                        minY -= line.ShapeObj.StrokeThickness;
+                        maxY += line.ShapeObj.StrokeThickness;
+                    }
+
                     leftPt = WorldToScreen(new XVertex3d(minX, maxY, 0));
                     rightPt = WorldToScreen(new XVertex3d(maxX, minY, 0));
                     width = Math.Abs(rightPt.X - leftPt.X);
