@@ -517,10 +517,10 @@ namespace Elnovex.NXDL.NXAnnotation
 
         private void ZoomFitArea()
         {
-            // All four bounds start at 0. If an input file has no ImgFile, the fit falls back to a
-            // zero-size range at the origin.
+            // All four bounds start at 0. If an input file has no ImgFile, the fit falls back to the
+            // edit layer extent or the canvas size.
             double xmin, xmax, ymin, ymax = xmin = xmax = ymin = 0.0;
-            if (this.CanvasInputFile != null)
+            if (this.CanvasInputFile != null && this.CanvasInputFile.ImgFile != null)
             {
                 if (this.CanvasInputFile.ImgFile != null)
                 {
