@@ -1,6 +1,7 @@
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -286,8 +287,8 @@ namespace Elnovex.NXDL.NXAnnotation
                                 // may be separated by commas, whitespace or both.
                                 var m = System.Text.RegularExpressions.Regex.Match(line, @"^\s*(-{0,1}\d+\.\d+)[,\s]+(-{0,1}\d+\.\d+)");
                                 if (!m.Success || m.Groups.Count != 3) continue;
-                                double x = Convert.ToDouble(m.Groups[1].Captures[0].Value);
-                                double y = Convert.ToDouble(m.Groups[2].Captures[0].Value);
+                                double x = Convert.ToDouble(m.Groups[1].Captures[0].Value, CultureInfo.InvariantCulture);
+                                double y = Convert.ToDouble(m.Groups[2].Captures[0].Value, CultureInfo.InvariantCulture);
                                 // Points outside the longitude range -180..180 or the latitude
                                 // range -90..90 are ignored rather than treated as an error.
                                 if (x < -180.0 || x > 180.0 || y < -90.0 || y > 90.0) continue;

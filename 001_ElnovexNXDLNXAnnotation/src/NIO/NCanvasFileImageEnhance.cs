@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Xml.Serialization;
 using Elnovex.NXDL.NRS;
 
@@ -117,17 +118,17 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 
             index = 0;
             value = CutMin.Split(',');
-            // double.Parse uses the current culture, so a comma decimal separator clashes with the
-            // comma list separator.
-            cutMin[index] = double.Parse(value[index++]);
-            cutMin[index] = double.Parse(value[index++]);
-            cutMin[index] = double.Parse(value[index++]);
+            // double.Parse uses the invariant culture, so the decimal separator is always a dot and
+            // never clashes with the comma list separator.
+            cutMin[index] = double.Parse(value[index++], CultureInfo.InvariantCulture);
+            cutMin[index] = double.Parse(value[index++], CultureInfo.InvariantCulture);
+            cutMin[index] = double.Parse(value[index++], CultureInfo.InvariantCulture);
 
             index = 0;
             value = CutMax.Split(',');
-            cutMax[index] = double.Parse(value[index++]);
-            cutMax[index] = double.Parse(value[index++]);
-            cutMax[index] = double.Parse(value[index++]);
+            cutMax[index] = double.Parse(value[index++], CultureInfo.InvariantCulture);
+            cutMax[index] = double.Parse(value[index++], CultureInfo.InvariantCulture);
+            cutMax[index] = double.Parse(value[index++], CultureInfo.InvariantCulture);
 
             index = 0;
             value = IntensityMin.Split(',');
