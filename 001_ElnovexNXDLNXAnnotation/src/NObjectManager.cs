@@ -1459,7 +1459,7 @@ namespace Elnovex.NXDL.NXAnnotation
             {
                 commandSet = new NCommandSet();
                 commandSet.Command = (int)eCommandType.DELETE;
-                commandSet.NumOfObject = selectedObj.Count;
+                commandSet.NumOfObject = 0;
 
                 for (int i = 0; i < selectedObj.Count; i++)
                 {
@@ -1479,6 +1479,7 @@ namespace Elnovex.NXDL.NXAnnotation
                     commandSet.ArIndex.Insert(0, index);
                     commandSet.ArObj.Insert(0, CloneObject(obj));
                     commandSet.ArLayer.Insert(0, pLayer);
+                    commandSet.NumOfObject++;
 
                     // The canvas child is removed before the layer entry, while index still refers
                     // to this object.
@@ -2604,9 +2605,9 @@ namespace Elnovex.NXDL.NXAnnotation
 
                 commandSet = new NCommandSet();
                 commandSet.Command = (int)eCommandType.GROUP;
-                // NumOfObject starts at the full selection count, then is raised by one for the
+                // NumOfObject starts at the member count, then is raised by one for the
                 // group entry.
-                commandSet.NumOfObject = selectedObj.Count;
+                commandSet.NumOfObject = nCnt;
 
                 NanGroup pGroupObj = new NanGroup();
                 nCnt = 0;
