@@ -191,7 +191,13 @@ namespace Elnovex.NXDL
 
 		public uint GetThreadID()
 		{
-			int managedThreadId = this.m_ProcessThread.ManagedThreadId;
+			Thread mProcessThread = this.m_ProcessThread;
+			if (mProcessThread == null)
+			{
+				GC.KeepAlive(this);
+				return 0;
+			}
+			int managedThreadId = mProcessThread.ManagedThreadId;
 			uint num = (uint)managedThreadId;
 			GC.KeepAlive(this);
 			return num;
