@@ -45,7 +45,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Copies src into dst: the managed code copies parameters with this.
     /// </summary>
-    internal static void CompareSarParameters(XSarParameters* dst, XSarParameters* src)
+    internal static void CopySarParameters(XSarParameters* dst, XSarParameters* src)
     {
         if (dst != null && src != null)
         {

@@ -93,7 +93,7 @@ namespace Elnovex.NXDL.NRS
 		internal unsafe Elnovex.XDL.RS.XSarParameters* m_pSarParameters;
 
 		/// <summary>
-		/// Builds a fresh native object. If the pointer passed in is not zero, CompareSarParameters
+		/// Builds a fresh native object. If the pointer passed in is not zero, CopySarParameters
 		/// is then called with the new object and the pointed-to one. A zero pointer leaves the
 		/// defaults in place.
 		/// </summary>
@@ -117,7 +117,7 @@ namespace Elnovex.NXDL.NRS
 			m_pSarParameters = native;
 			if (sarParameters.ToPointer() != null)
 			{
-				Module1.CompareSarParameters(m_pSarParameters, (Elnovex.XDL.RS.XSarParameters*)sarParameters.ToPointer());
+				Module1.CopySarParameters(m_pSarParameters, (Elnovex.XDL.RS.XSarParameters*)sarParameters.ToPointer());
 			}
 			GC.KeepAlive(this);
 		}

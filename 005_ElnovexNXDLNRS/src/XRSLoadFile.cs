@@ -287,7 +287,7 @@ namespace Elnovex.NXDL.NRS
                                 Module1.delete((void*) parameters2, 0xae8);
                             }
                         }
-                        Module1.CompareSarParameters(parameters, value.m_pSarParameters);
+                        Module1.CopySarParameters(parameters, value.m_pSarParameters);
                         Module1.BindFileSarParameters(this.m_pXRSFile, parameters);
                         GC.KeepAlive(this);
                     }
