@@ -221,10 +221,11 @@ namespace Elnovex.NXDL.NXImage
                     continue;
 
                 // Every control lower on screen (larger Top) must stay at a lower index. upperCnt
-                // ends one past the last such control, so the moved control lands just above it.
+                // ends one past the last such control, counted after the moved control is taken
+                // out of the list, so the moved control lands just above it.
                 if (control.Top < this.Controls[k].Top)
                 {
-                    upperCnt = k + 1;
+                    upperCnt = (k > this.Controls.GetChildIndex(control)) ? k : k + 1;
                 }
             }
 
@@ -1747,6 +1748,11 @@ namespace Elnovex.NXDL.NXImage
             }
             else
             {
+                if (view.m_pImageView == null)
+                {
+                    GC.KeepAlive(this);
+                    return false;
+                }
                 m_pImageView->LinkCameraFrom((Elnovex.XDL.GR.XCameraStateEarth*)view.m_pImageView->GetCameraState());
             }
 
@@ -1826,8 +1832,10 @@ namespace Elnovex.NXDL.NXImage
 
         unsafe public eCompStretchType GetBackgroundMapStretchType()
         {
-            // Call this only while the native view exists, because the getter reads m_pImageView
-            // directly. GetBackgroundMapStretchCoverage is the same.
+            // Without a native view the enum default is returned. GetBackgroundMapStretchCoverage
+            // is the same.
+            if (m_pImageView == null) return default(eCompStretchType);
+
             eCompStretchType eType = (eCompStretchType)m_pImageView->GetBackgroundMapStretchType();
             GC.KeepAlive(this);
             return eType;
@@ -1843,6 +1851,8 @@ namespace Elnovex.NXDL.NXImage
 
         unsafe public eCompStretchCoverage GetBackgroundMapStretchCoverage()
         {
+            if (m_pImageView == null) return default(eCompStretchCoverage);
+
             eCompStretchCoverage eCoverage = (eCompStretchCoverage)m_pImageView->GetBackgroundMapStretchCoverage();
             GC.KeepAlive(this);
             return eCoverage;
