@@ -32,9 +32,9 @@ public class NXMilmapToolBox
 				GC.KeepAlive(this);
 				return 1;
 			}
-			// Unlike ToolboxMode, this does not test GetToolbox() for null before dereferencing
+			// Like ToolboxMode, this tests GetToolbox() for null before dereferencing
 			// it.
-			double result = p->GetToolbox()->LineThick();
+			double result = p->GetToolbox() == null ? 1 : p->GetToolbox()->LineThick();
 			GC.KeepAlive(this);
 			return result;
 		}
@@ -50,7 +50,10 @@ public class NXMilmapToolBox
 				GC.KeepAlive(this);
 				return;
 			}
-			p->GetToolbox()->LineThick(value);
+			if (p->GetToolbox() != null)
+			{
+				p->GetToolbox()->LineThick(value);
+			}
 			GC.KeepAlive(this);
 			return;
 		}
@@ -71,7 +74,7 @@ public class NXMilmapToolBox
 				GC.KeepAlive(this);
 				return 12;
 			}
-			int result = p->GetToolbox()->FontSize();
+			int result = p->GetToolbox() == null ? 12 : p->GetToolbox()->FontSize();
 			GC.KeepAlive(this);
 			return result;
 		}
@@ -87,7 +90,10 @@ public class NXMilmapToolBox
 				GC.KeepAlive(this);
 				return;
 			}
-			p->GetToolbox()->FontSize(value);
+			if (p->GetToolbox() != null)
+			{
+				p->GetToolbox()->FontSize(value);
+			}
 			GC.KeepAlive(this);
 			return;
 		}
