@@ -357,7 +357,7 @@ namespace Elnovex.NXDL.NXMilmap
         {
             get
             {
-                if (m_pMilmapView == null) return false;
+                if (m_pMilmapView == null || m_pGridLayer == null) return false;
                 bool bRes = Xfn.XMilmapLayerGrid_GetVisible(m_pGridLayer);
                 GC.KeepAlive(this);
                 return bRes;
