@@ -384,7 +384,7 @@ namespace Elnovex.NXDL.NXMilmap
             // Built by repeated string concatenation, so the cost grows with the number of scales.
             string text = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><XMilmap Version=\"3.0\">";
             text += GetXMLStringGlobalFDB();
-            text = text + "<MapScales DefaultDataset=\"" + this.defaultScalesMap + "\">";
+            text = text + "<MapScales DefaultDataset=\"" + System.Security.SecurityElement.Escape(this.defaultScalesMap) + "\">";
             int num = 0;
             while (num < this.arrScalesMap.Count)
             {
@@ -392,7 +392,7 @@ namespace Elnovex.NXDL.NXMilmap
                 num++;
             }
             text += "</MapScales>";
-            text = text + "<PBPScales DefaultDataset=\"" + this.defaultScalesPBP + "\">";
+            text = text + "<PBPScales DefaultDataset=\"" + System.Security.SecurityElement.Escape(this.defaultScalesPBP) + "\">";
             int num2 = 0;
             while (num2 < this.arrScalesPBP.Count)
             {
@@ -417,15 +417,15 @@ namespace Elnovex.NXDL.NXMilmap
                 // scales.
                 text = "<Global><FDB><BoundGeo><Min>124.0, 32.0</Min><Max>132.0, 44.0</Max></BoundGeo>";
                 string arg = this.m_FDBMapStyleFile;
-                string str = $"<MapStyleFile>{arg}</MapStyleFile>";
+                string str = $"<MapStyleFile>{System.Security.SecurityElement.Escape(arg)}</MapStyleFile>";
                 text += str;
                 arg = this.m_FDBMapSymbolPath;
-                str = $"<MapSymbolPath>{arg}</MapSymbolPath>";
+                str = $"<MapSymbolPath>{System.Security.SecurityElement.Escape(arg)}</MapSymbolPath>";
                 text += str;
                 text += "<MapLayerDefinitions>";
                 foreach (KeyValuePair<string, string> current in this.dicFDBMapLayerDefinition)
                 {
-                    str = $"<MapLayerDefinition Keyword = \"{current.Key}\">{current.Value}</MapLayerDefinition>";
+                    str = $"<MapLayerDefinition Keyword = \"{System.Security.SecurityElement.Escape(current.Key)}\">{System.Security.SecurityElement.Escape(current.Value)}</MapLayerDefinition>";
                     text += str;
                 }
                 text += "</MapLayerDefinitions>";

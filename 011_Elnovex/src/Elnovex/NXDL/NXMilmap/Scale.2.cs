@@ -16,8 +16,8 @@ namespace Elnovex.NXDL.NXMilmap
         }
 
         /// <summary>
-        /// The Scale element with the scale's own attributes after the common ones. Values are
-        /// inserted without XML escaping, as the FDB scale does.
+        /// The Scale element with the scale's own attributes after the common ones. The name and
+        /// data sources are XML-escaped, as the FDB scale does.
         /// </summary>
         protected string GetXMLString(string attributes)
         {
@@ -26,10 +26,10 @@ namespace Elnovex.NXDL.NXMilmap
                 GC.KeepAlive(this);
                 return "";
             }
-            string s = $"<Scale ID=\"{this.ID}\" Type=\"{this.Type}\" Name=\"{this.Name}\" Level=\"{this.Level}\" CADRGScale=\"{this.CADRGScale}\" PixelSize=\"{this.PixelSize}\" TexFilterType=\"{this.TexFilterType}\"{attributes}>";
+            string s = $"<Scale ID=\"{this.ID}\" Type=\"{this.Type}\" Name=\"{System.Security.SecurityElement.Escape(this.Name)}\" Level=\"{this.Level}\" CADRGScale=\"{this.CADRGScale}\" PixelSize=\"{this.PixelSize}\" TexFilterType=\"{this.TexFilterType}\"{attributes}>";
             foreach (object src in this.arrDataSrc)
             {
-                s += $"<DataSource>{src}</DataSource>";
+                s += $"<DataSource>{System.Security.SecurityElement.Escape(src?.ToString())}</DataSource>";
             }
             GC.KeepAlive(this);
             return s + "</Scale>";
@@ -52,7 +52,7 @@ namespace Elnovex.NXDL.NXMilmap
         public override string GetXMLString()
         {
             string color = (m_TextColor is Color c) ? c.ToArgb().ToString("X8") : "";
-            return GetXMLString($" RenderColor=\"{color}\" FontSize=\"{m_TextFontSize}\" MinLevel=\"{m_MinLevel}\" MaxLevel=\"{m_MaxLevel}\" PinTo=\"{PinToGeoKeyword}\"");
+            return GetXMLString($" RenderColor=\"{color}\" FontSize=\"{m_TextFontSize}\" MinLevel=\"{m_MinLevel}\" MaxLevel=\"{m_MaxLevel}\" PinTo=\"{System.Security.SecurityElement.Escape(PinToGeoKeyword)}\"");
         }
     }
 }

@@ -403,13 +403,13 @@ namespace Elnovex.NXDL.NXMilmap
             string text2 = this.MapLayerDefinitionKeyword;
             string text3 = this.m_RoadNamePath;
             string geoNamePath = this.m_GeoNamePath;
-            // Values are inserted without XML escaping, so a quote or '<' in a path or keyword
-            // produces malformed markup.
-            string top = $" GeoNamePath=\"{geoNamePath}\" RoadNamePath=\"{text3}\" MapLayerDefinition=\"{text2}\" ";
-            args = new object[5] { this.Name, this.CADRGScale, cellDepth, top, this.ID };
+            // Values are XML-escaped before insertion, so a quote or '<' in a path or keyword
+            // stays inside its attribute.
+            string top = $" GeoNamePath=\"{System.Security.SecurityElement.Escape(geoNamePath)}\" RoadNamePath=\"{System.Security.SecurityElement.Escape(text3)}\" MapLayerDefinition=\"{System.Security.SecurityElement.Escape(text2)}\" ";
+            args = new object[5] { System.Security.SecurityElement.Escape(this.Name), System.Security.SecurityElement.Escape(this.CADRGScale), cellDepth, top, this.ID };
             string xmlScaleHeader = $" ID=\"{args[4]}\" Type=\"FDB\" Name=\"{args[0]}\" CADRGScale=\"{args[1]}\" {args[2]} {args[3]} ";
             // The data source is written with its ToString() value.
-            string s = $"<Scale {xmlScaleHeader}><DataSource>{this.arrDataSrc[0]}</DataSource></Scale>";
+            string s = $"<Scale {xmlScaleHeader}><DataSource>{System.Security.SecurityElement.Escape(this.arrDataSrc[0]?.ToString())}</DataSource></Scale>";
             GC.KeepAlive(this);
             return s;
         }
