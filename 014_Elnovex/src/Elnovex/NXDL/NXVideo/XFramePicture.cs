@@ -123,7 +123,7 @@ namespace Elnovex.NXDL.NXVideo
         {
             get 
                 {
-                    eVideoPixFmt ret = (eVideoPixFmt)m_pFrame->getPixelFormat();
+                    eVideoPixFmt ret = m_pFrame != null ? (eVideoPixFmt)m_pFrame->getPixelFormat() : eVideoPixFmt.NONE;
                     GC.KeepAlive(this);
                     return ret;
                 }
@@ -348,7 +348,9 @@ namespace Elnovex.NXDL.NXVideo
             if( queues != null && frame != null) 
             {
                 NativeFramePicture* pRaw = frame.m_pFrame;
-                if(queues->PushFrame(pRaw, timeout, false))
+                bool pushed = queues->PushFrame(pRaw, timeout, false);
+                GC.KeepAlive(frame);
+                if(pushed)
                     return true; 
             }
             return false;
@@ -446,18 +448,24 @@ namespace Elnovex.NXDL.NXVideo
                     int y0 = (int)(height * 0.5  - frame.YSize * 0.5 * f + 0.5);
                     int w = (int)(frame.XSize * f + 0.5);
                     int h = (int)(frame.YSize * f + 0.5);
+                    int sx = 0, sy = 0, sw = frame.XSize, sh = frame.YSize;
               
                     // With fill, the offset goes negative: fill gives f = 0.444 and x0 = -106. The
                     // width is shrunk by twice the overflow and the offset clamped to 0, giving w
                     // = 853 - 212 = 641.
+                    // The source is cropped by the same overflow scaled back by f.
                     if (x0 < 0)
                     {
                         w = w + x0 * 2;
+                        sx = (int)(-x0 / f + 0.5);
+                        sw = frame.XSize - sx * 2;
                         x0 = 0;
                     }
                     if (y0 < 0)
                     {
                         h = h + y0 * 2;
+                        sy = (int)(-y0 / f + 0.5);
+                        sh = frame.YSize - sy * 2;
                         y0 = 0;
                     }
                     // Removes one-pixel gaps from rounding. An offset of 1 snaps to 0, and a span
@@ -466,7 +474,7 @@ namespace Elnovex.NXDL.NXVideo
                     w = w + x0 == width - 2 ? w + 1 : w;
                     y0 = y0 == 1 ? 0 : y0;
                     h = h + y0 == height - 2 ? h + 1 : h;
-                    return ResizeCapture(frame, 0, 0, frame.XSize, frame.YSize, width, height, x0, y0, w, h);
+                    return ResizeCapture(frame, sx, sy, sw, sh, width, height, x0, y0, w, h);
                 }
                 else
                     return null;
