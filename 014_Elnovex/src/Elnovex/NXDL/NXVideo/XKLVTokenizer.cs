@@ -82,6 +82,8 @@ namespace Elnovex.NXDL.NXVideo
                 XDL.VD.XKLVTokenizer.DeletingDestructor(pTokenizer, 1u);
                 m_pNativeTokenizer = null;
             }
+            if (gchData.IsAllocated)
+                gchData.Free();
             // Keeps the object reachable until the native destructor has returned, so the
             // finalizer cannot run while native code is still inside.
             GC.KeepAlive(this);
