@@ -154,8 +154,13 @@ internal unsafe partial class Module1
 
     internal static void ThrowIfFailed(int hr)
     {
-        // An out-of-memory HRESULT raises the memory exception; any other code, including success,
-        // raises an OLE exception.
+        // Success codes return; an out-of-memory HRESULT raises the memory exception; any other
+        // failure code raises an OLE exception.
+        if (hr >= 0)
+        {
+            return;
+        }
+
         if (hr == -2147024882)
         {
             AfxThrowMemoryException();
@@ -431,9 +436,9 @@ internal unsafe partial class Module1
     internal static unsafe int AddIntChecked(int* ptResult, int tLeft, int tRight)
     {
         int result;
-        // Only positive overflow is caught; a negative tLeft makes the headroom subtraction itself
-        // overflow, so it is not a reliable bound.
-        if (int.MaxValue - tLeft < tRight)
+        // Compares against the headroom on the side of tRight's sign, so the check itself cannot
+        // wrap and both positive and negative overflow are caught.
+        if ((tRight > 0 && tLeft > int.MaxValue - tRight) || (tRight < 0 && tLeft < int.MinValue - tRight))
         {
             result = -2147024362;
         }
