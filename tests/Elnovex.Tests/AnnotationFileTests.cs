@@ -231,11 +231,26 @@ namespace Elnovex.Tests
             // A pen (object type 2) with ID 5: the type sits in the flags' high byte, the ID in the low one.
             emfPlusObject pen = EmfPlusComment(0x4008, 0x0205, Bytes(0xDBC01002, 0, 0, 0, 1.5f)).EmfPlusObject(0);
             Assert.Equal(new object[] { (byte)2, (byte)5, false, 20u }, new object[] { pen.ObjectType, pen.ObjectID, pen.Continued, (uint)pen.ObjectData.Length });
+            // Its pen data (after version and type): flags, unit, then the width as a float.
+            Assert.Equal(0.5f, new emfPlusPenObject { PenAndBrushData = Bytes(0, 0, 0.5f) }.PenWidth);
 
             emfPlusDrawLines lines = EmfPlusComment(0x400D, 0x2000, Bytes(2, 1.5f, 2.5f, -3f, 4f)).EmfPlusDrawLines(0);
             Assert.True(lines.ObjectIsClosed);
             Assert.Equal(new[] { 1.5f, 2.5f, -3f, 4f }, new[] { lines.GetPointF(0).X, lines.GetPointF(0).Y, lines.GetPointF(1).X, lines.GetPointF(1).Y });
 
+        }
+
+        [Fact]
+        public void EmfPlusRelativePointsAreSignedDeltasFromThePreviousPoint()
+        {
+            // 7-bit deltas: (10, 20), then (-3, 5).
+            emfPlusDrawLines lines = EmfPlusComment(0x400D, 0x0800, Bytes(2), new byte[] { 10, 20, 0x7D, 5 }).EmfPlusDrawLines(0);
+            Assert.Equal(new short[] { 10, 20, 7, 25 }, new[] { lines.GetPointR(0).X, lines.GetPointR(0).Y, lines.GetPointR(1).X, lines.GetPointR(1).Y });
+
+            // 15-bit deltas (high bit set, high byte first): (1000, 5), (-10, -200), (1, 1).
+            emfPlusFillPolygon polygon = EmfPlusComment(0x400C, 0x0800, Bytes(0, 3), new byte[] { 0x83, 0xE8, 5, 0x76, 0xFF, 0x38, 1, 1 }).EmfPlusFillPolygon(0);
+            Assert.Equal(new short[] { 1000, 5, 990, -195, 991, -194 }, new[] { polygon.GetPointR(0).X, polygon.GetPointR(0).Y,
+                polygon.GetPointR(1).X, polygon.GetPointR(1).Y, polygon.GetPointR(2).X, polygon.GetPointR(2).Y });
         }
 
         [Fact]
