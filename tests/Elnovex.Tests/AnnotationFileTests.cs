@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Elnovex.NXDL;
@@ -135,6 +136,45 @@ namespace Elnovex.Tests
             Assert.Equal(new byte[] { 0, 0, 1 }, i000);
             Assert.Equal(new byte[] { 255, 254, 253 }, i255);
             Assert.Equal(10, read.Brightness);
+        }
+
+        /// <summary>
+        /// Under a comma-decimal culture, cut values saved with dots and a vertex as the shapes
+        /// write it ("x,y,z") load back unchanged.
+        /// </summary>
+        [Fact]
+        public void NumbersLoadBackUnderACommaDecimalCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                NCanvasFileImageEnhance enhance = new NCanvasFileImageEnhance
+                {
+                    Coverage = "eVisible", CutType = "eMinMax,eMinMax,eMinMax", StretchType = "eLinear,eLinear,eLinear",
+                    CutMin = "0,1.5,2", CutMax = "255,200.25,100", IntensityMin = "0,0,0", IntensityMax = "255,255,255"
+                };
+                string path = m_raster.PathOf("Enhance.xml"), error = string.Empty;
+                enhance.WriteXML(path, ref error);
+                NCanvasFileImageEnhance read = NCanvasFileImageEnhance.ReadXML(path, ref error);
+                eCompStretchCoverage coverage = eCompStretchCoverage.eAll;
+                eCompCutType[] cut = new eCompCutType[3];
+                eCompStretchType[] stretch = new eCompStretchType[3];
+                double[] min = new double[3], max = new double[3];
+                byte[] i000 = new byte[3], i255 = new byte[3];
+                read.GetHistogramValue(ref coverage, ref cut, ref stretch, ref min, ref max, ref i000, ref i255);
+                Assert.Equal(new[] { 0, 1.5, 2 }, min);
+                Assert.Equal(new[] { 255, 200.25, 100 }, max);
+
+                string vertex = Nan.XVertex3dToString(new XVertex3d(127.5, 37.25, 0));
+                double x = 0, y = 0, z = 0;
+                Assert.True(Nan.GetPosFromString(vertex, ref x, ref y, ref z), vertex);
+                Assert.Equal(new[] { 127.5, 37.25, 0 }, new[] { x, y, z });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         /// <summary>
