@@ -215,6 +215,9 @@ namespace Elnovex.Tests
             // Dragging the box below the grid puts it there and closes the stack up.
             box.Top = 120;
             Assert.Equal(new[] { 40, 75, 110, 145, 180, 215, 250 }, new[] { comp, grid, box, link, stereo, ui, editor }.Select(l => l.Top).ToArray());
+            // Dragging the bottom layer up between the box and the link puts it there.
+            editor.Top = 130;
+            Assert.Equal(new[] { 40, 75, 110, 145, 180, 215, 250 }, new[] { comp, grid, box, editor, link, stereo, ui }.Select(l => l.Top).ToArray());
 
             Assert.True(view.RemoveImageLayer(grid));
             Assert.False(view.RemoveImageLayer(grid));

@@ -205,6 +205,18 @@ namespace Elnovex.Tests
         }
 
         [Fact]
+        public void ConfigurationKeepsAnAmpersandInAPath()
+        {
+            XmlConfig config = new XmlConfig();
+            MilmapScaleFDB fdb = new MilmapScaleFDB { ID = 1, GeoNamePath = @"maps\geo & names" };
+            fdb.arrDataSrc.Add(@"maps\roads & rivers");
+            Assert.True(config.Add(fdb));
+
+            XmlElement e = (XmlElement)config.Xml().SelectSingleNode("/XMilmap/MapScales/Scale");
+            Assert.Equal(new[] { @"maps\geo & names", @"maps\roads & rivers" }, new[] { e.GetAttribute("GeoNamePath"), e.InnerText });
+        }
+
+        [Fact]
         public void MessageFilterHandsWheelAndKeysToTheViewAndLetsOthersThrough()
         {
             NXMilmapView view = Show(new NXMilmapView());

@@ -213,6 +213,20 @@ namespace Elnovex.Tests
         }
 
         [Fact]
+        public void ResizeWithoutFitCropsTheOverflowInsteadOfSqueezing()
+        {
+            XFrameCaptureBuffer buffer = Frame((x, y) => Color.FromArgb(30 * x, 0, 0));
+            XFramePicture frame = Own(new XFramePicture(buffer, false));
+            buffer.Release();
+
+            // 8 x 6 into 4 x 6 keeps the scale 1: neighbouring pixels are neighbouring columns.
+            XFramePicture small = Own(frame.Resize(4, 6, false));
+            byte[] row = new byte[3 * 4];
+            Marshal.Copy(small.GetDataPtrRGB() + 3 * 4 * 3, row, 0, row.Length);
+            Assert.Equal(new[] { 30, 30, 30 }, new[] { row[3] - row[0], row[6] - row[3], row[9] - row[6] });
+        }
+
+        [Fact]
         public void SaveFrameFailsForAnEmptyPath()
         {
             XFrameCaptureBuffer buffer = Frame((x, y) => Color.Red);
