@@ -95,6 +95,28 @@ namespace Elnovex.Tests
             Assert.Equal("이미지 파일은 JPG 또는 XDM 파일이어야 합니다.", error);
         }
 
+        /// <summary>
+        /// A vector package that fails to open leaves the folder the last Load extracted into,
+        /// whose resources the loaded layers still use.
+        /// </summary>
+        [Fact]
+        public void VectorLoadThatFailsKeepsThePreviousPackage()
+        {
+            string name = Path.GetFileName(m_raster.PathOf("")), error = string.Empty;
+            Directory.CreateDirectory(m_raster.PathOf("pkg"));
+            File.WriteAllText(m_raster.PathOf("pkg/Contents.nvml"), "<NanBase Version=\"NVC2.0\" name=\"v\" Hide=\"False\" />");
+            System.IO.Compression.ZipFile.CreateFromDirectory(m_raster.PathOf("pkg"), m_raster.PathOf(name + ".nvmz"));
+            File.WriteAllText(m_raster.PathOf("bad.nvmz"), "not a package");
+            using (NanBase vector = new NanBase())
+            {
+                Assert.True(vector.Load(m_raster.PathOf(name + ".nvmz"), ref error), error);
+                string extracted = Directory.GetDirectories(Path.GetTempPath(), name + "_*").Single();
+                Assert.False(vector.Load(m_raster.PathOf("bad.nvmz"), ref error));
+                Assert.True(Directory.Exists(extracted));
+                Directory.Delete(extracted, true);
+            }
+        }
+
         [Fact]
         public void CanvasHeaderLoadRefusesOtherFilesAndMissingOnes()
         {
