@@ -184,7 +184,7 @@ namespace Elnovex.NXDL.NXAnnotation
             {                
                 var vecObj = (NanCompass)obj;
                 // A compass needs its parts, and all three paths are added before drawing.
-                // DrawChild still runs when Parts is null.
+                // DrawChild still runs when Parts is null, and then draws nothing.
                 if (vecObj.Parts != null)
                 {
                     nRetNull = CanvasBack.Children.Add(vecObj.PolylineShapeObj);
@@ -1136,7 +1136,7 @@ namespace Elnovex.NXDL.NXAnnotation
         }
         private void DrawCompass(NanCompass vecObj)
         {
-            if (vecObj == null)
+            if (vecObj == null || vecObj.Parts == null)
             {
                 return;
             }
@@ -2129,9 +2129,8 @@ namespace Elnovex.NXDL.NXAnnotation
                         }
                     }
 
-                    // Every block is treated as a Paragraph. A block of any other type would fail
-                    // this cast.
-                    for (int j = 0; j < ((Paragraph)block).Inlines.Count; j++)
+                    // Only a Paragraph's inlines are resized; a block of any other type is skipped.
+                    for (int j = 0; block is Paragraph && j < ((Paragraph)block).Inlines.Count; j++)
                     {
                         //取得欲設定字體大小的物件
                         Inline block1 = ((Paragraph)block).Inlines.ElementAt(j);

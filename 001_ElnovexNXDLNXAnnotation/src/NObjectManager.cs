@@ -1,6 +1,7 @@
 using Elnovex.NXDL.NXAnnotation.NAnnotation;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -286,8 +287,8 @@ namespace Elnovex.NXDL.NXAnnotation
                                 // may be separated by commas, whitespace or both.
                                 var m = System.Text.RegularExpressions.Regex.Match(line, @"^\s*(-{0,1}\d+\.\d+)[,\s]+(-{0,1}\d+\.\d+)");
                                 if (!m.Success || m.Groups.Count != 3) continue;
-                                double x = Convert.ToDouble(m.Groups[1].Captures[0].Value);
-                                double y = Convert.ToDouble(m.Groups[2].Captures[0].Value);
+                                double x = Convert.ToDouble(m.Groups[1].Captures[0].Value, CultureInfo.InvariantCulture);
+                                double y = Convert.ToDouble(m.Groups[2].Captures[0].Value, CultureInfo.InvariantCulture);
                                 // Points outside the longitude range -180..180 or the latitude
                                 // range -90..90 are ignored rather than treated as an error.
                                 if (x < -180.0 || x > 180.0 || y < -90.0 || y > 90.0) continue;
@@ -1458,7 +1459,7 @@ namespace Elnovex.NXDL.NXAnnotation
             {
                 commandSet = new NCommandSet();
                 commandSet.Command = (int)eCommandType.DELETE;
-                commandSet.NumOfObject = selectedObj.Count;
+                commandSet.NumOfObject = 0;
 
                 for (int i = 0; i < selectedObj.Count; i++)
                 {
@@ -1478,6 +1479,7 @@ namespace Elnovex.NXDL.NXAnnotation
                     commandSet.ArIndex.Insert(0, index);
                     commandSet.ArObj.Insert(0, CloneObject(obj));
                     commandSet.ArLayer.Insert(0, pLayer);
+                    commandSet.NumOfObject++;
 
                     // The canvas child is removed before the layer entry, while index still refers
                     // to this object.
@@ -2603,9 +2605,9 @@ namespace Elnovex.NXDL.NXAnnotation
 
                 commandSet = new NCommandSet();
                 commandSet.Command = (int)eCommandType.GROUP;
-                // NumOfObject starts at the full selection count, then is raised by one for the
+                // NumOfObject starts at the member count, then is raised by one for the
                 // group entry.
-                commandSet.NumOfObject = selectedObj.Count;
+                commandSet.NumOfObject = nCnt;
 
                 NanGroup pGroupObj = new NanGroup();
                 nCnt = 0;

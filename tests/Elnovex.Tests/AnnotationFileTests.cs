@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Elnovex.NXDL;
@@ -94,6 +95,28 @@ namespace Elnovex.Tests
             Assert.Equal("이미지 파일은 JPG 또는 XDM 파일이어야 합니다.", error);
         }
 
+        /// <summary>
+        /// A vector package that fails to open leaves the folder the last Load extracted into,
+        /// whose resources the loaded layers still use.
+        /// </summary>
+        [Fact]
+        public void VectorLoadThatFailsKeepsThePreviousPackage()
+        {
+            string name = Path.GetFileName(m_raster.PathOf("")), error = string.Empty;
+            Directory.CreateDirectory(m_raster.PathOf("pkg"));
+            File.WriteAllText(m_raster.PathOf("pkg/Contents.nvml"), "<NanBase Version=\"NVC2.0\" name=\"v\" Hide=\"False\" />");
+            System.IO.Compression.ZipFile.CreateFromDirectory(m_raster.PathOf("pkg"), m_raster.PathOf(name + ".nvmz"));
+            File.WriteAllText(m_raster.PathOf("bad.nvmz"), "not a package");
+            using (NanBase vector = new NanBase())
+            {
+                Assert.True(vector.Load(m_raster.PathOf(name + ".nvmz"), ref error), error);
+                string extracted = Directory.GetDirectories(Path.GetTempPath(), name + "_*").Single();
+                Assert.False(vector.Load(m_raster.PathOf("bad.nvmz"), ref error));
+                Assert.True(Directory.Exists(extracted));
+                Directory.Delete(extracted, true);
+            }
+        }
+
         [Fact]
         public void CanvasHeaderLoadRefusesOtherFilesAndMissingOnes()
         {
@@ -135,6 +158,45 @@ namespace Elnovex.Tests
             Assert.Equal(new byte[] { 0, 0, 1 }, i000);
             Assert.Equal(new byte[] { 255, 254, 253 }, i255);
             Assert.Equal(10, read.Brightness);
+        }
+
+        /// <summary>
+        /// Under a comma-decimal culture, cut values saved with dots and a vertex as the shapes
+        /// write it ("x,y,z") load back unchanged.
+        /// </summary>
+        [Fact]
+        public void NumbersLoadBackUnderACommaDecimalCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                NCanvasFileImageEnhance enhance = new NCanvasFileImageEnhance
+                {
+                    Coverage = "eVisible", CutType = "eMinMax,eMinMax,eMinMax", StretchType = "eLinear,eLinear,eLinear",
+                    CutMin = "0,1.5,2", CutMax = "255,200.25,100", IntensityMin = "0,0,0", IntensityMax = "255,255,255"
+                };
+                string path = m_raster.PathOf("Enhance.xml"), error = string.Empty;
+                enhance.WriteXML(path, ref error);
+                NCanvasFileImageEnhance read = NCanvasFileImageEnhance.ReadXML(path, ref error);
+                eCompStretchCoverage coverage = eCompStretchCoverage.eAll;
+                eCompCutType[] cut = new eCompCutType[3];
+                eCompStretchType[] stretch = new eCompStretchType[3];
+                double[] min = new double[3], max = new double[3];
+                byte[] i000 = new byte[3], i255 = new byte[3];
+                read.GetHistogramValue(ref coverage, ref cut, ref stretch, ref min, ref max, ref i000, ref i255);
+                Assert.Equal(new[] { 0, 1.5, 2 }, min);
+                Assert.Equal(new[] { 255, 200.25, 100 }, max);
+
+                string vertex = Nan.XVertex3dToString(new XVertex3d(127.5, 37.25, 0));
+                double x = 0, y = 0, z = 0;
+                Assert.True(Nan.GetPosFromString(vertex, ref x, ref y, ref z), vertex);
+                Assert.Equal(new[] { 127.5, 37.25, 0 }, new[] { x, y, z });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         /// <summary>
@@ -231,11 +293,26 @@ namespace Elnovex.Tests
             // A pen (object type 2) with ID 5: the type sits in the flags' high byte, the ID in the low one.
             emfPlusObject pen = EmfPlusComment(0x4008, 0x0205, Bytes(0xDBC01002, 0, 0, 0, 1.5f)).EmfPlusObject(0);
             Assert.Equal(new object[] { (byte)2, (byte)5, false, 20u }, new object[] { pen.ObjectType, pen.ObjectID, pen.Continued, (uint)pen.ObjectData.Length });
+            // Its pen data (after version and type): flags, unit, then the width as a float.
+            Assert.Equal(0.5f, new emfPlusPenObject { PenAndBrushData = Bytes(0, 0, 0.5f) }.PenWidth);
 
             emfPlusDrawLines lines = EmfPlusComment(0x400D, 0x2000, Bytes(2, 1.5f, 2.5f, -3f, 4f)).EmfPlusDrawLines(0);
             Assert.True(lines.ObjectIsClosed);
             Assert.Equal(new[] { 1.5f, 2.5f, -3f, 4f }, new[] { lines.GetPointF(0).X, lines.GetPointF(0).Y, lines.GetPointF(1).X, lines.GetPointF(1).Y });
 
+        }
+
+        [Fact]
+        public void EmfPlusRelativePointsAreSignedDeltasFromThePreviousPoint()
+        {
+            // 7-bit deltas: (10, 20), then (-3, 5).
+            emfPlusDrawLines lines = EmfPlusComment(0x400D, 0x0800, Bytes(2), new byte[] { 10, 20, 0x7D, 5 }).EmfPlusDrawLines(0);
+            Assert.Equal(new short[] { 10, 20, 7, 25 }, new[] { lines.GetPointR(0).X, lines.GetPointR(0).Y, lines.GetPointR(1).X, lines.GetPointR(1).Y });
+
+            // 15-bit deltas (high bit set, high byte first): (1000, 5), (-10, -200), (1, 1).
+            emfPlusFillPolygon polygon = EmfPlusComment(0x400C, 0x0800, Bytes(0, 3), new byte[] { 0x83, 0xE8, 5, 0x76, 0xFF, 0x38, 1, 1 }).EmfPlusFillPolygon(0);
+            Assert.Equal(new short[] { 1000, 5, 990, -195, 991, -194 }, new[] { polygon.GetPointR(0).X, polygon.GetPointR(0).Y,
+                polygon.GetPointR(1).X, polygon.GetPointR(1).Y, polygon.GetPointR(2).X, polygon.GetPointR(2).Y });
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -487,6 +488,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // load tag
             Stream stream = Save();
+            if (stream != null)
+                stream.Position = 0;
             if (ret.Load(stream))
             {
                 // Tags are copied only when the paragraph counts, and then the run counts, match
@@ -498,10 +501,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         Block block1 = RtbTextBox.Document.Blocks.ElementAt(i);
                         Block block2 = ret.RtbTextBox.Document.Blocks.ElementAt(i);
 
-                        if (block1 != null && block2 != null)
+                        // Only paragraph pairs carry run tags; other block types are skipped.
+                        if (block1 is Paragraph && block2 is Paragraph)
                         {
-                            // Each block is assumed to be a Paragraph; any other block type would
-                            // cause a null dereference here.
                             if ((block1 as Paragraph).Inlines.Count == (block2 as Paragraph).Inlines.Count)
                             {
                                 for (int j = 0; j < (block1 as Paragraph).Inlines.Count; j++)
@@ -996,7 +998,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     typeface,
                     fs,
                     foreground,
-                    96);
+                    1);
 
             return formattedText;
         }
@@ -2570,17 +2572,19 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             {
                 // The stored text is the base font count followed by each tagged run's count,
                 // separated by commas, in document order.
-                tempString = string.Format("{0}", RtbTextBox._fontCount);
+                tempString = string.Format(CultureInfo.InvariantCulture, "{0}", RtbTextBox._fontCount);
 
                 for (int i = 0; i < RtbTextBox.Document.Blocks.Count; i++)
                 {
                     Block block = RtbTextBox.Document.Blocks.ElementAt(i);
+                    if (!(block is Paragraph))
+                        continue;
                     for (int j = 0; j < (block as Paragraph).Inlines.Count; j++)
                     {
                         Inline inline = (block as Paragraph).Inlines.ElementAt(j);
                         if (inline.Tag != null)
                         {
-                            tempString = string.Format("{0}, {1}", tempString, (double)inline.Tag);
+                            tempString = string.Format(CultureInfo.InvariantCulture, "{0}, {1}", tempString, (double)inline.Tag);
                         }
                     }
                 }
@@ -2778,18 +2782,20 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 {
                     // The first value is the base count. Later values are assigned to runs in
                     // order, so this depends on the loaded document having the same run layout.
-                    RtbTextBox._fontCount = Convert.ToDouble(countStringArr[0]);
+                    RtbTextBox._fontCount = Convert.ToDouble(countStringArr[0], CultureInfo.InvariantCulture);
 
                     int nIndex = 1;
                     for (int i = 0; i < RtbTextBox.Document.Blocks.Count; i++)
                     {
                         Block block = RtbTextBox.Document.Blocks.ElementAt(i);
+                        if (!(block is Paragraph))
+                            continue;
                         for (int j = 0; j < (block as Paragraph).Inlines.Count; j++)
                         {
                             if (nIndex < countStringArr.Length)
                             {
                                 Inline inline = (block as Paragraph).Inlines.ElementAt(j);
-                                inline.Tag = Convert.ToDouble(countStringArr[nIndex]);
+                                inline.Tag = Convert.ToDouble(countStringArr[nIndex], CultureInfo.InvariantCulture);
                                 nIndex++;
                             }
                         }
