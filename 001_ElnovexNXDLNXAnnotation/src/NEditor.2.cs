@@ -512,7 +512,7 @@ namespace Elnovex.NXDL.NXAnnotation
             switch (this._canvasMode)
             {
                 case eCanvasMode.None:
-                    this.HandleMouseNoneMesssage(e);
+                    this.HandleMouseNoneMessage(e);
                     break;
                 case eCanvasMode.Select:
                     this.HandleMouseSelectMessage(e);
@@ -690,7 +690,7 @@ namespace Elnovex.NXDL.NXAnnotation
         /// <summary>
         /// In None mode, any mouse event clears the selection before the general handling runs.
         /// </summary>
-        private void HandleMouseNoneMesssage(MouseEventArgs e)
+        private void HandleMouseNoneMessage(MouseEventArgs e)
         {
             if (this.canvasBack is null || this.canvasCtrl is null) return;
 

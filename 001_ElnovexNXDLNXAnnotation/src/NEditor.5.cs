@@ -530,9 +530,9 @@ namespace Elnovex.NXDL.NXAnnotation
             }
         }
 
-        private void ComboSizeSelect(Control c, double[] numerickSource, double num, bool isValid)
+        private void ComboSizeSelect(Control c, double[] numericSource, double num, bool isValid)
         {
-            if(c == null || numerickSource == null)
+            if(c == null || numericSource == null)
             {
                 return;
             }
@@ -551,7 +551,7 @@ namespace Elnovex.NXDL.NXAnnotation
                 // be selected. Example: thicknesses {1, 2, 4} with a current value of 3 give {1,
                 // 2, 3, 4}, with 3 selected. The preset array itself is never modified, because a
                 // copy is taken first.
-                var linelist = numerickSource.ToList();
+                var linelist = numericSource.ToList();
                 // Exact double equality is used here, so a computed value such as 49.999 counts as
                 // a new entry rather than matching 50. Callers round opacities for this reason.
                 if (!linelist.Any(n => n == num))

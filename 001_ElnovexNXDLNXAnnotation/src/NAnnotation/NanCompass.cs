@@ -465,30 +465,30 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             var cx0 = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2;
             var cy0 = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2;
 
-            XVertex3d calcVerex = null;
+            XVertex3d calcVertex = null;
 
             foreach (var v in Parts)
             {
                 if (RotateAngle != 0 && RotateAngle != 360)
                 {
-                    calcVerex = Nan.RotatePoint(v, cx0, cy0, -RotateAngle);
+                    calcVertex = Nan.RotatePoint(v, cx0, cy0, -RotateAngle);
                 }
                 else
                 {
 
-                    calcVerex = new XVertex3d(v);
+                    calcVertex = new XVertex3d(v);
                 }
 
-                calcVerex.x = calcVerex.x * scaleX + sfX0;
-                calcVerex.y = calcVerex.y * scaleY + sfY0;
+                calcVertex.x = calcVertex.x * scaleX + sfX0;
+                calcVertex.y = calcVertex.y * scaleY + sfY0;
 
                 if (RotateAngle != 0 && RotateAngle != 360)
                 {
-                    calcVerex = Nan.RotatePoint(calcVerex, cx, cy, RotateAngle);
+                    calcVertex = Nan.RotatePoint(calcVertex, cx, cy, RotateAngle);
                 }
 
-                v.x = calcVerex.x;
-                v.y = calcVerex.y;
+                v.x = calcVertex.x;
+                v.y = calcVertex.y;
             }
 
             // The bound corners get the same transform as Parts. They are not recomputed, so their
@@ -497,24 +497,24 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             {
                 if (RotateAngle != 0 && RotateAngle != 360)
                 {
-                    calcVerex = Nan.RotatePoint(v, cx0, cy0, -RotateAngle);
+                    calcVertex = Nan.RotatePoint(v, cx0, cy0, -RotateAngle);
                 }
                 else
                 {
 
-                    calcVerex = new XVertex3d(v);
+                    calcVertex = new XVertex3d(v);
                 }
 
-                calcVerex.x = calcVerex.x * scaleX + sfX0;
-                calcVerex.y = calcVerex.y * scaleY + sfY0;
+                calcVertex.x = calcVertex.x * scaleX + sfX0;
+                calcVertex.y = calcVertex.y * scaleY + sfY0;
 
                 if (RotateAngle != 0 && RotateAngle != 360)
                 {
-                    calcVerex = Nan.RotatePoint(calcVerex, cx, cy, RotateAngle);
+                    calcVertex = Nan.RotatePoint(calcVertex, cx, cy, RotateAngle);
                 }
 
-                v.x = calcVerex.x;
-                v.y = calcVerex.y;
+                v.x = calcVertex.x;
+                v.y = calcVertex.y;
             }
 
             CalcRange();

@@ -436,9 +436,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             // start. The angle is taken on absolute deltas, and the signs of dx and dy then pick
             // the direction. For start (0,0), end (3,4) and distance 5, cos is 0.6 and sin is 0.8,
             // so the offset is (3,4) and pt becomes (0,0).
-            double sita = Math.Atan2(Math.Abs(dy), Math.Abs(dx));
-            double _dx = distance * Math.Cos(sita);
-            double _dy = distance * Math.Sin(sita);
+            double theta = Math.Atan2(Math.Abs(dy), Math.Abs(dx));
+            double _dx = distance * Math.Cos(theta);
+            double _dy = distance * Math.Sin(theta);
 
             if (dx >= 0)
                 pt.x = end.x - _dx;

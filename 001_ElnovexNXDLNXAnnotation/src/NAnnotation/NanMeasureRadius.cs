@@ -96,9 +96,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 				objElem.AppendChild(wkt);
 			}
 
-			XmlElement nanElipseElem = NEllipse.GenerateObjXMLElem(doc);
-			if (nanElipseElem != null)
-				objElem.AppendChild(nanElipseElem);
+			XmlElement nanEllipseElem = NEllipse.GenerateObjXMLElem(doc);
+			if (nanEllipseElem != null)
+				objElem.AppendChild(nanEllipseElem);
 
 			XmlElement nanLineElem = NLine.GenerateObjXMLElem(doc);
 			if (nanLineElem != null)
@@ -138,10 +138,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 				SR.importFromWkt(wkt.InnerText??"");
 			}
 
-			XmlElement nanElipseElem = elem.SelectSingleNode(NanEllipse.ToObjectString()) as XmlElement;
-			if (nanElipseElem != null)
+			XmlElement nanEllipseElem = elem.SelectSingleNode(NanEllipse.ToObjectString()) as XmlElement;
+			if (nanEllipseElem != null)
 			{
-				NEllipse.LoadObjFromXMLElem(nanElipseElem);
+				NEllipse.LoadObjFromXMLElem(nanEllipseElem);
 			}
 
 			XmlElement nanLineElem = elem.SelectSingleNode(NanLine.ToObjectString()) as XmlElement;

@@ -41,8 +41,8 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 			string strTempPath = Xfn.GetTempPathA();
 			string strTime = DateTime.Now.ToString("yyyyMMddhhmmss");
 			// Example: "scene.nemz" at 14:05:09 on 3 Mar 2024 gives "scene_20240303020509_ED".
-			string strDescFolder = Path.GetFileNameWithoutExtension(strZIPFile) + "_" + strTime + "_ED";
-			string fullFolderPath = Path.Combine(strTempPath, strDescFolder);
+			string strDestFolder = Path.GetFileNameWithoutExtension(strZIPFile) + "_" + strTime + "_ED";
+			string fullFolderPath = Path.Combine(strTempPath, strDestFolder);
 
 			try
 			{
@@ -501,22 +501,22 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 			string strTime = DateTime.Now.ToString("yyyyMMddhhmmss");
 			string strTempPath = Xfn.GetTempPathA();
 
-			string strDescFolder = Path.GetFileNameWithoutExtension(filePath) + "_" + strTime + "_ED";
-			string fullFolderPath = Path.Combine(strTempPath, strDescFolder);
+			string strDestFolder = Path.GetFileNameWithoutExtension(filePath) + "_" + strTime + "_ED";
+			string fullFolderPath = Path.Combine(strTempPath, strDestFolder);
 
-			string strDescFilePath = string.Empty;
+			string strDestFilePath = string.Empty;
 
 			// Every packaged file is named after the same timestamp so LoadCanvasFile can rebuild
 			// the paths from one base name.
 			if (strImgExtension == ".XDM")
-				strDescFilePath = fullFolderPath + "\\" + strTime + ".xdm";
+				strDestFilePath = fullFolderPath + "\\" + strTime + ".xdm";
 			else
-				strDescFilePath = fullFolderPath + "\\" + strTime + ".jpg";
+				strDestFilePath = fullFolderPath + "\\" + strTime + ".jpg";
 
-			string strDescXMLFilePath = fullFolderPath + "\\" + strTime + ".xml";
-			string strDescXLDFilePath = fullFolderPath + "\\" + strTime + ".xld";
-			string strDescVecFilePath = fullFolderPath + "\\" + strTime + ".nvmz";
-			string strDescXHMFilePath = fullFolderPath + "\\" + strTime + ".xhm";
+			string strDestXMLFilePath = fullFolderPath + "\\" + strTime + ".xml";
+			string strDestXLDFilePath = fullFolderPath + "\\" + strTime + ".xld";
+			string strDestVecFilePath = fullFolderPath + "\\" + strTime + ".nvmz";
+			string strDestXHMFilePath = fullFolderPath + "\\" + strTime + ".xhm";
 
 			//Create folder
 			DirectoryInfo info = new DirectoryInfo(fullFolderPath);
@@ -534,22 +534,22 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 			try
 			{
 				//Copy img file
-				File.Copy(strFilePath, strDescFilePath, true);
+				File.Copy(strFilePath, strDestFilePath, true);
 
 				if (strImgExtension == ".XDM")
 				{
 					// XDM needs its .xhm sidecar and JPG needs its .xml header; both copies are
 					// mandatory and throw if missing. The .xld file is copied only when present.
-					File.Copy(strFilePathXHM, strDescXHMFilePath, true);
+					File.Copy(strFilePathXHM, strDestXHMFilePath, true);
 				}
 				else
 				{
 
 					//Copy xml file
-					File.Copy(strFilePathXML, strDescXMLFilePath, true);
+					File.Copy(strFilePathXML, strDestXMLFilePath, true);
 
 					if (File.Exists(strFilePathXLD))
-						File.Copy(strFilePathXLD, strDescXLDFilePath, true);
+						File.Copy(strFilePathXLD, strDestXLDFilePath, true);
 				}
 			}
 			catch (Exception ex)
@@ -560,7 +560,7 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 
 			// The vector layer takes the image's spatial reference so both layers in the package
 			// agree.
-			if (!SaveCanvasVector(saveFile.VecFile, strDescVecFilePath, saveFile.ImgFile.SR, ref strError))
+			if (!SaveCanvasVector(saveFile.VecFile, strDestVecFilePath, saveFile.ImgFile.SR, ref strError))
 				return false;
 
 			strError = string.Empty;
