@@ -847,16 +847,16 @@ namespace Elnovex.NXDL.NXAnnotation
                 {
                     // Input is clamped to 1–100, and the combo text is rewritten to match. For
                     // example, "150" or unparsable text becomes 100, and "0" becomes 1.
-                    double fsize = 0;
-                    if (!double.TryParse(combobox.Text, out fsize) || fsize > 100)
+                    double percent = 0;
+                    if (!double.TryParse(combobox.Text, out percent) || percent > 100)
                     {
                         combobox.Text = "100";
-                        fsize = 100;
+                        percent = 100;
                     }
-                    else if (fsize < 1)
+                    else if (percent < 1)
                     {
                         combobox.Text = "1";
-                        fsize = 1;
+                        percent = 1;
                     }
 
                     // The opacity is re-read from the rewritten text and clamped again, falling
@@ -898,25 +898,25 @@ namespace Elnovex.NXDL.NXAnnotation
 
             // An item that cannot be converted counts as 100; out-of-range values are clamped to
             // 1–100 and the text is rewritten.
-            double fsize = 100;
+            double percent = 100;
             try
             {
-                fsize = Convert.ToDouble(combobox.SelectedItem);
+                percent = Convert.ToDouble(combobox.SelectedItem);
             }
             catch (Exception)
             {
-                fsize = 100;
+                percent = 100;
             }
 
-            if (fsize > 100)
+            if (percent > 100)
             {
                 combobox.Text = "100";
-                fsize = 100;
+                percent = 100;
             }
-            else if (fsize < 1)
+            else if (percent < 1)
             {
                 combobox.Text = "1";
-                fsize = 1;
+                percent = 1;
             }
 
             // The value applied is parsed from the combo text, not from the item converted above.

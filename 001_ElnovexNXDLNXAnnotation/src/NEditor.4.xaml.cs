@@ -107,14 +107,14 @@ namespace Elnovex.NXDL.NXAnnotation
                 eFillStyle fillstyle = eFillStyle.Solid;
                 // The fill style comes from the clicked item's Name; any name not listed below,
                 // including the solid item, maps to Solid.
-                string _name = (e.Source as System.Windows.Controls.MenuItem).Name;
+                string name = (e.Source as System.Windows.Controls.MenuItem).Name;
 
-                if (_name == "menuItem_FBDiagonal") fillstyle = eFillStyle.BDiagonal;
-                else if (_name == "menuItem_FCross") fillstyle = eFillStyle.Cross;
-                else if (_name == "menuItem_FDiagCross") fillstyle = eFillStyle.DiagCross;
-                else if (_name == "menuItem_FFDiagonal") fillstyle = eFillStyle.FDiagonal;
-                else if (_name == "menuItem_FHorizontal") fillstyle = eFillStyle.Horizontal;
-                else if (_name == "menuItem_FVertical") fillstyle = eFillStyle.Vertical;
+                if (name == "menuItem_FBDiagonal") fillstyle = eFillStyle.BDiagonal;
+                else if (name == "menuItem_FCross") fillstyle = eFillStyle.Cross;
+                else if (name == "menuItem_FDiagCross") fillstyle = eFillStyle.DiagCross;
+                else if (name == "menuItem_FFDiagonal") fillstyle = eFillStyle.FDiagonal;
+                else if (name == "menuItem_FHorizontal") fillstyle = eFillStyle.Horizontal;
+                else if (name == "menuItem_FVertical") fillstyle = eFillStyle.Vertical;
                 else fillstyle = eFillStyle.Solid;
 
                 ObjectManager.ChangePropertyDirect(SelectedObjs, ePropertyType.PROPERTY_FONTPATTERN_FILLSTYLE, fillstyle);

@@ -104,15 +104,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             // base.Clone creates the instance through CreateClone, so the constructor's path setup
             // has already run. Start and end are copied into new vertices so the clone never
             // shares them, and the hit points are rebuilt rather than copied.
-            NanArc pt = (NanArc)base.Clone();
+            NanArc clone = (NanArc)base.Clone();
 
             // 拷贝自己的属性
-            pt._pointStart = new XVertex3d(_pointStart.x, _pointStart.y, _pointStart.z);
-            pt._pointEnd = new XVertex3d(_pointEnd.x, _pointEnd.y, _pointEnd.z);
-            pt.CalcArcVertices();
-            pt.CalcRange();
+            clone._pointStart = new XVertex3d(_pointStart.x, _pointStart.y, _pointStart.z);
+            clone._pointEnd = new XVertex3d(_pointEnd.x, _pointEnd.y, _pointEnd.z);
+            clone.CalcArcVertices();
+            clone.CalcRange();
 
-            return pt;
+            return clone;
         }
 
         // 将对象特有的信息转换为XmlElement对象
@@ -237,14 +237,14 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             // The angle is reduced into (-360, 360) before the zero test, so a full 360 turn is
             // treated as unrotated. Points are rotated back so the axis-aligned ellipse formulas
             // apply.
-            double _rotateAngle = RotateAngle % 360;
-            if (_rotateAngle != 0 && _rotateAngle != 360)  // 如果在旋转状态： 先得到原始状态下的点。
+            double angle = RotateAngle % 360;
+            if (angle != 0 && angle != 360)  // 如果在旋转状态： 先得到原始状态下的点。
             {
-                pointStart = Nan.RotatePoint(_pointStart, centerPosition.x, centerPosition.y, -_rotateAngle);
-                pointEnd = Nan.RotatePoint(_pointEnd, centerPosition.x, centerPosition.y, -_rotateAngle);
+                pointStart = Nan.RotatePoint(_pointStart, centerPosition.x, centerPosition.y, -angle);
+                pointEnd = Nan.RotatePoint(_pointEnd, centerPosition.x, centerPosition.y, -angle);
                 for (int n = 0; n < _bound.Length; n++)
                 {
-                    boundClone[n] = Nan.RotatePoint(_bound[n], centerPosition.x, centerPosition.y, -_rotateAngle);
+                    boundClone[n] = Nan.RotatePoint(_bound[n], centerPosition.x, centerPosition.y, -angle);
                 }
             }
 
@@ -319,9 +319,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 temp.y = centerPosition.y + Sin(rad) * yHeight;
                 temp.z = 0;
 
-                if (_rotateAngle != 0 && _rotateAngle != 360)  // 如果在旋转状态
+                if (angle != 0 && angle != 360)  // 如果在旋转状态
                 {
-                    temp = Nan.RotatePoint(temp, centerPosition.x, centerPosition.y, _rotateAngle);
+                    temp = Nan.RotatePoint(temp, centerPosition.x, centerPosition.y, angle);
                 }
 
                 arcHitVertices.Add(temp);
@@ -971,14 +971,14 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // Start and end are brought into the unrotated frame before base.Normalize changes the
             // bound, because the same affine mapping has to apply to both.
-            double _RotateAngle = RotateAngle % 360;
-            if (_RotateAngle != 0 && _RotateAngle != 360)  // 如果在旋转状态
+            double angle = RotateAngle % 360;
+            if (angle != 0 && angle != 360)  // 如果在旋转状态
             {
                 XVertex3d vertex = new XVertex3d();
                 vertex.x = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2;
                 vertex.y = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2;
-                staVt = Nan.RotatePoint(_pointStart, vertex.x, vertex.y, -_RotateAngle);
-                endVt = Nan.RotatePoint(_pointEnd, vertex.x, vertex.y, -_RotateAngle);
+                staVt = Nan.RotatePoint(_pointStart, vertex.x, vertex.y, -angle);
+                endVt = Nan.RotatePoint(_pointEnd, vertex.x, vertex.y, -angle);
             }
 
             base.Normalize(sfX0, sfX1, sfY0, sfY1);
@@ -990,15 +990,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             endVt.y = endVt.y * sfY1 + sfY0;
 
             // 在归一化到origin[start] end[end]
-            if (_RotateAngle != 0 && _RotateAngle != 360)  // 如果在旋转状态
+            if (angle != 0 && angle != 360)  // 如果在旋转状态
             {
                 XVertex3d vertex = new XVertex3d();
                 // The centre is recomputed from the bound after base.Normalize has changed it, so
                 // the points are rotated back about the new centre.
                 vertex.x = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2;
                 vertex.y = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2;
-                staVt = Nan.RotatePoint(staVt, vertex.x, vertex.y, _RotateAngle);
-                endVt = Nan.RotatePoint(endVt, vertex.x, vertex.y, _RotateAngle);
+                staVt = Nan.RotatePoint(staVt, vertex.x, vertex.y, angle);
+                endVt = Nan.RotatePoint(endVt, vertex.x, vertex.y, angle);
             }
 
             _pointStart.x = staVt.x;

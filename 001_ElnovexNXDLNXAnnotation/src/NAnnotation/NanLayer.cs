@@ -271,13 +271,13 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 return null;
             }
 
-            NanObj _obj = null;
+            NanObj hitObj = null;
             // Walk from the tail so the last-added object, drawn on top, is hit first. The first
             // object that reports a hit ends the search.
             for (int i = this.Count - 1; i >= 0; i--) {
-                _obj = this[i].HitTest(vt, wpp, ref hit);
-                if (_obj != null) {
-                    return _obj;
+                hitObj = this[i].HitTest(vt, wpp, ref hit);
+                if (hitObj != null) {
+                    return hitObj;
                 }
             }
             return null;

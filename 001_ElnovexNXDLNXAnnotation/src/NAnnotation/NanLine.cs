@@ -304,7 +304,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         internal override void MoveScaleInGroup(double sfx0, double sfx1, double sfy0, double sfy1)
         {
-            CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out double l_sfx0, out double l_sfx1, out double l_sfy0, out double l_sfy1, out double sfsw, out double sfsh);
+            CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out double l_sfx0, out double l_sfx1, out double l_sfy0, out double l_sfy1, out double obj_changedCx, out double obj_changedCy);
             ApplyScale(l_sfx0, l_sfx1, l_sfy0, l_sfy1);
         }
 
@@ -437,18 +437,18 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             // the direction. For start (0,0), end (3,4) and distance 5, cos is 0.6 and sin is 0.8,
             // so the offset is (3,4) and pt becomes (0,0).
             double theta = Math.Atan2(Math.Abs(dy), Math.Abs(dx));
-            double _dx = distance * Math.Cos(theta);
-            double _dy = distance * Math.Sin(theta);
+            double offsetX = distance * Math.Cos(theta);
+            double offsetY = distance * Math.Sin(theta);
 
             if (dx >= 0)
-                pt.x = end.x - _dx;
+                pt.x = end.x - offsetX;
             else
-                pt.x = end.x + _dx;
+                pt.x = end.x + offsetX;
 
             if (dy >= 0)
-                pt.y = end.y - _dy;
+                pt.y = end.y - offsetY;
             else
-                pt.y = end.y + _dy;
+                pt.y = end.y + offsetY;
         }
         /// <summary>Returns the position of the arrow by vertices.</summary>
         /// <param name="start">시작정점</param>

@@ -650,18 +650,18 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         internal override void MoveScaleInGroup(double sfx0, double sfx1, double sfy0, double sfy1)
         {
-            double worldCenter1X, worldCenter1Y,
-                worldCenter2X, worldCenter2Y,
-                worldScaleCenterX, worldScaleCenterY;
+            double obj_sfx0, obj_sfx1,
+                obj_sfy0, obj_sfy1,
+                obj_changedCx, obj_changedCy;
             CalcObjectScale(sfx0, sfx1, sfy0, sfy1,
-                out worldCenter1X, out worldCenter1Y,
-                out worldCenter2X, out worldCenter2Y,
-                out worldScaleCenterX, out worldScaleCenterY);
+                out obj_sfx0, out obj_sfx1,
+                out obj_sfy0, out obj_sfy1,
+                out obj_changedCx, out obj_changedCy);
 
             // Only the lines are scaled; the label is re-laid out from the new geometry
             // afterwards.
-            NLineHeight.ApplyScale(worldCenter1X, worldCenter1Y, worldCenter2X, worldCenter2Y);
-            NLineShadow.ApplyScale(worldCenter1X, worldCenter1Y, worldCenter2X, worldCenter2Y);
+            NLineHeight.ApplyScale(obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1);
+            NLineShadow.ApplyScale(obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1);
             CalcRange();
             ChangeTextPosition();
         }

@@ -200,9 +200,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         internal override void MoveScaleInGroup(double sfx0, double sfx1, double sfy0, double sfy1)
         {
-            double bx0, bx1, by0, by1, bz0, bz1;
-            CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out bx0, out bx1, out by0, out by1, out bz0, out bz1);
-            NPoint.MoveScaleInGroup(bx0, bx1, by0, by1);
+            double obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1, obj_changedCx, obj_changedCy;
+            CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out obj_sfx0, out obj_sfx1, out obj_sfy0, out obj_sfy1, out obj_changedCx, out obj_changedCy);
+            NPoint.MoveScaleInGroup(obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1);
             CalcRange();
             ChangeTextPosition();
         }

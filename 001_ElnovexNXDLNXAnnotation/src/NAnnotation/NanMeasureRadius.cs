@@ -680,14 +680,14 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
 		internal override void MoveScaleInGroup (double sfx0, double sfx1, double sfy0, double sfy1)
 		{
-			double badj0, radj0, badj1, radj1, yadj0, yadj1;
-			CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out badj0, out radj0, out badj1, out radj1, out yadj0, out yadj1);
+			double obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1, obj_changedCx, obj_changedCy;
+			CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out obj_sfx0, out obj_sfx1, out obj_sfy0, out obj_sfy1, out obj_changedCx, out obj_changedCy);
 
 			double cx = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2;
 			double cy = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2;
 
-			NEllipse.ApplyScale(badj0, radj0, badj1, radj1, cx, cy, yadj0, yadj1);
-			NLine.ApplyScale(badj0, radj0, badj1, radj1);
+			NEllipse.ApplyScale(obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1, cx, cy, obj_changedCx, obj_changedCy);
+			NLine.ApplyScale(obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1);
 			
 
 			CalcRange();

@@ -236,16 +236,16 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             double cx = (MinX + MaxX) / 2;
             double cy = (MinY + MaxY) / 2;
 
-            foreach (var obj in Vertices)
+            foreach (var vt in Vertices)
             {
-                if (obj != null)
+                if (vt != null)
                 {
-                    XVertex3d result = Nan.CalcScalingVertex(obj, vBasePoint, scaleX, scaleY, cx, cy, RotateAngle);
+                    XVertex3d result = Nan.CalcScalingVertex(vt, vBasePoint, scaleX, scaleY, cx, cy, RotateAngle);
 
                     //Vertex 저장...
-                    obj.x = result.x;
-                    obj.y = result.y;
-                    obj.z = result.z;                    
+                    vt.x = result.x;
+                    vt.y = result.y;
+                    vt.z = result.z;                    
                 }
             }
 
@@ -383,12 +383,12 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // Half the stroke width is added so a click on the painted edge of a thick line still
             // counts.
-            double zero_uint = tolerance + ThickUnit * (LineThick * 0.5);
+            double margin = tolerance + ThickUnit * (LineThick * 0.5);
 
             // Points outside the bound grown by the margin are rejected before the per-segment
             // test runs.
-            if (vt.x < Bound.Min(t => t.x) - zero_uint || vt.x > Bound.Max(t => t.x) + zero_uint ||
-                vt.y < Bound.Min(t => t.y) - zero_uint || vt.y > Bound.Max(t => t.y) + zero_uint)
+            if (vt.x < Bound.Min(t => t.x) - margin || vt.x > Bound.Max(t => t.x) + margin ||
+                vt.y < Bound.Min(t => t.y) - margin || vt.y > Bound.Max(t => t.y) + margin)
             {
                 hit.Flag = eHitFlag.None;
                 hit.Index = -1;
@@ -396,7 +396,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 return null;
             }
 
-            hit = Nan.IsPtOnPoly(vt, Vertices, tolerance, zero_uint, false);
+            hit = Nan.IsPtOnPoly(vt, Vertices, tolerance, margin, false);
 
             if (hit.Flag == eHitFlag.Boundary || hit.Flag == eHitFlag.Interior)
             {

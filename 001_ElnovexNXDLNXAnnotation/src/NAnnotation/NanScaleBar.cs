@@ -187,15 +187,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         private void InitPathShape()
         {
-            PathFigure _pathFigure = new PathFigure();
-            PathSegmentCollection _psc = new PathSegmentCollection();
-            PolyLineSegment _pls = new PolyLineSegment();
-            _psc.Add(_pls);
-            _pathFigure.Segments = _psc;
+            PathFigure pathFigure = new PathFigure();
+            PathSegmentCollection psc = new PathSegmentCollection();
+            PolyLineSegment pls = new PolyLineSegment();
+            psc.Add(pls);
+            pathFigure.Segments = psc;
 
-            PathFigureCollection _pathFigureCollection = new PathFigureCollection();
-            _pathFigureCollection.Add(_pathFigure);
-            this._pathGeometry.Figures = _pathFigureCollection;
+            PathFigureCollection pathFigureCollection = new PathFigureCollection();
+            pathFigureCollection.Add(pathFigure);
+            this._pathGeometry.Figures = pathFigureCollection;
 
             ((Shapes.Path)this.ShapeObj).Data = this._geoGroup;
         }
@@ -675,8 +675,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             this.ChangeScale(ref scaleX, ref scaleY, isSameRatio);
 
-            var varcx = (this.MinX + this.MaxX) / 2;
-            var varcy = (this.MinY + this.MaxY) / 2;
+            var cx = (this.MinX + this.MaxX) / 2;
+            var cy = (this.MinY + this.MaxY) / 2;
 
             foreach (XVertex3d it in this._bound)
             {
@@ -685,7 +685,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     continue;
                 }
 
-                XVertex3d tVt = Nan.CalcScalingVertex(it, vBasePoint, scaleX, scaleY, varcx, varcy, this.RotateAngle);
+                XVertex3d tVt = Nan.CalcScalingVertex(it, vBasePoint, scaleX, scaleY, cx, cy, this.RotateAngle);
                 it.x = tVt.x;
                 it.y = tVt.y;
                 it.z = tVt.z;
@@ -824,11 +824,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             string string1;
             string string2;
-            string ver = string.Empty;
+            string unit = string.Empty;
             double distance = 0;
             if (this.SR.CoordType == eCoordType._xCOORD_PROJECTION)
             {
-                XSpatialReference csr_2300 = new XSpatialReference();
+                XSpatialReference csrUtm = new XSpatialReference();
                 XSpatialReference csr_4326 = new XSpatialReference();
                 csr_4326.importFromEPSG(4326);
                 XCoordinateTransformation ctcf = new XCoordinateTransformation();
@@ -843,7 +843,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 // UTM zone from longitude, shifted one zone east by the +6: 3°E gives (3+6+180)/6
                 // = 31 (int truncation), so the code used is zone 31, not the usual 30 for
                 // floor((lon+180)/6)+1.
-                int num = (int)((tx + 6 + 180) / 6);
+                int zone = (int)((tx + 6 + 180) / 6);
                 int south = 0;
                 if (ty > 0)
                 {
@@ -856,12 +856,12 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
                 // EPSG 326xx is WGS 84 / UTM north and 327xx is south; adding 100 for ty <= 0
                 // picks the south code, e.g. zone 52 south gives 32752.
-                csr_2300.importFromEPSG(32600 + num + south);
+                csrUtm.importFromEPSG(32600 + zone + south);
                 XVertex3d vt1 = new XVertex3d();
                 XVertex3d vt2 = new XVertex3d();
 
                 ctcf = new XCoordinateTransformation();
-                ctcf.CreateCoordinateTransform(ref this.SR, ref csr_2300);
+                ctcf.CreateCoordinateTransform(ref this.SR, ref csrUtm);
                 if (ctcf != null)
                 {
                     ctcf.TransformPt(minX, maxY, ref tempX, ref tempY);
@@ -899,15 +899,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 // 2000 m bar (half = 1000) switches to km and shows "1.00km" and "2.00km".
                 if (distance < 1000)
                 {
-                    ver = "m";
-                    string1 = string.Format("{0:f2}{1}", distance, ver);
-                    string2 = string.Format("{0:f2}{1}", distance * 2, ver);
+                    unit = "m";
+                    string1 = string.Format("{0:f2}{1}", distance, unit);
+                    string2 = string.Format("{0:f2}{1}", distance * 2, unit);
                 }
                 else
                 {
-                    ver = "km";
-                    string1 = string.Format("{0:f2}{1}", distance / 1000, ver);
-                    string2 = string.Format("{0:f2}{1}", distance * 2 / 1000, ver);
+                    unit = "km";
+                    string1 = string.Format("{0:f2}{1}", distance / 1000, unit);
+                    string2 = string.Format("{0:f2}{1}", distance * 2 / 1000, unit);
                 }
 
                 if (ctcf != null)
@@ -932,7 +932,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The zero label carries the same unit as the others ("0m", "0km") so all three read
             // consistently.
-            this.NText1.SetText("0" + ver);
+            this.NText1.SetText("0" + unit);
             this.NText2.SetText(string1);
             this.NText3.SetText(string2);
 

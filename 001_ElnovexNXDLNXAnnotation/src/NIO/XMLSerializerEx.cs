@@ -12,15 +12,15 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 	/// Cached XmlSerializer per closed generic type. Building one is costly, so it is created once
 	/// in the static initializer and shared, with every use serialized through xmlSerializerLock.
 	/// </summary>
-	static class XMLSerializerEx<Type>
+	static class XMLSerializerEx<T>
 	{
-		static readonly XmlSerializer xmlSerializer = new XmlSerializer(typeof(Type));
+		static readonly XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
 		static object xmlSerializerLock = new object();
 
-		public static Type DeserializeFromFile(string _strXmlFile, ref string strError)
+		public static T DeserializeFromFile(string _strXmlFile, ref string strError)
 		{
 			// Argument problems throw, while I/O and parse errors are returned through strError
-			// with default(Type).
+			// with default(T).
 			if (string.IsNullOrEmpty(_strXmlFile))
 				throw new ArgumentNullException();
 
@@ -30,7 +30,7 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 			try
 			{
 				System.Threading.Monitor.Enter(xmlSerializerLock);
-				Type objTmp = default(Type);
+				T objTmp = default(T);
 
 				FileStream fsStream = null;
 				TextReader trTextReader = null;
@@ -43,14 +43,14 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 					// detectEncodingFromByteOrderMarks is true.
 					trTextReader = new StreamReader(fsStream, System.Text.Encoding.Default, true);
 					if (trTextReader != null)
-						objTmp = (Type)xmlSerializer.Deserialize(trTextReader);
+						objTmp = (T)xmlSerializer.Deserialize(trTextReader);
 				}
 				return objTmp;
 			}
 			catch (Exception ex)
 			{
 				strError = ex.Message;
-				return default(Type);
+				return default(T);
 			}
 			finally
 			{
@@ -58,7 +58,7 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 			}
 		}
 
-		public static void SerializeToFile(String _strXmlFile, Type _objXml, ref string strError)
+		public static void SerializeToFile(String _strXmlFile, T _objXml, ref string strError)
 		{
 			if (String.IsNullOrEmpty(_strXmlFile))
 				throw new ArgumentNullException();
@@ -86,7 +86,7 @@ namespace Elnovex.NXDL.NXAnnotation.NIO
 			}
 		}
 
-		public static void SerializeToFile(String _strXmlFile, Type _objXml, System.Text.Encoding _encoding)
+		public static void SerializeToFile(String _strXmlFile, T _objXml, System.Text.Encoding _encoding)
 		{
 			if (String.IsNullOrEmpty(_strXmlFile))
 				throw new ArgumentNullException();
