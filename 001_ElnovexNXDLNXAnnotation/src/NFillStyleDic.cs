@@ -227,12 +227,11 @@ namespace Elnovex.NXDL.NXAnnotation
         public static bool GetPatternBrushForeColor(VisualBrush brush, out Color clr)
         {
             clr = Colors.Blue;
-            if (brush != null && brush is VisualBrush)
+            if (brush != null)
             {
-                VisualBrush b = brush as VisualBrush;
-                if (b.Visual!=null && b.Visual is Grid)
+                if (brush.Visual!=null && brush.Visual is Grid)
                 {
-                    Grid g = b.Visual as Grid;
+                    Grid g = brush.Visual as Grid;
                     if (g.Children.Count > 0 
                         && g.Children[0].GetType()==typeof(Path) 
                         && ((Path)g.Children[0]).Stroke is SolidColorBrush)
@@ -253,12 +252,11 @@ namespace Elnovex.NXDL.NXAnnotation
         public static bool GetPatternBrushBackColor(VisualBrush brush, out Color clr)
         {
             clr = Colors.White;
-            if (brush != null && brush is VisualBrush)
+            if (brush != null)
             {
-                VisualBrush b = brush as VisualBrush;
-                if (b.Visual != null && b.Visual is Grid)
+                if (brush.Visual != null && brush.Visual is Grid)
                 {
-                    Grid g = b.Visual as Grid;
+                    Grid g = brush.Visual as Grid;
                     if ( g.Background!=null && g.Background is SolidColorBrush)
                     {
                         clr = ((SolidColorBrush)g.Background).Color;  
@@ -276,12 +274,11 @@ namespace Elnovex.NXDL.NXAnnotation
         public static bool GetPatternBrushFillStyle(VisualBrush brush, out NAnnotation.eFillStyle style)
         {
             style = NAnnotation.eFillStyle.Solid;
-            if (brush != null && brush is VisualBrush)
+            if (brush != null)
             {
-                VisualBrush b = brush as VisualBrush;
-                if (b.Visual != null && b.Visual is Grid)
+                if (brush.Visual != null && brush.Visual is Grid)
                 {
-                    Grid g = b.Visual as Grid;
+                    Grid g = brush.Visual as Grid;
                     if (g.Tag!=null && g.Tag.GetType()== typeof(NAnnotation.eFillStyle))
                     {
                         style = (NAnnotation.eFillStyle)g.Tag;

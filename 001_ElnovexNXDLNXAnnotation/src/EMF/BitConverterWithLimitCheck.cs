@@ -31,7 +31,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             // Little-endian assembly: bytes 01 02 00 00 give 0x0201 = 513. When the top byte is
             // 0x80 or more, the product wraps in unchecked int arithmetic and yields the matching
             // negative value.
-            return (int)(data[startOffset + 0] + data[1 + startOffset] * 0x100 + data[2 + startOffset] * 0x10000 + data[3 + startOffset] * 0x1000000);
+            return data[startOffset + 0] + data[1 + startOffset] * 0x100 + data[2 + startOffset] * 0x10000 + data[3 + startOffset] * 0x1000000;
         }
 
         public static System.UInt32 ToUInt32(byte[] data, int startOffset)
@@ -41,7 +41,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
             // BitConverter reads in machine byte order, while ToInt32 above always assembles
             // little-endian.
-            return (uint)System.BitConverter.ToUInt32(data, startOffset);
+            return System.BitConverter.ToUInt32(data, startOffset);
         }
 
         public static float ToSingle(byte[] data, int startOffset)
@@ -49,7 +49,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             if (data == null || data.Length < startOffset + 4)
                 return 0f;
 
-            return (float)(System.BitConverter.ToSingle(data, startOffset));
+            return System.BitConverter.ToSingle(data, startOffset);
         }
 
         /// <summary>

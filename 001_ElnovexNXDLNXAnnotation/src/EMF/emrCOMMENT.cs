@@ -124,7 +124,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); ; // 2 bytes
             retObj.ObjectReserved0 = (this.CommentData[start + 7] & 0x80) == 0x80;
             retObj.ObjectIsCompressed = (this.CommentData[start + 7] & 0x40) == 0x40;
-            retObj.ObjectID = (byte)(this.CommentData[start + 6]); // 1 byte
+            retObj.ObjectID = this.CommentData[start + 6]; // 1 byte
             retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); ; // 4 bytes
             retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); ; // 4 bytes
             retObj.RectData = new byte[this.DataSize - (start + 16)];
