@@ -247,8 +247,6 @@ namespace Elnovex.NXDL.NXAnnotation
         {
             byte A = clr.A, R = clr.R, G = clr.G, B = clr.B;
 
-            string tmp = string.Empty;
-
             if ((opacity >= 0) && (opacity < 1))
             {
                 // The cast truncates. Opacity 0.5 gives 127.5, which is stored as 127, so pure red
@@ -256,8 +254,7 @@ namespace Elnovex.NXDL.NXAnnotation
                 A = (byte)(opacity * 255);
             }
 
-            tmp = R.ToString() + "," + G.ToString() + "," + B.ToString() + "," + A.ToString();
-            return tmp;
+            return R.ToString() + "," + G.ToString() + "," + B.ToString() + "," + A.ToString();
         }
     }
 

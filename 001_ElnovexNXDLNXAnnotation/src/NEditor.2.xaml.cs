@@ -811,8 +811,7 @@ namespace Elnovex.NXDL.NXAnnotation
 							obj.SetCenterPosition(_currentGp.x, _currentGp.y, 1, 1);
 							// A placeholder image is assigned so the empty symbol still has
 							// something to draw and select.
-							System.Windows.Media.ImageSource symbolDummyImage = NanBitmap.GetDummyImage();
-							obj.SetImage(symbolDummyImage);
+							obj.SetImage(NanBitmap.GetDummyImage());
 							#endregion
 						}
 

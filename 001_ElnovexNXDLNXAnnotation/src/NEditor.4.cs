@@ -98,8 +98,7 @@ namespace Elnovex.NXDL.NXAnnotation
 		{
 			// DrawEnd carries no data, so plain EventArgs is enough.
 			if (DrawEnd != null) {
-				EventArgs e = new EventArgs();
-				DrawEnd(this, e);
+				DrawEnd(this, new EventArgs());
 			}
 		}
 
@@ -233,8 +232,7 @@ namespace Elnovex.NXDL.NXAnnotation
             // Converting to world units keeps a nudge the same size on screen at any zoom. For
             // example, MoveFactor 10 with Control gives 2 pixels, and at 0.25 world units per
             // pixel that becomes 0.5.
-            double worldPerScreenX = CanvasArgs.GetWorldPerScreenX();
-            moveFactor = moveFactor * worldPerScreenX;
+            moveFactor = moveFactor * CanvasArgs.GetWorldPerScreenX();
 
             // Order matters here: the objects move first, then the layer range is recalculated
             // from their new positions, then the move is recorded, and only then are they redrawn.
@@ -263,8 +261,7 @@ namespace Elnovex.NXDL.NXAnnotation
             }
 
             // Converted to world units using the horizontal scale.
-            double worldPerScreenX = CanvasArgs.GetWorldPerScreenX();
-            moveFactor = moveFactor * worldPerScreenX;
+            moveFactor = moveFactor * CanvasArgs.GetWorldPerScreenX();
 
             if (SelectedObjs.Count > 0)
             {
@@ -290,8 +287,7 @@ namespace Elnovex.NXDL.NXAnnotation
             }
 
             // The vertical nudge also uses the horizontal world-per-screen scale.
-            double worldPerScreenX = CanvasArgs.GetWorldPerScreenX();
-            moveFactor = moveFactor * worldPerScreenX;
+            moveFactor = moveFactor * CanvasArgs.GetWorldPerScreenX();
 
             if (SelectedObjs.Count > 0)
             {
@@ -317,8 +313,7 @@ namespace Elnovex.NXDL.NXAnnotation
             }
 
             // The vertical nudge also uses the horizontal world-per-screen scale.
-            double worldPerScreenX = CanvasArgs.GetWorldPerScreenX();
-            moveFactor = moveFactor * worldPerScreenX;
+            moveFactor = moveFactor * CanvasArgs.GetWorldPerScreenX();
 
             if (SelectedObjs.Count > 0)
             {
@@ -458,8 +453,7 @@ namespace Elnovex.NXDL.NXAnnotation
                     cmbFontName.SelectedIndex = -1;
                 }
 
-                var prev = nanFigureText.GetSelectionFontSize();
-                ComboSizeSelect(cmbFontSizeList, _fontSizes, prev, true);
+                ComboSizeSelect(cmbFontSizeList, _fontSizes, nanFigureText.GetSelectionFontSize(), true);
 
                 // Opacity is read as a 0–1 fraction and shown as a whole percent. For example,
                 // 0.456 shows as 46. ret reports whether a single value was found.
@@ -673,8 +667,7 @@ namespace Elnovex.NXDL.NXAnnotation
                     if (!fsizes.Any(s => s == fsize))
                     {
                         fsizes.Add(fsize);
-                        var os = fsizes.OrderBy(s => s).AsEnumerable();
-                        _fontSizes = os.ToArray();
+                        _fontSizes = fsizes.OrderBy(s => s).ToArray();
                         combobox.ItemsSource = _fontSizes;
                     }
 
@@ -1122,8 +1115,7 @@ namespace Elnovex.NXDL.NXAnnotation
 				{
 					// A WPF element can have only one logical parent, so the item is first removed
 					// from any menu that still holds it.
-					var pc = System.Windows.LogicalTreeHelper.GetParent(con);
-					ContextMenu pcm = pc as ContextMenu;
+					ContextMenu pcm = System.Windows.LogicalTreeHelper.GetParent(con) as ContextMenu;
 					if (pcm != null)
 					{
 						pcm.Items.Clear();

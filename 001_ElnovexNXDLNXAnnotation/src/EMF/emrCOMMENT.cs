@@ -245,8 +245,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8);
             retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12);
             retObj.BrushIDOrColor = BitConverter.ToUInt32(this.CommentData, start + emfPlusDrawString.Index_BrushIDOrColor);
-            var v = BitConverter.ToUInt32(this.CommentData, start + emfPlusDrawString.Index_FormatID);
-            retObj.FormatID = (byte)v;
+            retObj.FormatID = (byte)BitConverter.ToUInt32(this.CommentData, start + emfPlusDrawString.Index_FormatID);
             retObj.Length = BitConverter.ToUInt32(this.CommentData, start + 24);
             retObj.LayoutRect = BitConverterWithLimitCheck.MsbByteArrayToRECTF(this.CommentData, start + 28);
             if (retObj.Length > (long)(this.CommentData.Length - (start + 44)) / 2)

@@ -47,8 +47,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         protected override NanObj CreateClone()
         {
-            var clone = new NanCompass();
-            return clone;
+            return new NanCompass();
         }
 
         public override object Clone()
@@ -217,8 +216,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         }
         XVertex3d CalcCenter()
         {
-            var center = new XVertex3d((MaxX + MinX) / 2, (MinY + MaxY) / 2, 0);
-            return center;
+            return new XVertex3d((MaxX + MinX) / 2, (MinY + MaxY) / 2, 0);
         }
         /// <summary>
         /// Swaps the shape but keeps its box. The angle is set to zero first so _bound is

@@ -261,10 +261,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         {
             // Range starts inverted so the child ranges below set it; it is then overwritten by
             // the union of point and text.
-            double val = (MinY = MinZ = double.MaxValue);
-            MinX = val;
-            val = (MaxY = MaxZ = double.MinValue);
-            MaxX = val;
+            MinX = MinY = MinZ = double.MaxValue;
+            MaxX = MaxY = MaxZ = double.MinValue;
 
             NPoint.CalcRange();
 

@@ -56,9 +56,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             for (int i = 0; i < Vertices.Count; i++)
             {
-                var vt = Vertices[i];
-
-                obj.AddVertex(vt);
+                obj.AddVertex(Vertices[i]);
             }
 
             return obj;
@@ -83,11 +81,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         public void InsertVertex(int nIndex, double x, double y, double z)
         {
-            int num = Vertices.Count;
-
             // An index equal to Count is allowed and appends; anything outside 0..Count is ignored
             // silently.
-            if ((nIndex < 0) || (nIndex > num)) return;
+            if ((nIndex < 0) || (nIndex > Vertices.Count)) return;
 
             Vertices.Insert(nIndex, new XVertex3d(x, y, z));
         }
@@ -101,9 +97,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         public void SetVertex(int nIndex, double x, double y, double z)
         {
-            int num = Vertices.Count;
-
-            if ((nIndex < 0) || (nIndex >= num)) return;
+            if ((nIndex < 0) || (nIndex >= Vertices.Count)) return;
 
             Vertices[nIndex].x = x;
             Vertices[nIndex].y = y;
@@ -112,9 +106,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         public void RemoveVertexAt(int nIndex)
         {
-            int num = Vertices.Count;
-
-            if ((nIndex < 0) || (nIndex >= num)) return;
+            if ((nIndex < 0) || (nIndex >= Vertices.Count)) return;
 
             Vertices.RemoveAt(nIndex);
         }
@@ -159,9 +151,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         internal override XVertex3d MoveVertex(int nIndex, double dx, double dy, double dz = 0)
         {
-            int num = Vertices.Count;
-
-            if ((nIndex < 0) || (nIndex >= num)) return null;
+            if ((nIndex < 0) || (nIndex >= Vertices.Count)) return null;
 
             var vt = Vertices[nIndex];
 

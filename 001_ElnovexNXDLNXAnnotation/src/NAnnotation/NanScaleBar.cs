@@ -116,8 +116,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         /// <returns>New NanScaleBar</returns>
         protected override NanObj CreateClone()
         {
-            var obj = new NanScaleBar();
-            return obj;
+            return new NanScaleBar();
         }
 
         /// <summary>
@@ -439,13 +438,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         /// </summary>
         public override void CalcRange()
         {
-            double paramInitial;
-
             // Range_0: ScaleBar
-            this.MinY = MinZ = paramInitial = double.MaxValue;
-            this.MinX = paramInitial;
-            this.MaxY = MaxZ = paramInitial = double.MinValue;
-            this.MaxX = paramInitial;
+            this.MinX = this.MinY = MinZ = double.MaxValue;
+            this.MaxX = this.MaxY = MaxZ = double.MinValue;
 
             // Text ranges must be current before they are merged into the bar range below.
             this.NText1.CalcRange();
