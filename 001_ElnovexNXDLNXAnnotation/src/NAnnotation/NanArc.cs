@@ -390,7 +390,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
 
             //  增加四个像素的容差：  这里采用包围盒的方式进行碰撞，
-            double distance = wpp * 4 + ThickUnit * (LineThick * 0.5);
+            double distance = wpp * Nan.XVCOBJ_HITTEST_WIDTH + ThickUnit * (LineThick * 0.5);
 
             // This is a quick reject against the axis-aligned extent of the corners before testing
             // the finer geometry.

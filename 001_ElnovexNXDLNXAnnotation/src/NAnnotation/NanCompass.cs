@@ -534,8 +534,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             // The tolerance is four screen pixels turned into world units with wpp, plus half the
             // line width. For example, wpp 0.5 gives delta 2, and LineThick 2 with ThickUnit 1
             // makes tg 3.
-            const double alpha = 4.0;
-            double delta = wpp * alpha;
+            double delta = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double tg = delta + ThickUnit * (LineThick * 0.5);
 
             // 1. boundary check

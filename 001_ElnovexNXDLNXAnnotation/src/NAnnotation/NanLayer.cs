@@ -253,7 +253,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
             // The tolerance is 4 pixels plus the largest point size (35 × 1.2) in world units;
             // with wpp = 0.5 any click more than 2 + 21 = 23 units outside the extent is rejected.
-            double dis = wpp * 4.0;
+            double dis = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double maxPointDis = wpp * 35.0 * 1.2; //use the maximum point size
             // The quick reject combines both the object ranges and the vertex/text bounds from
             // CalcRange. Until CalcRange has run, these hold MaxValue/MinValue, so every point is

@@ -332,7 +332,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 hit.Index = -1;
                 return null;
             }
-            double edge = wpp * 4;  // For easier selection, add 4 pixels margin.
+            double edge = wpp * Nan.XVCOBJ_HITTEST_WIDTH;  // For easier selection, add 4 pixels margin.
             // The margin is the pixel tolerance plus half the drawn thickness. For wpp 0.5, 4
             // pixels give edge 2, and a LineThick of 2 adds ThickUnit * 1.
             double L_W = edge + ThickUnit * (LineThick / 2.0);

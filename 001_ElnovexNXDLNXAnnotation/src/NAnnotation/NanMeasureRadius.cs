@@ -551,7 +551,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
 			// The coarse box test widens the range by four pixels of world size plus half the
 			// stroke width, so thick or thin outlines stay easy to pick.
-			double offset = (wpp * 4) + (ThickUnit * (LineThick * 0.5));
+			double offset = (wpp * Nan.XVCOBJ_HITTEST_WIDTH) + (ThickUnit * (LineThick * 0.5));
 			if (vt.x < MinX - offset || vt.x > MaxX + offset ||
 				vt.y < MinY - offset || vt.y > MaxY + offset)
 			{

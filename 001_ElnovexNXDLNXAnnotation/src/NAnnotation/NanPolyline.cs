@@ -369,7 +369,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The tolerance scales with world units per pixel, so the pick area stays about four
             // pixels at any zoom.
-            double tolerance = wpp * 4.0;
+            double tolerance = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
 
             // Half the stroke width is added so a click on the painted edge of a thick line still
             // counts.

@@ -506,7 +506,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
 
             // Make slightly Larger Bound
-            double pickBoundSize = wpp * 4;
+            double pickBoundSize = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double sizeTerm = pickBoundSize + (ThickUnit * (LineThick * 0.5));
 
             if ((vt.x < this.MinX - sizeTerm) || (vt.x > this.MaxX + sizeTerm) || (vt.y < this.MinY - sizeTerm) || (vt.y > this.MaxY + sizeTerm))
