@@ -120,13 +120,13 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             var retObj = new emfPlusDrawEllipse();
             if (this.DataSize - start < 16) return retObj;
 
-            retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4); ; // 2 bytes
-            retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); ; // 2 bytes
+            retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4); // 2 bytes
+            retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); // 2 bytes
             retObj.ObjectReserved0 = (this.CommentData[start + 7] & 0x80) == 0x80;
             retObj.ObjectIsCompressed = (this.CommentData[start + 7] & 0x40) == 0x40;
             retObj.ObjectID = this.CommentData[start + 6]; // 1 byte
-            retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); ; // 4 bytes
-            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); ; // 4 bytes
+            retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); // 4 bytes
+            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); // 4 bytes
             retObj.RectData = new byte[this.DataSize - (start + 16)];
             for (int i = 0; start + 16 + i < this.DataSize; i++)
             {
@@ -141,16 +141,16 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             var retObj = new emfPlusFillEllipse();
             if (this.DataSize - start < 20) return retObj;
 
-            retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4); ; // 2 bytes
-            retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); ; // 2 bytes
+            retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4); // 2 bytes
+            retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); // 2 bytes
             retObj.ObjectIsRgb = (this.CommentData[start + 7] & 0x80) == 0x80;
             retObj.ObjectIsCompressed = (this.CommentData[start + 7] & 0x40) == 0x40;
             retObj.Reserved3 = (this.CommentData[start + 7] & 0x20) == 0x20;
             retObj.Reserved4 = (this.CommentData[start + 7] & 0x10) == 0x10;
             retObj.Reserved5 = (byte)(this.CommentData[start + 7] & 0x0f); // 1 byte
-            retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); ; // 4 bytes
-            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); ; // 4 bytes
-            retObj.BrushIDOrColor = BitConverter.ToUInt32(this.CommentData, start + 16); ; // 4 bytes
+            retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); // 4 bytes
+            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); // 4 bytes
+            retObj.BrushIDOrColor = BitConverter.ToUInt32(this.CommentData, start + 16); // 4 bytes
 
             retObj.RectData = new byte[this.DataSize - (start + 20)];
             for (int i = 0; start + 20 + i < this.DataSize; i++)
@@ -166,14 +166,14 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             var retObj = new emfPlusDrawLines();
             if (this.DataSize - start < 20) return retObj;
 
-            retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4); ; // 2 bytes
-            retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); ; // 2 bytes
+            retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4); // 2 bytes
+            retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); // 2 bytes
             retObj.ObjectIsCompressed = (this.CommentData[start + 7] & 0x40) == 0x40;
             retObj.ObjectIsClosed = (this.CommentData[start + 7] & 0x20) == 0x20;
             retObj.ObjectIsRelative = (this.CommentData[start + 7] & 0x08) == 0x08;
-            retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); ; // 4 bytes
-            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); ; // 4 bytes
-            retObj.Count = BitConverter.ToUInt32(this.CommentData, start + 16); ; // 4 bytes
+            retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); // 4 bytes
+            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); // 4 bytes
+            retObj.Count = BitConverter.ToUInt32(this.CommentData, start + 16); // 4 bytes
 
             var expRecordSize = retObj.ObjectIsRelative == true ? retObj.Count * 2 + 16 : retObj.ObjectIsCompressed == true ? retObj.Count * 4 + 16 : retObj.Count * 8 + 16;
             if (expRecordSize != retObj.RecordSize)
@@ -201,15 +201,15 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             var retObj = new emfPlusFillPolygon();
             if (this.DataSize - start < 24) return retObj;
 
-            retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4); ; // 2 bytes
-            retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); ; // 2 bytes
+            retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4); // 2 bytes
+            retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6); // 2 bytes
             retObj.ObjectIsRgb = (this.CommentData[start + 7] & 0x80) == 0x80;
             retObj.ObjectIsCompressed = (this.CommentData[start + 7] & 0x40) == 0x40;
             retObj.ObjectIsRelative = (this.CommentData[start + 7] & 0x08) == 0x08;
-            retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); ; // 4 bytes
-            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); ; // 4 bytes
-            retObj.BrushIDOrColor = BitConverter.ToUInt32(this.CommentData, start + 16); ; // 4 bytes
-            retObj.Count = BitConverter.ToUInt32(this.CommentData, start + 20); ; // 4 bytes
+            retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8); // 4 bytes
+            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); // 4 bytes
+            retObj.BrushIDOrColor = BitConverter.ToUInt32(this.CommentData, start + 16); // 4 bytes
+            retObj.Count = BitConverter.ToUInt32(this.CommentData, start + 20); // 4 bytes
 
             var expRecordSize = retObj.ObjectIsRelative == true ? (retObj.Count * 2 + 20 + 3) / 4 * 4 : retObj.ObjectIsCompressed == true ? retObj.Count * 4 + 20 : retObj.Count * 8 + 20;
             if (expRecordSize != retObj.RecordSize)
@@ -270,7 +270,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             retObj.Type = BitConverter.ToUInt16(this.CommentData, start + 4);
             retObj.Flags = BitConverter.ToUInt16(this.CommentData, start + 6);
             retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8);
-            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); ; // 4 bytes
+            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); // 4 bytes
 
             return retObj;
         }
