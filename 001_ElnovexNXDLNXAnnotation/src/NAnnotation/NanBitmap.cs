@@ -615,7 +615,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The grab tolerance scales with world-per-pixel, so handles stay 4 pixels wide at any
             // zoom. The buffer also adds half the line thickness.
-            double vertexSize = wpp * 4;
+            double vertexSize = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double buffer = vertexSize + ThickUnit * (LineThick * 0.5);
 
             // check outofrange

@@ -615,7 +615,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The tolerance is four world units per pixel, so the hit area stays the same size on
             // screen at every zoom; the radius also adds half the stroke width.
-            double h = wpp * 4;
+            double h = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double r = h + this.ThickUnit * (this.LineThick * 0.5);
             // A quick rejection against the expanded bound box comes before the costlier polygon
             // test.

@@ -412,7 +412,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The tolerance is four world units per pixel. The outer tolerance adds half the line
             // thickness, so thick outlines remain hittable near their edge.
-            double sz = wpp * 4;
+            double sz = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double sz2 = sz + ThickUnit * LineThick / 2.0;
 
             // This is a quick reject against the bound's extent, so the finer polygon tests run

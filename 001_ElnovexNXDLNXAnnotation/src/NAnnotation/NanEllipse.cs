@@ -320,7 +320,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The tolerance is four world units per pixel, so the pick distance stays about four
             // screen pixels at any zoom. The stroke hit width adds the line thickness to it.
-            double offset = (wpp * 4);
+            double offset = (wpp * Nan.XVCOBJ_HITTEST_WIDTH);
             double fthick = offset + ThickUnit * LineThick;
 
             ///Check mouse location with bounding rect

@@ -1968,7 +1968,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 return this;
             }
 
-            double tolerance = wpp * 4;
+            double tolerance = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             // Edges get extra tolerance for half of the drawn line thickness expressed in world
             // units.
             double lineTolerance = tolerance + (ThickUnit * LineThick);

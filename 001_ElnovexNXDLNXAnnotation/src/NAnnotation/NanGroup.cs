@@ -144,7 +144,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 return this;
             } //有旋轉鈕且游標在旋轉鈕上
 
-            double rdbuffweb = wpp * 4;
+            double rdbuffweb = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double linethick = rdbuffweb + ThickUnit;
 
             // The envelope test takes the wider of the Total range (which includes text boxes of

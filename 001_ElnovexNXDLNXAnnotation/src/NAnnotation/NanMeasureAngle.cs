@@ -463,7 +463,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The tolerance is 4 view pixels converted to document units. aperture2 widens it by
             // half the drawn line width, so thick lines can be hit along their full width.
-            double apperture = wpp * 4; // 히트 테스트 거리 지정
+            double apperture = wpp * Nan.XVCOBJ_HITTEST_WIDTH; // 히트 테스트 거리 지정
             double aperture2 = apperture + (this.ThickUnit * (this.LineThick * 0.5));
 
             // 자신 및 각각의 하위 구성 대상 객체를 대상으로 히트 테스트를 수행

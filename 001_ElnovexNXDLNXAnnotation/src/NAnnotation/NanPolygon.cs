@@ -410,7 +410,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The tolerance is 4 pixels in world units. The outer margin also adds half the line
             // thickness, so thick borders stay easy to pick.
-            double nLS = wpp * 4;
+            double nLS = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double nRH = nLS + (ThickUnit * (double)(LineThick * 0.5f));
 
             // bound 영역안에 있는 경우만 처리한다.

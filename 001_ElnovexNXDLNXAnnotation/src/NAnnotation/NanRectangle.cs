@@ -256,7 +256,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
 
             //計算點選的誤差。
-            double extra = wpp * 4.0;
+            double extra = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             
             //計算要放大的extra。
             double extra_ptOnObj = extra + ThickUnit * LineThick;

@@ -418,7 +418,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The hit tolerance is four world units per pixel, widened by half the line thickness.
             // The quick bound-box checks below return early before the polygon test runs.
-            double wl = wpp * 4;
+            double wl = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             double wd = wl + ThickUnit * (LineThick * 0.5);
             if (vt.x < Bound.Min(t => t.x) - wd) { hit.Flag = eHitFlag.HIT_NONE; hit.Index = -1; return null; }
             if (vt.x > Bound.Max(t => t.x) + wd) { hit.Flag = eHitFlag.HIT_NONE; hit.Index = -1; return null; }

@@ -477,7 +477,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
 
             //容差
-            double tol = wpp * 4;
+            double tol = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
             // Example: with wpp = 0.5, ThickUnit = 1 and LineThick = 2, tol = 2 and toltol = 3.
             // Half the line width is added so a click on a thick stroke's edge still counts.
             double toltol = tol + ThickUnit * (LineThick* 0.5);
