@@ -1389,7 +1389,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 XVertex3d vt0 = Nan.RotatePoint(new XVertex3d((_bound[0].x + _bound[1].x) / 2, (_bound[0].y + _bound[1].y) / 2, 0), cx, cy, -RotateAngle);
                 // The rotation handle sits 35 pixels (wpp * 35 world units) beyond the midpoint of
                 // the top edge, in the shape's own frame.
-                double height = wpp * 35;
+                double height = wpp * Nan.XVCOBJ_HITTEST_ROTATE;
                 vt0.y += height;    // 상단에 표시
                 XVertex3d vt0_r = Nan.RotatePoint(vt0, cx, cy, RotateAngle);
                 // If that spot lands inside the shape, the handle moves to the other side instead.
