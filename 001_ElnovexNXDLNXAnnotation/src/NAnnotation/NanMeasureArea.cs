@@ -564,9 +564,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         else { txtArea = string.Format("{0:f8}" + " mi²", area_f / (2.78784 * 10000000)); }
 
                         // 3.28084 converts metres to feet.
-                        double circum_f = ResultCircumference * 3.28084;
-                        if (circum_f < 5280) { txtCircumference = string.Format("{0:f2}" + " ft", circum_f); }
-                        else { txtCircumference = string.Format("{0:f4}" + " mi", circum_f / 5280); }
+                        double circum_f = ResultCircumference * Nan.FEET_PER_METER;
+                        if (circum_f < Nan.FEET_PER_MILE) { txtCircumference = string.Format("{0:f2}" + " ft", circum_f); }
+                        else { txtCircumference = string.Format("{0:f4}" + " mi", circum_f / Nan.FEET_PER_MILE); }
 
                     }
                     else
@@ -658,10 +658,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         if (area_f < (2.78784 * 10000000)) { txtArea = string.Format("{0:f2}" + " ft²", area_f); }
                         else { txtArea = string.Format("{0:f8}" + " mi²", area_f / (2.78784 * 10000000)); }
 
-                        double circum_f = ResultCircumference * 3.28084;
+                        double circum_f = ResultCircumference * Nan.FEET_PER_METER;
                         //5280 feet = 1 mi
-                        if (circum_f < 5280) { txtCircumference = string.Format("{0:f2}" + " ft", circum_f); }
-                        else { txtCircumference = string.Format("{0:f4}" + " mi", circum_f / 5280); }
+                        if (circum_f < Nan.FEET_PER_MILE) { txtCircumference = string.Format("{0:f2}" + " ft", circum_f); }
+                        else { txtCircumference = string.Format("{0:f4}" + " mi", circum_f / Nan.FEET_PER_MILE); }
                     }
                     else
                     {

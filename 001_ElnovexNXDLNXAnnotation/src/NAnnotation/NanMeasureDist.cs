@@ -304,11 +304,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 						// 3.28084 feet per metre and 5280 feet per mile. For example, 1500 m is
 						// 4921.26 ft and is shown in feet, while 2000 m is 6561.68 ft and is shown
 						// as 1.2427 mi.
-						double ft = ResultDistance * 3.28084;
-						if (ft < 5280)
+						double ft = ResultDistance * Nan.FEET_PER_METER;
+						if (ft < Nan.FEET_PER_MILE)
 							strDistance = string.Format("{0:f2} ft", ft);
 						else
-							strDistance = string.Format("{0:f4} mi", ft / 5280);
+							strDistance = string.Format("{0:f4} mi", ft / Nan.FEET_PER_MILE);
 					}
 					else
 					{
@@ -374,11 +374,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
 					if (UnitType == eMeasureDistUnit.FEET_MILE)
 					{
-						double ft = ResultDistance * 3.28084;
-						if (ft < 5280)
+						double ft = ResultDistance * Nan.FEET_PER_METER;
+						if (ft < Nan.FEET_PER_MILE)
 							strDistance = string.Format("{0:f2} ft", ft);
 						else
-							strDistance = string.Format("{0:f4} mi", ft / 5280);
+							strDistance = string.Format("{0:f4} mi", ft / Nan.FEET_PER_MILE);
 					}
 					else
 					{
