@@ -532,13 +532,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         internal override void MoveScaleInGroup(double sfx0, double sfx1, double sfy0, double sfy1)
         {
-            double scaleX, scaleY, changeCx, changeCy, cx, cy;
-            CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out scaleX, out scaleY, out changeCx, out changeCy, out cx, out cy );
+            double obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1, obj_changedCx, obj_changedCy;
+            CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out obj_sfx0, out obj_sfx1, out obj_sfy0, out obj_sfy1, out obj_changedCx, out obj_changedCy );
             double x = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2;
             double y = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2;
-            // The arguments are passed in a different order than ApplyScale's parameter names
-            // suggest. The values are used as the code passes them.
-            ApplyScale(scaleX, scaleY, changeCx,changeCy,x,y,cx,cy);
+            ApplyScale(obj_sfx0, obj_sfx1, obj_sfy0,obj_sfy1,x,y,obj_changedCx,obj_changedCy);
         }
 
         internal void ApplyScale(double obj_sfx0, double obj_sfx1, double obj_sfy0, double obj_sfy1, double cx, double cy, double obj_changedCx, double obj_changedCy)

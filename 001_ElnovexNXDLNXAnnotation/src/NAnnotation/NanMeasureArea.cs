@@ -357,19 +357,19 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         /// <param name="sfy1">정규화된 Y길이</param>
         internal override void MoveScaleInGroup(double sfx0, double sfx1, double sfy0, double sfy1)
         {
-            double scalex, scaley;
-            double moving_x, moving_y;
-            double center_x, center_y;
+            double obj_sfx0, obj_sfx1;
+            double obj_sfy0, obj_sfy1;
+            double obj_changedCx, obj_changedCy;
 
             // 객체 상대적 위치는 각 point의 기준점에 대한 상대비율을 곱해서 구함.                
-            CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out scalex, out scaley, out moving_x, out moving_y, out center_x, out center_y);
+            CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out obj_sfx0, out obj_sfx1, out obj_sfy0, out obj_sfy1, out obj_changedCx, out obj_changedCy);
 
             // The scale is centred on the bound from before this call. CalcRange runs only after
             // ApplyScale.
             double boundCenterX = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2.0;
             double boundCenterY = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2.0;
 
-            NPolygon.ApplyScale(scalex, scaley, moving_x, moving_y, boundCenterX, boundCenterY, center_x, center_y);
+            NPolygon.ApplyScale(obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1, boundCenterX, boundCenterY, obj_changedCx, obj_changedCy);
             CalcRange(); // 바운드 계산            
             ChangeTextPosition();
         }

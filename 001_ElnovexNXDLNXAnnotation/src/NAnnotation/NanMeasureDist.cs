@@ -179,11 +179,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
         internal override void MoveScaleInGroup(double sfx0, double sfx1, double sfy0, double sfy1)
         {
-			double dCX, dCY, dMoveX, dMoveY, dSfY, dSfX;
-			CalcObjectScale( sfx0,  sfx1,  sfy0,  sfy1,out  dCX, out  dCY, out  dMoveX, out  dMoveY, out  dSfY, out  dSfX);
+			double obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1, obj_changedCx, obj_changedCy;
+			CalcObjectScale( sfx0,  sfx1,  sfy0,  sfy1,out  obj_sfx0, out  obj_sfx1, out  obj_sfy0, out  obj_sfy1, out  obj_changedCx, out  obj_changedCy);
 			double dTempCX = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2d;
             double dTempCY = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2d;
-			NPolyline.ApplyScale(dCX, dCY, dMoveX, dMoveY, dTempCX, dTempCY, dSfY, dSfX);
+			NPolyline.ApplyScale(obj_sfx0, obj_sfx1, obj_sfy0, obj_sfy1, dTempCX, dTempCY, obj_changedCx, obj_changedCy);
 			CalcRange();
 			ChangeTextPosition();
 
