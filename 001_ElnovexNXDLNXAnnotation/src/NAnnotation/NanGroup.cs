@@ -144,8 +144,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 return this;
             } //有旋轉鈕且游標在旋轉鈕上
 
-            double rdbuffweb = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
-            double linethick = rdbuffweb + ThickUnit;
+            double margin = wpp * Nan.XVCOBJ_HITTEST_WIDTH;
+            double linethick = margin + ThickUnit;
 
             // The envelope test takes the wider of the Total range (which includes text boxes of
             // FigureText and ExplainLineTextBox members) and the frame corners, so text that
@@ -158,8 +158,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The buffer is four world units per pixel on each side, e.g. wpp 0.5 gives 2 units of
             // slack around the envelope.
-            if (vt.x < (x - rdbuffweb) || vt.x > (x2 + rdbuffweb) ||
-                   vt.y < (y - rdbuffweb) || vt.y > (y2 + rdbuffweb))
+            if (vt.x < (x - margin) || vt.x > (x2 + margin) ||
+                   vt.y < (y - margin) || vt.y > (y2 + margin))
             {
                 hit.Flag = 0; hit.Index = -1;
                 return null;
@@ -169,7 +169,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             // selects the whole group rather than a member under it. Edge index 0..3 follows the
             // _bound corner order (top, right, bottom, left) and is turned into a side flag; the
             // Index then carries the flag value, not the edge number.
-            hit = Nan.IsPtOnPoly(vt, this._bound, rdbuffweb, linethick, true, true);
+            hit = Nan.IsPtOnPoly(vt, this._bound, margin, linethick, true, true);
             if (hit.Flag == eHitFlag.HIT_LINE)
             {
                 switch (hit.Index)
