@@ -154,11 +154,11 @@ namespace Elnovex.NXDL.NXAnnotation
             else if (obj.Type == eAnnType.Bitmap)
             {
                 Image img = ((NanBitmap)obj).ImageCtrl;
-                Ellipse ellisp = ((NanBitmap)obj).EllipseCtrl;
-                if (img != null && ellisp != null)
+                Ellipse ellipse = ((NanBitmap)obj).EllipseCtrl;
+                if (img != null && ellipse != null)
                 {
                     nRetNull = CanvasBack.Children.Add(img);
-                    nRetNull = CanvasBack.Children.Add(ellisp);
+                    nRetNull = CanvasBack.Children.Add(ellipse);
                     DrawChild(obj);
                 }
             }
@@ -296,16 +296,16 @@ namespace Elnovex.NXDL.NXAnnotation
             if (obj.Type == eAnnType.Bitmap)
             {
                 Image img = ((NanBitmap)obj).ImageCtrl;
-                Ellipse ellisp = ((NanBitmap)obj).EllipseCtrl;
+                Ellipse ellipse = ((NanBitmap)obj).EllipseCtrl;
                 // IndexOf is checked first, so deleting an object that was never added or is
                 // already removed does nothing.
                 if (CanvasBack.Children.IndexOf(img) >= 0)
                 {
                     CanvasBack.Children.Remove(img);
                 }
-                if (CanvasBack.Children.IndexOf(ellisp) >= 0)
+                if (CanvasBack.Children.IndexOf(ellipse) >= 0)
                 {
-                    CanvasBack.Children.Remove(ellisp);
+                    CanvasBack.Children.Remove(ellipse);
                 }
                 return;
             }
@@ -2381,18 +2381,18 @@ namespace Elnovex.NXDL.NXAnnotation
             {
                 return null;
             }
-            DoubleCollection dashles = null;
+            DoubleCollection dashes = null;
             // User line styles return the object's own collection as stored. Preset styles come
             // from NStaticFun.
             if (obj.LineStyle == eLineStyle.User)
             {
-                dashles = obj.UserDashStyle;
+                dashes = obj.UserDashStyle;
             }
             else
             {
-                dashles = NStaticFun.GetDashesOfLineStyle(obj.LineStyle);
+                dashes = NStaticFun.GetDashesOfLineStyle(obj.LineStyle);
             }
-            return dashles;
+            return dashes;
         }
         public double[] GetStrokeDashArray2(NanObj obj)
         {
@@ -2400,21 +2400,21 @@ namespace Elnovex.NXDL.NXAnnotation
             {
                 return null;
             }
-            double[] dashles = null;
+            double[] dashes = null;
             if (obj.LineStyle == eLineStyle.User)
             {
                 // The user dash values are copied element by element into a new array.
-                dashles = new double[obj.UserDashStyle.Count];
+                dashes = new double[obj.UserDashStyle.Count];
                 for (int i = 0; i < obj.UserDashStyle.Count; i++)
                 {
-                    dashles[i] = obj.UserDashStyle[i];
+                    dashes[i] = obj.UserDashStyle[i];
                 }
             }
             else
             {
-                dashles = NStaticFun.GetDashesOfLineStyle2(obj.LineStyle);
+                dashes = NStaticFun.GetDashesOfLineStyle2(obj.LineStyle);
             }
-            return dashles;
+            return dashes;
         }
 
         /// <summary>

@@ -341,7 +341,7 @@ namespace Elnovex.NXDL.NXAnnotation
         {
             double res = canvas.ActualWidth;
             double w = canvas.ActualHeight;
-            BitmapImage BackImg = MakeBackgroudBitmapImage((int)res, (int)w, clr);
+            BitmapImage BackImg = MakeBackgroundBitmapImage((int)res, (int)w, clr);
             canvas.Background = new ImageBrush(BackImg);
         }
 
@@ -349,11 +349,11 @@ namespace Elnovex.NXDL.NXAnnotation
         {
             double res = img.ActualWidth;
             double w = img.ActualHeight;
-            BitmapImage BackImg = MakeBackgroudBitmapImage((int)res, (int)w, clr);
+            BitmapImage BackImg = MakeBackgroundBitmapImage((int)res, (int)w, clr);
             img.Source = BackImg;
         }
 
-        private BitmapImage MakeBackgroudBitmapImage(int width, int height, Color clr)
+        private BitmapImage MakeBackgroundBitmapImage(int width, int height, Color clr)
         {
             // A zero size returns null, because Bitmap cannot have a zero dimension. The
             // background is then set to null.

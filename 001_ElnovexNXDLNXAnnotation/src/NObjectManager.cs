@@ -373,13 +373,13 @@ namespace Elnovex.NXDL.NXAnnotation
             strError = string.Empty;
 
             // 그리기설정을 불러올 파일이 없을때, 기존의 그리기 설정을 변경하지않도록 수정함.
-            NAnnoationConfig nAnnoationFile = NAnnoationConfig.ReadXML(strFilePath, ref strError);
-            if (nAnnoationFile == null)
+            NAnnoationConfig nAnnotationFile = NAnnoationConfig.ReadXML(strFilePath, ref strError);
+            if (nAnnotationFile == null)
             {
                 return false;
             }
 
-            return SetObjectProperties(nAnnoationFile, ref strError);
+            return SetObjectProperties(nAnnotationFile, ref strError);
         }
         #endregion
 
@@ -421,12 +421,12 @@ namespace Elnovex.NXDL.NXAnnotation
                 File.Delete(strFilePath);
             }
 
-            NAnnoationConfig nAnnoationFile = GetObjectProperties(ref strError);
-            if (nAnnoationFile == null)
+            NAnnoationConfig nAnnotationFile = GetObjectProperties(ref strError);
+            if (nAnnotationFile == null)
             {
                 return false;
             }
-            return NAnnoationConfig.WriteXML(nAnnoationFile, strFilePath, ref strError);
+            return NAnnoationConfig.WriteXML(nAnnotationFile, strFilePath, ref strError);
         }
         #endregion
 
@@ -533,7 +533,7 @@ namespace Elnovex.NXDL.NXAnnotation
             try
             {
                 //객체의 속성을 변환하여 반환
-                NAnnoationConfig nAnnoationFile = new NAnnoationConfig
+                NAnnoationConfig nAnnotationFile = new NAnnoationConfig
                 {
                     #region 객체 색상
                     LineColor = NAnnoationConfig.ToARGB(LineColor),
@@ -579,7 +579,7 @@ namespace Elnovex.NXDL.NXAnnotation
                     #endregion
                 };
 
-                return nAnnoationFile;
+                return nAnnotationFile;
 
             }
             catch (Exception e)

@@ -733,9 +733,9 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                         sb.Append("  " +
                             "Frame:  " + RectLtoString(emfHeader.Frame) + "\r\n");
                         sb.Append("  " +
-                            "Device:      " + SizetLtoString(emfHeader.Device) + "\r\n");
+                            "Device:      " + SizelToString(emfHeader.Device) + "\r\n");
                         sb.Append("  " +
-                            "Millimeters: " + SizetLtoString(emfHeader.Millimeters) + "\r\n");
+                            "Millimeters: " + SizelToString(emfHeader.Millimeters) + "\r\n");
                         sb.Append("  " +
                             "Version: " +
                             "Major=" + emfHeader.VersionMajor.ToString() +
@@ -778,7 +778,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                             ", DataLength=" + data.Length.ToString() + "Bytes" +
                             "\r\n");
                         sb.Append("  " +
-                            "Size: " + SizetLtoString(size) + "\r\n");
+                            "Size: " + SizelToString(size) + "\r\n");
                     }
                     #endregion
                 }
@@ -798,7 +798,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                             ", DataLength=" + data.Length.ToString() + "Bytes" +
                             "\r\n");
                         sb.Append("  " +
-                            "Size: " + SizetLtoString(size) + "\r\n");
+                            "Size: " + SizelToString(size) + "\r\n");
                     }
                     #endregion
                 }
@@ -2818,7 +2818,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
         private static string PointStoString(tagPOINTS p) { return "X=" + p.X.ToString() + ", Y=" + p.Y.ToString(); }
         private static string PointLtoString(tagPOINTL p) { return "X=" + p.X.ToString() + ", Y=" + p.Y.ToString(); }
         private static string PointFtoString(emfPOINTF p) { return "X=" + p.X.ToString() + ", Y=" + p.Y.ToString(); }
-        private static string SizetLtoString(tagSIZEL s) { return "Wdt=" + s.Width.ToString() + ", Hgh=" + s.Height.ToString(); }
+        private static string SizelToString(tagSIZEL s) { return "Wdt=" + s.Width.ToString() + ", Hgh=" + s.Height.ToString(); }
         private static string RectStoString(emfRECTS r) { return "X=" + r.X.ToString() + ", Y=" + r.Y.ToString() + ", Wdt=" + r.Width.ToString() + ", Hgt=" + r.Height.ToString(); }
         private static string RectLtoString(tagRECTL r) { return "Lft=" + r.Left.ToString() + ", Top=" + r.Top.ToString() + ", Rgt=" + r.Right.ToString() + ", Btm=" + r.Bottom.ToString(); }
         private static string RectFtoString(emfRECTF r) { return "X=" + r.X.ToString() + ", Y=" + r.Y.ToString() + ", Wdt=" + r.Width.ToString() + ", Hgt=" + r.Height.ToString(); }

@@ -147,19 +147,19 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
             XVertex3d vtNearHitLine = null;
             XVertex3d vtInLine0 = null;
-            XVertex3d vtCloset = null;
+            XVertex3d vtClosest = null;
             // Loop stops at count - 1 so vertices[i + 1] stays in range. The closing edge from the
             // last point back to the first is tested separately below only for closed shapes.
             for (i = 0; i < count - 1; i++)
             {
                 tmpVt = (XVertex3d)vertices[i];
                 tmpVt1 = (XVertex3d)vertices[i + 1];
-                vtCloset = GetClosestPtOnLineSegment(vt, tmpVt, tmpVt1);
+                vtClosest = GetClosestPtOnLineSegment(vt, tmpVt, tmpVt1);
 
                 // The band is a square of half-size thick around the closest point, not a circle,
                 // so diagonal distances up to thick * sqrt(2) still hit.
-                if (Math.Abs(Convert.ToDouble(vtCloset.x - vt.x)) < Convert.ToDouble(thick)
-                  && Math.Abs(Convert.ToDouble(vtCloset.y - vt.y)) < Convert.ToDouble(thick))
+                if (Math.Abs(Convert.ToDouble(vtClosest.x - vt.x)) < Convert.ToDouble(thick)
+                  && Math.Abs(Convert.ToDouble(vtClosest.y - vt.y)) < Convert.ToDouble(thick))
                 {
                     // With bCheckLeftSide a point left of the edge direction is a miss for the
                     // whole call, even if a later edge would have matched, because the method
@@ -190,7 +190,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         // vt0 or vt1 instance itself when the projection falls past an end, so
                         // identity tells "clamped to the end" apart from "landed exactly on the
                         // end".
-                        if ((object)vtCloset == (object)tmpVt && i == 0)
+                        if ((object)vtClosest == (object)tmpVt && i == 0)
                         {
                             XVertex3d vtInput = vt - tmpVt;
                             vtInput.Normalize();
@@ -206,7 +206,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                                 return hitFlag;
                             }
                         }
-                        else if ((object)vtCloset == (object)tmpVt1 && i == count - 2)
+                        else if ((object)vtClosest == (object)tmpVt1 && i == count - 2)
                         {
                             XVertex3d vtInput = vt - tmpVt1;
                             vtInput.Normalize();
@@ -234,10 +234,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 // index -1 here.
                 tmpVt = (XVertex3d)vertices[count - 1];
                 tmpVt1 = (XVertex3d)vertices[0];
-                vtCloset = GetClosestPtOnLineSegment(vt, tmpVt, tmpVt1);
+                vtClosest = GetClosestPtOnLineSegment(vt, tmpVt, tmpVt1);
 
-                if (Math.Abs(Convert.ToDouble(vtCloset.x - vt.x)) < Convert.ToDouble(thick)
-                    && Math.Abs(Convert.ToDouble(vtCloset.y - vt.y)) < Convert.ToDouble(thick))
+                if (Math.Abs(Convert.ToDouble(vtClosest.x - vt.x)) < Convert.ToDouble(thick)
+                    && Math.Abs(Convert.ToDouble(vtClosest.y - vt.y)) < Convert.ToDouble(thick))
                 {
                     if (bCheckLeftSide == true)
                     {
@@ -280,15 +280,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
             XVertex3d vtNearHitLine = null;
             XVertex3d vtInLine0 = null;
-            XVertex3d vtCloset = null;
+            XVertex3d vtClosest = null;
             for (i = 0; i < count - 1; i++)
             {
                 tmpVt = vertices[i];
                 tmpVt1 = vertices[i + 1];
-                vtCloset = GetClosestPtOnLineSegment(vt, tmpVt, tmpVt1);
+                vtClosest = GetClosestPtOnLineSegment(vt, tmpVt, tmpVt1);
 
-                if (Math.Abs(Convert.ToDouble(vtCloset.x - vt.x)) < Convert.ToDouble(thick)
-                  && Math.Abs(Convert.ToDouble(vtCloset.y - vt.y)) < Convert.ToDouble(thick))
+                if (Math.Abs(Convert.ToDouble(vtClosest.x - vt.x)) < Convert.ToDouble(thick)
+                  && Math.Abs(Convert.ToDouble(vtClosest.y - vt.y)) < Convert.ToDouble(thick))
                 {
                     if (bCheckLeftSide == true)
                     {
@@ -312,7 +312,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         vtInLine0 = tmpVt - tmpVt1;
                         vtInLine0.Normalize();
                         double dAngle;
-                        if ((object)vtCloset == (object)tmpVt && i == 0)
+                        if ((object)vtClosest == (object)tmpVt && i == 0)
                         {
                             XVertex3d vtInput = vt - tmpVt;
                             vtInput.Normalize();
@@ -325,7 +325,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                                 return hitFlag;
                             }
                         }
-                        else if ((object)vtCloset == (object)tmpVt1 && i == count - 2)
+                        else if ((object)vtClosest == (object)tmpVt1 && i == count - 2)
                         {
                             XVertex3d vtInput = vt - tmpVt1;
                             vtInput.Normalize();
@@ -351,10 +351,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             {
                 tmpVt = vertices[count - 1];
                 tmpVt1 = vertices[0];
-                vtCloset = GetClosestPtOnLineSegment(vt, tmpVt, tmpVt1);
+                vtClosest = GetClosestPtOnLineSegment(vt, tmpVt, tmpVt1);
 
-                if (Math.Abs(Convert.ToDouble(vtCloset.x - vt.x)) < Convert.ToDouble(thick)
-                    && Math.Abs(Convert.ToDouble(vtCloset.y - vt.y)) < Convert.ToDouble(thick))
+                if (Math.Abs(Convert.ToDouble(vtClosest.x - vt.x)) < Convert.ToDouble(thick)
+                    && Math.Abs(Convert.ToDouble(vtClosest.y - vt.y)) < Convert.ToDouble(thick))
                 {
                     if (bCheckLeftSide == true)
                     {
@@ -883,12 +883,12 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             double end_y = vtEndPos.y;
 
             // Angle of the +y direction from vtStart, so the result is measured from north.
-            double norhAngle = Math.Atan2(north_y - start_y, north_x - start_x);
+            double northAngle = Math.Atan2(north_y - start_y, north_x - start_x);
             double measureAngle = Math.Atan2(end_y - start_y, end_x - start_x);
 
             // North minus the measured angle gives a clockwise reading. Example: end due east
             // gives 90 - 0 = 90 degrees.
-            double readAngle = norhAngle - measureAngle;
+            double readAngle = northAngle - measureAngle;
             if (readAngle < 0)
                 readAngle += Math.PI * 2;
             if (readAngle > Math.PI * 2)

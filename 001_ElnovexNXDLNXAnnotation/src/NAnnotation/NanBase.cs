@@ -384,9 +384,9 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             // The staging folder is named after the file plus a timestamp to the second. Any
             // folder already at that path is removed first, so a second save within the same
             // second starts clean.
-            string strSufix = DateTime.Now.ToString("yyyyMMddhhmmss");
+            string strSuffix = DateTime.Now.ToString("yyyyMMddhhmmss");
             string strTempPath = Xfn.GetTempPathA();
-            string strFileName = Path.GetFileNameWithoutExtension(strFilePath) + "_" + strSufix;
+            string strFileName = Path.GetFileNameWithoutExtension(strFilePath) + "_" + strSuffix;
             string strResDataFolderPath = Path.Combine(strTempPath, strFileName);
             string strXMLPath = Path.Combine(strResDataFolderPath, "Contents.nvml");
             DirectoryInfo diTempPath = new DirectoryInfo(strResDataFolderPath);
@@ -605,8 +605,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             string strTempPath = Xfn.GetTempPathA();
             // Adding fractions of a second keeps repeated loads of the same package in separate
             // folders, because ExtractToDirectory fails if files already exist there.
-            string strSufix = DateTime.Now.ToString("yyyyMMddhhmmssffff");
-            string strFileName = Path.GetFileNameWithoutExtension(strZIPFile) + "_" + strSufix;
+            string strSuffix = DateTime.Now.ToString("yyyyMMddhhmmssffff");
+            string strFileName = Path.GetFileNameWithoutExtension(strZIPFile) + "_" + strSuffix;
             string strResDataFolderPath = Path.Combine(strTempPath, strFileName);
             strXMLPathOut = Path.Combine(strResDataFolderPath, "Contents.nvml");
             strEnhanceXMLPathOut = Path.Combine(strResDataFolderPath, "Enhance.xml");

@@ -463,8 +463,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The tolerance is 4 view pixels converted to document units. aperture2 widens it by
             // half the drawn line width, so thick lines can be hit along their full width.
-            double apperture = wpp * Nan.XVCOBJ_HITTEST_WIDTH; // 히트 테스트 거리 지정
-            double aperture2 = apperture + (this.ThickUnit * (this.LineThick * 0.5));
+            double aperture = wpp * Nan.XVCOBJ_HITTEST_WIDTH; // 히트 테스트 거리 지정
+            double aperture2 = aperture + (this.ThickUnit * (this.LineThick * 0.5));
 
             // 자신 및 각각의 하위 구성 대상 객체를 대상으로 히트 테스트를 수행
             if (vt.x < MinX - aperture2
@@ -495,13 +495,13 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
             // The three points are tested as an open path, start → vertex → end. Only a hit on the
             // body or boundary counts.
-            hit = Nan.IsPtOnPoly(vt, vertices, apperture, aperture2, false, false);
+            hit = Nan.IsPtOnPoly(vt, vertices, aperture, aperture2, false, false);
             if (hit.Flag == eHitFlag.Body || hit.Flag == eHitFlag.Boundary)
             {
                 return this;
             }
 
-            hit = Nan.IsPtOnPoly(vt, NPolyline.Vertices, apperture, aperture2, true, false);
+            hit = Nan.IsPtOnPoly(vt, NPolyline.Vertices, aperture, aperture2, true, false);
             if (hit.Flag == eHitFlag.Body || hit.Flag == eHitFlag.Boundary)
             {
                 // A hit inside the arc fan is reported as Polygon with no vertex index, so it is

@@ -1125,7 +1125,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             elemDrawProp.AppendChild(elemScalable);
 
             // userDashStyle
-            XmlElement elemUserDdashStyle = doc.CreateElement("userDdashStyle");
+            XmlElement elemUserDashStyle = doc.CreateElement("userDdashStyle");
             // Comma-joined with two decimals, for example [2, 1.5] gives "2.00,1.50". A null
             // pattern saves as empty text, which loads back as null.
             str = string.Empty;
@@ -1143,8 +1143,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     }
                 }
             }
-            elemUserDdashStyle.InnerText = str;
-            elemDrawProp.AppendChild(elemUserDdashStyle);
+            elemUserDashStyle.InnerText = str;
+            elemDrawProp.AppendChild(elemUserDashStyle);
 
             // IsDrawBorder
             XmlElement elemIsDrawBorder = doc.CreateElement("IsDrawBorder");
@@ -1298,10 +1298,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 txt = elemScalable.InnerText;
                 SetScalable(System.Convert.ToBoolean(txt));
             }
-            XmlElement elemUserdDashStyle = elem.SelectSingleNode("userDdashStyle") as XmlElement;
-            if (elemUserdDashStyle != null)
+            XmlElement elemUserDashStyle = elem.SelectSingleNode("userDdashStyle") as XmlElement;
+            if (elemUserDashStyle != null)
             {
-                txt = elemUserdDashStyle.InnerText;
+                txt = elemUserDashStyle.InnerText;
                 if (!string.IsNullOrEmpty(txt))
                 {
                     // Example: "2.00,1.00" becomes [2, 1]. Empty text clears the pattern to null.

@@ -846,10 +846,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         {
                             FigureInfo iFigure = new FigureInfo();
                             //是否闭合
-                            XmlElement closelemet = figureElement.SelectSingleNode("IsClosed") as XmlElement;
-                            if (closelemet != null)
+                            XmlElement closedElem = figureElement.SelectSingleNode("IsClosed") as XmlElement;
+                            if (closedElem != null)
                             {
-                                iFigure.IsClosed = Convert.ToBoolean(closelemet.InnerText);
+                                iFigure.IsClosed = Convert.ToBoolean(closedElem.InnerText);
                             }
 
                             //开始点
