@@ -936,11 +936,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             XmlElement measureText_elem = doc.CreateElement("MeasureText");
             if (measureText_elem != null)
             {
-                XmlElement neatText_elem = NText.GenerateObjXMLElem(doc);
-                if (neatText_elem != null) measureText_elem.AppendChild(neatText_elem);
+                XmlElement text_elem = NText.GenerateObjXMLElem(doc);
+                if (text_elem != null) measureText_elem.AppendChild(text_elem);
 
-                XmlElement neatTextDist_elem = NTextDist.GenerateObjXMLElem(doc);
-                if (neatTextDist_elem != null) measureText_elem.AppendChild(neatTextDist_elem);
+                XmlElement textDist_elem = NTextDist.GenerateObjXMLElem(doc);
+                if (textDist_elem != null) measureText_elem.AppendChild(textDist_elem);
 
                 elem.AppendChild(measureText_elem);
             }
@@ -998,15 +998,15 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             XmlElement measureText_elem = elem.SelectSingleNode("MeasureText") as XmlElement;
             if (measureText_elem != null)
             {
-                XmlElement neatText_elem = null;
-                XmlElement neatTextDist_elem = null;
+                XmlElement text_elem = null;
+                XmlElement textDist_elem = null;
 
                 // The labels are read by position: the first child is the area text and the second
                 // is the perimeter text, matching the write order.
-                neatText_elem = measureText_elem.FirstChild as XmlElement;
-                if (neatText_elem != null) neatTextDist_elem = neatText_elem.NextSibling as XmlElement;
-                if (neatText_elem != null) NText.LoadObjFromXMLElem(neatText_elem);
-                if (neatTextDist_elem != null) NTextDist.LoadObjFromXMLElem(neatTextDist_elem);
+                text_elem = measureText_elem.FirstChild as XmlElement;
+                if (text_elem != null) textDist_elem = text_elem.NextSibling as XmlElement;
+                if (text_elem != null) NText.LoadObjFromXMLElem(text_elem);
+                if (textDist_elem != null) NTextDist.LoadObjFromXMLElem(textDist_elem);
             }
 
             //Unit
