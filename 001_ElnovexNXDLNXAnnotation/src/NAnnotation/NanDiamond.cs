@@ -59,8 +59,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         /// </summary>
         protected override NanObj CreateClone()
         {
-            NanDiamond newObj = new NanDiamond();
-            return newObj;
+            return new NanDiamond();
         }
 
 

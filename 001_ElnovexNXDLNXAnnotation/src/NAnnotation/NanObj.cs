@@ -814,8 +814,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             }
 
             // Scale Factor 계산
-            XVertex3d vSzRate = Nan.CalcScale(vSz, vNewSz);
-            return vSzRate;
+            return Nan.CalcScale(vSz, vNewSz);
         }
         protected internal void MoveVertexByScaleFactor(XVertex3d vertex, double sfx0, double sfy0, double sfx1, double sfy1)
         {

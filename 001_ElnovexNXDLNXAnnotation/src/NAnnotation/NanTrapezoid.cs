@@ -52,8 +52,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
         /// </summary>
         protected override NanObj CreateClone()
         {
-            NanTrapezoid _obj = new NanTrapezoid();
-            return _obj;
+            return new NanTrapezoid();
         }
 
         /// <summary>
