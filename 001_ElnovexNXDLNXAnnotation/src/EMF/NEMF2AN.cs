@@ -1323,7 +1323,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                             case StockObjects.SYSTEM_FIXED_FONT:
 
                                 Font sf = System.Drawing.SystemFonts.DefaultFont;
-                                fontFamily = new FontFamily(sf.FontFamily.Name); ;
+                                fontFamily = new FontFamily(sf.FontFamily.Name);
                                 fontSize = sf.Size;
                                 isBold = sf.Bold;
                                 isItalic = sf.Italic;

@@ -649,8 +649,8 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             CalcObjectScale(sfx0, sfx1, sfy0, sfy1, out resetOffX, out resetScaleX, out resetOffY, out resetScaleY, out resetCx, out resetCy);
 
 
-            double cx = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2; ;
-            double cy = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2; ;
+            double cx = (_bound.Min(t => t.x) + _bound.Max(t => t.x)) / 2;
+            double cy = (_bound.Min(t => t.y) + _bound.Max(t => t.y)) / 2;
 
             XVertex3d p = null;
 
