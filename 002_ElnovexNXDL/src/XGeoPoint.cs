@@ -162,13 +162,13 @@ namespace Elnovex.NXDL
 		}
 
 		/// <summary>
-		/// 0.017453292519943295 is pi/180. For example, 90 degrees becomes 1.5707963 radians.
+		/// XConstants.Deg2Rad is pi/180. For example, 90 degrees becomes 1.5707963 radians.
 		/// Height is stored unchanged.
 		/// </summary>
 		public void SetDegrees(double lon, double lat, double hgt)
 		{
-			this.m_lon.rad = lon * 0.017453292519943295;
-			this.m_lat.rad = lat * 0.017453292519943295;
+			this.m_lon.rad = lon * XConstants.Deg2Rad;
+			this.m_lat.rad = lat * XConstants.Deg2Rad;
 			this.m_hgt = hgt;
 			this.llh(this.m_lon, this.m_lat, hgt);
 		}
@@ -222,7 +222,7 @@ namespace Elnovex.NXDL
 		{
 			get
 			{
-				double rad = this.m_lon.rad * 57.29577951308232;
+				double rad = this.m_lon.rad * XConstants.Rad2Deg;
 				GC.KeepAlive(this);
 				return rad;
 			}
@@ -230,7 +230,7 @@ namespace Elnovex.NXDL
 			{
 				// Keeps the current latitude by converting it back to degrees, because SetDegrees
 				// sets all three values at once.
-				double rad = this.m_lat.rad * 57.29577951308232;
+				double rad = this.m_lat.rad * XConstants.Rad2Deg;
 				this.SetDegrees(value, rad, this.m_hgt);
 			}
 		}
@@ -263,14 +263,14 @@ namespace Elnovex.NXDL
 		{
 			get
 			{
-				double rad = this.m_lat.rad * 57.29577951308232;
+				double rad = this.m_lat.rad * XConstants.Rad2Deg;
 				GC.KeepAlive(this);
 				return rad;
 			}
 			set
 			{
 				// Keeps the current longitude in degrees for the same reason.
-				double rad = this.m_lon.rad * 57.29577951308232;
+				double rad = this.m_lon.rad * XConstants.Rad2Deg;
 				this.SetDegrees(rad, value, this.m_hgt);
 			}
 		}

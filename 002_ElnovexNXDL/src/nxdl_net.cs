@@ -469,11 +469,11 @@ namespace Elnovex.NXDL
             {
                 // 57.2957795… degrees per radian, the same as XConstants.Rad2Deg. For example, π/2
                 // gives 90.
-                return this.rad * 57.29577951308232;
+                return this.rad * XConstants.Rad2Deg;
             }
             set
             {
-                this.rad = value * 0.017453292519943295;
+                this.rad = value * XConstants.Deg2Rad;
             }
         }
 
@@ -487,7 +487,7 @@ namespace Elnovex.NXDL
             double num;
             double num2;
             double num3;
-            double num4 = this.rad * 57.29577951308232;
+            double num4 = this.rad * XConstants.Rad2Deg;
             num2 = System.Math.Abs(num4);
             num = (num2 - System.Math.Floor(num2)) * 60.0;
             num3 = (num - System.Math.Floor(num)) * 60.0;
@@ -523,14 +523,14 @@ namespace Elnovex.NXDL
         public void Normalize()
         {
             double num = this.rad;
-            if (num > 6.283185307179586)
+            if (num > XConstants.TwoPI)
             {
-                this.rad = num - 6.283185307179586;
+                this.rad = num - XConstants.TwoPI;
             }
             num = this.rad;
-            if (num < -6.283185307179586)
+            if (num < -XConstants.TwoPI)
             {
-                this.rad = num + 6.283185307179586;
+                this.rad = num + XConstants.TwoPI;
             }
         }
 
@@ -542,7 +542,7 @@ namespace Elnovex.NXDL
         public static XAngle FromDegree(double val)
         {
             XAngle result = new XAngle();
-            result.rad = val * 0.017453292519943295;
+            result.rad = val * XConstants.Deg2Rad;
             return result;
         }
 
@@ -553,7 +553,7 @@ namespace Elnovex.NXDL
         public static XAngle FromDms(int Deg, int Min, double Sec)
         {
             XAngle result = new XAngle();
-            result.rad = (System.Math.Abs(Min) / 60.0 + (double)System.Math.Abs(Deg) + System.Math.Abs(Sec) / 3600.0) * 0.017453292519943295;
+            result.rad = (System.Math.Abs(Min) / 60.0 + (double)System.Math.Abs(Deg) + System.Math.Abs(Sec) / 3600.0) * XConstants.Deg2Rad;
             return result;
         }
 

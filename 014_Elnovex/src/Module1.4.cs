@@ -386,7 +386,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static double AngleToDegrees(Elnovex.XDL.XAngle* angle)
     {
-        return *(double*)angle * 57.29577951308232;
+        return *(double*)angle * Elnovex.NXDL.XConstants.Rad2Deg;
     }
 
     internal static Elnovex.XDL.FeHandle* AssignFe(Elnovex.XDL.FeHandle* target, Elnovex.XDL.FeHandle* source)
