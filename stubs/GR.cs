@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
+using Elnovex.NXDL;
 
 namespace Elnovex.XDL.GR
 {
@@ -350,7 +351,7 @@ namespace Elnovex.XDL.GR
         /// </summary>
         internal static bool IsFor(Control view, bool underMouse, IntPtr hwnd, uint msg)
         {
-            return view != null && view.IsHandleCreated && (view.Handle == hwnd || (msg == 0x020A && underMouse));
+            return view != null && view.IsHandleCreated && (view.Handle == hwnd || (msg == XWndMsg.XWM_MOUSEWHEEL && underMouse));
         }
 
         /// <summary>
@@ -362,7 +363,7 @@ namespace Elnovex.XDL.GR
         /// </summary>
         internal static bool Handle(Control view, uint msg, ulong wParam, long lParam, bool inverse, Func<MouseEventArgs, bool> wheel, Func<KeyEventArgs, bool> keyDown, Func<KeyEventArgs, bool> keyUp, Action<int, Point> zoom)
         {
-            if (msg == 0x020A)
+            if (msg == XWndMsg.XWM_MOUSEWHEEL)
             {
                 int delta = (short)(wParam >> 16);
                 Point p = view.PointToClient(new Point((short)lParam, (short)(lParam >> 16)));
@@ -372,10 +373,10 @@ namespace Elnovex.XDL.GR
                 }
                 return true;
             }
-            if (msg == 0x0100 || msg == 0x0101)
+            if (msg == XWndMsg.XWM_KEYDOWN || msg == XWndMsg.XWM_KEYUP)
             {
                 KeyEventArgs e = new KeyEventArgs((Keys)(int)wParam | Control.ModifierKeys);
-                return !(msg == 0x0100 ? keyDown(e) : keyUp(e));
+                return !(msg == XWndMsg.XWM_KEYDOWN ? keyDown(e) : keyUp(e));
             }
             return false;
         }

@@ -1007,7 +1007,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static bool VideoEnginePreTranslateMessage(XVideoEngine* engine, IntPtr hwnd, uint msg, ulong wParam, long lParam)
     {
-        if (msg != 0x020A && msg != 0x0100 && msg != 0x0101)
+        if (msg != Elnovex.NXDL.XWndMsg.XWM_MOUSEWHEEL && msg != Elnovex.NXDL.XWndMsg.XWM_KEYDOWN && msg != Elnovex.NXDL.XWndMsg.XWM_KEYUP)
         {
             return false;
         }

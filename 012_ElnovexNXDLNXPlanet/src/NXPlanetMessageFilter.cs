@@ -29,7 +29,7 @@ namespace Elnovex.NXDL.NXPlanet
     {
       // Only wheel (522) and key down/up (256, 257) messages reach the engine; returning false
       // lets every other message reach its window unchanged.
-      if (m.Msg != 522 && m.Msg != 256 && m.Msg != 257)
+      if (m.Msg != XWndMsg.XWM_MOUSEWHEEL && m.Msg != XWndMsg.XWM_KEYDOWN && m.Msg != XWndMsg.XWM_KEYUP)
         return false;
 
       if (NXPlanetView.m_PlanetEngine != null)

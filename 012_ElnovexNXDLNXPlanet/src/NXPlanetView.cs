@@ -832,7 +832,7 @@ namespace Elnovex.NXDL.NXPlanet
                IntPtr nullptr = new IntPtr(0);
                if (nullptr != m.HWnd)
                {
-                  if (m.Msg == 0x14)
+                  if (m.Msg == XWndMsg.XWM_ERASEBKGND)
                   {
                      this.RefreshScreen();
                      return;

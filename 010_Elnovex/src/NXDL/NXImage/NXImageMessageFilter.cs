@@ -15,7 +15,7 @@ namespace Elnovex.NXDL.NXImage
     {
       // Only mouse-wheel (522), key-down (256) and key-up (257) reach the engine; a true result
       // from the engine swallows the message.
-      if (m.Msg != 522 && m.Msg != 256 && m.Msg != 257)
+      if (m.Msg != XWndMsg.XWM_MOUSEWHEEL && m.Msg != XWndMsg.XWM_KEYDOWN && m.Msg != XWndMsg.XWM_KEYUP)
         return false;
       NXImageEngine engine = NXImageView.m_ImageEngine;
       bool swallowed = engine != null && engine.PreTranslateMessage(ref m);

@@ -25,7 +25,7 @@ namespace Elnovex.NXDL.NXMilmap
     {
       // Only mouse-wheel (522), key-down (256) and key-up (257) reach the engine; false lets every
       // other message dispatch normally.
-      if (m.Msg != 522 && m.Msg != 256 && m.Msg != 257)
+      if (m.Msg != XWndMsg.XWM_MOUSEWHEEL && m.Msg != XWndMsg.XWM_KEYDOWN && m.Msg != XWndMsg.XWM_KEYUP)
         return false;
       if (NXMilmapView.m_MapEngine != null)
       {

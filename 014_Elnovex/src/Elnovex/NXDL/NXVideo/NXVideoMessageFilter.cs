@@ -61,7 +61,7 @@ namespace Elnovex.NXDL.NXVideo
     {
       // 522, 256 and 257 are the Windows WM_MOUSEWHEEL, WM_KEYDOWN and WM_KEYUP messages; every
       // other message goes straight on to its window.
-      if ((m.Msg == 522) || (m.Msg == 256) || (m.Msg == 257))
+      if ((m.Msg == XWndMsg.XWM_MOUSEWHEEL) || (m.Msg == XWndMsg.XWM_KEYDOWN) || (m.Msg == XWndMsg.XWM_KEYUP))
       {
         // With no active engine, even wheel and key messages are passed on untouched.
         if (NXVideoView.m_VidEngine != null)

@@ -509,7 +509,7 @@ namespace Elnovex.NXDL.NXVideo
             // Windows erase-background requests are answered by redrawing through the native view
             // and are not passed to the base handler, so GDI never paints the background colour
             // over the rendered video.
-            if (m.Msg == 0x14) // WM_ERASEBKGND
+            if (m.Msg == XWndMsg.XWM_ERASEBKGND)
             {
                 RefreshScreen();
                 return;
