@@ -356,7 +356,7 @@ namespace Elnovex.NXDL
             Elnovex.XDL.tagXHitFlag* hp = this.m_pHitFlag;
             if (hp != (Elnovex.XDL.tagXHitFlag*)(void*)0)
             {
-                Module1.delete(hp, (ulong)(ulong)8u);
+                Module1.delete(hp, 8uL);
             }
             this.m_pHitFlag = (Elnovex.XDL.tagXHitFlag*)0L;
         }
@@ -367,7 +367,7 @@ namespace Elnovex.NXDL
             {
                 // This dereferences the pointer directly with no null check. It reads the int at
                 // offset 0 and casts it to eHitFlag.
-                return (eHitFlag)(int)(*(int*)this.m_pHitFlag);
+                return (eHitFlag)(*(int*)this.m_pHitFlag);
             }
             set
             {
@@ -450,7 +450,7 @@ namespace Elnovex.NXDL
         /// </summary>
         unsafe internal XAngle(Elnovex.XDL.XAngle* ang)
         {
-            this.rad = (double)(*(double*)ang);
+            this.rad = *(double*)ang;
         }
 
         public XAngle(double rad)

@@ -60,7 +60,7 @@ namespace Elnovex.NXDL.NGR
         /// </summary>
         public XFrameCaptureBuffer(eCaptureMode mode, bool verticalFlip, bool earthMode)
         {
-            nativeFBO = XDL.GR.Native.CreateXFrameCaptureBuffer((XDL.GR.XFrameCaptureBuffer.CaptureMode)mode, verticalFlip, earthMode, (int)8, (int)1);
+            nativeFBO = XDL.GR.Native.CreateXFrameCaptureBuffer((XDL.GR.XFrameCaptureBuffer.CaptureMode)mode, verticalFlip, earthMode, 8, 1);
             nativePtr = new IntPtr(nativeFBO);
 
             rgbData = null;
@@ -77,7 +77,7 @@ namespace Elnovex.NXDL.NGR
         /// </summary>
         public XFrameCaptureBuffer()
         {
-            nativeFBO = XDL.GR.Native.CreateXFrameCaptureBuffer((XDL.GR.XFrameCaptureBuffer.CaptureMode)eCaptureMode.LAYER, true, true, (int)8, (int)1);
+            nativeFBO = XDL.GR.Native.CreateXFrameCaptureBuffer((XDL.GR.XFrameCaptureBuffer.CaptureMode)eCaptureMode.LAYER, true, true, 8, 1);
             nativePtr = new IntPtr(nativeFBO);
 
             rgbData = null;

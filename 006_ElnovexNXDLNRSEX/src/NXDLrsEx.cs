@@ -70,7 +70,7 @@ namespace Elnovex.NXDL.NRSEX
             bool result = Module1.dtc((Elnovex.XDL.RSEX.XDMBandMosaicLT*)m_pBand, (Elnovex.XDL.RS.XDMBand*)(void*)band.GetNativePtr(), transparent);
             // Keeps this wrapper alive until the native call has returned, so a finalizer cannot
             // free m_pBand mid-call.
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -81,7 +81,7 @@ namespace Elnovex.NXDL.NRSEX
             if (xrsFile != null && m_pMask != null)
             {
                 Module1.dtb(m_pMask, (Elnovex.XDL.RS.XRSFile*)(void*)xrsFile.GetNativePtr());
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
             }
         }
 
@@ -90,7 +90,7 @@ namespace Elnovex.NXDL.NRSEX
             if (xrsFile != null && m_pMask != null)
             {
                 Module1.dsz(m_pMask, (Elnovex.XDL.RS.XRSFile*)(void*)xrsFile.GetNativePtr(), (int)mode);
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
             }
         }
     }
@@ -120,7 +120,7 @@ namespace Elnovex.NXDL.NRSEX
             bool flag = false;
             try
             {
-                if ((object)param == null)
+                if (param == null)
                 {
                     SrcBand = null;
                 }
@@ -128,7 +128,7 @@ namespace Elnovex.NXDL.NRSEX
                 {
                     SrcBand = param.SrcBand;
                 }
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
                 flag = true;
             }
             finally
@@ -244,7 +244,7 @@ namespace Elnovex.NXDL.NRSEX
             // this method returns false.
             m_InputParam = param;
             XBandParamShadowEnhance xBandParamShadowEnhance = param;
-            if ((object)xBandParamShadowEnhance == null)
+            if (xBandParamShadowEnhance == null)
             {
                 return false;
             }
@@ -254,15 +254,15 @@ namespace Elnovex.NXDL.NRSEX
             }
             // Without a source band there is nothing to hand to the native side; the parameter
             // stays stored but no native call is made.
-            if ((object)xBandParamShadowEnhance.SrcBand == null)
+            if (xBandParamShadowEnhance.SrcBand == null)
             {
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
                 return false;
             }
             // Only the native pointer of the source band is passed; the managed SrcBand must stay
             // alive and undisposed for as long as the native band uses it.
             Module1.dtp((Elnovex.XDL.RSEX.XDMBandShadowEnhance*)m_pBand, (Elnovex.XDL.RS.XDMBand*)(void*)param.SrcBand.GetNativePtr());
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return true;
         }
 
@@ -320,7 +320,7 @@ namespace Elnovex.NXDL.NRSEX
             if (pGenPMAG != null)
             {
                 Module1.dua(pGenPMAG, nX1, nX2, nY1, nY2);
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
             }
         }
 
@@ -330,7 +330,7 @@ namespace Elnovex.NXDL.NRSEX
             if (pGenPMAG != null)
             {
                 Module1.dty(pGenPMAG);
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
             }
         }
 
@@ -344,7 +344,7 @@ namespace Elnovex.NXDL.NRSEX
             if (pGenPMAG != null)
             {
                 Module1.dtx(pGenPMAG, xi, yi, xr, yr);
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
             }
         }
 
@@ -359,7 +359,7 @@ namespace Elnovex.NXDL.NRSEX
                 return 0;
             }
             int result = Module1.dtv(m_pGenPMAG);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -369,7 +369,7 @@ namespace Elnovex.NXDL.NRSEX
             if (pGenPMAG != null)
             {
                 Module1.dtu(pGenPMAG);
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
             }
         }
 
@@ -384,11 +384,11 @@ namespace Elnovex.NXDL.NRSEX
             if (thd != null)
             {
                 bool result = Module1.dtt(m_pGenPMAG, (Elnovex.XDL.XThread*)(void*)thd.GetPercentThread());
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
                 return result;
             }
             bool result2 = Module1.dtt(m_pGenPMAG, (Elnovex.XDL.XThread*)null);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result2;
         }
 
@@ -398,7 +398,7 @@ namespace Elnovex.NXDL.NRSEX
             if (pGenPMAG != null)
             {
                 Module1.dts(pGenPMAG);
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
             }
         }
 
@@ -426,7 +426,7 @@ namespace Elnovex.NXDL.NRSEX
             }
             // Keeps this wrapper reachable until construction finishes, so a finalizer cannot run
             // while the native pointer is still being stored.
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         /// <summary>
@@ -436,8 +436,8 @@ namespace Elnovex.NXDL.NRSEX
         public void Dispose()
         {
             Dispose(true);
-            GC.SuppressFinalize((object)this);
-            GC.KeepAlive((object)this);
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
         }
     }
 
@@ -500,12 +500,12 @@ namespace Elnovex.NXDL.NRSEX
             // native helper.
             if (xrsFile.GetNativePtr().ToPointer() == null)
             {
-                GC.KeepAlive((object)this);
+                GC.KeepAlive(this);
                 return false;
             }
             // -1.7E+308 is passed as the third argument, a value near the lowest finite double.
             bool result = Module1.dun(m_pMosaicHelper, (Elnovex.XDL.RS.XRSFile*)(void*)xrsFile.GetNativePtr(), -1.7E+308);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -519,7 +519,7 @@ namespace Elnovex.NXDL.NRSEX
                 return 0;
             }
             int result = Module1.duk(m_pMosaicHelper);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -540,7 +540,7 @@ namespace Elnovex.NXDL.NRSEX
                 // here.
                 result = new XDMBandMosaicLT(new IntPtr((void*)ptr));
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -556,7 +556,7 @@ namespace Elnovex.NXDL.NRSEX
             {
                 result = new XDMBandMosaicLT(new IntPtr((void*)ptr));
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -567,7 +567,7 @@ namespace Elnovex.NXDL.NRSEX
                 return 0;
             }
             int result = Module1.duh(m_pMosaicHelper, idxMng);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -579,7 +579,7 @@ namespace Elnovex.NXDL.NRSEX
                 return false;
             }
             bool result = Module1.dug(m_pMosaicHelper, idxMng);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -591,7 +591,7 @@ namespace Elnovex.NXDL.NRSEX
                 return false;
             }
             bool result = Module1.duf(m_pMosaicHelper, idxMng, (int)type);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
@@ -603,15 +603,15 @@ namespace Elnovex.NXDL.NRSEX
                 return false;
             }
             bool result = Module1.due(m_pMosaicHelper, idxMng);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
         public void Dispose()
         {
             Dispose(true);
-            GC.SuppressFinalize((object)this);
-            GC.KeepAlive((object)this);
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Elnovex.NXDL.NSCENE
             m_pNative = pnative;
             // Keeps this object reachable until the pointer is stored, so a finalizer cannot run
             // part-way through construction.
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         public unsafe bool ShowName
@@ -84,8 +84,8 @@ namespace Elnovex.NXDL.NSCENE
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-            System.GC.KeepAlive((object)this);
+            System.GC.SuppressFinalize(this);
+            System.GC.KeepAlive(this);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Elnovex.NXDL.NSCENE
                 var handle = new IntPtr((void*)nativeObj);
                 // The base takes ownership of the pointer from this point on.
                 base.RegisterUnmanedObj(handle);
-                System.GC.KeepAlive((object)this);
+                System.GC.KeepAlive(this);
                 flag = true;
             }
             finally
@@ -82,7 +82,7 @@ namespace Elnovex.NXDL.NSCENE
             {
                 System.Console.WriteLine("   [XDL exception] XscCircle::SetPoint(XscCoord^ pt)");
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
 
@@ -109,7 +109,7 @@ namespace Elnovex.NXDL.NSCENE
                 System.Console.WriteLine("   [XDL exception] XscCircle::SetPoint()");
                 return;
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         public virtual unsafe double Radius
@@ -126,7 +126,7 @@ namespace Elnovex.NXDL.NSCENE
                     {
                         var circle = (Elnovex.XDL.SCENE.XscCircle*)(m_pObj);
                         var radius = global::Module1.exq(circle);
-                        System.GC.KeepAlive((object)this);
+                        System.GC.KeepAlive(this);
                         retVal = radius;
                     }
                     else

@@ -26,7 +26,7 @@ namespace Elnovex.NXDL.NSCENE
                 throw;
             }
             m_pObj = pnative;
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         public unsafe XscCoord(ref XVertex3d val)
@@ -48,7 +48,7 @@ namespace Elnovex.NXDL.NSCENE
                 throw;
             }
             m_pObj = pnative;
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         public unsafe XscCoord(double x, double y, double z)
@@ -65,7 +65,7 @@ namespace Elnovex.NXDL.NSCENE
                 throw;
             }
             m_pObj = pnative;
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         public unsafe XscCoord()
@@ -82,7 +82,7 @@ namespace Elnovex.NXDL.NSCENE
                 throw;
             }
             m_pObj = pnative;
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         public unsafe double x
@@ -112,8 +112,8 @@ namespace Elnovex.NXDL.NSCENE
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-            System.GC.KeepAlive((object)this);
+            System.GC.SuppressFinalize(this);
+            System.GC.KeepAlive(this);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Elnovex.NXDL.NSCENE
                 var handle = new IntPtr((void*)nativeObj);
                 // After this point the base class owns the native pointer.
                 base.RegisterUnmanedObj(handle);
-                System.GC.KeepAlive((object)this);
+                System.GC.KeepAlive(this);
                 flag = true;
             }
             finally
@@ -83,7 +83,7 @@ namespace Elnovex.NXDL.NSCENE
             {
                 System.Console.WriteLine("   [XDL exception] XscEllipse::SetPoint(XscCoord^ pt)");
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -110,7 +110,7 @@ namespace Elnovex.NXDL.NSCENE
                 System.Console.WriteLine("   [XDL exception] XscEllipse::SetPoint()");
                 return;
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -134,7 +134,7 @@ namespace Elnovex.NXDL.NSCENE
                 System.Console.WriteLine("   [XDL exception] XscEllipse::SetAxis()");
                 return;
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         private void DisposeManaged()

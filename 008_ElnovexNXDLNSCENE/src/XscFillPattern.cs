@@ -27,7 +27,7 @@ namespace Elnovex.NXDL.NSCENE
                 throw;
             }
             m_pNative = pnative;
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         private void DisposeManaged()
@@ -60,8 +60,8 @@ namespace Elnovex.NXDL.NSCENE
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-            System.GC.KeepAlive((object)this);
+            System.GC.SuppressFinalize(this);
+            System.GC.KeepAlive(this);
         }
 
         /// <summary>

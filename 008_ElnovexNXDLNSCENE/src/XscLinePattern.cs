@@ -26,7 +26,7 @@ namespace Elnovex.NXDL.NSCENE
                 throw;
             }
             m_pNative = pnative;
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         public unsafe eLinePatternType LinePattern
@@ -79,8 +79,8 @@ namespace Elnovex.NXDL.NSCENE
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-            System.GC.KeepAlive((object)this);
+            System.GC.SuppressFinalize(this);
+            System.GC.KeepAlive(this);
         }
 
         public enum eLinePatternType

@@ -25,8 +25,8 @@ namespace Elnovex.NXDL.NSCENE
         {
             // The base class allocates nothing; each subclass creates or adopts the native object.
             m_pObj = (Elnovex.XDL.SCENE.XscObj*)0;
-            CallbackDraw = (XscObj_Draw_Inner)null;
-            CallbackOrthoDraw = (XscObj_Draw_Inner)null;
+            CallbackDraw = null;
+            CallbackOrthoDraw = null;
         }
 
         private void DisposeManaged()
@@ -42,7 +42,7 @@ namespace Elnovex.NXDL.NSCENE
             // True only while the native pointer is still registered in the lookup map; this
             // guards against using an object freed elsewhere.
             retVal = Xfn.LookupGCMapSC(handle);
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
             return retVal;
         }
 
@@ -57,7 +57,7 @@ namespace Elnovex.NXDL.NSCENE
                     // native code.
                     if (m_pObj != null && this.IsAvailable()) {
                         var count = global::Module1.ezo(m_pObj);
-                        System.GC.KeepAlive((object)this);
+                        System.GC.KeepAlive(this);
                         retVal = count;
                     } else {
                         retVal = 0;
@@ -83,8 +83,8 @@ namespace Elnovex.NXDL.NSCENE
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-            System.GC.KeepAlive((object)this);
+            System.GC.SuppressFinalize(this);
+            System.GC.KeepAlive(this);
         }
     }
     /// <summary>

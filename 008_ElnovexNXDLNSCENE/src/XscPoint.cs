@@ -49,7 +49,7 @@ namespace Elnovex.NXDL.NSCENE
                 var handle = new IntPtr((void*)nativeObj);
                 // From here the base class owns the pointer through registration.
                 base.RegisterUnmanedObj(handle);
-                System.GC.KeepAlive((object)this);
+                System.GC.KeepAlive(this);
                 flag = true;
             }
             finally
@@ -86,7 +86,7 @@ namespace Elnovex.NXDL.NSCENE
                 System.Console.WriteLine("   [XDL exception] XscPoint::SetPoint()");
                 return;
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
 
@@ -110,7 +110,7 @@ namespace Elnovex.NXDL.NSCENE
                 System.Console.WriteLine("   [XDL exception] XscPoint::SetPoint()");
                 return;
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
 

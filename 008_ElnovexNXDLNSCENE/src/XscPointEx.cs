@@ -48,7 +48,7 @@ namespace Elnovex.NXDL.NSCENE
                 }
                 var handle = new IntPtr((void*)nativeObj);
                 base.RegisterUnmanedObj(handle);
-                System.GC.KeepAlive((object)this);
+                System.GC.KeepAlive(this);
                 flag = true;
             }
             finally

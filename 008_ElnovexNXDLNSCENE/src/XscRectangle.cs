@@ -47,7 +47,7 @@ namespace Elnovex.NXDL.NSCENE
                 var handle = new IntPtr((void*)nativeObj);
                 // Registration hands ownership of the native pointer to the base class.
                 base.RegisterUnmanedObj(handle);
-                System.GC.KeepAlive((object)this);
+                System.GC.KeepAlive(this);
                 flag = true;
             }
             finally
@@ -83,7 +83,7 @@ namespace Elnovex.NXDL.NSCENE
             {
                 System.Console.WriteLine("   [XDL exception] XscRectangle::Set");
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
 
@@ -105,7 +105,7 @@ namespace Elnovex.NXDL.NSCENE
                 {
                     System.Console.WriteLine("   [XDL exception] XscRectangle::DoTriangulate");
                 }
-                System.GC.KeepAlive((object)this);
+                System.GC.KeepAlive(this);
             }
         }
 

@@ -70,7 +70,7 @@ namespace Elnovex.NXDL.NSCENE
                 var handle = new IntPtr((void*)nativeObj);
                 // Registration hands ownership of the native pointer to the base class.
                 base.RegisterUnmanedObj(handle);
-                System.GC.KeepAlive((object)this);
+                System.GC.KeepAlive(this);
                 flag = true;
             }
             finally
@@ -105,7 +105,7 @@ namespace Elnovex.NXDL.NSCENE
                 System.Console.WriteLine("   [XDL exception] XscText::SetPoint()");
                 return;
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -128,7 +128,7 @@ namespace Elnovex.NXDL.NSCENE
                 System.Console.WriteLine("   [XDL exception] XscText::SetPoint()");
                 return;
             }
-            System.GC.KeepAlive((object)this);
+            System.GC.KeepAlive(this);
         }
 
 

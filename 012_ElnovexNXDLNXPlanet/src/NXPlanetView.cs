@@ -273,7 +273,7 @@ namespace Elnovex.NXDL.NXPlanet
       /// constructor, or OnLoad) creates it, and Release disposes it once m_nInstanceCount
       /// drops to zero.
       /// </summary>
-      public static NXPlanetEngine m_PlanetEngine = (NXPlanetEngine)null;
+      public static NXPlanetEngine m_PlanetEngine = null;
 
       #region private-fields 
 
@@ -425,7 +425,7 @@ namespace Elnovex.NXDL.NXPlanet
 
                      if (IsPlanetLayer(_ctrl) == false) continue;
 
-                     var _l = (NXRenderLayer)(object)_ctrl;
+                     var _l = (NXRenderLayer)_ctrl;
                      AddRenderLayer(ref _l);
                   } //while( true )
                } //if( _lst.Count > 0)
@@ -442,7 +442,7 @@ namespace Elnovex.NXDL.NXPlanet
                ViewAreaFreezMode(m_pViewArea, m_bFreezViewArea);
 
                var capt = m_FrameCaptureBuffer;
-               if ((object)capt != null)
+               if (capt != null)
                {
                   // The native view receives a raw pointer from the capture object. The managed
                   // object is kept in m_FrameCaptureBuffer and is cleared through FrameCapture
@@ -577,12 +577,12 @@ namespace Elnovex.NXDL.NXPlanet
             // The last loaded view releases the shared engine. The field is nulled so the next
             // 3-argument-style constructor builds a fresh engine instead of reusing a released
             // one.
-            if (m_nInstanceCount == 0 && m_PlanetEngine != (NXPlanetEngine)null)
+            if (m_nInstanceCount == 0 && m_PlanetEngine != null)
             {
                Xfn.RemoveFromGCArray(m_PlanetEngine);
                m_PlanetEngine.Release();
                m_PlanetEngine.Dispose();
-               m_PlanetEngine = (NXPlanetEngine)null;
+               m_PlanetEngine = null;
             }
          } //if (m_bLoaded)
 
@@ -621,24 +621,24 @@ namespace Elnovex.NXDL.NXPlanet
       /// </summary>
       private unsafe void FinalizeView()
       {
-            NXPlanetView viewHwnd = (NXPlanetView)null;
+            NXPlanetView viewHwnd = null;
 
             if (Xfn.DesignMode)
             System.GC.KeepAlive(this);
             else
             {
-               if (this.FrameCapture != (XFrameCaptureBuffer)null)
-                  this.FrameCapture = (XFrameCaptureBuffer)null;
+               if (this.FrameCapture != null)
+                  this.FrameCapture = null;
 
                // Only a loaded view was attached, so an unloaded view is never detached.
-               if (m_PlanetEngine != (NXPlanetEngine)null && m_bLoaded)
+               if (m_PlanetEngine != null && m_bLoaded)
                {
                      viewHwnd = this;
                      if (m_PlanetEngine.DetachViewArea(ref viewHwnd))
                      {
                         m_pViewArea = (XPlanetViewArea *)0;
                      }
-               } //m_PlanetEngine != (NXPlanetEngine)null && m_bLoaded
+               } //m_PlanetEngine != null && m_bLoaded
             }
 
       }
@@ -674,7 +674,7 @@ namespace Elnovex.NXDL.NXPlanet
          if (Xfn.DesignMode)
             System.GC.KeepAlive(this);
          else
-         if (m_PlanetEngine != (NXPlanetEngine)null && m_bLoaded)
+         if (m_PlanetEngine != null && m_bLoaded)
          {
             this.Release();
          }
@@ -780,12 +780,12 @@ namespace Elnovex.NXDL.NXPlanet
       /// </summary>
       private unsafe void ParentForm_HandleDestroyed(object sender, System.EventArgs e)
       {
-         this.Parent = (System.Windows.Forms.Control)null;
+         this.Parent = null;
          // Cleared through FrameCapture, so the native view drops its pointer to the buffer too.
-         if ((object)m_FrameCaptureBuffer != null && m_pViewArea != (XPlanetViewArea *)0)
-         this.FrameCapture = (XFrameCaptureBuffer)null;
+         if (m_FrameCaptureBuffer != null && m_pViewArea != (XPlanetViewArea *)0)
+         this.FrameCapture = null;
 
-         if (m_bLoaded && m_PlanetEngine != (NXPlanetEngine)null)
+         if (m_bLoaded && m_PlanetEngine != null)
          {
             for (int i = m_Layers.Count - 1; i >= 0; --i)
             {
@@ -838,7 +838,7 @@ namespace Elnovex.NXDL.NXPlanet
                      return;
                   }
                   
-                  if (m_PlanetEngine != (NXPlanetEngine)null)
+                  if (m_PlanetEngine != null)
                   m_PlanetEngine.PreTranslateMessage(ref m);
                } //if( nullptr != m.HWnd )
 
@@ -890,7 +890,7 @@ namespace Elnovex.NXDL.NXPlanet
       /// </summary>
       public unsafe void CalcSize()
       {
-            if (this.DesignMode == false && this.Parent != null && m_PlanetEngine != (NXPlanetEngine)null && m_pViewArea != (XPlanetViewArea *)0)
+            if (this.DesignMode == false && this.Parent != null && m_PlanetEngine != null && m_pViewArea != (XPlanetViewArea *)0)
          {
             bool child = false;
 
@@ -2047,12 +2047,12 @@ namespace Elnovex.NXDL.NXPlanet
          // exists, and null passes a zero pointer. The field is updated in every case.
          set
          {
-            if ((object)m_FrameCaptureBuffer != (object)value)
+            if (m_FrameCaptureBuffer != value)
             {
                if (m_pViewArea != null)
                {
                   Elnovex.XDL.GR.XFrameCaptureBuffer* FBO = (Elnovex.XDL.GR.XFrameCaptureBuffer*)0;
-                  if ((object)value != null)
+                  if (value != null)
                   {
                      System.IntPtr capt = value.GetNativeFBO();
                      FBO = (Elnovex.XDL.GR.XFrameCaptureBuffer*)capt.ToPointer();

@@ -31,7 +31,7 @@ namespace Elnovex.NXDL.NXMilmap
       {
         // A true result from the engine swallows the message.
         bool flag2 = NXMilmapView.m_MapEngine.PreTranslateMessage(ref m);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return flag2;
       }
       else
@@ -54,7 +54,7 @@ namespace Elnovex.NXDL.NXMilmap
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
   }
 }

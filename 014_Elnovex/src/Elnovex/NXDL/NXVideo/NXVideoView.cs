@@ -674,7 +674,7 @@ namespace Elnovex.NXDL.NXVideo
 
 								for (i = 0; i < arrayLayers.Count; i++)
 								{
-									Control pColtrol = (Control)(object)arrayLayers[i];
+									Control pColtrol = (Control)arrayLayers[i];
 									if (pColtrol != null)
 									{
 										if (pColtrol.Top > top)
@@ -693,7 +693,7 @@ namespace Elnovex.NXDL.NXVideo
 								arrayLayers.Remove(sel_control);	// 제거함
 								if (IsVideoLayer(sel_control) == true)
 								{
-									v_layer = (NXVideoLayer)(object)sel_control;
+									v_layer = (NXVideoLayer)sel_control;
                                     if (v_layer.m_pLayerBase != null)
                                     {
                                         // Passing initializing skips the Contains check, because
