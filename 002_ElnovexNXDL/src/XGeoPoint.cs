@@ -222,16 +222,16 @@ namespace Elnovex.NXDL
 		{
 			get
 			{
-				double rad = this.m_lon.rad * XConstants.Rad2Deg;
+				double degrees = this.m_lon.rad * XConstants.Rad2Deg;
 				GC.KeepAlive(this);
-				return rad;
+				return degrees;
 			}
 			set
 			{
 				// Keeps the current latitude by converting it back to degrees, because SetDegrees
 				// sets all three values at once.
-				double rad = this.m_lat.rad * XConstants.Rad2Deg;
-				this.SetDegrees(value, rad, this.m_hgt);
+				double degrees = this.m_lat.rad * XConstants.Rad2Deg;
+				this.SetDegrees(value, degrees, this.m_hgt);
 			}
 		}
 
@@ -263,15 +263,15 @@ namespace Elnovex.NXDL
 		{
 			get
 			{
-				double rad = this.m_lat.rad * XConstants.Rad2Deg;
+				double degrees = this.m_lat.rad * XConstants.Rad2Deg;
 				GC.KeepAlive(this);
-				return rad;
+				return degrees;
 			}
 			set
 			{
 				// Keeps the current longitude in degrees for the same reason.
-				double rad = this.m_lon.rad * XConstants.Rad2Deg;
-				this.SetDegrees(rad, value, this.m_hgt);
+				double degrees = this.m_lon.rad * XConstants.Rad2Deg;
+				this.SetDegrees(degrees, value, this.m_hgt);
 			}
 		}
 
@@ -402,9 +402,9 @@ namespace Elnovex.NXDL
 			{
 				return false;
 			}
-			bool flag = this.m_ecr.IsEqual(val.m_ecr);
+			bool equal = this.m_ecr.IsEqual(val.m_ecr);
 			GC.KeepAlive(this);
-			return flag;
+			return equal;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

@@ -77,12 +77,12 @@ namespace Elnovex.NXDL
 		public void Rotate(double xA, double yA, double zA, XAngle angle)
 		{
 
-			double num = angle.rad * 0.5;
-			double _sin = (double)Math.Sin(num);
+			double halfAngle = angle.rad * 0.5;
+			double _sin = (double)Math.Sin(halfAngle);
 			this.x = _sin * xA;
 			this.y = _sin * yA;
 			this.z = _sin * zA;
-			this.w = (double)Math.Cos(num);
+			this.w = (double)Math.Cos(halfAngle);
 		}
 
 		public void Normalize()
@@ -125,25 +125,25 @@ namespace Elnovex.NXDL
 
 			XVertex3d xVertex3dC;
 			XVertex3d xVertex3d;
-			double zz = this.x;
-			double mX = zz * zz;
-			double num = this.y;
-			double yy = num * num;
-			double num1 = this.z;
-			double ySquared = num1 * num1;
-			double yx = num * zz;
-			double zx = num1 * zz;
-			double zy = num1 * num;
-			double num2 = this.w;
-			double wx = num2 * zz;
-			double wy = num2 * num;
-			double wz = num2 * num1;
+			double qx = this.x;
+			double xx = qx * qx;
+			double qy = this.y;
+			double yy = qy * qy;
+			double qz = this.z;
+			double zz = qz * qz;
+			double yx = qy * qx;
+			double zx = qz * qx;
+			double zy = qz * qy;
+			double qw = this.w;
+			double wx = qw * qx;
+			double wy = qw * qy;
+			double wz = qw * qz;
 			xVertex3dC = vAxis;
 			XVertex3d xVertex3d1 = new XVertex3d(xVertex3dC.x, xVertex3dC.y, xVertex3dC.z);
 			xVertex3d = vAxis;
-			xVertex3d.x = xVertex3d1.x * (1 - (ySquared + yy) * 2) + xVertex3d1.y * ((yx - wz) * 2) + xVertex3d1.z * ((wy + zx) * 2);
-			xVertex3d.y = xVertex3d1.y * (1 - (ySquared + mX) * 2) + xVertex3d1.x * ((wz + yx) * 2) + xVertex3d1.z * ((zy - wx) * 2);
-			xVertex3d.z = xVertex3d1.x * ((zx - wy) * 2) + xVertex3d1.y * ((wx + zy) * 2) + xVertex3d1.z * (1 - (yy + mX) * 2);
+			xVertex3d.x = xVertex3d1.x * (1 - (zz + yy) * 2) + xVertex3d1.y * ((yx - wz) * 2) + xVertex3d1.z * ((wy + zx) * 2);
+			xVertex3d.y = xVertex3d1.y * (1 - (zz + xx) * 2) + xVertex3d1.x * ((wz + yx) * 2) + xVertex3d1.z * ((zy - wx) * 2);
+			xVertex3d.z = xVertex3d1.x * ((zx - wy) * 2) + xVertex3d1.y * ((wx + zy) * 2) + xVertex3d1.z * (1 - (yy + xx) * 2);
 		}
 
 		/// <summary>

@@ -81,32 +81,32 @@ namespace Elnovex.NXDL
 		/// </summary>
 		public void Normalize()
 		{
-			double num = Math.Sqrt(norm2());
+			double length = Math.Sqrt(norm2());
 			GC.KeepAlive(this);
-			X = (int)((double)X / num);
-			Y = (int)((double)Y / num);
+			X = (int)((double)X / length);
+			Y = (int)((double)Y / length);
 		}
 
 		public XVertex2i GetNormalize()
 		{
-			double num = Math.Sqrt(norm2());
+			double length = Math.Sqrt(norm2());
 			GC.KeepAlive(this);
-			return new XVertex2i((int)((double)X / num), (int)((double)Y / num));
+			return new XVertex2i((int)((double)X / length), (int)((double)Y / length));
 		}
 
 		public double norm()
 		{
-			double num = Math.Sqrt(norm2());
+			double length = Math.Sqrt(norm2());
 			GC.KeepAlive(this);
-			return num;
+			return length;
 		}
 
 		public double norm2()
 		{
-			int num = Y;
-			int num2 = X;
+			int y = Y;
+			int x = X;
 			// Each square is taken in int before the sum.
-			return num2 * num2 + (double)(num * num);
+			return x * x + (double)(y * y);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -136,9 +136,9 @@ namespace Elnovex.NXDL
 		{
 			get
 			{
-				double num = Math.Sqrt(norm2());
+				double length = Math.Sqrt(norm2());
 				GC.KeepAlive(this);
-				return num;
+				return length;
 			}
 		}
 	}

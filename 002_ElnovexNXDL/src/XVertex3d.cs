@@ -116,10 +116,10 @@ namespace Elnovex.NXDL
         /// </summary>
         public void Normalize()
         {
-            double num = this.Length;
-            this.x = this.x / num;
-            this.y = this.y / num;
-            this.z = this.z / num;
+            double length = this.Length;
+            this.x = this.x / length;
+            this.y = this.y / length;
+            this.z = this.z / length;
         }
 
         public double Length

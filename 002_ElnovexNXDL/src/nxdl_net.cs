@@ -484,16 +484,16 @@ namespace Elnovex.NXDL
         /// </summary>
         public void GetDms(ref int Deg, ref int Min, ref double sec)
         {
-            double num;
-            double num2;
-            double num3;
-            double num4 = this.rad * XConstants.Rad2Deg;
-            num2 = System.Math.Abs(num4);
-            num = (num2 - System.Math.Floor(num2)) * 60.0;
-            num3 = (num - System.Math.Floor(num)) * 60.0;
-            Deg = (int)num2;
-            Min = (int)num;
-            sec = num3;
+            double minutes;
+            double absDegrees;
+            double seconds;
+            double degrees = this.rad * XConstants.Rad2Deg;
+            absDegrees = System.Math.Abs(degrees);
+            minutes = (absDegrees - System.Math.Floor(absDegrees)) * 60.0;
+            seconds = (minutes - System.Math.Floor(minutes)) * 60.0;
+            Deg = (int)absDegrees;
+            Min = (int)minutes;
+            sec = seconds;
         }
 
         /// <summary>
@@ -810,10 +810,10 @@ namespace Elnovex.NXDL
         /// </summary>
         public void Normalize()
         {
-            double num = System.Math.Sqrt(this.norm2());
+            double length = System.Math.Sqrt(this.norm2());
             System.GC.KeepAlive(this);
-            this.x = this.x / num;
-            this.y = this.y / num;
+            this.x = this.x / length;
+            this.y = this.y / length;
         }
 
         /// <summary>
@@ -822,9 +822,9 @@ namespace Elnovex.NXDL
         /// </summary>
         public XVertex2d GetNormalize()
         {
-            double num = System.Math.Sqrt(this.norm2());
+            double length = System.Math.Sqrt(this.norm2());
             System.GC.KeepAlive(this);
-            return new XVertex2d(this.x / num, this.y / num);
+            return new XVertex2d(this.x / length, this.y / length);
         }
 
         public double norm()

@@ -20,12 +20,12 @@ namespace Elnovex.NXDL.NRS
                 // The byte count passed here must match the one passed to delete below, or the
                 // native block is freed with the wrong size.
                 XDL.RS.XDMBandGeoCorrect* pAlloc = (XDL.RS.XDMBandGeoCorrect*)Module1.AllocateMemory(9448ul);
-                XDL.RS.XDMBandGeoCorrect* __temp = null;
+                XDL.RS.XDMBandGeoCorrect* pBand = null;
                 bool bCreated = false;
                 try
                 {
                     if (pAlloc != null)
-                        __temp = Module1.CloneGeoCorrect(pAlloc);
+                        pBand = Module1.CloneGeoCorrect(pAlloc);
                     // Set only after the native clone returns; if it throws, the finally block
                     // frees the raw allocation so it does not leak.
                     bCreated = true;
@@ -38,7 +38,7 @@ namespace Elnovex.NXDL.NRS
             
                 // If allocation returned null, m_pBand stays null and later calls that check it do
                 // nothing.
-                m_pBand = (XDL.RS.XDMBand*)__temp;
+                m_pBand = (XDL.RS.XDMBand*)pBand;
                 RegisterUnmanedObj();
             
                 m_InputParam = null;

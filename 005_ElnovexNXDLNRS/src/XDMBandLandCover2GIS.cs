@@ -23,18 +23,18 @@ namespace Elnovex.NXDL.NRS
                 // 0x2a80 is the native object's byte size. The same size must be given to delete.
                 Elnovex.XDL.RS.XDMBandLandCover2GIS* objPtr = (Elnovex.XDL.RS.XDMBandLandCover2GIS*)Module1.AllocateMemory(0x2a80);
                 bool flag2 = false;
-                Elnovex.XDL.RS.XDMBandLandCover2GIS* egis2 = null;
+                Elnovex.XDL.RS.XDMBandLandCover2GIS* pBand = null;
                 try
                 {
                     if (objPtr != null)
                     {
-                        egis2 = Module1.CloneLandCover(objPtr);
+                        pBand = Module1.CloneLandCover(objPtr);
                         flag2 = true;
                     }
                     else
                     {
                         // A null allocation leaves m_pBand null without an error.
-                        egis2 = null;
+                        pBand = null;
                         flag2 = true;
                     }
                 }
@@ -46,7 +46,7 @@ namespace Elnovex.NXDL.NRS
                         Module1.delete((void*) objPtr, 0x2a80);
                     }
                 }
-                this.m_pBand = (Elnovex.XDL.RS.XDMBand*) egis2;
+                this.m_pBand = (Elnovex.XDL.RS.XDMBand*) pBand;
                 // The band is registered only after m_pBand has been assigned.
                 this.RegisterUnmanedObj();
                 flag = true;

@@ -184,12 +184,12 @@ namespace Elnovex.NXDL.NRS
             {
                 // Size here and in delete below must be the same value.
                 XDL.RS.XDMBandRegionGen* pAlloc = (XDL.RS.XDMBandRegionGen*)Module1.AllocateMemory(9072ul);
-                XDL.RS.XDMBandRegionGen* __temp = null;
+                XDL.RS.XDMBandRegionGen* pBand = null;
                 bool bCreated = false;
                 try
                 {
                     if (pAlloc != null)
-                        __temp = Module1.CloneRegionGen(pAlloc);
+                        pBand = Module1.CloneRegionGen(pAlloc);
                     // Marks success only after the clone call returns, so the finally frees the
                     // allocation only on failure.
                     bCreated = true;
@@ -199,7 +199,7 @@ namespace Elnovex.NXDL.NRS
                     if (!bCreated)
                         Module1.delete(pAlloc, 9072ul);
                 }
-                m_pBand = (XDL.RS.XDMBand*)__temp;
+                m_pBand = (XDL.RS.XDMBand*)pBand;
                 RegisterUnmanedObj();
 
                 m_InputParam = null;
@@ -229,22 +229,22 @@ namespace Elnovex.NXDL.NRS
         /// </summary>
         public unsafe void GenerateRegions(int nLevel, XThread thd)
         {            
-            XDL.RS.XDMBand* __native = m_pBand;
+            XDL.RS.XDMBand* pBand = m_pBand;
 
-            if (__native != null)
+            if (pBand != null)
             {
                 // With no thread object a null progress pointer is passed to the native call.
                 if (thd == null)
                 {
-                    Module1.RunRegionGen((XDL.RS.XDMBandRegionGen*)__native, nLevel, null);                   
+                    Module1.RunRegionGen((XDL.RS.XDMBandRegionGen*)pBand, nLevel, null);                   
                 }
 
                 else
                 {
                     // The native call reports progress through the pointer taken from the thread
                     // object.
-                    IntPtr __arg1 = thd.GetPercentThread();
-                    Module1.RunRegionGen((XDL.RS.XDMBandRegionGen*)m_pBand, nLevel, (XDL.XThread*)__arg1.ToPointer());
+                    IntPtr threadPtr = thd.GetPercentThread();
+                    Module1.RunRegionGen((XDL.RS.XDMBandRegionGen*)m_pBand, nLevel, (XDL.XThread*)threadPtr.ToPointer());
                 }
 
                                 

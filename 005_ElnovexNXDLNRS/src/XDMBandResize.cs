@@ -171,12 +171,12 @@ namespace Elnovex.NXDL.NRS
             {
                 // The same byte count must be passed to delete below.
                 XDL.RS.XDMBandResize* pAlloc = (XDL.RS.XDMBandResize*)Module1.AllocateMemory(9032ul);
-                XDL.RS.XDMBandResize* __temp = null;
+                XDL.RS.XDMBandResize* pBand = null;
                 bool bCreated = false;
                 try
                 {
                     if (pAlloc != null)
-                        __temp = Module1.CloneResize(pAlloc);
+                        pBand = Module1.CloneResize(pAlloc);
                     // Reached only after the clone returns; the finally frees the allocation on
                     // any exception before this.
                     bCreated = true;
@@ -187,7 +187,7 @@ namespace Elnovex.NXDL.NRS
                         Module1.delete(pAlloc, 9032ul);
                 }
 
-                m_pBand = (XDL.RS.XDMBand*)__temp;
+                m_pBand = (XDL.RS.XDMBand*)pBand;
 
                 // Registers the native band with the base after m_pBand is set, so the base sees
                 // the created object.

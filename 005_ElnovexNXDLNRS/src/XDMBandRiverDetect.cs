@@ -67,12 +67,12 @@ namespace Elnovex.NXDL.NRS
             {
                 // Size must match the one given to delete below.
                 XDL.RS.XDMBandRiverDetect* pAlloc = (XDL.RS.XDMBandRiverDetect*)Module1.AllocateMemory(9056ul);
-                XDL.RS.XDMBandRiverDetect* __temp = null;
+                XDL.RS.XDMBandRiverDetect* pBand = null;
                 bool bCreated = false;
                 try
                 {
                     if (pAlloc != null)
-                        __temp = Module1.CloneRiverDetect(pAlloc);
+                        pBand = Module1.CloneRiverDetect(pAlloc);
                     // Set after the clone returns so the finally block frees the allocation only
                     // on failure.
                     bCreated = true;
@@ -83,7 +83,7 @@ namespace Elnovex.NXDL.NRS
                         Module1.delete(pAlloc, 9056ul);
                 }
 
-                m_pBand = (XDL.RS.XDMBand*)__temp;
+                m_pBand = (XDL.RS.XDMBand*)pBand;
                 RegisterUnmanedObj();
                 m_InputParam = null;
                 bConstructed = true;
@@ -106,9 +106,9 @@ namespace Elnovex.NXDL.NRS
             if (paramTemp == null)
                 return false;
 
-            XDL.RS.XDMBand* __native = m_pBand;
+            XDL.RS.XDMBand* pBand = m_pBand;
 
-            if (__native == null)
+            if (pBand == null)
                 return false;
 
             if (paramTemp.SrcNDWIBand == null)
@@ -118,10 +118,10 @@ namespace Elnovex.NXDL.NRS
             }
 
             //* Native pointer            
-            IntPtr __arg1 = param.SrcNDWIBand.GetNativePtr();
+            IntPtr srcBandPtr = param.SrcNDWIBand.GetNativePtr();
             // The native operator is given the source band's native pointer, so the source band
             // must outlive this operator's use of it.
-            Module1.BindRiverBand((XDL.RS.XDMBandRiverDetect*)__native, (XDL.RS.XDMBand*)__arg1.ToPointer());
+            Module1.BindRiverBand((XDL.RS.XDMBandRiverDetect*)pBand, (XDL.RS.XDMBand*)srcBandPtr.ToPointer());
             // Stored only after the bind so GetInputParam reflects what the native side received.
             this.m_InputParam = param;
 
@@ -143,22 +143,22 @@ namespace Elnovex.NXDL.NRS
         {
             bool bResult;
 
-            XDL.RS.XDMBand* __native = m_pBand;
+            XDL.RS.XDMBand* pBand = m_pBand;
 
-            if (__native == null)
+            if (pBand == null)
                 return false;
 
             if (thd == null)
             {
-                bResult = Module1.RunRiverDetect((XDL.RS.XDMBandRiverDetect*)__native, nLevel, null);
+                bResult = Module1.RunRiverDetect((XDL.RS.XDMBandRiverDetect*)pBand, nLevel, null);
             }
 
             else
             {
                 // Progress is reported through the pointer from the thread object; a null thread
                 // passes a null pointer.
-                IntPtr __arg2 = thd.GetPercentThread();
-                bResult = Module1.RunRiverDetect((XDL.RS.XDMBandRiverDetect*)m_pBand, nLevel, (XDL.XThread*)__arg2.ToPointer());
+                IntPtr threadPtr = thd.GetPercentThread();
+                bResult = Module1.RunRiverDetect((XDL.RS.XDMBandRiverDetect*)m_pBand, nLevel, (XDL.XThread*)threadPtr.ToPointer());
             }
 
             // Keeps the wrapper alive until the native run returns.

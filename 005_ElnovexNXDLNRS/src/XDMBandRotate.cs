@@ -136,12 +136,12 @@ namespace Elnovex.NXDL.NRS
             {
                 // Size must match the one given to delete below.
                 XDL.RS.XDMBandRotate* pAlloc = (XDL.RS.XDMBandRotate*)Module1.AllocateMemory(9080ul);
-                XDL.RS.XDMBandRotate* __temp = null;
+                XDL.RS.XDMBandRotate* pBand = null;
                 bool bCreated = false;
                 try
                 {
                     if (pAlloc != null)
-                        __temp = Module1.CloneRotate(pAlloc);
+                        pBand = Module1.CloneRotate(pAlloc);
                     // Set after the clone returns; on an exception the finally frees the raw
                     // allocation.
                     bCreated = true;
@@ -152,7 +152,7 @@ namespace Elnovex.NXDL.NRS
                         Module1.delete(pAlloc, 9080ul);
                 }
 
-                m_pBand = (XDL.RS.XDMBand*)__temp;
+                m_pBand = (XDL.RS.XDMBand*)pBand;
                 RegisterUnmanedObj();
                 bConstructed = true;
             }

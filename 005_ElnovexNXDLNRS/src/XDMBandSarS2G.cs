@@ -90,12 +90,12 @@ namespace Elnovex.NXDL.NRS
             {
                 // Size must match the one given to delete below.
                 XDL.RS.XDMBandSarS2G* pAlloc = (XDL.RS.XDMBandSarS2G*)Module1.AllocateMemory(9040ul);
-                XDL.RS.XDMBandSarS2G* __temp = null;
+                XDL.RS.XDMBandSarS2G* pBand = null;
                 bool bCreated = false;
                 try
                 {
                     if (pAlloc != null)
-                        __temp = Module1.CloneSarS2G(pAlloc);
+                        pBand = Module1.CloneSarS2G(pAlloc);
                     // Set after the clone returns so a failed clone frees the allocation.
                     bCreated = true;
                 }
@@ -104,7 +104,7 @@ namespace Elnovex.NXDL.NRS
                     if (!bCreated)
                         Module1.delete(pAlloc, 9040ul);
                 }
-                m_pBand = (XDL.RS.XDMBand*)__temp;
+                m_pBand = (XDL.RS.XDMBand*)pBand;
                 RegisterUnmanedObj();
                 bConstructed = true;
             }

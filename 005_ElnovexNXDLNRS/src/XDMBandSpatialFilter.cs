@@ -163,12 +163,12 @@ namespace Elnovex.NXDL.NRS
             {
                 // Size must match the one given to delete below.
                 XDL.RS.XDMBandSpatialFilter* pAlloc = (XDL.RS.XDMBandSpatialFilter*)Module1.AllocateMemory(9192ul);
-                XDL.RS.XDMBandSpatialFilter* __temp = null;
+                XDL.RS.XDMBandSpatialFilter* pBand = null;
                 bool bCreated = false;
                 try
                 {
                     if (pAlloc != null)
-                        __temp = Module1.CloneSpatialFilter(pAlloc);
+                        pBand = Module1.CloneSpatialFilter(pAlloc);
                     // Set after the clone returns; only a thrown clone leaves this false and frees
                     // the allocation.
                     bCreated = true;
@@ -178,7 +178,7 @@ namespace Elnovex.NXDL.NRS
                     if (!bCreated)
                         Module1.delete(pAlloc, 9192ul);
                 }
-                m_pBand = (XDL.RS.XDMBand*)__temp;
+                m_pBand = (XDL.RS.XDMBand*)pBand;
                 RegisterUnmanedObj();
 
                 m_InputParam = null;

@@ -475,12 +475,12 @@ namespace Elnovex.NXDL.NRS
             {
                 // Size must match the one given to delete below.
                 XDL.RS.XDMBandSuperClass* pAlloc = (XDL.RS.XDMBandSuperClass*)Module1.AllocateMemory(9688ul);
-                XDL.RS.XDMBandSuperClass* __temp = null;
+                XDL.RS.XDMBandSuperClass* pBand = null;
                 bool bCreated = false;
                 try
                 {
                     if (pAlloc != null)
-                        __temp = Module1.CloneSuperClass(pAlloc);
+                        pBand = Module1.CloneSuperClass(pAlloc);
                     // Set after the clone returns so a failed clone frees the allocation.
                     bCreated = true;
                 }
@@ -489,7 +489,7 @@ namespace Elnovex.NXDL.NRS
                     if (!bCreated)
                         Module1.delete(pAlloc, 9688ul);
                 }
-                m_pBand = (XDL.RS.XDMBand*)__temp;
+                m_pBand = (XDL.RS.XDMBand*)pBand;
                 RegisterUnmanedObj();
                 bConstructed = true;
             }

@@ -91,14 +91,14 @@ namespace Elnovex.NXDL.NRS
 
 		public int GetNumGCP()
 		{
-			ArrayList count = m_arrGCP;
-			if (count == null)
+			ArrayList gcps = m_arrGCP;
+			if (gcps == null)
 			{
 				return 0;
 			}
-			int num = count.Count;
+			int count = gcps.Count;
 			GC.KeepAlive(this);
-			return num;
+			return count;
 		}
 
 		public void RemoveAllGCP()
@@ -135,9 +135,9 @@ namespace Elnovex.NXDL.NRS
 		public XWarpCoeff GetWarpCoeffImg2Map(eWarpMethod method)
 		{
 			int numGCP;
-			double[] rowErrorGCP;
-			double[] resMapError = null;
-			rowErrorGCP = null;
+			double[] errY;
+			double[] errX = null;
+			errY = null;
 			ArrayList arrays = m_arrGCP;
 			if (arrays == null)
 			{
@@ -146,13 +146,13 @@ namespace Elnovex.NXDL.NRS
 			numGCP = arrays.Count;
 			// Both arrays are sized to the point count at the time of the call. An empty set gives
 			// zero-length arrays.
-			resMapError = new double[numGCP];
-			rowErrorGCP = new double[numGCP];
-			double num = 0.0;
-			double num1 = 0.0;
-			double num2 = 0.0;
+			errX = new double[numGCP];
+			errY = new double[numGCP];
+			double rmsX = 0.0;
+			double rmsY = 0.0;
+			double rms = 0.0;
 			GC.KeepAlive(this);
-			return this.GetWarpCoeffImg2Map(method, out resMapError, out rowErrorGCP, ref num, ref num1, ref num2);
+			return this.GetWarpCoeffImg2Map(method, out errX, out errY, ref rmsX, ref rmsY, ref rms);
 		}
 
 		/// <summary>
@@ -161,16 +161,16 @@ namespace Elnovex.NXDL.NRS
 		/// </summary>
 		public XWarpCoeff GetWarpCoeffMap2Img(eWarpMethod method)
 		{
-			double num;
-			double num1;
-			double num2;
-			double[] numArray;
-			double[] resError = null;
-			numArray = null;
-			num2 = 0.0;
-			num1 = 0.0;
-			num = 0.0;
-			return this.GetWarpCoeffMap2Img(method, out resError, out numArray, ref num2, ref num1, ref num);
+			double rms;
+			double rmsY;
+			double rmsX;
+			double[] errY;
+			double[] errX = null;
+			errY = null;
+			rmsX = 0.0;
+			rmsY = 0.0;
+			rms = 0.0;
+			return this.GetWarpCoeffMap2Img(method, out errX, out errY, ref rmsX, ref rmsY, ref rms);
 		}
 
 		public string Name

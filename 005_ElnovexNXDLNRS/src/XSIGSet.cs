@@ -29,17 +29,17 @@ public class XSIGSet : System.IDisposable
 		// same index.
 		if((nIndex >= 0) && (nIndex < m_arrSIG.Count))
 		  {
-		  XSIG retobj=(XSIG)m_arrSIG[nIndex];
+		  XSIG sig=(XSIG)m_arrSIG[nIndex];
 		  GC.KeepAlive(this);
-		  return retobj;
+		  return sig;
 		  }
 		return null;
 	}
 	public int GetSIGSize()
 	{
-	int retobj=m_arrSIG.Count;
+	int count=m_arrSIG.Count;
 	GC.KeepAlive(this);
-	return retobj;
+	return count;
 	}
 	public void RemoveSIGAt(int nIndex)
 	{

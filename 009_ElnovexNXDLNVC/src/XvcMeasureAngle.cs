@@ -100,16 +100,16 @@ namespace Elnovex.NXDL.NVC
         {
             if (this.m_pObj != null)
             {
-                XSpatialReference lp_1 = pSR;
-                if (!ReferenceEquals(lp_1, null))
+                XSpatialReference sr = pSR;
+                if (!ReferenceEquals(sr, null))
                 {
-                    Elnovex.XDL.CC.XSpatialReference* lptr_2;
+                    Elnovex.XDL.CC.XSpatialReference* pNativeSR;
                     // Passes the reference's native pointer, so pSR's native object must stay
                     // alive while the native side uses it.
-                    IntPtr lfuncobj_3 = lp_1.NativePtr;
-                    lptr_2
-                        = ((Elnovex.XDL.CC.XSpatialReference*)lfuncobj_3.ToPointer());
-                    NativeMethods.XvcMeasureAngle_SetSR(((XDL.XvcMeasureAngle*)m_pObj), lptr_2);
+                    IntPtr srPtr = sr.NativePtr;
+                    pNativeSR
+                        = ((Elnovex.XDL.CC.XSpatialReference*)srPtr.ToPointer());
+                    NativeMethods.XvcMeasureAngle_SetSR(((XDL.XvcMeasureAngle*)m_pObj), pNativeSR);
                     GC.KeepAlive(this);
                 }
             }

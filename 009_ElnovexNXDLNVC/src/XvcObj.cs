@@ -70,11 +70,11 @@ namespace Elnovex.NXDL.NVC
 
                 // The value comes from the native object on every read; nothing is cached on the
                 // managed side.
-                bool lret = NativeMethods.XvcObj_NameBold(m_pObj);
+                bool result = NativeMethods.XvcObj_NameBold(m_pObj);
                 // Keeps this wrapper reachable until the native call returns, so the GC cannot
                 // collect it while the native object is still in use.
                 GC.KeepAlive(this);
-                return lret;
+                return result;
             }
 
             [param: MarshalAs(UnmanagedType.U1)]
@@ -82,9 +82,9 @@ namespace Elnovex.NXDL.NVC
             {
                 // Reads the field once, so the null check and the native call use the same
                 // pointer.
-                var lp_1 = m_pObj;
-                if (lp_1 == null) { return; }
-                NativeMethods.XvcObj_set_NameBold(lp_1, value);
+                var pObj = m_pObj;
+                if (pObj == null) { return; }
+                NativeMethods.XvcObj_set_NameBold(pObj, value);
             }
         }
 
@@ -99,17 +99,17 @@ namespace Elnovex.NXDL.NVC
                     return false;
                 }
 
-                bool lret = NativeMethods.XvcObj_NameItalic(m_pObj);
+                bool result = NativeMethods.XvcObj_NameItalic(m_pObj);
                 GC.KeepAlive(this);
-                return lret;
+                return result;
             }
 
             [param: MarshalAs(UnmanagedType.U1)]
             set
             {
-                var lp_1 = m_pObj;
-                if (lp_1 == null) { return; }
-                NativeMethods.XvcObj_set_NameItalic(lp_1, value);
+                var pObj = m_pObj;
+                if (pObj == null) { return; }
+                NativeMethods.XvcObj_set_NameItalic(pObj, value);
             }
         }
 
@@ -124,17 +124,17 @@ namespace Elnovex.NXDL.NVC
                     return false;
                 }
 
-                bool lret = NativeMethods.XvcObj_NameUnderline(m_pObj);
+                bool result = NativeMethods.XvcObj_NameUnderline(m_pObj);
                 GC.KeepAlive(this);
-                return lret;
+                return result;
             }
 
             [param: MarshalAs(UnmanagedType.U1)]
             set
             {
-                var lp_1 = m_pObj;
-                if (lp_1 == null) { return; }
-                NativeMethods.XvcObj_set_NameUnderline(lp_1, value);
+                var pObj = m_pObj;
+                if (pObj == null) { return; }
+                NativeMethods.XvcObj_set_NameUnderline(pObj, value);
             }
         }
 
@@ -149,17 +149,17 @@ namespace Elnovex.NXDL.NVC
                     return false;
                 }
 
-                bool lret = NativeMethods.XvcObj_NameStrikeOut(m_pObj);
+                bool result = NativeMethods.XvcObj_NameStrikeOut(m_pObj);
                 GC.KeepAlive(this);
-                return lret;
+                return result;
             }
 
             [param: MarshalAs(UnmanagedType.U1)]
             set
             {
-                var lp_1 = m_pObj;
-                if (lp_1 == null) { return; }
-                NativeMethods.XvcObj_set_NameStrikeOut(lp_1, value);
+                var pObj = m_pObj;
+                if (pObj == null) { return; }
+                NativeMethods.XvcObj_set_NameStrikeOut(pObj, value);
             }
         }
 
@@ -171,9 +171,9 @@ namespace Elnovex.NXDL.NVC
         {
             set
             {
-                var lp_1 = m_pObj;
-                if (lp_1 == null) { return; }
-                NativeMethods.XvcObj_set_NameFontSize(lp_1, value);
+                var pObj = m_pObj;
+                if (pObj == null) { return; }
+                NativeMethods.XvcObj_set_NameFontSize(pObj, value);
                 GC.KeepAlive(this);
             }
         }
@@ -190,9 +190,9 @@ namespace Elnovex.NXDL.NVC
                     return 0;
                 }
 
-                int lret = NativeMethods.XvcObj_NumProperties(m_pObj);
+                int result = NativeMethods.XvcObj_NumProperties(m_pObj);
                 GC.KeepAlive(this);
-                return lret;
+                return result;
             }
         }
 
@@ -202,9 +202,9 @@ namespace Elnovex.NXDL.NVC
             // Exposes the raw native address without handing over ownership; it stays valid only
             // while this wrapper has not been disposed.
             IntPtr lobj_0 = new IntPtr(m_pObj);
-            IntPtr lret = lobj_0;
+            IntPtr result = lobj_0;
             GC.KeepAlive(this);
-            return lret;
+            return result;
         }
 
     }

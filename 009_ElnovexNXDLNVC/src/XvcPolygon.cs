@@ -139,11 +139,11 @@ namespace Elnovex.NXDL.NVC
         /// </summary>
         public unsafe void DoTriangulation()
         {
-            var lp_0 = m_pObj;
+            var pObj = m_pObj;
             // The only vertex operation here that checks for null; with no native object it does
             // nothing.
-            if (lp_0 == null) { return; }
-            NativeMethods.XvcPolygon_DoTriangulation(((XDL.XvcPolygon*)lp_0));
+            if (pObj == null) { return; }
+            NativeMethods.XvcPolygon_DoTriangulation(((XDL.XvcPolygon*)pObj));
             GC.KeepAlive(this);
         }
 

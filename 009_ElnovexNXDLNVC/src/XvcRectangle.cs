@@ -109,13 +109,13 @@ namespace Elnovex.NXDL.NVC
         {
             set
             {
-                var lp_1 = m_pObj;
+                var pObj = m_pObj;
                 // With no native object, the angle is silently dropped.
-                if (lp_1 == null)
+                if (pObj == null)
                 {
                     return;
                 }
-                NativeMethods.XvcRectangle_set_RotAngle(((XDL.XvcRectangle*)lp_1),
+                NativeMethods.XvcRectangle_set_RotAngle(((XDL.XvcRectangle*)pObj),
                 value);
                 GC.KeepAlive(this);
             }

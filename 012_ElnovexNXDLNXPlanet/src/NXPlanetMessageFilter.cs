@@ -35,10 +35,10 @@ namespace Elnovex.NXDL.NXPlanet
       if (NXPlanetView.m_PlanetEngine != null)
       {
         // True from the engine marks the message handled, so Windows Forms stops dispatching it.
-        bool flag = NXPlanetView.m_PlanetEngine.PreTranslateMessage(ref m);
+        bool swallowed = NXPlanetView.m_PlanetEngine.PreTranslateMessage(ref m);
         GC.KeepAlive(this);
 
-        return flag;
+        return swallowed;
       }
       else
         return false;

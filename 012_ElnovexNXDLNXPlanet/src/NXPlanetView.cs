@@ -38,12 +38,12 @@ namespace Elnovex.NXDL.NXPlanet
       /// </summary>
       protected bool raise_OnMouseWheel(NXPlanetView value0, System.Windows.Forms.MouseEventArgs value1)
       {
-         NXPlanetView_Event_Mouse Ypsilon = m_OnMouseWheel;
-         if (Ypsilon != null)
+         NXPlanetView_Event_Mouse handler = m_OnMouseWheel;
+         if (handler != null)
          {
-            bool Zed = Ypsilon(value0, value1);
+            bool result = handler(value0, value1);
             System.GC.KeepAlive(this);
-            return Zed;
+            return result;
          }
          System.GC.KeepAlive(this);
 
@@ -68,12 +68,12 @@ namespace Elnovex.NXDL.NXPlanet
 
       protected bool raise_OnKeyDown(NXPlanetView value0, System.Windows.Forms.KeyEventArgs value1)
       {
-         NXPlanetView_Event_Keyboard Ypsilon = m_OnKeyDown;
-         if (Ypsilon != null)
+         NXPlanetView_Event_Keyboard handler = m_OnKeyDown;
+         if (handler != null)
          {
-            bool Zed = Ypsilon(value0, value1);
+            bool result = handler(value0, value1);
             System.GC.KeepAlive(this);
-            return Zed;
+            return result;
          }
          System.GC.KeepAlive(this);
 
@@ -98,12 +98,12 @@ namespace Elnovex.NXDL.NXPlanet
 
       protected bool raise_OnKeyUp(NXPlanetView value0, System.Windows.Forms.KeyEventArgs value1)
       {
-         NXPlanetView_Event_Keyboard Ypsilon = m_OnKeyUp;
-         if (Ypsilon != null)
+         NXPlanetView_Event_Keyboard handler = m_OnKeyUp;
+         if (handler != null)
          {
-            bool Zed = Ypsilon(value0, value1);
+            bool result = handler(value0, value1);
             System.GC.KeepAlive(this);
-            return Zed;
+            return result;
          }
          System.GC.KeepAlive(this);
 
@@ -128,9 +128,9 @@ namespace Elnovex.NXDL.NXPlanet
 
       protected void raise_OnInitialized(NXPlanetView value0, bool value1)
       {
-         NXPlanetView_Event_Initialized Ypsilon = m_OnInitialized;
-         if (Ypsilon != null)
-         Ypsilon(value0, value1);
+         NXPlanetView_Event_Initialized handler = m_OnInitialized;
+         if (handler != null)
+         handler(value0, value1);
       }
 
       public event NXPlanetView_Event_SetDataset OnSetDatasetEnd
@@ -151,9 +151,9 @@ namespace Elnovex.NXDL.NXPlanet
 
       protected void raise_OnSetDatasetEnd(NXPlanetView value0, string value1)
       {
-         NXPlanetView_Event_SetDataset Ypsilon = m_OnSetDatasetEnd;
-         if (Ypsilon != null)
-         Ypsilon(value0, value1);
+         NXPlanetView_Event_SetDataset handler = m_OnSetDatasetEnd;
+         if (handler != null)
+         handler(value0, value1);
       }
 
       /// <summary>
@@ -968,9 +968,9 @@ namespace Elnovex.NXDL.NXPlanet
 
          if (this.Parent.GetType().FullName == "Elnovex.NXPlanetViewHost" || this.Parent.GetType().FullName == "Elnovex::NXPlanetViewHost")
          {
-            IntPtr __GetHandle = this.Parent.Handle;
+            IntPtr handle = this.Parent.Handle;
             System.GC.KeepAlive(this);
-            return __GetHandle;
+            return handle;
          }
 
          System.GC.KeepAlive(this);
@@ -986,10 +986,10 @@ namespace Elnovex.NXDL.NXPlanet
          if (pViewArea == null)
          return 1.0;
 
-         double __GetMapAltitude;
-         __GetMapAltitude = XPlanetViewArea_GetMapAltitude(pViewArea, scale);
+         double result;
+         result = XPlanetViewArea_GetMapAltitude(pViewArea, scale);
          System.GC.KeepAlive(this);
-         return __GetMapAltitude;
+         return result;
       }
 
       public unsafe double GetMapAlitutdeFromCADRGScale(double cadrgscale)
@@ -998,10 +998,10 @@ namespace Elnovex.NXDL.NXPlanet
          if (pViewArea == null)
          return 1.0;
 
-         double __GetMapAlitutdeFromCADRGScale;
-         __GetMapAlitutdeFromCADRGScale = XPlanetViewArea_GetMapAlitutdeFromCADRGScale(pViewArea, cadrgscale);
+         double result;
+         result = XPlanetViewArea_GetMapAlitutdeFromCADRGScale(pViewArea, cadrgscale);
          System.GC.KeepAlive(this);
-         return __GetMapAlitutdeFromCADRGScale;
+         return result;
       }
 
       public bool AddRenderLayer(ref NXPlanetLayer layer)
@@ -1025,10 +1025,10 @@ namespace Elnovex.NXDL.NXPlanet
          if (pViewArea == null)
          return false;
 
-         bool __SetEarthShow;
-         __SetEarthShow = XPlanetViewArea_SetEarthShow(pViewArea, bShow);
+         bool result;
+         result = XPlanetViewArea_SetEarthShow(pViewArea, bShow);
          System.GC.KeepAlive(this);
-         return __SetEarthShow;
+         return result;
       }
 
       /// <summary>
@@ -1116,14 +1116,14 @@ namespace Elnovex.NXDL.NXPlanet
       /// </summary>
       public unsafe NXOverlayLayer GetPTMOverlayLayer(int nLayerID)
       {
-         NXOverlayLayer __GetPTMOverlayLayer = new NXOverlayLayer(nLayerID);
+         NXOverlayLayer layer = new NXOverlayLayer(nLayerID);
 
-         if (__GetPTMOverlayLayer == null)
+         if (layer == null)
          return null;
          IntPtr hwnd = new System.IntPtr(m_pViewArea);
-         __GetPTMOverlayLayer.AttachToView(hwnd);
+         layer.AttachToView(hwnd);
          System.GC.KeepAlive(this);
-         return __GetPTMOverlayLayer;
+         return layer;
       }
       /// <summary>
       /// Linear search that returns the first layer with a matching ID, or null.
@@ -1133,9 +1133,9 @@ namespace Elnovex.NXDL.NXPlanet
          for (int i = 0; i < m_Layers.Count; ++i)
             if (((Elnovex.NXDL.NGR.NXRenderLayer)m_Layers[i]).GetLayerID() == nLayerID)
          {
-            Elnovex.NXDL.NGR.NXRenderLayer __GetLayer = (Elnovex.NXDL.NGR.NXRenderLayer)m_Layers[i];
+            Elnovex.NXDL.NGR.NXRenderLayer layer = (Elnovex.NXDL.NGR.NXRenderLayer)m_Layers[i];
             System.GC.KeepAlive(this);
-            return __GetLayer;
+            return layer;
          }
 
          System.GC.KeepAlive(this);
@@ -1177,10 +1177,10 @@ namespace Elnovex.NXDL.NXPlanet
          if (pViewArea == null)
             return -1;
 
-         int __CalculateScale;
-         __CalculateScale = XPlanetViewArea_CalculateScale(pViewArea);
+         int result;
+         result = XPlanetViewArea_CalculateScale(pViewArea);
          System.GC.KeepAlive(this);
-         return __CalculateScale;
+         return result;
       }
 
       public unsafe double CalculateCADRGScale()
@@ -1189,10 +1189,10 @@ namespace Elnovex.NXDL.NXPlanet
          if (pViewArea == null)
             return -1.0;
 
-         double __CalcuateCADRGScale;
-         __CalcuateCADRGScale = XPlanetViewArea_CalculateCADRGScale(pViewArea);
+         double scale;
+         scale = XPlanetViewArea_CalculateCADRGScale(pViewArea);
          System.GC.KeepAlive(this);
-         return __CalcuateCADRGScale;
+         return scale;
       }
 
       /// <summary>
@@ -1205,20 +1205,20 @@ namespace Elnovex.NXDL.NXPlanet
          if (pViewArea == null)
             return false;
 
-         bool __MaxZoomIn;
+         bool result;
          if (m_EarthMode == NXPlanetView.eEarthMode.Planet2D)
          {
-            __MaxZoomIn = XEEC_MaxZoomIn(pViewArea, bUse, alt);
+            result = XEEC_MaxZoomIn(pViewArea, bUse, alt);
             System.GC.KeepAlive(this);
-            return __MaxZoomIn;
+            return result;
          }
          else
          {
             if (m_EarthMode == NXPlanetView.eEarthMode.Planet3D)
             {
-               __MaxZoomIn = XEarth_MaxZoomIn(pViewArea, bUse, alt);
+               result = XEarth_MaxZoomIn(pViewArea, bUse, alt);
                System.GC.KeepAlive(this);
-               return __MaxZoomIn;
+               return result;
             }
             else
             {
@@ -1234,20 +1234,20 @@ namespace Elnovex.NXDL.NXPlanet
          if (pViewArea == null)
             return false;
 
-         bool __MaxZoomIn;
+         bool result;
          if (m_EarthMode == NXPlanetView.eEarthMode.Planet2D)
          {
-            __MaxZoomIn = XEEC_MaxZoomOut(pViewArea, bUse, alt);
+            result = XEEC_MaxZoomOut(pViewArea, bUse, alt);
             System.GC.KeepAlive(this);
-            return __MaxZoomIn;
+            return result;
          }
          else
          {
             if (m_EarthMode == NXPlanetView.eEarthMode.Planet3D)
             {
-               __MaxZoomIn = XEarth_MaxZoomOut(pViewArea, bUse, alt);
+               result = XEarth_MaxZoomOut(pViewArea, bUse, alt);
                System.GC.KeepAlive(this);
-               return __MaxZoomIn;
+               return result;
             }
             else
             {
@@ -1289,9 +1289,9 @@ namespace Elnovex.NXDL.NXPlanet
       {
          get
          {
-            IntPtr __NativePtr = (System.IntPtr)(void*)m_pViewArea;
+            IntPtr result = (System.IntPtr)(void*)m_pViewArea;
             System.GC.KeepAlive(this);
-            return __NativePtr;
+            return result;
          }
          set
          {
@@ -1472,11 +1472,11 @@ namespace Elnovex.NXDL.NXPlanet
             if (pViewArea == null)
             return true;
 
-            bool __ShowControlPoint;
-            __ShowControlPoint = XPlanetViewArea__ShowControlPoint(pViewArea);
+            bool result;
+            result = XPlanetViewArea__ShowControlPoint(pViewArea);
 
             System.GC.KeepAlive(this);
-            return __ShowControlPoint;
+            return result;
          }
       }
 
@@ -1602,10 +1602,10 @@ namespace Elnovex.NXDL.NXPlanet
             if (pViewArea == null)
                return 1.0f;
 
-            float __HeightFactor;
-            __HeightFactor = XPlanetViewArea__HeightFactor(pViewArea);
+            float result;
+            result = XPlanetViewArea__HeightFactor(pViewArea);
             System.GC.KeepAlive(this);
-            return __HeightFactor;
+            return result;
          }
          set
          {
@@ -1633,10 +1633,10 @@ namespace Elnovex.NXDL.NXPlanet
             if (pViewArea == null)
             return eToolboxMode.None;
 
-            eToolboxMode __ToolboxMode;
-            __ToolboxMode = (eToolboxMode)XPlanetToolbox_GetMode(XPlanetViewArea__GetToolbox(pViewArea));
+            eToolboxMode result;
+            result = (eToolboxMode)XPlanetToolbox_GetMode(XPlanetViewArea__GetToolbox(pViewArea));
             System.GC.KeepAlive(this);
-            return __ToolboxMode;
+            return result;
          }
          set
          {
@@ -1725,21 +1725,21 @@ namespace Elnovex.NXDL.NXPlanet
          {
             if (this.DesignMode)
             return null;
-            XViewshedLayer* _viewsh;
+            XViewshedLayer* pViewshed;
             XPlanetViewArea* pViewArea = m_pViewArea;
             if (pViewArea == null)
             return null;
 
-            _viewsh = XPlanetToolbox_GetViewshedLayer(XPlanetViewArea__GetToolbox(pViewArea));
-            if (_viewsh == (XViewshedLayer *)0)
+            pViewshed = XPlanetToolbox_GetViewshedLayer(XPlanetViewArea__GetToolbox(pViewArea));
+            if (pViewshed == (XViewshedLayer *)0)
             {
                System.GC.KeepAlive(this);
                return null;
             }
-            IntPtr _Elnovex_NXDL_NXPlanet_NXViewshed_NativePtr = new System.IntPtr(_viewsh);
-            NXViewshed _wrappObj = new NXViewshed(this, _Elnovex_NXDL_NXPlanet_NXViewshed_NativePtr);
+            IntPtr _Elnovex_NXDL_NXPlanet_NXViewshed_NativePtr = new System.IntPtr(pViewshed);
+            NXViewshed viewshed = new NXViewshed(this, _Elnovex_NXDL_NXPlanet_NXViewshed_NativePtr);
             System.GC.KeepAlive(this);
-            return _wrappObj;
+            return viewshed;
          } //viewsh
       }
 
@@ -1837,10 +1837,10 @@ namespace Elnovex.NXDL.NXPlanet
             if (pViewArea == null)
             return false;
 
-            bool __InverseMouseWheel;
-            __InverseMouseWheel = XEarth_GetInverseMouseWheel(pViewArea);
+            bool result;
+            result = XEarth_GetInverseMouseWheel(pViewArea);
             System.GC.KeepAlive(this);
-            return __InverseMouseWheel;
+            return result;
          }
          set
          {
@@ -1861,10 +1861,10 @@ namespace Elnovex.NXDL.NXPlanet
             if (pViewArea == null)
             return false;
 
-            bool __InverseMouseButton;
-            __InverseMouseButton = XEarth_GetInverseMouseButton(pViewArea);
+            bool result;
+            result = XEarth_GetInverseMouseButton(pViewArea);
             System.GC.KeepAlive(this);
-            return __InverseMouseButton;
+            return result;
          }
          set
          {
@@ -1888,10 +1888,10 @@ namespace Elnovex.NXDL.NXPlanet
             if (pViewArea == null)
             return false;
 
-            bool __AutoFocus;
-            __AutoFocus = XPlanetViewArea_GetAutoFocus(pViewArea);
+            bool result;
+            result = XPlanetViewArea_GetAutoFocus(pViewArea);
             System.GC.KeepAlive(this);
-            return __AutoFocus;
+            return result;
          }
          set
          {
@@ -1918,10 +1918,10 @@ namespace Elnovex.NXDL.NXPlanet
             if (pViewArea == null)
             return false;
 
-            bool __ForceDraw;
-            __ForceDraw = XPlanetViewArea_GetForceDraw((XPlanetViewArea *)(this.m_pViewArea));
+            bool result;
+            result = XPlanetViewArea_GetForceDraw((XPlanetViewArea *)(this.m_pViewArea));
             System.GC.KeepAlive(this);
-            return __ForceDraw;
+            return result;
          }
          set
          {
@@ -1945,10 +1945,10 @@ namespace Elnovex.NXDL.NXPlanet
             if (pViewArea == null)
             return false;
 
-            bool __SingleBaseMap;
-            __SingleBaseMap = XPlanetViewArea_GetSingleBaseMap(pViewArea);
+            bool result;
+            result = XPlanetViewArea_GetSingleBaseMap(pViewArea);
             System.GC.KeepAlive(this);
-            return __SingleBaseMap;
+            return result;
          }
          set
          {

@@ -30,9 +30,9 @@ namespace Elnovex.NXDL.NXMilmap
       if (NXMilmapView.m_MapEngine != null)
       {
         // A true result from the engine swallows the message.
-        bool flag2 = NXMilmapView.m_MapEngine.PreTranslateMessage(ref m);
+        bool swallowed = NXMilmapView.m_MapEngine.PreTranslateMessage(ref m);
         GC.KeepAlive(this);
-        return flag2;
+        return swallowed;
       }
       else
         return false;

@@ -254,49 +254,49 @@ namespace Elnovex.NXDL.NXVideo
 		/// </summary>
 		private unsafe void Bridge_OnRenderFrame(Elnovex.XDL.VD.XVideoPlaybackLayerBase* pLayer, Elnovex.XDL.VD.XFramePicture* pFrame, Elnovex.XDL.SM.XFrameSensor* pFrameSensor, Elnovex.XDL.VD.XMetadFrame* pMetad, Elnovex.XDL.GR.XFrameCaptureBuffer* pCapture)
 		{
-			Elnovex.NXDL.NGR.XFrameCaptureBuffer value;
-			XFrameMetad value2;
-			Elnovex.NXDL.NSM.XFrameSensor value3;
-			XFramePicture value4;
+			Elnovex.NXDL.NGR.XFrameCaptureBuffer capture;
+			XFrameMetad metad;
+			Elnovex.NXDL.NSM.XFrameSensor sensor;
+			XFramePicture picture;
 			if (pFrame != null)
 			{
-				value4 = new XFramePicture(pFrame, false);
+				picture = new XFramePicture(pFrame, false);
 			}
 			else
 			{
-				value4 = null;
+				picture = null;
 			}
 
 			if (pFrameSensor != null)
 			{
-				IntPtr pHanlde = new IntPtr(pFrameSensor);
-				value3 = new Elnovex.NXDL.NSM.XFrameSensor(pHanlde);
+				IntPtr pSensorHandle = new IntPtr(pFrameSensor);
+				sensor = new Elnovex.NXDL.NSM.XFrameSensor(pSensorHandle);
 			}
 			else
 			{
-				value3 = null;
+				sensor = null;
 			}
 
 			if (pMetad != null)
 			{
-				value2 = new XFrameMetad(pMetad, false);
+				metad = new XFrameMetad(pMetad, false);
 			}
 			else
 			{
-				value2 = null;
+				metad = null;
 			}
 
 			if (pCapture != null)
 			{
-				IntPtr pHanlde2 = new IntPtr(pCapture);
-				value = new Elnovex.NXDL.NGR.XFrameCaptureBuffer(pHanlde2);
+				IntPtr pCaptureHandle = new IntPtr(pCapture);
+				capture = new Elnovex.NXDL.NGR.XFrameCaptureBuffer(pCaptureHandle);
 			}
 			else
 			{
-				value = null;
+				capture = null;
 			}
 
-			this.raise_OnRenderFrame(this, value4, value3, value2, value);
+			this.raise_OnRenderFrame(this, picture, sensor, metad, capture);
 		}
 	}
 }

@@ -183,9 +183,9 @@ namespace Elnovex.NXDL.NXVideo {
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        protected Boolean OrthoRender(IntPtr pDrawArgss) {
+        protected Boolean OrthoRender(IntPtr pDrawArgs) {
             // Same pattern as Render: the native pointer is valid only while OnOrthoRender runs.
-            this.m_DrawArgs.SetPtr(pDrawArgss);
+            this.m_DrawArgs.SetPtr(pDrawArgs);
             Boolean result = this.raise_OnOrthoRender(this, m_DrawArgs);
             this.m_DrawArgs.InvalidatePtr();
             GC.KeepAlive(this);

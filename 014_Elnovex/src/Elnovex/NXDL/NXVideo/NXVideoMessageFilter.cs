@@ -30,7 +30,7 @@ namespace Elnovex.NXDL.NXVideo
     /// </summary>
     ///
     /// <remarks>   1/21/2022. </remarks>
-    private void __exit___()
+    private void Unregister()
     {
       Application.RemoveMessageFilter(this);
     }
@@ -41,7 +41,7 @@ namespace Elnovex.NXDL.NXVideo
     /// </summary>
     ///
     /// <remarks>   1/21/2022. </remarks>
-    private void __finalize___()
+    private void UnregisterOnFinalize()
     {
       Application.RemoveMessageFilter(this);
     }
@@ -68,10 +68,10 @@ namespace Elnovex.NXDL.NXVideo
         {
           // The engine's result decides whether the message is swallowed, and because m is passed
           // by ref the engine may also alter it before dispatch.
-          bool __obj__ = NXVideoView.m_VidEngine.PreTranslateMessage ( ref m);
+          bool swallowed = NXVideoView.m_VidEngine.PreTranslateMessage ( ref m);
           // Keeps this filter reachable until the engine call has returned.
           GC.KeepAlive( this );
-          return __obj__;
+          return swallowed;
         }
       }
 
@@ -93,11 +93,11 @@ namespace Elnovex.NXDL.NXVideo
       // reach the engine.
       if (disposing)
       {
-        __exit___();
+        Unregister();
       }
       else
       {
-        __finalize___();
+        UnregisterOnFinalize();
       }
     }
 

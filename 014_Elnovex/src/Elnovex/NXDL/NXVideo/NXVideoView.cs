@@ -141,7 +141,7 @@ namespace Elnovex.NXDL.NXVideo
             {
                 try
                 {
-                    ClenupGraphicObjects();
+                    CleanupGraphicObjects();
                     return;
                 }
                 finally
@@ -160,7 +160,7 @@ namespace Elnovex.NXDL.NXVideo
             }
         }
 
-        private void ClenupGraphicObjects()
+        private void CleanupGraphicObjects()
         {
             CleanupResources();
         }
@@ -674,13 +674,13 @@ namespace Elnovex.NXDL.NXVideo
 
 								for (i = 0; i < arrayLayers.Count; i++)
 								{
-									Control pColtrol = (Control)arrayLayers[i];
-									if (pColtrol != null)
+									Control pControl = (Control)arrayLayers[i];
+									if (pControl != null)
 									{
-										if (pColtrol.Top > top)
+										if (pControl.Top > top)
 										{
-											sel_control = pColtrol;
-											top = pColtrol.Top;
+											sel_control = pControl;
+											top = pControl.Top;
 										}
 									}
 								}
