@@ -199,8 +199,7 @@ namespace Elnovex.NXDL
 			double mHgt = this.m_hgt;
 			mLat = this.m_lat.rad;
 			mLon = this.m_lon.rad;
-			XVertex3d xVertex3d = new XVertex3d(mLon, mLat, mHgt);
-			return xVertex3d;
+			return new XVertex3d(mLon, mLat, mHgt);
 		}
 
 		/// <summary>

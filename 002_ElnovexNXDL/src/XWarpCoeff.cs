@@ -154,8 +154,7 @@ namespace Elnovex.NXDL
 		{
 			get
 			{
-				IntPtr pWarpCoeff = new IntPtr((void*)this.nativePointer);
-				IntPtr intPtrPointer = pWarpCoeff;
+				IntPtr intPtrPointer = new IntPtr((void*)this.nativePointer);
 				GC.KeepAlive(this);
 				return intPtrPointer;
 			}

@@ -396,8 +396,7 @@ namespace Elnovex.NXDL
             {
                 // GC.KeepAlive keeps this object reachable until the pointer has been read and
                 // copied.
-                IntPtr a = new System.IntPtr((void*)this.m_pHitFlag);
-                IntPtr result = a;
+                IntPtr result = new System.IntPtr((void*)this.m_pHitFlag);
                 System.GC.KeepAlive(this);
                 return result;
             }
@@ -559,8 +558,7 @@ namespace Elnovex.NXDL
 
         public static XAngle Abs(XAngle Ang)
         {
-            double num = System.Math.Abs(Ang.rad);
-            return new XAngle(num);
+            return new XAngle(System.Math.Abs(Ang.rad));
         }
 
         public static XAngle operator -(double a, XAngle b)

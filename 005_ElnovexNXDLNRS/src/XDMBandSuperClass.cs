@@ -409,8 +409,7 @@ namespace Elnovex.NXDL.NRS
             try
             {
                 Method = eSuperClassMethod.SpecAngle;
-                XAngle __temp = XAngle.FromDegree(0.0);
-                m_MaxSpecAngle = __temp;
+                m_MaxSpecAngle = XAngle.FromDegree(0.0);
                 // Keeps this object alive until after the field assignment above.
                 GC.KeepAlive(this);
             }

@@ -16,8 +16,7 @@ namespace Elnovex.NXDL.NRS
 		{
 			this.levelValue = val;
 			// Color is a struct, so the level holds its own copy of the caller's colour.
-			Color a = col;
-			this.levelColor = a;
+			this.levelColor = col;
 		}
 
         /// <summary>

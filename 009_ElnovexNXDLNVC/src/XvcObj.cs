@@ -201,8 +201,7 @@ namespace Elnovex.NXDL.NVC
         {
             // Exposes the raw native address without handing over ownership; it stays valid only
             // while this wrapper has not been disposed.
-            IntPtr lobj_0 = new IntPtr(m_pObj);
-            IntPtr result = lobj_0;
+            IntPtr result = new IntPtr(m_pObj);
             GC.KeepAlive(this);
             return result;
         }

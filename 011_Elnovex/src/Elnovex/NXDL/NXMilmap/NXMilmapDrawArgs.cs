@@ -12,8 +12,7 @@ namespace Elnovex.NXDL.NXMilmap
         {
             // Starts unbound: until SetPtr is called, DrawingRatio reads 1 and all setters and
             // Invalidate return without effect.
-            IntPtr pNull = new IntPtr(0);
-            m_pNative = pNull;
+            m_pNative = new IntPtr(0);
             base.Graphics = null;
         }
 
@@ -132,8 +131,7 @@ namespace Elnovex.NXDL.NXMilmap
 
         private unsafe void ReleaseNative()
         {
-            IntPtr pNull = new IntPtr(0);
-            m_pNative = pNull;
+            m_pNative = new IntPtr(0);
             base.Graphics = null;
         }
 

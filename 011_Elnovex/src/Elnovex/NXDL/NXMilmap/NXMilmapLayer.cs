@@ -38,8 +38,7 @@ namespace Elnovex.NXDL.NXMilmap
             bool bInitialized = false;
             try
             {
-                IntPtr pNull = new IntPtr(0);
-                m_pLayer = pNull;
+                m_pLayer = new IntPtr(0);
                 m_pLayer2 = null;
                 OnClearInner = Clear;
                 OnRenderInner = Render;

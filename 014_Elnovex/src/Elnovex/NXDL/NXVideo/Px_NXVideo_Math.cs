@@ -850,8 +850,7 @@ namespace Elnovex.NXDL.NXVideo
 		{
 			// Defaults are an invalid PTS, frame number 0, zero offsets and size, and identity
 			// matrices, so mapping with unset parameters leaves coordinates unchanged.
-			long num = XVideoChannel.InvalidPts;
-			this.m_PTS = num;
+			this.m_PTS = XVideoChannel.InvalidPts;
 			this.m_Number = 0UL;
 			XMat3x3d xmat3x3d;
 			XMat3x3d xmat3x3d2;

@@ -268,8 +268,7 @@ namespace Elnovex.NXDL.NXVideo
             {
                 // The raw pointer becomes invalid once this decoder is disposed. Callers must not
                 // keep it longer than that.
-                IntPtr value = new IntPtr(m_pNativeDecoder);
-                IntPtr ptr = value;
+                IntPtr ptr = new IntPtr(m_pNativeDecoder);
 
 
                 GC.KeepAlive(this);

@@ -150,8 +150,7 @@ namespace Elnovex.NXDL.NXVideo
             unsafe
             {
                 // The raw pointer becomes invalid once this decoder is disposed.
-                IntPtr value = new IntPtr(m_pNativeDecoder);
-                IntPtr ptr = value;
+                IntPtr ptr = new IntPtr(m_pNativeDecoder);
 
 
                 GC.KeepAlive(this);

@@ -84,13 +84,11 @@ namespace Elnovex.NXDL.NXVideo
             XVideoGroup_Event_FrameFilterInner xVideoGroup_Event_FrameFilterInner = new XVideoGroup_Event_FrameFilterInner(this.GroupFrameFilter_Inner);
             _GroupFrameFilterInner = xVideoGroup_Event_FrameFilterInner;
 
-            GCHandle gCHandle = GCHandle.Alloc(xVideoGroup_Event_FrameFilterInner);
-            gchFrameFilterInner = gCHandle;
+            gchFrameFilterInner = GCHandle.Alloc(xVideoGroup_Event_FrameFilterInner);
 
             // This pointer is valid only while the delegate stays alive, which the GCHandle above
             // ensures.
-            IntPtr functionPointerForDelegate = Marshal.GetFunctionPointerForDelegate(_GroupFrameFilterInner);
-            m_pFrameFilterFunc = functionPointerForDelegate;
+            m_pFrameFilterFunc = Marshal.GetFunctionPointerForDelegate(_GroupFrameFilterInner);
             // Registers this wrapper under its native address, presumably for lookup from native
             // callbacks.
             IntPtr value = new IntPtr(m_pVideoGroup);
