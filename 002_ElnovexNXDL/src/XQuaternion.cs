@@ -78,11 +78,11 @@ namespace Elnovex.NXDL
 		{
 
 			double halfAngle = angle.rad * 0.5;
-			double _sin = (double)Math.Sin(halfAngle);
+			double _sin = Math.Sin(halfAngle);
 			this.x = _sin * xA;
 			this.y = _sin * yA;
 			this.z = _sin * zA;
-			this.w = (double)Math.Cos(halfAngle);
+			this.w = Math.Cos(halfAngle);
 		}
 
 		public void Normalize()
@@ -97,7 +97,7 @@ namespace Elnovex.NXDL
 			mZ = this.z;
 			mY = this.y;
 			mX = this.x;
-			_length = (double)Math.Sqrt(mX * mX + mY * mY + mZ * mZ + mW * mW);
+			_length = Math.Sqrt(mX * mX + mY * mY + mZ * mZ + mW * mW);
 			// A zero-length quaternion has no direction, so it falls back to the identity instead
 			// of dividing by zero.
 			if (_length != 0)
