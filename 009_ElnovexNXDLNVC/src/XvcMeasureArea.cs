@@ -102,19 +102,19 @@ namespace Elnovex.NXDL.NVC
         public unsafe int Add(
             XVertex3d vt)
         {
-            int lret_0 = NativeMethods.XvcMeasureArea_Add(((XDL.XvcMeasureArea*)m_pObj)
+            int result = NativeMethods.XvcMeasureArea_Add(((XDL.XvcMeasureArea*)m_pObj)
             , vt.x, vt.y, vt.z);
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 
         public unsafe int GetSize()
         {
-            int lret_0 =
+            int result =
                 NativeMethods.XvcMeasureArea_GetSize(((XDL.XvcMeasureArea*)m_pObj));
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 

@@ -103,19 +103,19 @@ namespace Elnovex.NXDL.NVC
         public unsafe int Add(
             XVertex3d vt)
         {
-            int lret_0 = NativeMethods.XvcMeasureDist_Add(((XDL.XvcMeasureDist*)m_pObj),
+            int result = NativeMethods.XvcMeasureDist_Add(((XDL.XvcMeasureDist*)m_pObj),
             vt.x, vt.y, vt.z);
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 
         public unsafe int GetSize()
         {
-            int lret_0 =
+            int result =
                 NativeMethods.XvcMeasureDist_GetSize(((XDL.XvcMeasureDist*)m_pObj));
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 

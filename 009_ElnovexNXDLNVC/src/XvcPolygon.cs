@@ -81,25 +81,25 @@ namespace Elnovex.NXDL.NVC
 
         public unsafe int Add(double x, double y, double z)
         {
-            int lret_0 = NativeMethods.XvcPolygon_Add(((XDL.XvcPolygon*)m_pObj), x, y, z);
+            int result = NativeMethods.XvcPolygon_Add(((XDL.XvcPolygon*)m_pObj), x, y, z);
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 
         public unsafe int Add(XVertex3d vt)
         {
-            int lret_0 = NativeMethods.XvcPolygon_Add(((XDL.XvcPolygon*)m_pObj), vt.x, vt.y, vt.z);
+            int result = NativeMethods.XvcPolygon_Add(((XDL.XvcPolygon*)m_pObj), vt.x, vt.y, vt.z);
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 
         public unsafe int GetSize()
         {
-            int lret_0 = NativeMethods.XvcPolygon_GetSize(((XDL.XvcPolygon*)m_pObj));
+            int result = NativeMethods.XvcPolygon_GetSize(((XDL.XvcPolygon*)m_pObj));
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 

@@ -101,25 +101,25 @@ namespace Elnovex.NXDL.NVC
         /// </summary>
         public unsafe int Add(double x, double y, double z)
         {
-            int lret_0 = NativeMethods.XvcPolyline_Add(((XDL.XvcPolyline*)m_pObj), x, y, z);
+            int result = NativeMethods.XvcPolyline_Add(((XDL.XvcPolyline*)m_pObj), x, y, z);
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 
         public unsafe int Add(XVertex3d vt)
         {
-            int lret_0 = NativeMethods.XvcPolyline_Add(((XDL.XvcPolyline*)m_pObj), vt.x, vt.y, vt.z);
+            int result = NativeMethods.XvcPolyline_Add(((XDL.XvcPolyline*)m_pObj), vt.x, vt.y, vt.z);
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 
         public unsafe int GetSize()
         {
-            int lret_0 = NativeMethods.XvcPolyline_GetSize(((XDL.XvcPolyline*)m_pObj));
+            int result = NativeMethods.XvcPolyline_GetSize(((XDL.XvcPolyline*)m_pObj));
             GC.KeepAlive(this);
-            return lret_0;
+            return result;
         }
 
 

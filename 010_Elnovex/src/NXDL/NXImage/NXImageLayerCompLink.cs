@@ -36,13 +36,13 @@ namespace Elnovex.NXDL.NXImage
                 // The native object is allocated in raw memory and then constructed in place. The
                 // byte size passed here must match the size passed to delete in the finally block
                 // below.
-                XDL.IMAGE.XImageLayerCompLink* disposable = (XDL.IMAGE.XImageLayerCompLink*)XDL2.@new(3616uL);
+                XDL.IMAGE.XImageLayerCompLink* pMem = (XDL.IMAGE.XImageLayerCompLink*)XDL2.@new(3616uL);
                 bool b = false;
                 try
                 {
-                    if ((byte*)(void*)disposable != null)
+                    if ((byte*)(void*)pMem != null)
                     {
-                        ptr = NET_.NXDL_New_XImageLayerCompLink(disposable);
+                        ptr = NET_.NXDL_New_XImageLayerCompLink(pMem);
                         b = true;
                     }
                     else
@@ -57,7 +57,7 @@ namespace Elnovex.NXDL.NXImage
                     // was set. After a successful construction, ownership passes to the layer.
                     if (!b)
                     {
-                        XDL2.delete((void*)disposable, 3616uL);
+                        XDL2.delete((void*)pMem, 3616uL);
                     }
                 }
                 m_pNativeLayer = ptr;

@@ -31,18 +31,18 @@ namespace Elnovex.NXDL.NXImage
                 this.Name = "NXImageLayerComposites";
                 if (!DesignContext.DesignMode)
                 {
-                    XDL.IMAGE.XImageLayerComposites* disposable = (XDL.IMAGE.XImageLayerComposites*)XDL2.@new(2080uL);
+                    XDL.IMAGE.XImageLayerComposites* pMem = (XDL.IMAGE.XImageLayerComposites*)XDL2.@new(2080uL);
                     bool flag = false;
                     try
                     {
-                        m_pNativeLayer = (disposable != null) ? NET_.NXDL_New_XImageLayerComposites(disposable) : null;
+                        m_pNativeLayer = (pMem != null) ? NET_.NXDL_New_XImageLayerComposites(pMem) : null;
                         flag = true;
                     }
                     finally
                     {
                         if (!flag)
                         {
-                            XDL2.delete((void*)disposable, 2080uL);
+                            XDL2.delete((void*)pMem, 2080uL);
                         }
                     }
                     m_pLayerBase = (XDL.IMAGE.XImageLayerBase*)m_pNativeLayer;

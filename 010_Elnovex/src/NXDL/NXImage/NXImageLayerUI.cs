@@ -28,13 +28,13 @@ namespace Elnovex.NXDL.NXImage
                 XDL.IMAGE.XImageLayerUI* ptr;
                 // The 528-byte size must be the same at allocation and at delete. The raw block is
                 // freed only if in-place construction throws.
-                XDL.IMAGE.XImageLayerUI* disposable = (XDL.IMAGE.XImageLayerUI*)XDL2.@new(528uL);
+                XDL.IMAGE.XImageLayerUI* pMem = (XDL.IMAGE.XImageLayerUI*)XDL2.@new(528uL);
                 bool flag = false;
                 try
                 {
-                    if ((byte*)(void*)disposable != null)
+                    if ((byte*)(void*)pMem != null)
                     {
-                        ptr = NET_.NXDL_New_XImageLayerUI(disposable);
+                        ptr = NET_.NXDL_New_XImageLayerUI(pMem);
                         flag = true;
                     }
                     else
@@ -47,7 +47,7 @@ namespace Elnovex.NXDL.NXImage
                 {
                     if (!flag)
                     {
-                        XDL2.delete((void*)disposable, 528uL);
+                        XDL2.delete((void*)pMem, 528uL);
                     }
                 }
                 m_pNativeLayer = ptr;

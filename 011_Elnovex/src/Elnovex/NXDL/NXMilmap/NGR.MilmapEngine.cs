@@ -162,12 +162,12 @@ namespace Elnovex.NXDL.NXMilmap
             {
                 return;
             }
-            int num = 0;
-            while (num < mapViews.Count)
+            int i = 0;
+            while (i < mapViews.Count)
             {
-                if (m_MapViews[num] != null)
+                if (m_MapViews[i] != null)
                 {
-                    NXMilmapView nXMilmapView = (NXMilmapView)m_MapViews[num];
+                    NXMilmapView nXMilmapView = (NXMilmapView)m_MapViews[i];
                     if (nXMilmapView.GetNativePtr().ToPointer() != null)
                     {
                         XMilmapView* ptr = (XMilmapView*)nXMilmapView.GetNativePtr().ToPointer();
@@ -189,7 +189,7 @@ namespace Elnovex.NXDL.NXMilmap
                         }
                     }
                 }
-                num++;
+                i++;
             }
             GC.KeepAlive(this);
         }

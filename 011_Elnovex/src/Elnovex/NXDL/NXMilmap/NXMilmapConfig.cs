@@ -340,17 +340,17 @@ namespace Elnovex.NXDL.NXMilmap
             {
                 return false;
             }
-            int num = 0;
+            int index = 0;
             foreach (KeyValuePair<string, string> current in this.dicFDBMapLayerDefinition)
             {
-                if (num == idx)
+                if (index == idx)
                 {
                     keyword = current.Key;
                     filePath = current.Value;
                     GC.KeepAlive(this);
                     return true;
                 }
-                num++;
+                index++;
             }
             return false;
         }
