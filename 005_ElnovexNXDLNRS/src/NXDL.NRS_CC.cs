@@ -71,19 +71,15 @@ namespace Elnovex.NXDL.NRS
 		/// </summary>
 		public unsafe void AddBand(ref XDMBand band)
 		{
-			XDMBand xdmband = band;
-			if (xdmband != null)
+			if (band != null)
 			{
 				if (this.m_pBand != null)
 				{
-					XDMBand xdmband2 = band;
-					IntPtr nativePtr = xdmband2.GetNativePtr();
+					IntPtr nativePtr = band.GetNativePtr();
 					// RunTileMerge receives the raw pointer of the other band. That band must stay
 					// alive and undisposed for the whole call.
 					Module1.RunTileMerge((Elnovex.XDL.RS.XDMBandTileMerge*)this.m_pBand, (Elnovex.XDL.RS.XDMBand*)nativePtr.ToPointer());
-					XBandParamTileMerge inputParam = this.m_InputParam;
-					XDMBand xdmband3 = band;
-					inputParam.ArrBandList.Add(xdmband3);
+					this.m_InputParam.ArrBandList.Add(band);
 					// Keeps this wrapper reachable until the native call has returned, so a
 					// finalizer cannot free m_pBand while native code is still using it.
 					GC.KeepAlive(this);
