@@ -44,7 +44,7 @@ namespace Elnovex.NXDL.NXVideo
             bool fatalError = true;
             try
             {
-                nint num = m_pNative = IntPtr.Zero;
+                m_pNative = IntPtr.Zero;
                 m_VideoFrame = null;
                 m_MetadFrame = null;
                 m_FrameSensor = null;
@@ -89,7 +89,7 @@ namespace Elnovex.NXDL.NXVideo
         /// </summary>
         public unsafe void InvalidatePtr()
         {
-            nint num = m_pNative = IntPtr.Zero;
+            m_pNative = IntPtr.Zero;
 
             m_VideoFrame = null;
             m_MetadFrame = null;
@@ -192,7 +192,7 @@ namespace Elnovex.NXDL.NXVideo
         /// </summary>
         private unsafe void ReleaseNative()
         {
-            nint num = m_pNative = IntPtr.Zero;
+            m_pNative = IntPtr.Zero;
 
             GC.KeepAlive(this);
         }
