@@ -112,21 +112,21 @@ internal unsafe partial class Module1
             gbi();
         }
 
-        var num = _Count * (ulong)48;
+        var bytes = _Count * (ulong)48;
         void* result;
         // A zero count gives null with no allocation; requests of 4096 bytes or more go through
         // gbj, smaller ones through @new.
-        if (num == 0)
+        if (bytes == 0)
         {
             result = null;
         }
-        else if (num >= 4096)
+        else if (bytes >= 4096)
         {
-            result = gbj(num);
+            result = gbj(bytes);
         }
         else
         {
-            result = @new(num);
+            result = @new(bytes);
         }
 
         return (NativeBlock48Part91*)result;
@@ -147,19 +147,19 @@ internal unsafe partial class Module1
             gbi();
         }
 
-        var num = _Count * (ulong)56;
+        var bytes = _Count * (ulong)56;
         void* result;
-        if (num == 0)
+        if (bytes == 0)
         {
             result = null;
         }
-        else if (num >= 4096)
+        else if (bytes >= 4096)
         {
-            result = gbj(num);
+            result = gbj(bytes);
         }
         else
         {
-            result = @new(num);
+            result = @new(bytes);
         }
 
         return (NativeBlock56Part98*)result;

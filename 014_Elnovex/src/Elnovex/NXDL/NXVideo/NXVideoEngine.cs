@@ -56,8 +56,8 @@ namespace Elnovex.NXDL.NXVideo
             // of the same view returns false until DestoryView is called.
             VidViews.Add(view);
 
-            int num = VidViews.Count - 1;
-            NXVideoView nXVideoView = (NXVideoView)VidViews[num];
+            int last = VidViews.Count - 1;
+            NXVideoView nXVideoView = (NXVideoView)VidViews[last];
             HWND__* nativeHWND = (HWND__*)(void*)nXVideoView.GetHandle();
             // The native view is bound to the window handle, so the view's handle is fetched here,
             // after the managed entry is added.
