@@ -261,7 +261,7 @@ namespace Elnovex.NXDL.NRS
                     {
                         // Allocates raw memory of the native object's fixed size, then constructs
                         // the object in it with CloneSarParameters.
-                        parameters2 = (Elnovex.XDL.RS.XSarParameters*)Module1.AllocateMemory(0xae8);
+                        parameters2 = (Elnovex.XDL.RS.XSarParameters*)Module1.AllocateMemory(2792ul);
                         bool flag = false;
                         try
                         {
@@ -284,7 +284,7 @@ namespace Elnovex.NXDL.NRS
                             // block is freed with the same size it was allocated with.
                             if (!flag)
                             {
-                                Module1.delete((void*) parameters2, 0xae8);
+                                Module1.delete((void*) parameters2, 2792ul);
                             }
                         }
                         Module1.CopySarParameters(parameters, value.m_pSarParameters);
@@ -315,7 +315,7 @@ namespace Elnovex.NXDL.NRS
                     }
                     else
                     {
-                        orbit2 = (Elnovex.XDL.RS.XOrbit*)Module1.AllocateMemory(0x36358);
+                        orbit2 = (Elnovex.XDL.RS.XOrbit*)Module1.AllocateMemory(222040ul);
                         bool flag = false;
                         try
                         {
@@ -335,7 +335,7 @@ namespace Elnovex.NXDL.NRS
                             if (!flag)
                             {
                                 // Frees the orbit block only when CloneOrbit threw.
-                                Module1.delete((void*) orbit2, 0x36358);
+                                Module1.delete((void*) orbit2, 222040ul);
                             }
                         }
                         Module1.CopyOrbit(orbit, value.m_pOrbit);

@@ -139,9 +139,9 @@ namespace Elnovex.NXDL.NRS
                     }
                     else
                     {
-                        // 0xae8 is the byte size of the native object. The same size must be
+                        // 2792 is the byte size of the native object. The same size must be
                         // passed to delete below.
-                        parameters2 = (Elnovex.XDL.RS.XSarParameters*)Module1.AllocateMemory(0xae8);
+                        parameters2 = (Elnovex.XDL.RS.XSarParameters*)Module1.AllocateMemory(2792ul);
                         bool flag = false;
                         try
                         {
@@ -162,7 +162,7 @@ namespace Elnovex.NXDL.NRS
                             // block is freed so it does not leak.
                             if (!flag)
                             {
-                                Module1.delete((void*) parameters2, 0xae8);
+                                Module1.delete((void*) parameters2, 2792ul);
                             }
                         }
                         Module1.CopySarParameters(parameters, value.m_pSarParameters);
@@ -193,7 +193,7 @@ namespace Elnovex.NXDL.NRS
                     }
                     else
                     {
-                        orbit2 = (Elnovex.XDL.RS.XOrbit*)Module1.AllocateMemory(0x36358);
+                        orbit2 = (Elnovex.XDL.RS.XOrbit*)Module1.AllocateMemory(222040ul);
                         bool flag = false;
                         try
                         {
@@ -214,7 +214,7 @@ namespace Elnovex.NXDL.NRS
                             {
                                 // Frees the raw orbit block, with its allocation size, only when
                                 // construction threw.
-                                Module1.delete((void*) orbit2, 0x36358);
+                                Module1.delete((void*) orbit2, 222040ul);
                             }
                         }
                         Module1.CopyOrbit(orbit, value.m_pOrbit);
