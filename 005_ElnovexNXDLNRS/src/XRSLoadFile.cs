@@ -75,15 +75,15 @@ namespace Elnovex.NXDL.NRS
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetGeographicBound(out XGeoPoint ul, out XGeoPoint ur, out XGeoPoint lr, out XGeoPoint ll)
         {
-            double num;
-            double num2;
+            double y;
+            double x;
             XCoordinateTransformation transformation;
             XDMBand band;
             XSpatialReference reference;
-            double num3;
-            double num4;
-            double num5;
-            double num6;
+            double uly;
+            double ulx;
+            double lry;
+            double lrx;
             // Out parameters must be assigned before any early return, so they are cleared first.
             ul = default(XGeoPoint);
             ur = default(XGeoPoint);
@@ -101,15 +101,15 @@ namespace Elnovex.NXDL.NRS
                 GC.KeepAlive(this);
                 return false;
             }
-            num4 = band.ULX;
-            num3 = band.ULY;
+            ulx = band.ULX;
+            uly = band.ULY;
             double xPixelSize = band.XSize;
             // Right edge is ULX + XPixelSize * XSize. For example, 500000 + 10 * 1000 = 510000.
-            num6 = (band.XPixelSize * xPixelSize) + num4;
+            lrx = (band.XPixelSize * xPixelSize) + ulx;
             double yPixelSize = band.YSize;
             // Y is subtracted, so a positive YPixelSize means north-up. For example, 4000000 - 10
             // * 500 = 3995000.
-            num5 = num3 - (band.YPixelSize * yPixelSize);
+            lry = uly - (band.YPixelSize * yPixelSize);
             reference = new XSpatialReference();
             // The target system is always WGS84 geographic, so the outputs are longitude and
             // latitude in degrees.
@@ -120,25 +120,25 @@ namespace Elnovex.NXDL.NRS
                 GC.KeepAlive(this);
                 return false;
             }
-            // TransformPt overwrites its arguments in place, so num2 and num are reloaded from the
+            // TransformPt overwrites its arguments in place, so x and y are reloaded from the
             // stored edges before each corner.
-            num2 = num4;
-            num = num3;
-            transformation.TransformPt(ref num2, ref num);
+            x = ulx;
+            y = uly;
+            transformation.TransformPt(ref x, ref y);
             // Height is always passed as 0; only the horizontal position is transformed.
-            ul = XGeoPoint.FromDegree(num2, num, 0.0);
-            num2 = num6;
-            num = num3;
-            transformation.TransformPt(ref num2, ref num);
-            ur = XGeoPoint.FromDegree(num2, num, 0.0);
-            num2 = num6;
-            num = num5;
-            transformation.TransformPt(ref num2, ref num);
-            lr = XGeoPoint.FromDegree(num2, num, 0.0);
-            num2 = num4;
-            num = num5;
-            transformation.TransformPt(ref num2, ref num);
-            ll = XGeoPoint.FromDegree(num2, num, 0.0);
+            ul = XGeoPoint.FromDegree(x, y, 0.0);
+            x = lrx;
+            y = uly;
+            transformation.TransformPt(ref x, ref y);
+            ur = XGeoPoint.FromDegree(x, y, 0.0);
+            x = lrx;
+            y = lry;
+            transformation.TransformPt(ref x, ref y);
+            lr = XGeoPoint.FromDegree(x, y, 0.0);
+            x = ulx;
+            y = lry;
+            transformation.TransformPt(ref x, ref y);
+            ll = XGeoPoint.FromDegree(x, y, 0.0);
             // The temporary reference and transformation are disposed only on the success path.
             if (reference != null)
             {
@@ -218,9 +218,9 @@ namespace Elnovex.NXDL.NRS
                 {
                     return -1.0;
                 }
-                double num = Module1.GetRsFileOffset(pXRSFile);
+                double offset = Module1.GetRsFileOffset(pXRSFile);
                 GC.KeepAlive(this);
-                return num;
+                return offset;
             }
         }
 
@@ -233,9 +233,9 @@ namespace Elnovex.NXDL.NRS
                 {
                     return -1.0;
                 }
-                double num = Module1.GetRsFileScale(pXRSFile);
+                double scale = Module1.GetRsFileScale(pXRSFile);
                 GC.KeepAlive(this);
-                return num;
+                return scale;
             }
         }
 

@@ -98,9 +98,9 @@ namespace Elnovex.NXDL.NRS
                 {
                     return -1.0;
                 }
-                double num = Module1.GetRsFileOffset(pXRSFile);
+                double offset = Module1.GetRsFileOffset(pXRSFile);
                 GC.KeepAlive(this);
-                return num;
+                return offset;
             }
         }
 
@@ -113,9 +113,9 @@ namespace Elnovex.NXDL.NRS
                 {
                     return -1.0;
                 }
-                double num = Module1.GetRsFileScale(pXRSFile);
+                double scale = Module1.GetRsFileScale(pXRSFile);
                 GC.KeepAlive(this);
-                return num;
+                return scale;
             }
         }
 
