@@ -1890,7 +1890,7 @@ namespace Elnovex.NXDL.NXImage
             }
 
             // Repaint
-            if (m.Msg == 0x0014) // WM_ERASEBKGND
+            if (m.Msg == XWndMsg.XWM_ERASEBKGND)
             {
                 // WM_ERASEBKGND is not passed to the base, so the default background erase never
                 // runs and the native view redraws instead.

@@ -618,8 +618,6 @@ namespace Elnovex.NXDL.NXMilmap
         [SecurityPermissionAttribute(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.UnmanagedCode)]
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
-            const int WM_ERASEBKGND = 0x0014;
-
             if (DesignMode)
             {
                 base.WndProc(ref m);
@@ -630,7 +628,7 @@ namespace Elnovex.NXDL.NXMilmap
                 {
                 // base.WndProc is not called for this message, so the panel's own background fill
                 // never runs over the native map drawing. The map is redrawn instead.
-                case WM_ERASEBKGND:
+                case XWndMsg.XWM_ERASEBKGND:
                     RefreshScreen();
                     break;
                 default:
