@@ -198,9 +198,9 @@ namespace Elnovex.NXDL
 				return 0;
 			}
 			int managedThreadId = mProcessThread.ManagedThreadId;
-			uint num = (uint)managedThreadId;
+			uint threadId = (uint)managedThreadId;
 			GC.KeepAlive(this);
-			return num;
+			return threadId;
 		}
 
 		public unsafe IntPtr GetPercentThread()
