@@ -22,15 +22,15 @@ internal unsafe partial class Module1
     {
         // Multiplying in 64 bits makes overflow detectable; on overflow the result is left
         // unwritten and an HRESULT error code is returned.
-        var num = (ulong)iLeft * (ulong)iRight;
+        var product = (ulong)iLeft * (ulong)iRight;
         int result;
-        if (num > 4294967295)
+        if (product > 4294967295)
         {
             result = -2147024362;
         }
         else
         {
-            *(uint*)piResult = (uint)num;
+            *(uint*)piResult = (uint)product;
             result = 0;
         }
 
@@ -180,8 +180,8 @@ internal unsafe partial class Module1
         // HRESULT the same way as in HRESULT_FROM_WIN32.
         if (iqy((_RTL_CRITICAL_SECTION*)a, 0, 0) == 0)
         {
-            var num = GetLastError();
-            result = (int)(((int)num <= 0) ? num : (num & 0xFFFF | 0x80070000));
+            var error = GetLastError();
+            result = (int)(((int)error <= 0) ? error : (error & 0xFFFF | 0x80070000));
         }
 
         return result;
@@ -457,8 +457,8 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int AlignUp(int n, uint nAlign)
     {
-        var num = n + (int)nAlign - 1 & ~((int)nAlign - 1);
-        return num;
+        var aligned = n + (int)nAlign - 1 & ~((int)nAlign - 1);
+        return aligned;
     }
 
     internal static unsafe int AddUintChecked(uint* ptResult, uint tLeft, uint tRight)
