@@ -24,7 +24,7 @@ internal unsafe partial class Module1
         // unwritten and an HRESULT error code is returned.
         var product = (ulong)iLeft * (ulong)iRight;
         int result;
-        if (product > 4294967295)
+        if (product > uint.MaxValue)
         {
             result = -2147024362;
         }
