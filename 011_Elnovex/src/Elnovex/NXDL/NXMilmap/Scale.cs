@@ -400,12 +400,12 @@ namespace Elnovex.NXDL.NXMilmap
                         break;
                     }
             }
-            string text2 = this.MapLayerDefinitionKeyword;
-            string text3 = this.m_RoadNamePath;
+            string keyword = this.MapLayerDefinitionKeyword;
+            string roadNamePath = this.m_RoadNamePath;
             string geoNamePath = this.m_GeoNamePath;
             // Values are XML-escaped before insertion, so a quote or '<' in a path or keyword
             // stays inside its attribute.
-            string top = $" GeoNamePath=\"{System.Security.SecurityElement.Escape(geoNamePath)}\" RoadNamePath=\"{System.Security.SecurityElement.Escape(text3)}\" MapLayerDefinition=\"{System.Security.SecurityElement.Escape(text2)}\" ";
+            string top = $" GeoNamePath=\"{System.Security.SecurityElement.Escape(geoNamePath)}\" RoadNamePath=\"{System.Security.SecurityElement.Escape(roadNamePath)}\" MapLayerDefinition=\"{System.Security.SecurityElement.Escape(keyword)}\" ";
             args = new object[5] { System.Security.SecurityElement.Escape(this.Name), System.Security.SecurityElement.Escape(this.CADRGScale), cellDepth, top, this.ID };
             string xmlScaleHeader = $" ID=\"{args[4]}\" Type=\"FDB\" Name=\"{args[0]}\" CADRGScale=\"{args[1]}\" {args[2]} {args[3]} ";
             // The data source is written with its ToString() value.
