@@ -504,7 +504,7 @@ namespace Elnovex.NXDL
         {
             double num;
             double num2;
-            double num3 = this.rad * 57.29577951308232;
+            double num3 = this.rad * XConstants.Rad2Deg;
             num2 = System.Math.Round(System.Math.Abs(num3) * 3600.0, 3);
             num = System.Math.Floor(num2 % 3600.0 / 60.0);
             double num4 = num2 % 60.0;
