@@ -510,7 +510,7 @@ namespace Elnovex.NXDL
             double num4 = num2 % 60.0;
             num2 = System.Math.Floor(num2 / 3600.0);
             string num5 = (num3 < 0.0 ? "-" : "") + (int)num2;
-            string result = string.Format("{0}°{1}\'{2:f3}\"", (object)num5, (int)num, num4);
+            string result = string.Format("{0}°{1}\'{2:f3}\"", num5, (int)num, num4);
             System.GC.KeepAlive(this);
             return result;
         }
