@@ -502,15 +502,15 @@ namespace Elnovex.NXDL
         /// </summary>
         public string GetDmsString()
         {
-            double num;
-            double num2;
-            double num3 = this.rad * XConstants.Rad2Deg;
-            num2 = System.Math.Round(System.Math.Abs(num3) * 3600.0, 3);
-            num = System.Math.Floor(num2 % 3600.0 / 60.0);
-            double num4 = num2 % 60.0;
-            num2 = System.Math.Floor(num2 / 3600.0);
-            string num5 = (num3 < 0.0 ? "-" : "") + (int)num2;
-            string result = string.Format("{0}°{1}\'{2:f3}\"", num5, (int)num, num4);
+            double minutes;
+            double totalSeconds;
+            double degrees = this.rad * XConstants.Rad2Deg;
+            totalSeconds = System.Math.Round(System.Math.Abs(degrees) * 3600.0, 3);
+            minutes = System.Math.Floor(totalSeconds % 3600.0 / 60.0);
+            double seconds = totalSeconds % 60.0;
+            double wholeDegrees = System.Math.Floor(totalSeconds / 3600.0);
+            string degreesText = (degrees < 0.0 ? "-" : "") + (int)wholeDegrees;
+            string result = string.Format("{0}°{1}\'{2:f3}\"", degreesText, (int)minutes, seconds);
             System.GC.KeepAlive(this);
             return result;
         }
