@@ -1855,14 +1855,14 @@ internal unsafe partial class Module1
     // ---- change detection by signatures ----
 
     /// <summary>
-    /// SetInputParam's first band (the class band before).
+    /// Binds SetInputParam's SrcBand1 (slot 0, the class band before).
     /// </summary>
-    internal static void UnbindChangeSignatureBand(XDMBandChangeDetectSig* p, XDMBand* band) => Bind(RsProcess.Of(p), 0, band);
+    internal static void BindChangeSignatureBand1(XDMBandChangeDetectSig* p, XDMBand* band) => Bind(RsProcess.Of(p), 0, band);
 
     /// <summary>
-    /// SetInputParam's second band (the class band after).
+    /// Binds SetInputParam's SrcBand2 (slot 1, the class band after).
     /// </summary>
-    internal static void BindChangeSignatureBand(XDMBandChangeDetectSig* p, XDMBand* band) => Bind(RsProcess.Of(p), 1, band);
+    internal static void BindChangeSignatureBand2(XDMBandChangeDetectSig* p, XDMBand* band) => Bind(RsProcess.Of(p), 1, band);
 
     private static void Bind(RsProcess process, int index, XDMBand* band)
     {

@@ -77,13 +77,13 @@ namespace Elnovex.NXDL.NRS
 				if (param.SrcBand1 != null)
 				{
 					IntPtr ptr = param.SrcBand1.GetNativePtr();
-					Module1.UnbindChangeSignatureBand((Elnovex.XDL.RS.XDMBandChangeDetectSig*)m_pBand, (Elnovex.XDL.RS.XDMBand*)ptr.ToPointer());
+					Module1.BindChangeSignatureBand1((Elnovex.XDL.RS.XDMBandChangeDetectSig*)m_pBand, (Elnovex.XDL.RS.XDMBand*)ptr.ToPointer());
 				}
 
 				if (param.SrcBand2 != null)
 				{
 					IntPtr ptr = param.SrcBand2.GetNativePtr();
-					Module1.BindChangeSignatureBand((Elnovex.XDL.RS.XDMBandChangeDetectSig*)m_pBand, (Elnovex.XDL.RS.XDMBand*)ptr.ToPointer());
+					Module1.BindChangeSignatureBand2((Elnovex.XDL.RS.XDMBandChangeDetectSig*)m_pBand, (Elnovex.XDL.RS.XDMBand*)ptr.ToPointer());
 				}
 			
 				// change detection label
