@@ -1,7 +1,7 @@
 // Stand-in for the native core's layouts, the ATL/MFC/GDI+/STL helper types and the natives that
-// the Module1 helpers of 014 (Module1.2.cs, .3.cs, .4.cs) call. The types are plain definitions
-// sized from the code: a block is as large as its name or the offsets the helpers read say,
-// a type only cast or passed on is empty. The natives do the obvious: the ordered trees
+// the Module1 helpers of 014 (Module1.Containers.cs, Module1.Atl.cs, Module1.Trees.cs) call.
+// The types are plain definitions sized from the code: a block is as large as its name or the
+// offsets the helpers read say, a type only cast or passed on is empty. The natives do the obvious: the ordered trees
 // (MSVC layout: left, parent, right, colour, is-nil, value at 32; a container's first word is
 // its head node) buy their head nodes, step their iterators, find by an int key and free their
 // nodes; an XString is its first word, a pointer to UTF-8 bytes ending in a zero; a native
