@@ -1,5 +1,5 @@
 // Stand-in for the native C runtime's start-up and shut-down of the library, which
-// 010/src/Module1.cs drives: the start-up context (c.LanguageSupport, NativeContextHandle), the
+// Elnovex.NXDL/Module1.cs drives: the start-up context (c.LanguageSupport, NativeContextHandle), the
 // init lock kept through a GCHandle, the process and app-domain exit lists (blocks whose
 // addresses are kept encoded with a per-process cookie), the start-up state flags and counts,
 // ecc (initialise: the exit lists, the native part, and OnDomainUnload registered with
