@@ -659,20 +659,7 @@ namespace Elnovex.NXDL.NXAnnotation
                         double maxY = startVex.y > endVex.y ? startVex.y : endVex.y;
 
 
-                        // A line that is almost horizontal or vertical has a bounding box with
-                        // near-zero width or height. The box is widened by the stroke thickness on
-                        // each side so the brush stays visible. The widening uses the stroke value
-                        // as a world distance.
-                        if (Math.Abs(maxX - minX) < line.ShapeObj.StrokeThickness)
-                        {
-                            minX -= line.ShapeObj.StrokeThickness;
-                            maxX += line.ShapeObj.StrokeThickness;
-                        }
-                        if (Math.Abs(maxY - minY) < line.ShapeObj.StrokeThickness)
-                        {
-                            minY -= line.ShapeObj.StrokeThickness;
-                            maxY += line.ShapeObj.StrokeThickness;
-                        }
+                        WidenToStroke(ref minX, ref maxX, ref minY, ref maxY, line.ShapeObj.StrokeThickness);
 
                         leftPt = WorldToScreen(new XVertex3d(minX, maxY, 0));
                         rightPt = WorldToScreen(new XVertex3d(maxX, minY, 0));
@@ -733,16 +720,7 @@ namespace Elnovex.NXDL.NXAnnotation
                     double maxX = startVex.x > endVex.x ? startVex.x : endVex.x;
                     double maxY = startVex.y > endVex.y ? startVex.y : endVex.y;
 
-                    if (Math.Abs(maxX - minX) < line.ShapeObj.StrokeThickness)
-                    {
-                        minX -= line.ShapeObj.StrokeThickness;
-                        maxX += line.ShapeObj.StrokeThickness;
-                    }
-                    if (Math.Abs(maxY - minY) < line.ShapeObj.StrokeThickness)
-                    {
-                        minY -= line.ShapeObj.StrokeThickness;
-                        maxY += line.ShapeObj.StrokeThickness;
-                    }
+                    WidenToStroke(ref minX, ref maxX, ref minY, ref maxY, line.ShapeObj.StrokeThickness);
 
                     leftPt = WorldToScreen(new XVertex3d(minX, maxY, 0));
                     rightPt = WorldToScreen(new XVertex3d(maxX, minY, 0));
@@ -757,6 +735,25 @@ namespace Elnovex.NXDL.NXAnnotation
                 }
             }
             return (brushList, rectList);
+        }
+
+        /// <summary>
+        /// A line that is almost horizontal or vertical has a bounding box with near-zero width or
+        /// height. The box is widened by the stroke thickness on each side so the brush stays
+        /// visible. The widening uses the stroke value as a world distance.
+        /// </summary>
+        private static void WidenToStroke(ref double minX, ref double maxX, ref double minY, ref double maxY, double thickness)
+        {
+            if (Math.Abs(maxX - minX) < thickness)
+            {
+                minX -= thickness;
+                maxX += thickness;
+            }
+            if (Math.Abs(maxY - minY) < thickness)
+            {
+                minY -= thickness;
+                maxY += thickness;
+            }
         }
 
         /// <summary>
