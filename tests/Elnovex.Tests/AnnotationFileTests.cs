@@ -161,8 +161,8 @@ namespace Elnovex.Tests
         }
 
         /// <summary>
-        /// Under a comma-decimal culture, cut values saved with dots and a vertex as the shapes
-        /// write it ("x,y,z") load back unchanged.
+        /// Under a comma-decimal culture, the enhancement settings (cut values saved with dots)
+        /// and a vertex as the shapes write it ("x,y,z") load back unchanged.
         /// </summary>
         [Fact]
         public void NumbersLoadBackUnderACommaDecimalCulture()
@@ -171,22 +171,7 @@ namespace Elnovex.Tests
             try
             {
                 CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                NCanvasFileImageEnhance enhance = new NCanvasFileImageEnhance
-                {
-                    Coverage = "eVisible", CutType = "eMinMax,eMinMax,eMinMax", StretchType = "eLinear,eLinear,eLinear",
-                    CutMin = "0,1.5,2", CutMax = "255,200.25,100", IntensityMin = "0,0,0", IntensityMax = "255,255,255"
-                };
-                string path = m_raster.PathOf("Enhance.xml"), error = string.Empty;
-                enhance.WriteXML(path, ref error);
-                NCanvasFileImageEnhance read = NCanvasFileImageEnhance.ReadXML(path, ref error);
-                eCompStretchCoverage coverage = eCompStretchCoverage.eAll;
-                eCompCutType[] cut = new eCompCutType[3];
-                eCompStretchType[] stretch = new eCompStretchType[3];
-                double[] min = new double[3], max = new double[3];
-                byte[] i000 = new byte[3], i255 = new byte[3];
-                read.GetHistogramValue(ref coverage, ref cut, ref stretch, ref min, ref max, ref i000, ref i255);
-                Assert.Equal(new[] { 0, 1.5, 2 }, min);
-                Assert.Equal(new[] { 255, 200.25, 100 }, max);
+                ImageEnhancementReadsBackItsCutsAndStretches();
 
                 string vertex = Nan.XVertex3dToString(new XVertex3d(127.5, 37.25, 0));
                 double x = 0, y = 0, z = 0;
