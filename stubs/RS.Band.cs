@@ -233,14 +233,14 @@ internal unsafe partial class Module1
     /// <summary>
     /// XDMBand.ForceFreeTempMemory: a stand-in band keeps no temporary memory.
     /// </summary>
-    internal static void SetBandVisible(XDMBand* band, bool value)
+    internal static void SetBandForceFreeTempMemory(XDMBand* band, bool value)
     {
     }
 
     /// <summary>
     /// XDMBand.IsDataTypeComplex: whether the band keeps imaginary parts.
     /// </summary>
-    internal static bool IsBandValid(XDMBand* band)
+    internal static bool IsBandComplex(XDMBand* band)
     {
         return RsBand.Of(band).Imag != null;
     }
@@ -251,13 +251,13 @@ internal unsafe partial class Module1
     }
 
     // XDMBand.ULX, ULY, XPixelSize and YPixelSize read these four.
-    internal static double GetBandResolutionY(XDMBand* band) => RsBand.Of(band).ULX;
+    internal static double GetBandULX(XDMBand* band) => RsBand.Of(band).ULX;
 
-    internal static double GetBandResolutionX(XDMBand* band) => RsBand.Of(band).ULY;
+    internal static double GetBandULY(XDMBand* band) => RsBand.Of(band).ULY;
 
-    internal static double GetBandScale(XDMBand* band) => RsBand.Of(band).XPixelSize;
+    internal static double GetBandXPixelSize(XDMBand* band) => RsBand.Of(band).XPixelSize;
 
-    internal static double GetBandNoData(XDMBand* band) => RsBand.Of(band).YPixelSize;
+    internal static double GetBandYPixelSize(XDMBand* band) => RsBand.Of(band).YPixelSize;
 
     internal static void SetBandULX(XDMBand* band, double value) => RsBand.Of(band).ULX = value;
 

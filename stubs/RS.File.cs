@@ -102,9 +102,9 @@ internal unsafe partial class Module1
     internal static void SetRsFileSpatialRefValue(XRSFile* file, XSpatialReference* pSR) => CcNative.SRCopy(file->SR, pSR);
 
     // XRSLoadFile/XRSSaveFile.XPixelSize and YPixelSize: band 0's, -1 with no band.
-    internal static double GetRsFileOffset(XRSFile* file) => RsFile.Of(file).Bands.Count == 0 ? -1.0 : RsFile.Of(file).Band(0).XPixelSize;
+    internal static double GetRsFileXPixelSize(XRSFile* file) => RsFile.Of(file).Bands.Count == 0 ? -1.0 : RsFile.Of(file).Band(0).XPixelSize;
 
-    internal static double GetRsFileScale(XRSFile* file) => RsFile.Of(file).Bands.Count == 0 ? -1.0 : RsFile.Of(file).Band(0).YPixelSize;
+    internal static double GetRsFileYPixelSize(XRSFile* file) => RsFile.Of(file).Bands.Count == 0 ? -1.0 : RsFile.Of(file).Band(0).YPixelSize;
 
     internal static bool IsRsFileOpen(XRSFile* file) => RsFile.Of(file).Path != null;
 

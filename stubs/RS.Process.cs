@@ -1937,7 +1937,7 @@ internal unsafe partial class Module1
     /// SetInputParam's source band: slant to ground range needs the SAR sensor model, which is not
     /// here; refused, the band left as it was.
     /// </summary>
-    internal static bool RunSarS2G(XDMBandSarS2G* p, XDMBand* src) => false;
+    internal static bool SetSarS2GSource(XDMBandSarS2G* p, XDMBand* src) => false;
 
     internal static void SetSarSensor(XDMBandSarS2G* p, Elnovex.XDL.SM.XSarSensor* sensor) => RsProcess.Of(p).Bands.Add((IntPtr)sensor);
 

@@ -82,9 +82,9 @@ internal unsafe partial class Module1
     }
 
     // XOrbit.DegreeOfModeling reads and sets the degree through these two.
-    internal static int GetOrbitPointCount(XOrbit* p) => p->Degree;
+    internal static int GetOrbitDegree(XOrbit* p) => p->Degree;
 
-    internal static bool IsOrbitIndexValid(XOrbit* p, int degree)
+    internal static bool SetOrbitDegree(XOrbit* p, int degree)
     {
         if (degree < 1)
         {

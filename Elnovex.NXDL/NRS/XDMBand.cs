@@ -144,7 +144,7 @@ public partial class XDMBand : IDisposable
 		pBand = m_pBand;
 		if (pBand != null)
 		{
-			bResult = global::Module1.IsBandValid(pBand);
+			bResult = global::Module1.IsBandComplex(pBand);
 			GC.KeepAlive(this);
 		}
 		else
@@ -163,7 +163,7 @@ public partial class XDMBand : IDisposable
 			pBand = m_pBand;
 			if (pBand != null)
 			{
-				dValue = global::Module1.GetBandResolutionY(pBand);
+				dValue = global::Module1.GetBandULX(pBand);
 				GC.KeepAlive(this);
 				return dValue;
 			}
@@ -188,7 +188,7 @@ public partial class XDMBand : IDisposable
 			pBand = m_pBand;
 			if (pBand != null)
 			{
-				dValue = global::Module1.GetBandResolutionX(pBand);
+				dValue = global::Module1.GetBandULY(pBand);
 				GC.KeepAlive(this);
 				return dValue;
 			}
@@ -216,7 +216,7 @@ public partial class XDMBand : IDisposable
 			pBand = m_pBand;
 			if (pBand != null)
 			{
-				dValue = global::Module1.GetBandScale(pBand);
+				dValue = global::Module1.GetBandXPixelSize(pBand);
 				GC.KeepAlive(this);
 				return dValue;
 			}
@@ -241,7 +241,7 @@ public partial class XDMBand : IDisposable
 			pBand = m_pBand;
 			if (pBand != null)
 			{
-				dValue = global::Module1.GetBandNoData(pBand);
+				dValue = global::Module1.GetBandYPixelSize(pBand);
 				GC.KeepAlive(this);
 				return dValue;
 			}
@@ -265,7 +265,7 @@ public partial class XDMBand : IDisposable
 			pBand = m_pBand;
 			if (pBand != null)
 			{
-				global::Module1.SetBandVisible(pBand, value);
+				global::Module1.SetBandForceFreeTempMemory(pBand, value);
 				GC.KeepAlive(this);
 			}
 		}

@@ -143,7 +143,7 @@ namespace Elnovex.NXDL.NRS
                 pArg1 = param.SrcBand.GetNativePtr();
                 // Passes the source band's native pointer, so that band must stay alive while the
                 // operator uses it.
-                if (!Module1.RunSarS2G(pNative, (XDL.RS.XDMBand*)pArg1.ToPointer()))
+                if (!Module1.SetSarS2GSource(pNative, (XDL.RS.XDMBand*)pArg1.ToPointer()))
                     return false;
             }
 

@@ -218,9 +218,9 @@ namespace Elnovex.NXDL.NRS
                 {
                     return -1.0;
                 }
-                double offset = Module1.GetRsFileOffset(pXRSFile);
+                double xPixelSize = Module1.GetRsFileXPixelSize(pXRSFile);
                 GC.KeepAlive(this);
-                return offset;
+                return xPixelSize;
             }
         }
 
@@ -233,9 +233,9 @@ namespace Elnovex.NXDL.NRS
                 {
                     return -1.0;
                 }
-                double scale = Module1.GetRsFileScale(pXRSFile);
+                double yPixelSize = Module1.GetRsFileYPixelSize(pXRSFile);
                 GC.KeepAlive(this);
-                return scale;
+                return yPixelSize;
             }
         }
 

@@ -328,7 +328,7 @@ namespace Elnovex.NXDL.NRS
 				{
 					return 0;
 				}
-				int degree = Module1.GetOrbitPointCount(pOrbit);
+				int degree = Module1.GetOrbitDegree(pOrbit);
 				GC.KeepAlive(this);
 				return degree;
 			}
@@ -337,7 +337,7 @@ namespace Elnovex.NXDL.NRS
 				Elnovex.XDL.RS.XOrbit* pOrbit = m_pOrbit;
 				if (pOrbit != null)
 				{
-					Module1.IsOrbitIndexValid(pOrbit, value);
+					Module1.SetOrbitDegree(pOrbit, value);
 					GC.KeepAlive(this);
 				}
 			}
