@@ -39,8 +39,13 @@ namespace Elnovex.NXDL.NXVideo
         }
 
         [HandleProcessCorruptedStateExceptions()]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
+            if (m_pTSAnalysis != null)
+            {
+                global::Module1.delete((void*)m_pTSAnalysis, (ulong)648);
+                m_pTSAnalysis = null;
+            }
         }
 
         public void Dispose()
