@@ -98,10 +98,11 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             retObj.ObjectType = (byte)(this.CommentData[start + 7] & 0x7f);
             retObj.ObjectID = this.CommentData[start + 6];
             retObj.RecordSize = BitConverter.ToUInt32(this.CommentData, start + 8);
-            retObj.TotalObjectSize = BitConverter.ToUInt32(this.CommentData, start + 12);
+            // A continued object has its total size after the data size, and the data size counts it.
             var dataSizeIndex = retObj.Continued == true ? start + 16 : start + 12;
             if (dataSizeIndex + 4 > this.CommentData.Length) return retObj;
-            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, dataSizeIndex);
+            retObj.TotalObjectSize = BitConverter.ToUInt32(this.CommentData, dataSizeIndex);
+            retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12) - (uint)(dataSizeIndex - (start + 12));
             if (retObj.DataSize > (uint)(this.CommentData.Length - (dataSizeIndex + 4)))
             {
                 throw new System.DataMisalignedException("DataSize doesn't match.");

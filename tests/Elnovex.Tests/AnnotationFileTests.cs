@@ -278,6 +278,9 @@ namespace Elnovex.Tests
             // A pen (object type 2) with ID 5: the type sits in the flags' high byte, the ID in the low one.
             emfPlusObject pen = EmfPlusComment(0x4008, 0x0205, Bytes(0xDBC01002, 0, 0, 0, 1.5f)).EmfPlusObject(0);
             Assert.Equal(new object[] { (byte)2, (byte)5, false, 20u }, new object[] { pen.ObjectType, pen.ObjectID, pen.Continued, (uint)pen.ObjectData.Length });
+            // A continued object's record: its total size, then this record's part of the object.
+            emfPlusObject part = EmfPlusComment(0x4008, 0x8205, Bytes(100u, 1, 2)).EmfPlusObject(0);
+            Assert.Equal(new object[] { true, 100u, 8 }, new object[] { part.Continued, part.TotalObjectSize, part.ObjectData.Length });
             // Its pen data (after version and type): flags, unit, then the width as a float.
             Assert.Equal(0.5f, new emfPlusPenObject { PenAndBrushData = Bytes(0, 0, 0.5f) }.PenWidth);
 
