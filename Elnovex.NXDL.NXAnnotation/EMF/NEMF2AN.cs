@@ -386,7 +386,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
         }
 
         // Transform Value to Device Unit
-        internal XVertex2d LP2DP(double x, double y, MapMode mode, int[] windowExt, int[] viewportExt, int[] viewportOrg,
+        internal XVertex2d LP2DP(double x, double y, MapMode mode, int[] windowExt, int[] windowOrg, int[] viewportExt, int[] viewportOrg,
             float fM11, float fM21, float fM12, float fM22, float fDx, float fDy)
         {
             PropertyInfo propInfo = typeof(SystemParameters).GetProperty("DpiX",
@@ -457,8 +457,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             }
             else if (mode == MapMode.MM_ISOTROPIC || mode == MapMode.MM_ANISOTROPIC)
             {
-                ret.x = (x1 * ScaleX + offsetX);
-                ret.y = (y1 * ScaleY + offsetY);           
+                ret.x = ((x1 - windowOrg[0]) * ScaleX + offsetX);
+                ret.y = ((y1 - windowOrg[1]) * ScaleY + offsetY);           
             }
 
             ret.y = -1.0 * ret.y;
@@ -1358,8 +1358,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
 
-                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
-                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
 
                     ((NanArc)pCurGraph).Set(p1.x, p1.y, 0.0, p2.x, p2.y, 0.0);
                     anGroup.AddObj(pCurGraph);
@@ -1380,7 +1380,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                     #region EmfMoveToEx;
                     tagPOINTL point = BitConverterWithLimitCheck.MsbByteArrayToPOINTL(data, 0x0000);
 
-                    pPrevTransformedPoint = LP2DP(point.X, point.Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                    pPrevTransformedPoint = LP2DP(point.X, point.Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                         xx, yx, xy, yy, dx, dy);
 
                     // Path type
@@ -1441,7 +1441,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                         if (p != null && p.Type == NAnnotation.eAnnType.Path)
                         {
                             tagPOINTL point = BitConverterWithLimitCheck.MsbByteArrayToPOINTL(data, 0x0000);
-                            XVertex2d tmpPt = LP2DP(point.X, point.Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                            XVertex2d tmpPt = LP2DP(point.X, point.Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                 xx, yx, xy, yy, dx, dy);
 
                             NAnnotation.SegmentInfo sInfo = new NAnnotation.SegmentInfo();
@@ -1502,7 +1502,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     for (int i = 0; i < poly.Count; i++)
                     {
-                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                             xx, yx, xy, yy, dx, dy);
 
                         ((NanPolyline)pCurGraph).AddVertex(tmpPt.x, tmpPt.y, 0);
@@ -1546,7 +1546,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                     SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
                     for (int i = 0; i < poly.Count; i++)
                     {
-                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                             xx, yx, xy, yy, dx, dy);
 
                         ((NanPolyline)pCurGraph).AddVertex(tmpPt.x, tmpPt.y, 0.0);
@@ -1592,7 +1592,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     for (int i = 0; i < poly.Count; i++)
                     {
-                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                             xx, yx, xy, yy, dx, dy);
 
                         ((NanPolygon)pCurGraph).AddVertex(tmpPt.x, tmpPt.y, 0);
@@ -1637,7 +1637,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                     SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
                     for (int i = 0; i < poly.Count; i++)
                     {
-                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                             xx, yx, xy, yy, dx, dy);
 
                         ((NanPolygon)pCurGraph).AddVertex(tmpPt.x, tmpPt.y, 0.0);
@@ -1704,8 +1704,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
 
-                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
-                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
                     ((NanEllipse)pCurGraph).Set(p1.x, p1.y, 0.0, p2.x, p2.y, 0.0);
 
                     anGroup.AddObj(pCurGraph);
@@ -1793,7 +1793,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                                     for (int i = 0; i < poly.Count; i++)
                                     {
-                                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                             xx, yx, xy, yy, dx, dy);
                                         if (i == 0)
                                         {
@@ -1891,7 +1891,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                                     for (int i = 0; i < poly.Count; i++)
                                     {
-                                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                                        XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                             xx, yx, xy, yy, dx, dy);
                                         if (i == 0)
                                         {
@@ -1926,8 +1926,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
 
-                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
-                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
                     ((NanRectangle)pCurGraph).Set(p1.x, p1.y, 0.0, p2.x, p2.y, 0.0);
 
                     anGroup.AddObj(pCurGraph);
@@ -1967,7 +1967,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                         for (k = 0; k < cCount1 && (j + k < cCount3); k++)
                         {
-                            XVertex2d p1 = LP2DP(poly.aptl[j + k].X, poly.aptl[j + k].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                            XVertex2d p1 = LP2DP(poly.aptl[j + k].X, poly.aptl[j + k].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                 xx, yx, xy, yy, dx, dy);
                             ((NanPolygon)pCurGraph).AddVertex(p1.x, p1.y, 0);
                         }
@@ -2000,7 +2000,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                             for (k = 0; k < cCount1 && (j + k < cCount3); k++)
                             {
-                                XVertex2d p1 = LP2DP(poly.aptl[j + k].X, poly.aptl[j + k].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                                XVertex2d p1 = LP2DP(poly.aptl[j + k].X, poly.aptl[j + k].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                     xx, yx, xy, yy, dx, dy);
                                 sb.Append("    " +
                                     "Point" + k.ToString() + ": " + PointLtoString(poly.aptl[j + k]) + "\r\n");
@@ -2032,7 +2032,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                         for (k = 0; k < cCount1 && (j + k < cCount3); k++)
                         {
-                            XVertex2d p1 = LP2DP(poly.apts[j + k].X, poly.apts[j + k].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                            XVertex2d p1 = LP2DP(poly.apts[j + k].X, poly.apts[j + k].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                 xx, yx, xy, yy, dx, dy);
                             ((NanPolygon)pCurGraph).AddVertex(p1.x, p1.y, 0);
                         }
@@ -2063,7 +2063,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                             for (k = 0; k < cCount1 && (j + k < cCount3); k++)
                             {
-                                XVertex2d p1 = LP2DP(poly.apts[j + k].X, poly.apts[j + k].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                                XVertex2d p1 = LP2DP(poly.apts[j + k].X, poly.apts[j + k].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                     xx, yx, xy, yy, dx, dy);
                                 sb.Append("    " +
                                     "Point" + k.ToString() + ": " + PointStoString(poly.apts[j + k]) + "\r\n");
@@ -2321,8 +2321,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                             pCurGraph = new NAnnotation.NanBitmap();
                             SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
 
-                            XVertex2d p1 = LP2DP(startX, startY, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
-                            XVertex2d p2 = LP2DP(endX, endY, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                            XVertex2d p1 = LP2DP(startX, startY, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                            XVertex2d p2 = LP2DP(endX, endY, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
 
                             ((NanBitmap)pCurGraph).SetPosition(p1.x, p1.y, p2.x, p2.y);
 
@@ -2381,7 +2381,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                             for (int i = 0; i < poly.Count; i++)
                             {
-                                XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                                XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                     xx, yx, xy, yy, dx, dy);
                                 {
                                     //addvertex to sgementinfo list
@@ -2449,7 +2449,7 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                             for (int i = 0; i < poly.Count; i++)
                             {
-                                XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, euiViewportOrg,
+                                XVertex2d tmpPt = LP2DP(poly.Points[i].X, poly.Points[i].Y, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg,
                                     xx, yx, xy, yy, dx, dy);
                                 //path일때
                                 {
