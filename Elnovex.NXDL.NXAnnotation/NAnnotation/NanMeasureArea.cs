@@ -518,11 +518,10 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 
                     XVertex3d[] vsTriangles = vTriangles.ToArray();
                     XVertex3d[] vs3dVertices = NPolygon.Vertices.ToArray();
-                    string wkt = string.Empty;
                     // The triangles come back as index triples. The x, y and z of each vertex hold
                     // positions into vs3dVertices, not coordinates, which is why they are cast to
                     // int below.
-                    XGraphics.TriangulateDelaunay(vs3dVertices, ref vsTriangles, ref wkt);
+                    vsTriangles = TriangulateOutline(vs3dVertices);
                     var point1 = new XVertex3d();
                     var point2 = new XVertex3d();
                     var point3 = new XVertex3d();
@@ -544,9 +543,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                         doc3.hgt = vs3dVertices[(int)vs_pt.z].z;
 
                         // Each corner is converted to Earth-centred Cartesian metres before
-                        // Heron's formula, so the area is the sum of flat triangles in 3-D. The
-                        // triangles cover the triangulation of the points, so a concave outline
-                        // also counts its convex-hull gaps.
+                        // Heron's formula, so the area is the sum of flat triangles in 3-D.
                         Xfn.GeoToEcr(doc1, ref point1);
                         Xfn.GeoToEcr(doc2, ref point2);
                         Xfn.GeoToEcr(doc3, ref point3);
@@ -763,6 +760,52 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
             // Rounding can make the product slightly negative for flat triangles, which yields
             // NaN.
             return System.Math.Sqrt(s * (s - a) * (s - b) * (s - c));
+        }
+
+        /// <summary>
+        /// Cuts the outline into triangles inside it by ear clipping on x and y, so a concave
+        /// outline counts no gap. Each triangle comes back as a vertex whose x, y and z are indices
+        /// into vertices. Null vertices are left out, and a corner on a straight line or on its
+        /// neighbour is dropped without a triangle.
+        /// </summary>
+        private static XVertex3d[] TriangulateOutline(XVertex3d[] vertices)
+        {
+            Func<XVertex3d, XVertex3d, XVertex3d, double> turn = (a, b, c) => (b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x);
+            List<int> ring = Enumerable.Range(0, vertices.Length).Where(i => vertices[i] != null).ToList();
+            List<XVertex3d> triangles = new List<XVertex3d>();
+            // Twice the signed area: an ear turns the same way as the whole outline.
+            double orientation = 0;
+            for (int i = 0; i < ring.Count; i++)
+            {
+                XVertex3d p = vertices[ring[i]], q = vertices[ring[(i + 1) % ring.Count]];
+                orientation += p.x * q.y - q.x * p.y;
+            }
+            while (ring.Count >= 3)
+            {
+                int n = ring.Count, ear = -1;
+                for (int i = 0; i < n && ear < 0; i++)
+                {
+                    int ia = ring[(i + n - 1) % n], ib = ring[i], ic = ring[(i + 1) % n];
+                    XVertex3d a = vertices[ia], b = vertices[ib], c = vertices[ic];
+                    double t = turn(a, b, c);
+                    if (t == 0)
+                    {
+                        ear = i;
+                    }
+                    else if (t * orientation > 0 && !ring.Any(k => k != ia && k != ib && k != ic
+                        && turn(a, b, vertices[k]) * orientation >= 0 && turn(b, c, vertices[k]) * orientation >= 0 && turn(c, a, vertices[k]) * orientation >= 0))
+                    {
+                        triangles.Add(new XVertex3d(ia, ib, ic));
+                        ear = i;
+                    }
+                }
+                if (ear < 0)
+                {
+                    break;
+                }
+                ring.RemoveAt(ear);
+            }
+            return triangles.ToArray();
         }
 
         /// <summary>
