@@ -246,11 +246,11 @@ namespace Elnovex.NXDL.NXVideo
 			if (layer == null)
 				return false;
 
-			// Outside initialisation, a layer that is already a child control counts as added and
-			// is not registered natively here.
+			// Outside initialisation, a layer that is already a child control before the child
+			// layers are registered counts as added; that registration takes it.
 			if (!initializing)
 			{
-				if (Contains(layer))
+				if (Contains(layer) && m_bLayerAdded == false)
 					return true;
 			}
 
@@ -645,8 +645,8 @@ namespace Elnovex.NXDL.NXVideo
                         }
                     }
 
-					// The child layers are registered with the native view only once, on the first
-					// handle creation.
+					// The child layers are registered with the native view once, on the first
+					// handle creation after the view is registered.
 					if (m_bLayerAdded == false)
 					{
 						ArrayList arrayLayers		= new ArrayList();
@@ -715,7 +715,7 @@ namespace Elnovex.NXDL.NXVideo
         /// <summary>
         /// This drops the capture buffers and destroys the native view through the engine. After
         /// that, every member that checks m_pVideoView does nothing, and getters return their
-        /// defaults.
+        /// defaults, until a new parent handle registers the view again.
         /// </summary>
         unsafe protected void ParentForm_HandleDestroyed(object sender, EventArgs e)
         {
@@ -735,6 +735,11 @@ namespace Elnovex.NXDL.NXVideo
                 NXVideoView v = this;
                 if (NXVideoView.m_VidEngine == null || !NXVideoView.m_VidEngine.DestoryView(ref v))
                     m_pVideoView = null;
+
+                // A new parent handle registers the view and its child layers again.
+                m_bLoaded = false;
+                m_bLayerAdded = false;
+                m_Layers.Clear();
             }
         }
 

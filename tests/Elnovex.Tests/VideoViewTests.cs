@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Elnovex.NXDL;
@@ -79,9 +80,27 @@ namespace Elnovex.Tests
                     pts.Add(args.PTS);
                 return true;
             };
+            string path = RecordColours();
             XVideoChannel channel;
-            Play(RecordColours(), out channel, overlay);
+            NXVideoView view = Play(path, out channel, overlay);
+            // Taken out and put back, it still renders.
+            Assert.True(view.RemoveRenderLayer(overlay));
+            Assert.True(view.AddRenderLayer(overlay));
 
+            while (channel.NextFrame())
+            {
+            }
+            Assert.Equal(new long[] { 100, 200, 300 }, pts);
+
+            // So it does once its host's handle is made anew and the view registered again.
+            Form host = view.FindForm();
+            foreach (string step in new[] { "DestroyHandle", "CreateHandle" })
+            {
+                typeof(Control).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host, null);
+                Application.DoEvents();
+            }
+            view.SetVideoChannelFuse(channel = Open(path), false);
+            pts.Clear();
             while (channel.NextFrame())
             {
             }
