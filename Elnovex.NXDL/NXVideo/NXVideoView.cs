@@ -642,6 +642,14 @@ namespace Elnovex.NXDL.NXVideo
                                 Elnovex.XDL.GR.XFrameCaptureBuffer* p_buffer = (Elnovex.XDL.GR.XFrameCaptureBuffer*)p.ToPointer();
                                 m_pVideoView->SetPostFrameCapture(p_buffer);
                             }
+
+                            // A view registered again takes back the overlays and the crop that
+                            // were set on the native view it replaces.
+                            if (m_pInfoLayer != null)
+                                m_pVideoView->AddRenderLayer((XVideoLayer*)m_pInfoLayer);
+                            if (m_pMetadLayer != null)
+                                m_pVideoView->AddRenderLayer((XVideoLayer*)m_pMetadLayer);
+                            m_pVideoView->SetFrameCrop(m_nFrameCropLeft, m_nFrameCropRight, m_nFrameCropTop, m_nFrameCropBottom);
                         }
                     }
 

@@ -92,7 +92,9 @@ namespace Elnovex.Tests
             }
             Assert.Equal(new long[] { 100, 200, 300 }, pts);
 
-            // So it does once its host's handle is made anew and the view registered again.
+            // So it does once its host's handle is made anew and the view registered again, which
+            // keeps its crop: the left half of the frame, so the frame is shown from x 67.
+            view.FrameCropLeft = 4;
             Form host = view.FindForm();
             foreach (string step in new[] { "DestroyHandle", "CreateHandle" })
             {
@@ -103,6 +105,7 @@ namespace Elnovex.Tests
             pts.Clear();
             while (channel.NextFrame())
             {
+                Assert.Equal(new[] { Color.FromArgb(0, 0, 0), s_colours[pts.Count - 1] }, new[] { Shown(view, 60, 50), Shown(view, 70, 50) });
             }
             Assert.Equal(new long[] { 100, 200, 300 }, pts);
         }
