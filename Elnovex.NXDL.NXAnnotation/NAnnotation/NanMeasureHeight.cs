@@ -335,6 +335,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                 return false;
             }
 
+            GetBasicInfoXMLAttribute(elem);
             LoadDrawInfoFromXMLElem(elem);
 
             var elemProj = elem.SelectSingleNode("ObjectProjectionWKT") as XmlElement;

@@ -128,6 +128,7 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
 			if (elem.Name != ToObjectString())
 				return false;
 
+			GetBasicInfoXMLAttribute(elem);
 			LoadDrawInfoFromXMLElem(elem);
 
 			XmlElement wkt = elem.SelectSingleNode("ObjectProjectionWKT") as XmlElement;
