@@ -176,13 +176,13 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             retObj.DataSize = BitConverter.ToUInt32(this.CommentData, start + 12); // 4 bytes
             retObj.Count = BitConverter.ToUInt32(this.CommentData, start + 16); // 4 bytes
 
-            var expRecordSize = retObj.ObjectIsRelative == true ? retObj.Count * 2 + 16 : retObj.ObjectIsCompressed == true ? retObj.Count * 4 + 16 : retObj.Count * 8 + 16;
+            var expRecordSize = retObj.ObjectIsRelative == true ? (retObj.Count * 2 + 16 + 3) / 4 * 4 : retObj.ObjectIsCompressed == true ? retObj.Count * 4 + 16 : retObj.Count * 8 + 16;
             if (expRecordSize != retObj.RecordSize)
             {
                 throw new System.DataMisalignedException("RecordSize doesn't match.");
             }
 
-            var expDataSize = retObj.ObjectIsRelative == true ? retObj.Count * 2 + 4 : retObj.ObjectIsCompressed == true ? retObj.Count * 4 + 4 : retObj.Count * 8 + 4;
+            var expDataSize = retObj.ObjectIsRelative == true ? (retObj.Count * 2 + 4 + 3) / 4 * 4 : retObj.ObjectIsCompressed == true ? retObj.Count * 4 + 4 : retObj.Count * 8 + 4;
             if (expDataSize != retObj.DataSize)
             {
                 throw new System.DataMisalignedException("DataSize doesn't match.");

@@ -296,6 +296,9 @@ namespace Elnovex.Tests
             // 7-bit deltas: (10, 20), then (-3, 5).
             emfPlusDrawLines lines = EmfPlusComment(0x400D, 0x0800, Bytes(2), new byte[] { 10, 20, 0x7D, 5 }).EmfPlusDrawLines(0);
             Assert.Equal(new short[] { 10, 20, 7, 25 }, new[] { lines.GetPointR(0).X, lines.GetPointR(0).Y, lines.GetPointR(1).X, lines.GetPointR(1).Y });
+            // Three points take six bytes, padded to eight.
+            emfPlusDrawLines three = EmfPlusComment(0x400D, 0x0800, Bytes(3), new byte[] { 1, 2, 3, 4, 5, 6, 0, 0 }).EmfPlusDrawLines(0);
+            Assert.Equal(new short[] { 9, 12 }, new[] { three.GetPointR(2).X, three.GetPointR(2).Y });
 
             // 15-bit deltas (high bit set, high byte first): (1000, 5), (-10, -200), (1, 1).
             emfPlusFillPolygon polygon = EmfPlusComment(0x400C, 0x0800, Bytes(0, 3), new byte[] { 0x83, 0xE8, 5, 0x76, 0xFF, 0x38, 1, 1 }).EmfPlusFillPolygon(0);
