@@ -400,6 +400,13 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
             double ScaleX = (double)viewportExt[0] / (double)windowExt[0];
             double ScaleY = (double)viewportExt[1] / (double)windowExt[1];
+            // Isotropic mapping keeps a unit the same size on both axes: the smaller scale.
+            if (mode == MapMode.MM_ISOTROPIC)
+            {
+                double scale = Math.Min(Math.Abs(ScaleX), Math.Abs(ScaleY));
+                ScaleX = Math.Sign(ScaleX) * scale;
+                ScaleY = Math.Sign(ScaleY) * scale;
+            }
             double offsetX = viewportOrg[0];
             double offsetY = viewportOrg[1];
 
@@ -470,6 +477,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             PropertyInfo propInfo = typeof(SystemParameters).GetProperty("DpiX", BindingFlags.NonPublic | BindingFlags.Static);
             int DpiX = (int)propInfo.GetValue(null, null);
             double ScaleX = (double)viewportExt[0] / (double)windowExt[0];
+            if (mode == MapMode.MM_ISOTROPIC)
+                ScaleX = Math.Sign(ScaleX) * Math.Min(Math.Abs(ScaleX), Math.Abs((double)viewportExt[1] / (double)windowExt[1]));
 
             x *= fM11;
             double x1 = x;
@@ -846,6 +855,25 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                 {
                     #region EmfModifyWorldTransform;
                     tagXFORM matrix = BitConverterWithLimitCheck.MsbByteArrayToXFORM(data, 0x0000);
+                    // The mode follows the matrix: MWT_IDENTITY (1) resets the transform,
+                    // MWT_LEFTMULTIPLY (2) and MWT_RIGHTMULTIPLY (3) combine the matrix with the
+                    // current one, and MWT_SET sets it.
+                    uint modifyMode = BitConverterWithLimitCheck.ToUInt32(data, 0x0018);
+                    if (modifyMode == 1)
+                    {
+                        matrix = new tagXFORM { M11 = 1, M22 = 1 };
+                    }
+                    else if (modifyMode == 2 || modifyMode == 3)
+                    {
+                        tagXFORM current = new tagXFORM { M11 = xx, M12 = xy, M21 = yx, M22 = yy, Dx = dx, Dy = dy };
+                        tagXFORM a = modifyMode == 2 ? matrix : current, b = modifyMode == 2 ? current : matrix;
+                        matrix = new tagXFORM
+                        {
+                            M11 = a.M11 * b.M11 + a.M12 * b.M21, M12 = a.M11 * b.M12 + a.M12 * b.M22,
+                            M21 = a.M21 * b.M11 + a.M22 * b.M21, M22 = a.M21 * b.M12 + a.M22 * b.M22,
+                            Dx = a.Dx * b.M11 + a.Dy * b.M21 + b.Dx, Dy = a.Dx * b.M12 + a.Dy * b.M22 + b.Dy
+                        };
+                    }
                     xx = matrix.M11;
                     xy = matrix.M12;
                     yx = matrix.M21;
@@ -1236,8 +1264,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                                 var pen = (tagLOGPENEX)_curMetadata.NativeHandles[ihObject].Item2;
                                 uint lineType = pen.Style & 0x000F0000;
 
-                                //weight=PS_GEOMETRIC
-                                if (lineType == 0x00010000)
+                                //weight=PS_GEOMETRIC, and a CreatePen pen with a width, which is in logical units too
+                                if (lineType == 0x00010000 || (t == EmfPlusRecordType.EmfCreatePen && pen.Width > 0))
                                 {
                                     dLineThick = LP2DPWidth(pen.Width, euiCurrentMapModeEx, euiWindowExt, euiViewportExt, xx);
                                 }
@@ -1358,8 +1386,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
 
-                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
-                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, xx, yx, xy, yy, dx, dy);
+                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, xx, yx, xy, yy, dx, dy);
 
                     ((NanArc)pCurGraph).Set(p1.x, p1.y, 0.0, p2.x, p2.y, 0.0);
                     anGroup.AddObj(pCurGraph);
@@ -1704,8 +1732,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
 
-                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
-                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, xx, yx, xy, yy, dx, dy);
+                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, xx, yx, xy, yy, dx, dy);
                     ((NanEllipse)pCurGraph).Set(p1.x, p1.y, 0.0, p2.x, p2.y, 0.0);
 
                     anGroup.AddObj(pCurGraph);
@@ -1926,8 +1954,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
 
                     SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
 
-                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
-                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                    XVertex2d p1 = LP2DP(rect.Left, rect.Bottom, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, xx, yx, xy, yy, dx, dy);
+                    XVertex2d p2 = LP2DP(rect.Right, rect.Top, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, xx, yx, xy, yy, dx, dy);
                     ((NanRectangle)pCurGraph).Set(p1.x, p1.y, 0.0, p2.x, p2.y, 0.0);
 
                     anGroup.AddObj(pCurGraph);
@@ -2321,8 +2349,8 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
                             pCurGraph = new NAnnotation.NanBitmap();
                             SetVcCommonEMF(pCurGraph, isDrawFill, isDrawLine, lineStyle, pLineBrush, dLineThick, startCap, endCap, join, fillStyle, pBackBrush, pForeBrush);
 
-                            XVertex2d p1 = LP2DP(startX, startY, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
-                            XVertex2d p2 = LP2DP(endX, endY, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, 1, 0, 0, 1, 0, 0);
+                            XVertex2d p1 = LP2DP(startX, startY, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, xx, yx, xy, yy, dx, dy);
+                            XVertex2d p2 = LP2DP(endX, endY, euiCurrentMapModeEx, euiWindowExt, euiWindowOrg, euiViewportExt, euiViewportOrg, xx, yx, xy, yy, dx, dy);
 
                             ((NanBitmap)pCurGraph).SetPosition(p1.x, p1.y, p2.x, p2.y);
 
