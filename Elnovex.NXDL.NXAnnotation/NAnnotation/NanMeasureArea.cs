@@ -514,14 +514,11 @@ namespace Elnovex.NXDL.NXAnnotation.NAnnotation
                     //마지막 Vertex에서 첫 Vertex까지의 둘레 포함
                     ResultCircumference += Xcc.CalcGeodeticDistance(XAngle.FromDegree(dX1), XAngle.FromDegree(dY1), XAngle.FromDegree(vt_s1.x), XAngle.FromDegree(vt_s1.y));
 
-                    List<XVertex3d> vTriangles = new List<XVertex3d>();
-
-                    XVertex3d[] vsTriangles = vTriangles.ToArray();
                     XVertex3d[] vs3dVertices = NPolygon.Vertices.ToArray();
                     // The triangles come back as index triples. The x, y and z of each vertex hold
                     // positions into vs3dVertices, not coordinates, which is why they are cast to
                     // int below.
-                    vsTriangles = TriangulateOutline(vs3dVertices);
+                    XVertex3d[] vsTriangles = TriangulateOutline(vs3dVertices);
                     var point1 = new XVertex3d();
                     var point2 = new XVertex3d();
                     var point3 = new XVertex3d();
