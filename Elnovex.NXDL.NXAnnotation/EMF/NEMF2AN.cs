@@ -398,15 +398,9 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             int DpiX = (int)propInfo.GetValue(null, null);
             int DpiY = (int)propInfo2.GetValue(null, null);
 
-            double ScaleX = (double)viewportExt[0] / (double)windowExt[0];
-            double ScaleY = (double)viewportExt[1] / (double)windowExt[1];
-            // Isotropic mapping keeps a unit the same size on both axes: the smaller scale.
-            if (mode == MapMode.MM_ISOTROPIC)
-            {
-                double scale = Math.Min(Math.Abs(ScaleX), Math.Abs(ScaleY));
-                ScaleX = Math.Sign(ScaleX) * scale;
-                ScaleY = Math.Sign(ScaleY) * scale;
-            }
+            double[] scale = ViewportScale(mode, windowExt, viewportExt);
+            double ScaleX = scale[0];
+            double ScaleY = scale[1];
             double offsetX = viewportOrg[0];
             double offsetY = viewportOrg[1];
 
@@ -472,13 +466,26 @@ namespace Elnovex.NXDL.NXAnnotation.EMF
             return ret;
         }
 
+        // Viewport units per window unit on each axis. Isotropic mapping keeps a unit the same
+        // size on both axes: the smaller scale.
+        private static double[] ViewportScale(MapMode mode, int[] windowExt, int[] viewportExt)
+        {
+            double scaleX = (double)viewportExt[0] / (double)windowExt[0];
+            double scaleY = (double)viewportExt[1] / (double)windowExt[1];
+            if (mode == MapMode.MM_ISOTROPIC)
+            {
+                double scale = Math.Min(Math.Abs(scaleX), Math.Abs(scaleY));
+                scaleX = Math.Sign(scaleX) * scale;
+                scaleY = Math.Sign(scaleY) * scale;
+            }
+            return new[] { scaleX, scaleY };
+        }
+
         internal double LP2DPWidth(double x, MapMode mode, int[] windowExt, int[] viewportExt, float fM11)
         {
             PropertyInfo propInfo = typeof(SystemParameters).GetProperty("DpiX", BindingFlags.NonPublic | BindingFlags.Static);
             int DpiX = (int)propInfo.GetValue(null, null);
-            double ScaleX = (double)viewportExt[0] / (double)windowExt[0];
-            if (mode == MapMode.MM_ISOTROPIC)
-                ScaleX = Math.Sign(ScaleX) * Math.Min(Math.Abs(ScaleX), Math.Abs((double)viewportExt[1] / (double)windowExt[1]));
+            double ScaleX = ViewportScale(mode, windowExt, viewportExt)[0];
 
             x *= fM11;
             double x1 = x;
